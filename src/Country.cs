@@ -1,5 +1,5 @@
 using main;
-using bririlin.unity.util; using java.lang; using game; using java.io; using java.util; namespace game {
+using kairo.unity.util; using java.lang; using game; using java.io; using java.util; namespace game {
 	public class Country {
 		private static AppData apdat_;
 		

@@ -1,6 +1,6 @@
-using bririlin.unity.ui;
-using bririlin.unity.surface;
-using bririlin.unity.util;
+using kairo.unity.ui;
+using kairo.unity.surface;
+using kairo.unity.util;
 using java.lang;
 
 using main;

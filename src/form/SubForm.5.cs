@@ -3,9 +3,9 @@ using System;
 using game;
 using java.lang;
 using java.util;
-using bririlin.unity.form;
-using bririlin.unity.ui;
-using bririlin.unity.util;
+using kairo.unity.form;
+using kairo.unity.ui;
+using kairo.unity.util;
 using kfw.panel;
 using main;
 using surface;
@@ -865,7 +865,7 @@ namespace form
 						}
 						catch (System.Exception e)
 						{
-							if (bririlin.common.cfg.Config.PRINT)
+							if (kairo.common.cfg.Config.PRINT)
 							{
 								Log.Info(e);
 							}
@@ -1065,7 +1065,7 @@ namespace form
 					}
 					catch (System.Exception e)
 					{
-						if (bririlin.common.cfg.Config.PRINT)
+						if (kairo.common.cfg.Config.PRINT)
 						{
 							Log.Info(e);
 						}

@@ -5,7 +5,7 @@ using kairo.unity.io;
 using kairo.unity.ui;
 using kairo.unity.util;
 using kairo.common.cfg;
-using panel;
+using kfw.panel;
 using main;
 using surface;
 using kairo.unity.surface;

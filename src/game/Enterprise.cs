@@ -1,7 +1,7 @@
 using System;
 
 using kairo.unity.util;
-using game.main;
+using main;
 using kairo.unity.ui;
 using JInteger = java.lang.JInteger;
 

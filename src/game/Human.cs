@@ -1,5 +1,5 @@
 using kairo.unity.util;
-using game.main;
+using main;
 using kairo.unity.ui;
 using kairo.unity.m3d4.util3d;
 using java.io;

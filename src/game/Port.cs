@@ -91,7 +91,7 @@ namespace game {
 			int int8 = java.lang.JInteger.ParseInt(strArr[5]);
 			int length = kairo.unity.util.StringUtil.Split(str[1], ",").Length;
 			int length2 = str.Length - 1;
-			main.MapChip[][] v9 = JTool.MakeArray<MapChip[][]>(new int[] {
+			MapChip[][] v9 = JTool.MakeArray<MapChip[][]>(new int[] {
 				length2,
 				length
 			});

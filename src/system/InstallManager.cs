@@ -1,7 +1,8 @@
 namespace system {
 using System;
-using bririlin.unity.ui;
-using bririlin.unity.util;
+using kairo.unity.ui;
+using kairo.unity.util;
+using BririlinService = system.KairoService;
 
 namespace install.ui {
 //==============================================================================
@@ -187,7 +188,7 @@ public abstract class InstallManager {
 			StreamUtil.WriteString(baos, " ");
 		}
 
-		StreamUtil.WriteInt(baos, bririlin.common.cfg.Config.PID);
+		StreamUtil.WriteInt(baos, kairo.common.cfg.Config.PID);
 		StreamUtil.WriteString(baos, app_.GetPackageName());
 
 		// ボーナスを追加出来るかどうか
@@ -339,7 +340,7 @@ public abstract class InstallManager {
 		ibResult_ = null;
 
 		helper_ = new IbHelper();
-		helper_.EnableDebugLogging(bririlin.common.cfg.Config.PRINT);
+		helper_.EnableDebugLogging(kairo.common.cfg.Config.PRINT);
 
 		return helper_;
 	} // getIbHelper()
@@ -597,13 +598,13 @@ public abstract class InstallManager {
 	}
 
 	internal void LogDebug(string msg) {
-		if (bririlin.common.cfg.Config.PRINT) {
+		if (kairo.common.cfg.Config.PRINT) {
 			Log.Info("InstallManager: " + msg, null);
 		}
 	} // logDebug()
 
 	internal void LogError(string msg) {
-		if (bririlin.common.cfg.Config.PRINT) {
+		if (kairo.common.cfg.Config.PRINT) {
 			Log.Error("InstallManager error: " + msg, null);
 		}
 	} // logError()

@@ -1,12 +1,12 @@
-using bririlin.unity.form;
-using bririlin.unity.ui;
-using bririlin.unity.io;
+using BririlinText = system.KairoText;
+using kairo.unity.ui;
+using kairo.unity.io;
 using form;
 using main;
 using surface;
 using system.lineup;
 using bririlin.unity.system.lineup.ui;
-using bririlin.unity.surface;
+using kairo.unity.surface;
 
 namespace system.form {
 

@@ -1,14 +1,14 @@
 using FriendData = system.friend.ui.FriendData;
 using system.install.ui;
-using bririlin.unity.util;
-using bririlin.common.cfg;
+using kairo.unity.util;
+using kairo.common.cfg;
 
 namespace system.install
 {
 
 	using JString = java.lang.JString;
 	using Vector = java.util.Vector;
-	using FormBase = bririlin.unity.form.FormBase;
+	using FormBase = kairo.unity.form.FormBase;
 
 	/// <summary>
 	/// Install-bonus manager for this game. It sets the layout, the bonus name and a cap of 999

@@ -1,6 +1,6 @@
 using bririlin.unity.system.lineup.ui;
 using form;
-using bririlin.unity.ui;
+using kairo.unity.ui;
 
 namespace system.lineup
 {

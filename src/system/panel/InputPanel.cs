@@ -1,6 +1,6 @@
-using bririlin.unity.util;
+using kairo.unity.util;
 using kfw.panel;
-using bririlin.unity.ui;
+using kairo.unity.ui;
 
 namespace system.panel
 {

@@ -2,10 +2,10 @@ using System;
 using java.lang;
 using java.util;
 using bririlin.unity.ad;
-using bririlin.unity.io;
-using bririlin.unity.surface;
-using bririlin.unity.ui;
-using bririlin.unity.util;
+using kairo.unity.io;
+using kairo.unity.surface;
+using kairo.unity.ui;
+using kairo.unity.util;
 
 namespace system.surface
 {
@@ -66,7 +66,7 @@ public class GameBanner : SurfaceBase
 		switch(evt.type) {
 		case 5: {
 			if(comp.value == 0) {
-				string input = friendBanner_ + "\nhttp://banner-friends.example/friend/?gm=" + bririlin.common.cfg.Config.PID + "&dl=store" + "\n\n";
+				string input = friendBanner_ + "\nhttp://banner-friends.example/friend/?gm=" + kairo.common.cfg.Config.PID + "&dl=store" + "\n\n";
 
 				IApplication app = IApplication.GetCurrentApp();
 			}
@@ -79,7 +79,7 @@ public class GameBanner : SurfaceBase
 				fm.Push(frmBilling);
 			}
 			else {
-				Canvas.OpenBrowser(bririlin.common.cfg.Config.URL_SITE);
+				Canvas.OpenBrowser(kairo.common.cfg.Config.URL_SITE);
 			}
 
 			break;
@@ -188,7 +188,7 @@ public class GameBanner : SurfaceBase
 
 						// 起動・タイトルフォームがある時は広告フリー表示やめとき
 						for(int j=0; j<fm.GetFormsNum(); ++j) {
-							bririlin.unity.form.FormBase form = fm.GetForm(j);
+							kairo.unity.form.FormBase form = fm.GetForm(j);
 
 							if(form == appData.frmBoot_ || form == appData.frmTitle_) {
 								flag = false;

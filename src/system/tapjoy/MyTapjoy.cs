@@ -1,9 +1,9 @@
-using bririlin.unity.util;
+using kairo.unity.util;
 
 namespace system.tapjoy
 {
 using form;
-using bririlin.unity.ui;
+using kairo.unity.ui;
 using system.form;
 
 public class MyTapjoy : system.tapjoy.ui.Tapjoy

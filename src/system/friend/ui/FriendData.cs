@@ -1,7 +1,8 @@
 using System;
-using bririlin.unity.system;
-using bririlin.unity.util;
-using bririlin.unity.ui;
+using BririlinBase = kairo.unity.system.KairoBase;
+using kairo.unity.util;
+using kairo.unity.ui;
+using BririlinText = system.KairoText;
 using form;
 
 namespace system.friend.ui
@@ -17,13 +18,13 @@ namespace system.friend.ui
 	using OutputStream = java.io.OutputStream;
 	using Vector = java.util.Vector;
 	using JTool = java.util.JTool;
-	using FormBase = bririlin.unity.form.FormBase;
+	using FormBase = kairo.unity.form.FormBase;
 	using BririlinPlugin = bririlin.unity.native.BririlinPlugin;
-	using SecureInt = bririlin.unity.util.SecureInt;
-	using SecureProperty = bririlin.unity.util.SecureProperty;
-	using SecureString = bririlin.unity.util.SecureString;
-	using StreamUtil = bririlin.unity.util.StreamUtil;
-	using StringUtil = bririlin.unity.util.StringUtil;
+	using SecureInt = kairo.unity.util.SecureInt;
+	using SecureProperty = kairo.unity.util.SecureProperty;
+	using SecureString = kairo.unity.util.SecureString;
+	using StreamUtil = kairo.unity.util.StreamUtil;
+	using StringUtil = kairo.unity.util.StringUtil;
 	using FormManager = global::form.FormManager;
 	using FriendForm = system.form.FriendForm;
 
@@ -88,7 +89,7 @@ namespace system.friend.ui
 
 		public String INTRODUCTION_SUBJECT = BririlinText.LT("好友申请 住宅梦物语");
 
-		public String INTRODUCTION_TEXT = BririlinText.LT("安装安卓版住宅梦物语，\n在好友中搜索\nID：「<0>」。\n\n下载地址在这里\n") + "http://portal.example/friend/?gm=" + bririlin.common.cfg.Config.PID + "&dl=store";
+		public String INTRODUCTION_TEXT = BririlinText.LT("安装安卓版住宅梦物语，\n在好友中搜索\nID：「<0>」。\n\n下载地址在这里\n") + "http://portal.example/friend/?gm=" + kairo.common.cfg.Config.PID + "&dl=store";
 
 		private Friend randomFriend_;
 
@@ -572,7 +573,7 @@ namespace system.friend.ui
 			}
 			catch (Exception e)
 			{
-				if (bririlin.common.cfg.Config.PRINT)
+				if (kairo.common.cfg.Config.PRINT)
 				{
 					Log.Info(e);
 				}
@@ -596,7 +597,7 @@ namespace system.friend.ui
 			}
 			catch (Exception e)
 			{
-				if (bririlin.common.cfg.Config.PRINT)
+				if (kairo.common.cfg.Config.PRINT)
 				{
 					Log.Info(e);
 				}

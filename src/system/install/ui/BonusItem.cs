@@ -1,5 +1,5 @@
 using System;
-using bririlin.unity.util;
+using kairo.unity.util;
 
 namespace system.install.ui
 {

@@ -1,6 +1,6 @@
 using BririlinPlugin = bririlin.unity.native.BririlinPlugin;
-using Log = bririlin.unity.util.Log;
-using SecureString = bririlin.unity.util.SecureString;
+using Log = kairo.unity.util.Log;
+using SecureString = kairo.unity.util.SecureString;
 
 namespace system.install.ui
 {

@@ -1,5 +1,5 @@
-using bririlin.unity.io;
-using bririlin.unity.util;
+using kairo.unity.io;
+using kairo.unity.util;
 using UnityEngine;
 
 namespace system.tapjoy.ui

@@ -1,0 +1,316 @@
+// Stand-in for the Unity player, the host program: it holds the program's entry point, creates the
+// start class main.Main as Unity would, calls Awake and Start, then Update frame after frame, and
+// takes the player's commands from standard input, one a line:
+//   wait N            run N frames
+//   key NAME          press a key for one frame: up down left right select soft1 soft2 back pound star 0..9
+//   tap X Y           press and release at (X,Y) in game coordinates on the game view (two frames)
+//   drag X1 Y1 X2 Y2  press at (X1,Y1), move to (X2,Y2) in steps, release there (one frame a step)
+//   answer N          the N-th button of the native dialog that is showing (or shows next)
+//   text [WORDS]      the text of the text-entry panel that is showing; `text` alone keeps its default
+//   cancel            closes the pending panel or dialog unanswered
+//   screen            prints the texts drawn in the last frame and the touch areas registered
+//   quit              ends the program
+// The host clock is the wall clock with frames paced at the form manager's target rate; with
+// TRADE_FAST=1 frames run back to back and the clock moves on by one frame's time per frame.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using kairo.unity.ui;
+
+namespace UnityEngine
+{
+	public class Player
+	{
+		/// <summary>Where every stand-in prints.</summary>
+		public static TextWriter Out = Console.Out;
+
+		private static Player current_;
+
+		private static long clock_;
+
+		private static bool fast_;
+
+		private readonly TextReader in_;
+
+		private readonly Queue<string> replies_ = new Queue<string>();
+
+		private Thread frameThread_;
+
+		private MonoBehaviour main_;
+
+		private bool quit_;
+
+		private static readonly string[] KEY_NAMES = {
+			"0", "1", "2", "3", "4", "5", "6", "7", "8", "9", "star", "pound",
+			"", "", "", "", "left", "up", "right", "down", "select", "soft1", "soft2",
+		};
+
+		public Player(TextReader input, TextWriter output)
+		{
+			in_ = input;
+			Out = output;
+		}
+
+		public static int Main(string[] args)
+		{
+			new Player(Console.In, Console.Out).Run();
+			return 0;
+		}
+
+		/// <summary>The folder of the saves and settings: TRADE_DATA, or ./savedata.</summary>
+		public static string DataFolder()
+		{
+			string dir = Environment.GetEnvironmentVariable("TRADE_DATA");
+			return string.IsNullOrEmpty(dir) ? "savedata" : dir;
+		}
+
+		/// <summary>The host clock in milliseconds.</summary>
+		public static long CurrentTimeMillis()
+		{
+			if (fast_)
+			{
+				return Interlocked.Read(ref clock_);
+			}
+			return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+		}
+
+		/// <summary>
+		/// Starts the program and plays the commands until `quit`, the end of the input or the end of the program.
+		/// </summary>
+		public void Run()
+		{
+			current_ = this;
+			fast_ = Environment.GetEnvironmentVariable("TRADE_FAST") == "1";
+			clock_ = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+			frameThread_ = Thread.CurrentThread;
+			main_ = new main.Main();
+			Call("Awake");
+			Call("Start");
+			string line;
+			while (!quit_ && !Finished() && (line = in_.ReadLine()) != null)
+			{
+				Command(line.Trim());
+			}
+			lock (replies_)
+			{
+				quit_ = true;
+				Monitor.PulseAll(replies_);
+			}
+			Out.Flush();
+		}
+
+		/// <summary>
+		/// Blocks until the player's next reply command (answer, text or cancel) and returns it as typed.
+		/// On the frame thread the reply is read from the input here; on another thread it waits for
+		/// the frame thread to read it. Returns "cancel" once the input has ended.
+		/// </summary>
+		public static string TakeReply()
+		{
+			Player p = current_;
+			if (p == null)
+			{
+				return "cancel";
+			}
+			Out.Flush();
+			if (Thread.CurrentThread == p.frameThread_)
+			{
+				lock (p.replies_)
+				{
+					if (p.replies_.Count > 0)
+					{
+						return p.replies_.Dequeue();
+					}
+				}
+				string line;
+				while (!p.quit_ && (line = p.in_.ReadLine()) != null)
+				{
+					line = line.Trim();
+					if (IsReply(line))
+					{
+						return line;
+					}
+					if (line == "screen")
+					{
+						Canvas.GetInstance().PrintScreen(Out);
+					}
+					else if (line == "quit")
+					{
+						p.quit_ = true;
+					}
+					else if (line.Length > 0)
+					{
+						Out.WriteLine("(waiting for answer, text or cancel: `" + line + "` skipped)");
+					}
+				}
+				p.quit_ = true;
+				return "cancel";
+			}
+			lock (p.replies_)
+			{
+				while (p.replies_.Count == 0 && !p.quit_)
+				{
+					Monitor.Wait(p.replies_);
+				}
+				return p.replies_.Count > 0 ? p.replies_.Dequeue() : "cancel";
+			}
+		}
+
+		private static bool IsReply(string line)
+		{
+			return line.StartsWith("answer ") || line == "text" || line.StartsWith("text ") || line == "cancel";
+		}
+
+		private void Command(string line)
+		{
+			string[] w = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+			if (w.Length == 0)
+			{
+				return;
+			}
+			Canvas canvas = Canvas.GetInstance();
+			try
+			{
+				switch (w[0])
+				{
+				case "wait":
+					for (int i = int.Parse(w[1]); i > 0 && !Finished(); i--)
+					{
+						Frame();
+					}
+					break;
+				case "key":
+					if (w[1] == "back")
+					{
+						canvas.HostBack();
+					}
+					else
+					{
+						int bit = Array.IndexOf(KEY_NAMES, w[1]);
+						if (bit < 0)
+						{
+							throw new ArgumentException("no key " + w[1]);
+						}
+						canvas.HostKey(1 << bit);
+					}
+					Frame();
+					break;
+				case "tap":
+					Touch(0, int.Parse(w[1]), int.Parse(w[2]));
+					Touch(5, int.Parse(w[1]), int.Parse(w[2]));
+					break;
+				case "drag":
+					int x1 = int.Parse(w[1]), y1 = int.Parse(w[2]), x2 = int.Parse(w[3]), y2 = int.Parse(w[4]);
+					Touch(0, x1, y1);
+					for (int i = 1; i <= 4; i++)
+					{
+						Touch(1, x1 + (x2 - x1) * i / 4, y1 + (y2 - y1) * i / 4);
+					}
+					Touch(5, x2, y2);
+					break;
+				case "answer":
+				case "text":
+				case "cancel":
+					lock (replies_)
+					{
+						replies_.Enqueue(line);
+						Monitor.PulseAll(replies_);
+					}
+					break;
+				case "screen":
+					canvas.PrintScreen(Out);
+					break;
+				case "quit":
+					quit_ = true;
+					break;
+				default:
+					Out.WriteLine("(unknown command `" + line + "`)");
+					break;
+				}
+			}
+			catch (FormatException)
+			{
+				Out.WriteLine("(bad command `" + line + "`)");
+			}
+			catch (IndexOutOfRangeException)
+			{
+				Out.WriteLine("(bad command `" + line + "`)");
+			}
+			catch (ArgumentException e)
+			{
+				Out.WriteLine("(" + e.Message + ")");
+			}
+			Out.Flush();
+		}
+
+		private void Touch(int type, int x, int y)
+		{
+			Canvas.GetInstance().HostTouch(type, x, y);
+			Frame();
+		}
+
+		/// <summary>One frame: Update of the start class, its coroutines, then the clock.</summary>
+		private void Frame()
+		{
+			if (Finished())
+			{
+				return;
+			}
+			long start = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+			Call("Update");
+			MonoBehaviour.StepCoroutines();
+			int fps = 20;
+			IApplication app = IApplication.GetCurrentApp();
+			if (app != null && app.GetFormManager() != null)
+			{
+				fps = app.GetFormManager().GetTargetFps();
+			}
+			long frameMs = 1000 / Math.Max(1, fps);
+			if (fast_)
+			{
+				Interlocked.Add(ref clock_, frameMs);
+				return;
+			}
+			long rest = start + frameMs - DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+			if (rest > 0)
+			{
+				Thread.Sleep((int) rest);
+			}
+		}
+
+		private bool Finished()
+		{
+			IApplication app = IApplication.GetCurrentApp();
+			if (app != null && app.IsFinished())
+			{
+				if (!quit_)
+				{
+					Out.WriteLine("(the program has ended)");
+					quit_ = true;
+				}
+				return true;
+			}
+			return false;
+		}
+
+		/// <summary>Calls a message method of the start class the way Unity does, whatever its access.</summary>
+		private void Call(string name)
+		{
+			MethodInfo m = main_.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+			if (m == null)
+			{
+				return;
+			}
+			// Like Unity, an exception thrown by a message method is logged and the next frame runs.
+			try
+			{
+				m.Invoke(main_, null);
+			}
+			catch (TargetInvocationException e)
+			{
+				Console.Error.WriteLine(e.InnerException);
+			}
+		}
+	}
+}
