@@ -15,6 +15,8 @@ namespace system.install.ui
 	/// </summary>
 	public class BonusItem
 	{
+		public const int STATE_RECEIVE = 0;
+		public const int STATE_NONE = -1;
 		int gid_;
 		int bonusValue_;
 		long receivedTimeMillis_;
