@@ -455,6 +455,26 @@ namespace form
                     }
                 }
 
+                // Until every data file has been stored (bit 1 of ints[1]: the first start, or after
+                // the title's reset), the files are downloaded before they are loaded.
+                if (this.state_ == 2 && !BitUtil.Check(this.apdat_.sysSave_.ints[1], 1))
+                {
+                    this.ChangeState(1);
+                    try
+                    {
+                        Download();
+                    }
+                    catch (System.Exception ex3)
+                    {
+                        this.e_ = ex3;
+                        this.error_ = this.apdat_.GetHttpErrorText();
+                        this.ChangeState(4);
+                        return;
+                    }
+
+                    this.ChangeState(2);
+                }
+
                 if (this.state_ == 2)
                 {
                     try
@@ -476,7 +496,8 @@ namespace form
                     }
                 }
 
-                // The states run in order within one thread pass: 0, then 3 or 2, then 5. Any
+                // The states run in order within one thread pass: 0, then 3 or 2 (with 1 first when
+                // the data is not downloaded yet), then 5. Any
                 // failure returns early and leaves the form in state 4 for Update to report.
                 this.ChangeState(5);
             }

@@ -1,3 +1,4 @@
+using game;
 using kairo.unity.ui;
 
 namespace form
@@ -38,6 +39,50 @@ namespace form
 
 		public GameForm() : base(2)
 		{
+		}
+
+		/**
+		 * 建設モードに入る
+		 */
+		public bool BuildMode(int buildId, bool isTerminal)
+		{
+			throw new System.NotImplementedException("[main-screen]");
+		}
+
+		/**
+		 * 撤去モードに入る
+		 */
+		public bool DestructMode()
+		{
+			throw new System.NotImplementedException("[main-screen]");
+		}
+
+		/**
+		 * 設定変更の後: 港の絵を描き直す
+		 */
+		public void UpdateMapChipInfo()
+		{
+			apdat_.offscreenCamX_ = int.MaxValue;
+		}
+
+		/**
+		 * 倉庫の在庫: 在庫のある品目のアイコンと数, 3 列
+		 */
+		public void DrawStockPanel(Graphics g, int x, int y, MapChip chip)
+		{
+			int[] stocks = chip.GetStocks();
+			int n = 0;
+			for (int i = 0; stocks != null && i < stocks.Length; i++) {
+				if (stocks[i] <= 0) {
+					continue;
+				}
+				int px = x + (n % 3) * 60;
+				int py = y + (n / 3) * 16;
+				apdat_.DrawIcon(g, px, py, apdat_.items_[i].icon_);
+				g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
+				g.DrawString(java.lang.JString.ValueOf(stocks[i]), px + 16, py);
+				n++;
+			}
 		}
 	}
 }

@@ -113,7 +113,7 @@ namespace form
 		 */
 		public bool Push(string message)
 		{
-			throw new System.NotImplementedException("[compile-all]");
+			return Push(SubForm.MakeDialog(message));
 		}
 
 		public bool Pop()

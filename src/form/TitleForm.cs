@@ -433,8 +433,9 @@ namespace form {
 						if (this.state_ == TitleForm.STATE_MENU && i == this.selMenu_) {
 							this.apdat_.resCom_.seb[0].Draw(g, 178, top + packet * i + 20, this.apdat_.resCom_.img, -1);
 						}
-						// Touch area values carry the item index so a tap selects that menu entry.
-						GameView.AddTouch(g, 0, 70, top + packet * i, 100, packet, i);
+						// Touch area values carry the menu tag 196608 with the item index, the layout
+						// GetTouchValue takes apart, so a tap selects that menu entry.
+						GameView.AddTouch(g, 0, 70, top + packet * i, 100, packet, 196608 | i);
 					}
 				}
 				if (Config.DEBUG && !GamePad.GetInstance().hide_) {

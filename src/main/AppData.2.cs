@@ -30,7 +30,8 @@
 //   slots 0..3 (year*10000 + month*100 + week, 0-based; -1 empty), [15] display 0 speed / 1
 //   quality, [18] pad mode, [19] tickets waiting for a game;
 //   strs[0] high score holder, [2..5] country names of slots 0..3;
-//   pros[0].ints[item] = 1 collected in a finished game, pros[1].ints[look] = 1 customer seen.
+//   pros[0].ints[item] = 1 collected in a finished game, pros[1].ints[look] = 1 customer seen;
+//   then the online service's system data (length-prefixed, KairoBase.WriteSystemData).
 // Record 1+slot, game save: int 0x54524741 ("TRGA"), then
 //   SaveProperty save_ (ints 33, lngs[0] money, strs[0] country name);
 //   model states: int n + n Item, int n + n ChipModel, int n + n TerminalData, int n + n
@@ -39,7 +40,8 @@
 //   arrays buyShipCount_, eventNum_, materialStocks_, materialConfig_, itemPlantNum_ (each int n
 //   + n values); int n + n commodity slots (int array each); int n + n popup tutorials {string
 //   text, int array}; the running event effects (AppData.SerializeEventEffects);
-//   int n + n Ship; int n + n Country; Port; int n + n Enemy; HUMANS humans_; bool + Bus.
+//   int n + n Ship; int n + n Country; Port; int n + n Enemy; HUMANS humans_; bool + Bus;
+//   the online service's game data (length-prefixed, KairoBase.WriteGameData).
 // STOCK = int n + n ints; SCRIPTS = int n + n {int n + n ints}; HUMANS = int n (-1 for none) +
 // n Human; GRAPH = int n + n {int n + n ints}.
 using System;
@@ -169,6 +171,7 @@ namespace main
 					}
 				}
 				sysSave_ = sys;
+				system.KairoService.GetInstance().LoadSystemData(stream.Available() > 0 ? StreamUtil.Read(stream, true) : null);
 				return true;
 			}
 			catch (Exception e)
@@ -186,6 +189,7 @@ namespace main
 				ByteArrayOutputStream os = new ByteArrayOutputStream();
 				StreamUtil.WriteInt(os, SYS_SAVE_MAGIC);
 				sysSave_.Serialize(os);
+				StreamUtil.Write(os, system.KairoService.GetInstance().WriteSystemData(), true);
 				WriteSaveRecord(0, os.ToByteArray());
 			}
 		}
@@ -234,6 +238,7 @@ namespace main
 			}
 			countries_[0].OpenRoute(false);
 			ApplyDebugConfig();
+			system.KairoService.GetInstance().NewGameData(false);
 		}
 
 		/// <summary>Loads the game of slot <paramref name="slot"/>; throws when it cannot.</summary>
@@ -347,6 +352,7 @@ namespace main
 				bus_ = new Bus();
 				bus_.Deserialize(stream);
 			}
+			system.KairoService.GetInstance().LoadGameData(stream.Available() > 0 ? StreamUtil.Read(stream, true) : null);
 			currentSaveSlot_ = slot;
 			TakeWaitingTickets();
 		}
@@ -435,6 +441,7 @@ namespace main
 				{
 					bus_.Serialize(os);
 				}
+				StreamUtil.Write(os, system.KairoService.GetInstance().WriteGameData(), true);
 				WriteSaveRecord(currentSaveSlot_ + 1, os.ToByteArray());
 
 				sysSave_.ints[SYS_SLOT_DATE + currentSaveSlot_] = save_.ints[1] * 10000 + save_.ints[2] * 100 + save_.ints[3];

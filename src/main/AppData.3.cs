@@ -149,6 +149,7 @@ using java.lang;
 using java.util;
 using kairo.unity.ui;
 using kairo.unity.util;
+using form;
 using game;
 
 namespace main
@@ -558,8 +559,7 @@ namespace main
 				{
 					return false;
 				}
-				// formMan.Push(SubForm.MakeTalkForm(id, args))
-				throw new NotImplementedException("[compile-all]");
+				return PushForm(SubForm.MakeTalkForm(id, args));
 			}
 			else if (cmd == SCR_NEWS)
 			{
@@ -567,8 +567,7 @@ namespace main
 				{
 					return false;
 				}
-				// formMan.Push(SubForm.MakeNews(id, args))
-				throw new NotImplementedException("[compile-all]");
+				return PushForm(SubForm.MakeNews(id, args));
 			}
 			else if (cmd == SCR_EVENT)
 			{
@@ -581,8 +580,7 @@ namespace main
 				{
 					return false;
 				}
-				// formMan.Push(SubForm.MakeEvent(text, args))
-				throw new NotImplementedException("[compile-all]");
+				return PushForm(SubForm.MakeEvent(text, args));
 			}
 			else if (cmd == SCR_FORM)
 			{
@@ -590,10 +588,14 @@ namespace main
 				{
 					return false;
 				}
-				// formMan.Push(new SubForm(id))
-				throw new NotImplementedException("[compile-all]");
+				return PushForm(new SubForm(id));
 			}
 			return false;
+		}
+
+		private static bool PushForm(kairo.unity.form.FormBase form)
+		{
+			return kairo.unity.ui.IApplication.GetCurrentApp().GetFormManager().Push(form);
 		}
 
 		// ==========================================================================

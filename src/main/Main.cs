@@ -1,4 +1,8 @@
+using form;
+using java.lang;
 using kairo.unity.ui;
+using surface;
+using system;
 using UnityEngine;
 
 namespace main
@@ -10,6 +14,9 @@ namespace main
 	{
 		private static Main instance_;
 
+		/** 起動処理のスレッド (起動画面が終わってから) */
+		private JThread service_;
+
 		public static Main GetInstance()
 		{
 			return instance_;
@@ -18,15 +25,40 @@ namespace main
 		void Awake()
 		{
 			instance_ = this;
+			new IApplication(FormManager.GetInstance());
+			// The derived singletons come first: each GetInstance casts the instance_ of its base.
+			// The service creates the billing, friend and lineup managers.
+			KairoService.GetInstance();
+			system.notification.MyNotify.GetInstance();
+			system.lobi.MyLobi.GetInstance();
+			system.install.MyInstall.GetInstance().Init();
+
+			AppData apdat = AppData.GetInstance();
+			apdat.frmBoot_ = new BootForm();
+			apdat.frmTitle_ = new TitleForm();
+			apdat.frmGame_ = new GameForm();
+			SurfaceManager.Setup();
 		}
 
 		void Start()
 		{
+			KairoService.GetInstance().Init();
+			FormManager.GetInstance().Push(AppData.GetInstance().frmBoot_);
 		}
 
 		void Update()
 		{
 			Canvas.GetInstance().Tick();
+			// The service starts on its own thread once the boot form has loaded the system data
+			// and the game's resources; its startup waits while the forms it shows are up.
+			FormManager fm = FormManager.GetInstance();
+			if (service_ == null && fm.GetFormsNum() > 0 && fm.GetFormIndex(AppData.GetInstance().frmBoot_) == -1) {
+				service_ = new JThread(delegate() {
+					KairoService.GetInstance().Start();
+				});
+				service_.Start();
+			}
+			KairoService.GetInstance().Update();
 		}
 	}
 }

@@ -10,6 +10,8 @@
 //   cancel            closes the pending panel or dialog unanswered
 //   screen            prints the texts drawn in the last frame and the touch areas registered
 //   quit              ends the program
+// Unless TRADE_SERVER names a server, the player starts the game's server stand-in on its default
+// address, http://127.0.0.1:18080/.
 // The host clock is the wall clock with frames paced at the form manager's target rate; with
 // TRADE_FAST=1 frames run back to back and the clock moves on by one frame's time per frame.
 using System;
@@ -31,6 +33,9 @@ namespace UnityEngine
 		private static long clock_;
 
 		private static bool fast_;
+
+		/// <summary>The server stand-in the player started, one for the process.</summary>
+		private static server.GameServer server_;
 
 		private readonly TextReader in_;
 
@@ -85,6 +90,7 @@ namespace UnityEngine
 			fast_ = Environment.GetEnvironmentVariable("TRADE_FAST") == "1";
 			clock_ = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
 			frameThread_ = Thread.CurrentThread;
+			StartServer();
 			main_ = new main.Main();
 			Call("Awake");
 			Call("Start");
@@ -99,6 +105,26 @@ namespace UnityEngine
 				Monitor.PulseAll(replies_);
 			}
 			Out.Flush();
+		}
+
+		/// <summary>
+		/// Starts the server stand-in on the default address, serving the data next to the program
+		/// and reporting the app's own version (106) as the latest.
+		/// </summary>
+		private static void StartServer()
+		{
+			if (server_ != null || !string.IsNullOrEmpty(Environment.GetEnvironmentVariable("TRADE_SERVER")))
+			{
+				return;
+			}
+			try
+			{
+				server_ = new server.GameServer(18080, Path.Combine(AppContext.BaseDirectory, "data"), 106);
+			}
+			catch (System.Net.HttpListenerException e)
+			{
+				Out.WriteLine("(the server stand-in could not start: " + e.Message + ")");
+			}
 		}
 
 		/// <summary>

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -12,12 +11,9 @@ namespace Trade.Tests
 		[Fact]
 		public void StartsMainAndRunsFramesUntilQuit()
 		{
-			Environment.SetEnvironmentVariable("TRADE_FAST", "1");
-			StringWriter output = new StringWriter();
-			Player player = new Player(new StringReader("wait 5\nscreen\nquit\nwait 100\n"), output);
 			long before = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
 
-			player.Run();
+			ProgramRun.Play("wait 5\nquit\nwait 100\n");
 
 			Assert.NotNull(main.Main.GetInstance());
 			long ran = Player.CurrentTimeMillis() - before;
