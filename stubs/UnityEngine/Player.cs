@@ -5,7 +5,8 @@
 //   key NAME          press a key for one frame: up down left right select soft1 soft2 back pound star 0..9
 //   tap X Y           press and release at (X,Y) in game coordinates on the game view (two frames)
 //   drag X1 Y1 X2 Y2  press at (X1,Y1), move to (X2,Y2) in steps, release there (one frame a step)
-//   answer N          the N-th button of the native dialog that is showing (or shows next)
+//   answer N          the N-th button of the native dialog that is showing (or shows next; at the
+//                     end of the input the frames go on until a reply given early is taken)
 //   text [WORDS]      the text of the text-entry panel that is showing; `text` alone keeps its default
 //   cancel            closes the pending panel or dialog unanswered
 //   screen            prints the texts drawn in the last frame and the touch areas registered
@@ -99,6 +100,13 @@ namespace UnityEngine
 			{
 				Command(line.Trim());
 			}
+			// A reply given before its dialog or panel showed waits for it: at the end of the input
+			// the frames go on until it is taken (or 30 seconds have passed).
+			long until = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() + 30000;
+			while (!quit_ && !Finished() && PendingReplies() > 0 && DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() < until)
+			{
+				Frame();
+			}
 			lock (replies_)
 			{
 				quit_ = true;
@@ -180,6 +188,14 @@ namespace UnityEngine
 					Monitor.Wait(p.replies_);
 				}
 				return p.replies_.Count > 0 ? p.replies_.Dequeue() : "cancel";
+			}
+		}
+
+		private int PendingReplies()
+		{
+			lock (replies_)
+			{
+				return replies_.Count;
 			}
 		}
 
