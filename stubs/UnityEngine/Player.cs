@@ -14,7 +14,8 @@
 // Unless TRADE_SERVER names a server, the player starts the game's server stand-in on its default
 // address, http://127.0.0.1:18080/.
 // The host clock is the wall clock with frames paced at the form manager's target rate; with
-// TRADE_FAST=1 frames run back to back and the clock moves on by one frame's time per frame.
+// TRADE_FAST=1 frames run back to back and the clock moves on by one frame's time per frame, and
+// a frame waits until the game's worker threads (JThread) are sleeping, waiting or done.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -34,6 +35,9 @@ namespace UnityEngine
 		private static long clock_;
 
 		private static bool fast_;
+
+		/// <summary>The game's worker threads (JThread) that are working, not sleeping or waiting.</summary>
+		private static int busyWorkers_;
 
 		/// <summary>The server stand-in the player started, one for the process.</summary>
 		private static server.GameServer server_;
@@ -80,6 +84,70 @@ namespace UnityEngine
 				return Interlocked.Read(ref clock_);
 			}
 			return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+		}
+
+		/// <summary>
+		/// A game worker thread starts or resumes work (+1), or ends or begins to wait (-1). With
+		/// TRADE_FAST=1 a frame starts only when no worker is working, so a script sees the same
+		/// screens however fast the machine is.
+		/// </summary>
+		public static void WorkerBusy(int delta)
+		{
+			Interlocked.Add(ref busyWorkers_, delta);
+		}
+
+		/// <summary>Runs a wait of the current thread; a worker counts as not working meanwhile.</summary>
+		public static T WorkerWait<T>(Func<T> wait)
+		{
+			bool worker = java.lang.JThread.IsWorker();
+			if (worker)
+			{
+				WorkerBusy(-1);
+			}
+			try
+			{
+				return wait();
+			}
+			finally
+			{
+				if (worker)
+				{
+					WorkerBusy(1);
+				}
+			}
+		}
+
+		/// <summary>
+		/// Sleeps on the host clock. With TRADE_FAST=1 the frame thread's sleep moves the clock on, and
+		/// another thread waits, not working, until the frames have moved the clock that far.
+		/// </summary>
+		public static void Sleep(long millis)
+		{
+			Player p = current_;
+			if (!fast_ || p == null)
+			{
+				Thread.Sleep((int) Math.Min(millis, int.MaxValue));
+				return;
+			}
+			if (Thread.CurrentThread == p.frameThread_)
+			{
+				Interlocked.Add(ref clock_, millis);
+				return;
+			}
+			long until = CurrentTimeMillis() + millis;
+			WorkerWait(delegate()
+			{
+				// Once the player has ended no frame moves the clock, so the rest is slept for real.
+				while (CurrentTimeMillis() < until && !p.quit_)
+				{
+					Thread.Sleep(1);
+				}
+				if (p.quit_)
+				{
+					Thread.Sleep((int) Math.Max(0, Math.Min(until - CurrentTimeMillis(), int.MaxValue)));
+				}
+				return 0;
+			});
 		}
 
 		/// <summary>
@@ -181,14 +249,17 @@ namespace UnityEngine
 				p.quit_ = true;
 				return "cancel";
 			}
-			lock (p.replies_)
+			return WorkerWait(delegate()
 			{
-				while (p.replies_.Count == 0 && !p.quit_)
+				lock (p.replies_)
 				{
-					Monitor.Wait(p.replies_);
+					while (p.replies_.Count == 0 && !p.quit_)
+					{
+						Monitor.Wait(p.replies_);
+					}
+					return p.replies_.Count > 0 ? p.replies_.Dequeue() : "cancel";
 				}
-				return p.replies_.Count > 0 ? p.replies_.Dequeue() : "cancel";
-			}
+			});
 		}
 
 		private int PendingReplies()
@@ -300,6 +371,10 @@ namespace UnityEngine
 				return;
 			}
 			long start = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+			while (fast_ && Interlocked.CompareExchange(ref busyWorkers_, 0, 0) > 0 && DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() < start + 30000)
+			{
+				Thread.Sleep(1);
+			}
 			Call("Update");
 			MonoBehaviour.StepCoroutines();
 			int fps = 20;

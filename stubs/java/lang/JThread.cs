@@ -10,6 +10,10 @@ namespace java.lang
 	{
 		private static int threadNumber_;
 
+		/// <summary>Whether the current thread is a started JThread (its waits are reported to the host).</summary>
+		[ThreadStatic]
+		private static bool worker_;
+
 		private readonly ThreadStart body_;
 		private readonly string name_;
 		private bool started_;
@@ -47,6 +51,8 @@ namespace java.lang
 				started_ = true;
 			}
 			Thread thread = new Thread(RunBody);
+			// The host counts the thread as working from now until its body ends.
+			UnityEngine.Player.WorkerBusy(1);
 			thread.IsBackground = true;
 			thread.Name = name_;
 			thread.Start();
@@ -59,12 +65,13 @@ namespace java.lang
 			{
 				throw new ArgumentOutOfRangeException("millis", millis, "timeout value is negative");
 			}
-			while (millis > int.MaxValue)
-			{
-				Thread.Sleep(int.MaxValue);
-				millis -= int.MaxValue;
-			}
-			Thread.Sleep((int)millis);
+			UnityEngine.Player.Sleep(millis);
+		}
+
+		/// <summary>Whether the current thread is a started JThread.</summary>
+		internal static bool IsWorker()
+		{
+			return worker_;
 		}
 
 		/// <summary>Java <c>Thread.yield()</c>.</summary>
@@ -75,6 +82,7 @@ namespace java.lang
 
 		private void RunBody()
 		{
+			worker_ = true;
 			try
 			{
 				if (body_ != null)
@@ -85,6 +93,10 @@ namespace java.lang
 			catch (Exception e)
 			{
 				Console.Error.WriteLine("Exception in thread \"" + name_ + "\" " + e);
+			}
+			finally
+			{
+				UnityEngine.Player.WorkerBusy(-1);
 			}
 		}
 

@@ -129,12 +129,20 @@ namespace kairo.unity.ui
 			{
 				return;
 			}
-			while (!task.done_.Wait(100))
+			bool ended = UnityEngine.Player.WorkerWait(delegate()
 			{
-				if (finished_)
+				while (!task.done_.Wait(100))
 				{
-					return;
+					if (finished_)
+					{
+						return true;
+					}
 				}
+				return false;
+			});
+			if (ended)
+			{
+				return;
 			}
 			if (task.error_ != null)
 			{
