@@ -20,9 +20,7 @@ namespace Trade.Tests
 		[Fact]
 		public void FirstBootWithoutServerShowsTheBootErrorAndEnds()
 		{
-			Environment.SetEnvironmentVariable("TRADE_SERVER", NoServer());
-
-			string output = ProgramRun.Play("wait 100\nanswer 2\nwait 5\n");
+			string output = ProgramRun.Play("wait 100\nanswer 2\nwait 5\n", null, NoServer());
 
 			Assert.Contains("[dialog] 错误", output);
 			Assert.Contains("(the program has ended)", output);

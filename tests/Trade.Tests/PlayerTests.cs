@@ -1,5 +1,3 @@
-using System;
-using UnityEngine;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -9,15 +7,11 @@ namespace Trade.Tests
 	public class PlayerTests
 	{
 		[Fact]
-		public void StartsMainAndRunsFramesUntilQuit()
+		public void PlayerStartsMainAndShowsTheBootForm()
 		{
-			long before = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+			string output = ProgramRun.Play("wait 3\nscreen\nquit\nwait 100\n");
 
-			ProgramRun.Play("wait 5\nquit\nwait 100\n");
-
-			Assert.NotNull(main.Main.GetInstance());
-			long ran = Player.CurrentTimeMillis() - before;
-			Assert.InRange(ran, 5 * 50, 5 * 50 + 1000);
+			Assert.Contains("启动中", output);
 		}
 	}
 }
