@@ -39,6 +39,9 @@ namespace UnityEngine
 		/// <summary>The game's worker threads (JThread) that are working, not sleeping or waiting.</summary>
 		private static int busyWorkers_;
 
+		/// <summary>The host-clock times the sleeping threads wake at.</summary>
+		private static readonly List<long> sleepers_ = new List<long>();
+
 		/// <summary>The server stand-in the player started, one for the process.</summary>
 		private static server.GameServer server_;
 
@@ -135,19 +138,54 @@ namespace UnityEngine
 				return;
 			}
 			long until = CurrentTimeMillis() + millis;
-			WorkerWait(delegate()
+			// The wake-up time is known to the frames: none starts past it until this thread is up.
+			lock (sleepers_)
 			{
-				// Once the player has ended no frame moves the clock, so the rest is slept for real.
-				while (CurrentTimeMillis() < until && !p.quit_)
+				sleepers_.Add(until);
+			}
+			bool worker = java.lang.JThread.IsWorker();
+			if (worker)
+			{
+				WorkerBusy(-1);
+			}
+			// Once the player has ended no frame moves the clock, so the rest is slept for real.
+			while (CurrentTimeMillis() < until && !p.quit_)
+			{
+				Thread.Sleep(1);
+			}
+			if (p.quit_)
+			{
+				Thread.Sleep((int) Math.Max(0, Math.Min(until - CurrentTimeMillis(), int.MaxValue)));
+			}
+			if (worker)
+			{
+				WorkerBusy(1);
+			}
+			lock (sleepers_)
+			{
+				sleepers_.Remove(until);
+			}
+		}
+
+		/// <summary>Whether a game thread is working, or due to wake from a sleep.</summary>
+		private static bool WorkersBusy()
+		{
+			if (Interlocked.CompareExchange(ref busyWorkers_, 0, 0) > 0)
+			{
+				return true;
+			}
+			long now = CurrentTimeMillis();
+			lock (sleepers_)
+			{
+				foreach (long until in sleepers_)
 				{
-					Thread.Sleep(1);
+					if (until <= now)
+					{
+						return true;
+					}
 				}
-				if (p.quit_)
-				{
-					Thread.Sleep((int) Math.Max(0, Math.Min(until - CurrentTimeMillis(), int.MaxValue)));
-				}
-				return 0;
-			});
+			}
+			return false;
 		}
 
 		/// <summary>
@@ -371,7 +409,7 @@ namespace UnityEngine
 				return;
 			}
 			long start = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
-			while (fast_ && Interlocked.CompareExchange(ref busyWorkers_, 0, 0) > 0 && DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() < start + 30000)
+			while (fast_ && WorkersBusy() && DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() < start + 30000)
 			{
 				Thread.Sleep(1);
 			}
