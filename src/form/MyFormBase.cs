@@ -40,6 +40,8 @@ namespace form
 		protected GameView view_;
 		/** フォームの結果 */
 		protected int result_;
+		/** このフォームのソフトキーの表示 */
+		private string[] softLabel_;
 
 		public MyFormBase(int id) : base(id)
 		{
@@ -96,10 +98,30 @@ namespace form
 			SetSoftLabel(soft1, soft2, null, null);
 		}
 
+		/**
+		 * ソフトキーの表示. フォームごとに覚えておき, 一番上のフォームのものを出す
+		 * (上のフォームが閉じたら Resume で出し直す)
+		 */
 		public void SetSoftLabel(string soft1, string soft2, string soft3, string soft4)
 		{
+			softLabel_ = new string[] { soft1, soft2, soft3, soft4 };
+			ShowSoftLabel();
+		}
+
+		public override bool Resume()
+		{
+			base.Resume();
+			ShowSoftLabel();
+			return true;
+		}
+
+		private void ShowSoftLabel()
+		{
+			if (softLabel_ == null || !Active()) {
+				return;
+			}
 			Canvas canvas = Canvas.GetInstance();
-			canvas.SetSoftLabel(soft1, soft2, soft3, soft4);
+			canvas.SetSoftLabel(softLabel_[0], softLabel_[1], softLabel_[2], softLabel_[3]);
 			canvas.UpdateSoftLabel();
 		}
 
