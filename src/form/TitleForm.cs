@@ -34,7 +34,7 @@ namespace form {
 		private static readonly int STATE_MENU = 0;
 		private static readonly int STATE_SAVESLOT = 1;
 		private int state_;
-		private static readonly int[][] softLabels_ = new int[][]{new int[]{0, 2}, new int[]{0, 3}};
+		private static readonly int[][] softLabels_ = new int[][]{new int[]{19, 2}, new int[]{0, 3}};
 		private static readonly int MENU_GAMESTART = 0;
 		private static readonly int MENU_RANKING = 1;
 		private static readonly int MENU_END = 2;

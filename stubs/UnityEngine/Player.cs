@@ -36,11 +36,9 @@ namespace UnityEngine
 
 		private static bool fast_;
 
-		/// <summary>The game's worker threads (JThread) that are working, not sleeping or waiting.</summary>
-		private static int busyWorkers_;
-
-		/// <summary>The host-clock times the sleeping threads wake at.</summary>
-		private static readonly List<long> sleepers_ = new List<long>();
+		/// <summary>The player that started the current worker thread (JThread), or null.</summary>
+		[ThreadStatic]
+		private static Player owner_;
 
 		/// <summary>The server stand-in the player started, one for the process.</summary>
 		private static server.GameServer server_;
@@ -48,6 +46,15 @@ namespace UnityEngine
 		private readonly TextReader in_;
 
 		private readonly Queue<string> replies_ = new Queue<string>();
+
+		/// <summary>This player's worker threads that are working, not sleeping or waiting.</summary>
+		private int busyWorkers_;
+
+		/// <summary>The wait of the worker that waits in TakeReply, or null.</summary>
+		private object replyWaiter_;
+
+		/// <summary>The host-clock times this player's sleeping workers wake at.</summary>
+		private readonly List<long> sleepers_ = new List<long>();
 
 		private Thread frameThread_;
 
@@ -90,85 +97,123 @@ namespace UnityEngine
 		}
 
 		/// <summary>
-		/// A game worker thread starts or resumes work (+1), or ends or begins to wait (-1). With
-		/// TRADE_FAST=1 a frame starts only when no worker is working, so a script sees the same
-		/// screens however fast the machine is.
+		/// A game worker thread (JThread) is about to start: it counts as working for the player that
+		/// runs now until WorkerEnd. With TRADE_FAST=1 a frame starts only when none of the player's
+		/// workers is working, so a script sees the same screens however fast the machine is.
+		/// Returns the owner to hand to WorkerAttach on the new thread.
 		/// </summary>
-		public static void WorkerBusy(int delta)
+		public static object WorkerStart()
 		{
-			Interlocked.Add(ref busyWorkers_, delta);
+			Player p = current_;
+			if (p != null)
+			{
+				Interlocked.Increment(ref p.busyWorkers_);
+			}
+			return p;
 		}
 
-		/// <summary>Runs a wait of the current thread; a worker counts as not working meanwhile.</summary>
-		public static T WorkerWait<T>(Func<T> wait)
+		/// <summary>The new worker thread takes the owner WorkerStart gave.</summary>
+		public static void WorkerAttach(object owner)
 		{
-			bool worker = java.lang.JThread.IsWorker();
-			if (worker)
+			owner_ = (Player) owner;
+		}
+
+		/// <summary>The worker thread ends.</summary>
+		public static void WorkerEnd()
+		{
+			if (owner_ != null)
 			{
-				WorkerBusy(-1);
+				Interlocked.Decrement(ref owner_.busyWorkers_);
 			}
-			try
+		}
+
+		/// <summary>
+		/// The current thread begins a wait for the frame thread: a worker counts as not working until
+		/// the frame thread wakes it (WorkerWake) or the wait ends (WorkerWaitEnd), whichever is first.
+		/// </summary>
+		public static object WorkerWaitBegin()
+		{
+			Player owner = owner_;
+			if (owner != null)
 			{
-				return wait();
+				Interlocked.Decrement(ref owner.busyWorkers_);
 			}
-			finally
+			return new WaitToken(owner);
+		}
+
+		/// <summary>
+		/// The frame thread has done what a waiting worker waits for: the worker counts as working
+		/// again from now, so no frame starts before it has gone on.
+		/// </summary>
+		public static void WorkerWake(object token)
+		{
+			WaitToken t = (WaitToken) token;
+			if (t != null && t.owner_ != null && Interlocked.Exchange(ref t.woken_, 1) == 0)
 			{
-				if (worker)
-				{
-					WorkerBusy(1);
-				}
+				Interlocked.Increment(ref t.owner_.busyWorkers_);
+			}
+		}
+
+		public static void WorkerWaitEnd(object token)
+		{
+			WorkerWake(token);
+		}
+
+		private class WaitToken
+		{
+			internal readonly Player owner_;
+
+			internal int woken_;
+
+			internal WaitToken(Player owner)
+			{
+				owner_ = owner;
 			}
 		}
 
 		/// <summary>
 		/// Sleeps on the host clock. With TRADE_FAST=1 the frame thread's sleep moves the clock on, and
-		/// another thread waits, not working, until the frames have moved the clock that far.
+		/// a worker waits, not working, until the frames have moved the clock that far.
 		/// </summary>
 		public static void Sleep(long millis)
 		{
 			Player p = current_;
-			if (!fast_ || p == null)
-			{
-				Thread.Sleep((int) Math.Min(millis, int.MaxValue));
-				return;
-			}
-			if (Thread.CurrentThread == p.frameThread_)
+			if (fast_ && p != null && Thread.CurrentThread == p.frameThread_)
 			{
 				Interlocked.Add(ref clock_, millis);
 				return;
 			}
+			Player owner = owner_;
+			if (!fast_ || owner == null || owner != p || p.quit_)
+			{
+				Thread.Sleep((int) Math.Min(millis, int.MaxValue));
+				return;
+			}
 			long until = CurrentTimeMillis() + millis;
 			// The wake-up time is known to the frames: none starts past it until this thread is up.
-			lock (sleepers_)
+			lock (owner.sleepers_)
 			{
-				sleepers_.Add(until);
+				owner.sleepers_.Add(until);
 			}
-			bool worker = java.lang.JThread.IsWorker();
-			if (worker)
-			{
-				WorkerBusy(-1);
-			}
+			Interlocked.Decrement(ref owner.busyWorkers_);
 			// Once the player has ended no frame moves the clock, so the rest is slept for real.
-			while (CurrentTimeMillis() < until && !p.quit_)
+			while (CurrentTimeMillis() < until && !owner.quit_)
 			{
 				Thread.Sleep(1);
 			}
-			if (p.quit_)
+			if (owner.quit_)
 			{
 				Thread.Sleep((int) Math.Max(0, Math.Min(until - CurrentTimeMillis(), int.MaxValue)));
 			}
-			if (worker)
+			Interlocked.Increment(ref owner.busyWorkers_);
+			lock (owner.sleepers_)
 			{
-				WorkerBusy(1);
-			}
-			lock (sleepers_)
-			{
-				sleepers_.Remove(until);
+				owner.sleepers_.Remove(until);
 			}
 		}
 
-		/// <summary>Whether a game thread is working, or due to wake from a sleep.</summary>
-		private static bool WorkersBusy()
+		/// <summary>Whether one of this player's workers is working, or due to wake from a sleep.</summary>
+		private bool WorkersBusy()
 		{
 			if (Interlocked.CompareExchange(ref busyWorkers_, 0, 0) > 0)
 			{
@@ -249,7 +294,8 @@ namespace UnityEngine
 		public static string TakeReply()
 		{
 			Player p = current_;
-			if (p == null)
+			// A worker of a player that has ended gets no reply.
+			if (p == null || (owner_ != null && owner_ != p))
 			{
 				return "cancel";
 			}
@@ -287,17 +333,24 @@ namespace UnityEngine
 				p.quit_ = true;
 				return "cancel";
 			}
-			return WorkerWait(delegate()
+			object token = WorkerWaitBegin();
+			try
 			{
 				lock (p.replies_)
 				{
+					p.replyWaiter_ = token;
 					while (p.replies_.Count == 0 && !p.quit_)
 					{
 						Monitor.Wait(p.replies_);
 					}
+					p.replyWaiter_ = null;
 					return p.replies_.Count > 0 ? p.replies_.Dequeue() : "cancel";
 				}
-			});
+			}
+			finally
+			{
+				WorkerWaitEnd(token);
+			}
 		}
 
 		private int PendingReplies()
@@ -366,6 +419,7 @@ namespace UnityEngine
 					lock (replies_)
 					{
 						replies_.Enqueue(line);
+						WorkerWake(replyWaiter_);
 						Monitor.PulseAll(replies_);
 					}
 					break;

@@ -1,48 +1,19 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
-using System.Runtime.CompilerServices;
-using UnityEngine;
+using System.Runtime.Loader;
 
 namespace Trade.Tests
 {
 	/// <summary>
-	/// Runs the program in this process the way the player does, as if it had just been started:
-	/// the static state of the program is put back to what it was before the first run.
+	/// Runs the program in this process the way the player does, each run as if the program had
+	/// just been started: its own copy of the program, with static state of its own.
 	/// </summary>
 	public static class ProgramRun
 	{
-		private static readonly List<KeyValuePair<FieldInfo, object>> statics_ = new List<KeyValuePair<FieldInfo, object>>();
-
 		private static string server_;
-
-		static ProgramRun()
-		{
-			foreach (Type t in typeof(main.Main).Assembly.GetTypes())
-			{
-				if (t.ContainsGenericParameters)
-				{
-					continue;
-				}
-				RuntimeHelpers.RunClassConstructor(t.TypeHandle);
-				foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-				{
-					if (!f.IsLiteral && !f.IsInitOnly)
-					{
-						statics_.Add(new KeyValuePair<FieldInfo, object>(f, Copy(f.GetValue(null))));
-					}
-				}
-			}
-		}
-
-		private static object Copy(object value)
-		{
-			Array a = value as Array;
-			return a != null ? a.Clone() : value;
-		}
 
 		/// <summary>
 		/// Starts a server stand-in on a free port of this machine, serving the game's data and
@@ -69,23 +40,27 @@ namespace Trade.Tests
 		/// <summary>
 		/// Starts the program with the saves in <paramref name="dataFolder"/> (a new one when null)
 		/// and the server at <paramref name="server"/> (a stand-in of the app's own version when
-		/// null), plays the commands and returns what it printed.
+		/// null), plays the commands and returns what it printed. <paramref name="before"/> gets the
+		/// program's assembly before it starts.
 		/// </summary>
-		public static string Play(string commands, string dataFolder = null, string server = null)
+		public static string Play(string commands, string dataFolder = null, string server = null, Action<Assembly> before = null)
 		{
 			if (server == null)
 			{
 				server = server_ ?? (server_ = StartServer(106));
 			}
-			foreach (KeyValuePair<FieldInfo, object> kv in statics_)
-			{
-				kv.Key.SetValue(null, Copy(kv.Value));
-			}
 			Environment.SetEnvironmentVariable("TRADE_SERVER", server);
 			Environment.SetEnvironmentVariable("TRADE_DATA", dataFolder ?? NewDataFolder());
 			Environment.SetEnvironmentVariable("TRADE_FAST", "1");
+			Assembly program = new AssemblyLoadContext(null).LoadFromAssemblyPath(typeof(main.Main).Assembly.Location);
+			if (before != null)
+			{
+				before(program);
+			}
 			StringWriter output = new StringWriter();
-			new Player(new StringReader(commands), output).Run();
+			Type player = program.GetType("UnityEngine.Player");
+			object p = Activator.CreateInstance(player, new StringReader(commands), output);
+			player.GetMethod("Run").Invoke(p, null);
 			return output.ToString();
 		}
 	}

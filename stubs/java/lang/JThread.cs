@@ -10,9 +10,8 @@ namespace java.lang
 	{
 		private static int threadNumber_;
 
-		/// <summary>Whether the current thread is a started JThread (its waits are reported to the host).</summary>
-		[ThreadStatic]
-		private static bool worker_;
+		/// <summary>The host player that counts this thread's work (see UnityEngine.Player).</summary>
+		private object owner_;
 
 		private readonly ThreadStart body_;
 		private readonly string name_;
@@ -52,7 +51,7 @@ namespace java.lang
 			}
 			Thread thread = new Thread(RunBody);
 			// The host counts the thread as working from now until its body ends.
-			UnityEngine.Player.WorkerBusy(1);
+			owner_ = UnityEngine.Player.WorkerStart();
 			thread.IsBackground = true;
 			thread.Name = name_;
 			thread.Start();
@@ -68,11 +67,6 @@ namespace java.lang
 			UnityEngine.Player.Sleep(millis);
 		}
 
-		/// <summary>Whether the current thread is a started JThread.</summary>
-		internal static bool IsWorker()
-		{
-			return worker_;
-		}
 
 		/// <summary>Java <c>Thread.yield()</c>.</summary>
 		public static void Yield()
@@ -82,7 +76,7 @@ namespace java.lang
 
 		private void RunBody()
 		{
-			worker_ = true;
+			UnityEngine.Player.WorkerAttach(owner_);
 			try
 			{
 				if (body_ != null)
@@ -96,7 +90,7 @@ namespace java.lang
 			}
 			finally
 			{
-				UnityEngine.Player.WorkerBusy(-1);
+				UnityEngine.Player.WorkerEnd();
 			}
 		}
 

@@ -41,6 +41,9 @@ namespace kairo.unity.ui
 			internal Exception error_;
 
 			internal bool waited_;
+
+			/// <summary>The waiting worker's wait (see UnityEngine.Player.WorkerWaitBegin).</summary>
+			internal object wait_;
 		}
 
 		/// <summary>The application with its form manager; it becomes the current application.</summary>
@@ -121,6 +124,10 @@ namespace kairo.unity.ui
 			UiTask task = new UiTask();
 			task.action_ = action;
 			task.waited_ = wait;
+			if (wait)
+			{
+				task.wait_ = UnityEngine.Player.WorkerWaitBegin();
+			}
 			lock (uiTasks_)
 			{
 				uiTasks_.Add(task);
@@ -129,20 +136,19 @@ namespace kairo.unity.ui
 			{
 				return;
 			}
-			bool ended = UnityEngine.Player.WorkerWait(delegate()
+			try
 			{
 				while (!task.done_.Wait(100))
 				{
 					if (finished_)
 					{
-						return true;
+						return;
 					}
 				}
-				return false;
-			});
-			if (ended)
+			}
+			finally
 			{
-				return;
+				UnityEngine.Player.WorkerWaitEnd(task.wait_);
 			}
 			if (task.error_ != null)
 			{
@@ -244,6 +250,7 @@ namespace kairo.unity.ui
 				}
 				finally
 				{
+					UnityEngine.Player.WorkerWake(task.wait_);
 					task.done_.Set();
 				}
 			}
