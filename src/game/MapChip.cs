@@ -246,8 +246,9 @@ namespace game {
 	            }
 	            if((w.state_ == 5 && (object) w.putChip_ == (object) this)
 	                || (w.state_ == 4 && (object) w.workshop_ == (object) this)) {
-	                for(int k = 0; k < w.pickItems_.Length; k++) {
-	                    n -= w.pickItems_[k][1];
+	                int[][] items = (w.state_ == 5) ? w.putItems_ : w.pickItems_;
+	                for(int k = 0; k < items.Length; k++) {
+	                    n -= items[k][1];
 	                }
 	            }
 	        }

@@ -227,6 +227,10 @@ namespace Trade.Tests
 			Assert.True(w2.PutItems(new[] { new[] { 1, 7 } }, chips[6][2], null));
 			Assert.Equal(60 - 14 - 7, a.GetRestMaterilStockReserved(null));
 			Assert.Equal(60 - 14, a.GetRestMaterilStockReserved(w2));
+			// the same for a goods store: what a worker carries there is no longer room
+			MapChip store = chips[6][6];
+			Assert.True(w1.PutItems(new[] { new[] { 5, 4 } }, store, null));
+			Assert.Equal(store.GetModel().GetStockMax() - 3 - 4, store.GetRestStockReserved(null));
 		}
 
 		[Fact]
