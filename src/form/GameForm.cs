@@ -1288,13 +1288,16 @@ namespace form
 			}
 		}
 
-		/** 決定: カーソルの上の自分の船, 建物, なければメインメニュー */
+		/** 決定: カーソルの上の自分の船 (外国の船なら何もしない), 建物, なければメインメニュー */
 		private void SelectAtCursor()
 		{
 			Ship ship = GetShipAtCursor();
-			if (ship != null && IsPlayerShip(ship))
+			if (ship != null)
 			{
-				OpenShipMenu(ship);
+				if (IsPlayerShip(ship))
+				{
+					OpenShipMenu(ship);
+				}
 				return;
 			}
 			MapChip chip = apdat_.GetOnCell(cursorXi_, cursorYi_);

@@ -966,7 +966,7 @@ namespace form {
 					if (model.IsStore()) {
 						stock = stock + "/" + model.GetStockMax();
 					}
-					DrawStringR(g, LT("", stock), 211, rowY);
+					DrawStringR(g, LT("<0>", stock), 211, rowY);
 					rowY += 16;
 				}
 				if (model.IsMaterialStore()) {
@@ -976,7 +976,7 @@ namespace form {
 					if (model.IsStore()) {
 						stock = stock + "/" + apdat_.GetMaterilStockMax();
 					}
-					DrawStringR(g, LT("", stock), 211, rowY);
+					DrawStringR(g, LT("<0>", stock), 211, rowY);
 					rowY += 16;
 				}
 				if (model.IsPlant()) {
@@ -1055,7 +1055,7 @@ namespace form {
 				AppData.DrawTextLayout(g, LT("价格"), 45, 78 + top, TYPE_ENEMY_SELECT, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, TYPE_ENEMY_SELECT);
 				int price = country.GetBuyPrice(material.id_);
 				g.SetColor(Graphics.GetColorOfRGB(0, 0, 0));
-				text = LT("", (long)price);
+				text = LT("<0>", (long)price);
 				g.DrawString(text, 108 - font.StringWidth(text), 78 + top);
 				AppData.DrawTextLayout(g, LT("库存"), 45, 95 + top, TYPE_ENEMY_SELECT, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, TYPE_ENEMY_SELECT);
 				g.SetColor(Graphics.GetColorOfRGB(0, 0, 0));
@@ -1393,7 +1393,7 @@ namespace form {
 						productCount++;
 					}
 				}
-				AppData.DrawTextLayout(g, LT("", (long)productCount), boxX + boxW - 5 - 60, rowY, 60, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, TYPE_AUTO_TOUR);
+				AppData.DrawTextLayout(g, LT("<0>", (long)productCount), boxX + boxW - 5 - 60, rowY, 60, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, TYPE_AUTO_TOUR);
 			} else if (type_ == TYPE_TRADE) {
 				// 交易情報
 				int offsetY = (GameForm.VIEW_H - 240) / 2;
@@ -1453,7 +1453,7 @@ namespace form {
 					AppData.DrawTextLayout(g, LT("不能再升级了"), boxX, rowY + 72, boxW, 11, Graphics.GetColorOfRGB(255, 255, 255), 11, TYPE_PORT_MENU);
 				} else {
 					int nextFriendship = apdat_.enterprise_[enterprise + 1].friendship_;
-					AppData.DrawTextLayout(g, LT("", (long)nextFriendship), boxX, rowY + 72, boxW, 12, Graphics.GetColorOfRGB(255, 255, 255), 12, TYPE_PORT_MENU);
+					AppData.DrawTextLayout(g, LT("<0>", (long)nextFriendship), boxX, rowY + 72, boxW, 12, Graphics.GetColorOfRGB(255, 255, 255), 12, TYPE_PORT_MENU);
 				}
 			} else if (type_ == TYPE_ENTERPRISE) {
 				// 新事業
@@ -1518,7 +1518,7 @@ namespace form {
 				AppData.DrawTextLayout(g, LT("维持费"), 45, 72 + top, 48, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, TYPE_ENEMY_SELECT);
 				int upkeep = ship.upkeep_;
 				g.SetColor(Graphics.GetColorOfRGB(0, 0, 0));
-				text = LT("", (long)upkeep);
+				text = LT("<0>", (long)upkeep);
 				g.DrawString(text, 120 - font.StringWidth(text), 72 + top);
 				apdat_.resCom_.seb[43].DrawFrame(g, 139, 72 + top - 1, apdat_.resCom_.img, ship.GetCategory(), -1);
 				AppData.DrawTextLayout(g, ship.GetCategoryName(), 157, 72 + top, 41, 12, Graphics.GetColorOfRGB(255, 128, 0), 12, TYPE_ENEMY_SELECT);

@@ -536,7 +536,7 @@ namespace form
         {
             if (ship == null)
             {
-                AppData.DrawTextLayout(g, LT("", index), x + 10, y, 144, 12, Graphics.GetColorOfRGB(128, 128, 128), 12, TYPE_ENEMY_SELECT);
+                AppData.DrawTextLayout(g, LT("<0>", index), x + 10, y, 144, 12, Graphics.GetColorOfRGB(128, 128, 128), 12, TYPE_ENEMY_SELECT);
                 DrawStringR(g, "------", x + w - 10, y);
                 y += 16;
                 y += 16;

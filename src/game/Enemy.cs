@@ -287,7 +287,7 @@ public class Enemy
 		AppData.ERR_OBJ_LINE = 4;
 		if (action_ != ACT_OCCUPY)
 		{
-			apdat_.AddPopupMessage(2, Language.LT("", name_));
+			apdat_.AddPopupMessage(2, Language.LT("『<0>』出现了", name_));
 		}
 
 		AppData.ERR_OBJ_LINE = 5;
@@ -698,7 +698,7 @@ public class Enemy
 					if (hp_ <= 0)
 					{
 						AppData.ERR_OBJ_LINE = 25;
-						apdat_.AddPopupMessage(0, Language.LT("", name_));
+						apdat_.AddPopupMessage(0, Language.LT("消灭了『<0>』", name_));
 						apdat_.save_.ints[10] = AppData.ClampMax(apdat_.save_.ints[10] + 1, int.MaxValue);
 						apdat_.ExecuteScript(script_, true, apdat_.save_.strs[0] + "," + name_ + "," + battleShip_.name_);
 						exist_ = false;

@@ -876,7 +876,7 @@ namespace game {
 									else {
 										MoveToTerminal(2);
 									}
-									apdat_.AddPopupMessage(0, Language.LT("", name_));
+									apdat_.AddPopupMessage(0, Language.LT("『<0>』回港了", name_));
 								}
 							}
 							else {
@@ -943,7 +943,7 @@ namespace game {
 									MoveToTerminal(-1);
 								}
 								if(homeCountry_ == 0) {
-									apdat_.AddPopupMessage(0, Language.LT("", name_));
+									apdat_.AddPopupMessage(0, Language.LT("『<0>』回港了", name_));
 								}
 								else {
 									apdat_.AddPopupMessage(0, Language.LT("<0>的<1>到达",

@@ -632,13 +632,17 @@ namespace main
 			}
 			if (MyConfig.ALL_TOURS)
 			{
-				// Tours need a passenger ship and the passenger terminal.
+				// Tours need a passenger ship, the passenger terminal and the sea chart (item key 18).
 				for (int i = Ship.TYPE_TOUR1; i <= Ship.TYPE_TOUR3 && i < findShips_.Length; i++)
 				{
 					FindShip(i);
 				}
 				findTerminals_[0] = true;
 				terminals_[0].ChangeState(TerminalData.STATE_FINDED);
+				if (GetItemId(18) >= 0)
+				{
+					SetFindItem(GetItemId(18));
+				}
 			}
 			if (MyConfig.ALL_OPEN_COUNTRY)
 			{

@@ -49,6 +49,9 @@ namespace main
 		void Update()
 		{
 			Canvas.GetInstance().Tick();
+			if (IApplication.GetCurrentApp().IsFinished()) {
+				return;
+			}
 			// The service starts on its own thread once the boot form has loaded the system data
 			// and the game's resources; its startup waits while the forms it shows are up.
 			FormManager fm = FormManager.GetInstance();
