@@ -11,6 +11,26 @@ namespace Trade.Tests
 		/// <summary>From the start to the title: the friend name entry the service shows is closed.</summary>
 		private const string TO_TITLE = "wait 60\nkey soft2\nwait 5\n";
 
+		/// <summary>From the title, a new game in the slot (0 or 1) with the name typed ("" keeps the default).</summary>
+		private static string NewGame(int slot, string name)
+		{
+			return "key select\nwait 5\n" + (slot == 1 ? "key down\n" : "") + "key select\nwait 5\ntext " + name + "\nwait 20\n";
+		}
+
+		/// <summary>From the port, the main menu's save, back to the port.</summary>
+		private const string SAVE = "key soft1\nwait 10\nkey soft1\nwait 3\nscreen\nkey select\nwait 5\nkey soft2\nwait 5\n";
+
+		/// <summary>From the title, the save menu of slot 0 and its entry (0 continue, 1 start anew, 2 delete).</summary>
+		private static string SaveMenu(int entry)
+		{
+			string keys = "key select\nwait 5\nkey select\nwait 5\n";
+			for (int i = 0; i < entry; i++)
+			{
+				keys += "key down\n";
+			}
+			return keys + "key select\nwait 10\n";
+		}
+
 		/// <summary>An address on this machine where no server listens.</summary>
 		private static string NoServer()
 		{
@@ -77,6 +97,49 @@ namespace Trade.Tests
 
 			Assert.Contains("[dialog] 确认", output);
 			Assert.Contains("(the program has ended)", output);
+		}
+	
+
+		[Fact]
+		public void NewGamesInBothSlotsKeepTheTypedAndTheDefaultName()
+		{
+			string folder = ProgramRun.NewDataFolder();
+
+			string first = ProgramRun.Play(TO_TITLE + NewGame(0, "海风港") + "screen\n" + SAVE + "quit\n", folder);
+			ProgramRun.Play(TO_TITLE + NewGame(1, "") + SAVE + "quit\n", folder);
+			string slots = ProgramRun.Play(TO_TITLE + "key select\nwait 5\nscreen\nquit\n", folder);
+
+			Assert.Contains("1年 1月 1周", first);
+			Assert.Contains("游戏保存完毕", first);
+			Assert.Contains("海风港", slots);
+			Assert.Contains("微笑王国", slots);
+		}
+
+		[Fact]
+		public void ContinueBringsTheSavedGameBack()
+		{
+			string folder = ProgramRun.NewDataFolder();
+			ProgramRun.Play(TO_TITLE + NewGame(0, "海风港") + "wait 800\nkey soft1\nwait 5\nscreen\nkey soft2\nwait 5\n" + SAVE + "wait 800\nquit\n", folder);
+
+			string later = ProgramRun.Play(TO_TITLE + SaveMenu(0) + "key soft1\nwait 5\nscreen\nquit\n", folder);
+
+			Assert.Contains("1年 1月 3周", later);
+			Assert.Contains("(18,288) 0015", later);
+		}
+
+		[Fact]
+		public void StartAnewOverwritesTheSlotAndDeleteEmptiesIt()
+		{
+			string folder = ProgramRun.NewDataFolder();
+			ProgramRun.Play(TO_TITLE + NewGame(0, "海风港") + "wait 800\n" + SAVE + "quit\n", folder);
+
+			string anew = ProgramRun.Play(TO_TITLE + SaveMenu(1) + "screen\nkey left\nkey select\nwait 5\ntext 新港\nwait 20\nscreen\n" + SAVE + "quit\n", folder);
+			string deleted = ProgramRun.Play(TO_TITLE + SaveMenu(2) + "key left\nkey select\nwait 5\nscreen\nquit\n", folder);
+
+			Assert.Contains("覆盖当前存档", anew);
+			Assert.Contains("1年 1月 1周", anew);
+			Assert.Contains("请选择存档", deleted);
+			Assert.DoesNotContain("新港", deleted);
 		}
 	}
 }
