@@ -67,6 +67,10 @@ namespace form
 		private const int WEEK_TIME = 86400000;
 		private const int WEEKS_OF_MONTH = 4;
 		private const int MONTHS_OF_YEAR = 12;
+		/** 経営の年数: この年数が過ぎた最初の月に通関 (イベント 0) */
+		private const int CLEAR_YEARS = 20;
+		/** 新年のイベント (1 月だけの窓 1..1 は窓のない 0..0 と同じに読まれるので番号で出す) */
+		private const int EVENT_NEW_YEAR = 3;
 
 		// ===============
 		//   画面
@@ -254,6 +258,11 @@ namespace form
 			cursorYi_ = AppData.Clamp(port.entryPointY_, 0, port.GetHeightNum() - 1);
 			CenterCamera(cursorXi_, cursorYi_);
 			apdat_.offscreenCamX_ = int.MaxValue;
+			// 新しいゲームの始め: 港の開業 (イベント 5; 続きからのゲームでは済んでいる)
+			if (!apdat_.CheckAlreadyEvent(5))
+			{
+				apdat_.ExecEvent(5, apdat_.save_.strs[0]);
+			}
 		}
 
 		/**
@@ -789,7 +798,8 @@ namespace form
 		}
 
 		/**
-		 * 月の始め: 維持費を払う, 季節が変われば季節のチップを読み直す
+		 * 月の始め: 維持費を払う, 季節が変われば季節のチップを読み直す, 窓 (EventData.month_) が
+		 * この月から始まる国のないイベント (1 月は新年のイベント), 経営の年数が過ぎたら通関
 		 */
 		private void NewMonth()
 		{
@@ -800,6 +810,20 @@ namespace form
 				apdat_.AddPopupMessage(2, LT("扣掉了维持费 <0>Ｇ", AppData.CommaSeparate(upkeep)));
 			}
 			LoadSeasonChips();
+			int month = apdat_.save_.ints[2];
+			EventData[] events = apdat_.eventData_;
+			for (int i = 0; i < events.Length; i++)
+			{
+				int[] window = events[i].month_;
+				if (events[i].country_ == -1 && ((window[0] == month && (window[0] | window[1]) != 0) || (month == 0 && i == EVENT_NEW_YEAR)))
+				{
+					apdat_.ExecEvent(i, apdat_.save_.strs[0]);
+				}
+			}
+			if (month == 0 && apdat_.save_.ints[1] >= CLEAR_YEARS && !apdat_.CheckAlreadyEvent(0))
+			{
+				apdat_.ExecEvent(0, apdat_.save_.strs[0]);
+			}
 		}
 
 		/**

@@ -662,6 +662,8 @@ namespace form {
 				if (frame_ >= 17) {
 					apdat_.resCom_.seb[8].Draw(g, 203, 198 + offsetY, apdat_.resCom_.img, -1);
 				}
+				// 会話と同じく画面のタッチで次へ
+				surface.GameView.AddTouch(2);
 				AppData.ERR_FORM_LINE = TYPE_AUTO_IMPORT;
 			} else if (type_ == 10) {
 				// 船の選択

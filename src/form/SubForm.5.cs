@@ -1500,7 +1500,8 @@ namespace form
 						// was checked only when the funds are positive.
 						apdat_.save_.lngs[0] -= item.researchFunds_;
 						HideNewIcon(type_);
-						return formMan_.Pop();
+						// This form goes; the talk of event 14 stays on top.
+						return Pop();
 					}
 					else
 					{

@@ -861,6 +861,10 @@ namespace form
             form.select_ = 0;
 
             form.humanCharaIndex_ = characterIndex;
+            // The speaker is shown as in the message-id version: its name and its face.
+            game.Character chara = apdat.characters_[characterIndex];
+            form.name_ = chara.name_;
+            form.humanResId_ = chara.resourceId_;
             // -1 means no follow-up talk number for this form.
             form.nextIndex_ = -1;
             // The tab-separated pages are kept in textAry_ for stepping through with textIdx_. The
@@ -870,9 +874,9 @@ namespace form
 
             form.textLay_ = new TextLayout();
 
-            // This talk box is larger than the message-id version and has no SetPos call, so
-            // text_x_ and text_y_ keep their default values.
-            form.textLay_.SetSize(221f, 86f);
+            // The text sits in the talk box as in the message-id version.
+            form.textLay_SetPos(TYPE_SHIP, 90);
+            form.textLay_.SetSize(182f, 60f);
             form.textLay_.SetSpeed(3000); // 高速スクロール
             form.textLay_.SetColor(Graphics.GetColorOfRGB(37, 35, 54));
             form.textLay_.SetLineSpace(4);

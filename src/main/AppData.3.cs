@@ -17,7 +17,8 @@
 //                                          "『name』可以生产了" for commodities (type 2). Ship's tour-event
 //                                          choice skips an event whose cmd 0 names an already found item.
 //   1   talkId                             talk: SubForm.MakeTalkForm(talkId, args), TALK_MESSAGE[talkId]
-//   2   newsId                             news: SubForm.MakeNews(newsId, args), newsTexts_[newsId]
+//   2   newsId                             news: SubForm.MakeNews(newsId, args), newsTexts_[newsId],
+//                                          under the notice "集装箱时代的最新刊\n发售了" (a dialog)
 //   3   evtMsgId                           picture event: SubForm.MakeEvent(eventMsgs_[evtMsgId], args);
 //                                          an evtmsgs.txt entry is "pic,text" pages joined by TAB, pic 0 =
 //                                          happy picture (record 24, SE 5), 1 = unhappy (record 25, SE 6),
@@ -67,6 +68,9 @@
 //    (name\tenemy\tcountry), 41 missile ship sunk (name\tship\tenemy\tcountry), 79/80/81/82/84
 //    missing stores (name\t(x,y)\tbuilding). Tour events: country = tour country, month window,
 //    args name\tcountry\tship.
+//  - GameForm fires: 5 port opened (a new game's start), at each month's start every event of
+//    country -1 whose window starts that month (a 1..1 window reads 0..0 like "no window", so in
+//    January only 3 new year and windows 1..n), and 0 game clear when year 21 begins (arg name).
 //
 // ===================================================================================================
 // 3. FORMULAS (commodities.txt "consume" and "demandFormula")
@@ -567,7 +571,9 @@ namespace main
 				{
 					return false;
 				}
-				return PushForm(SubForm.MakeNews(id, args));
+				// A new issue: the notice sits on top and the issue shows once it is closed.
+				return PushForm(SubForm.MakeNews(id, args))
+					&& PushForm(SubForm.MakeDialog(Language.LT("集装箱时代的最新刊" + '\n' + "发售了")));
 			}
 			else if (cmd == SCR_EVENT)
 			{

@@ -221,7 +221,8 @@ namespace main
 		/** チケットの上限 */
 		private const int TICKET_MAX = 999;
 
-		private static readonly System.Random random_ = new System.Random();
+		/** 乱数 (時刻から) */
+		private static readonly System.Random random_ = new System.Random((int) JSystem.CurrentTimeMillis());
 
 		private AppData()
 		{

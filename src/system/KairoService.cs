@@ -192,6 +192,9 @@ public class KairoService : kairo.unity.system.KairoBase
 								provideThread_ = null;
 							}
 						}));
+					// Cleared before the thread starts, so a thread that ends before the connect
+					// form is up still closes it.
+					system.form.ConnectForm.close_ = false;
 					provideThread_.Start();
 					try {
 						// A short wait means a delivery that finishes quickly never shows the

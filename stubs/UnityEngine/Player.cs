@@ -14,7 +14,8 @@
 // Unless TRADE_SERVER names a server, the player starts the game's server stand-in on its default
 // address, http://127.0.0.1:18080/.
 // The host clock is the wall clock with frames paced at the form manager's target rate; with
-// TRADE_FAST=1 frames run back to back and the clock moves on by one frame's time per frame, and
+// TRADE_FAST=1 the clock starts at a fixed instant, frames run back to back and the clock moves on
+// by one frame's time per frame, and
 // a frame waits until the game's worker threads (JThread) are sleeping, waiting or done.
 using System;
 using System.Collections.Generic;
@@ -82,9 +83,16 @@ namespace UnityEngine
 		/// <summary>The folder of the saves and settings: TRADE_DATA, or ./savedata.</summary>
 		public static string DataFolder()
 		{
-			string dir = Environment.GetEnvironmentVariable("TRADE_DATA");
-			return string.IsNullOrEmpty(dir) ? "savedata" : dir;
+			if (dataFolder_ == null)
+			{
+				string dir = Environment.GetEnvironmentVariable("TRADE_DATA");
+				dataFolder_ = string.IsNullOrEmpty(dir) ? "savedata" : dir;
+			}
+			return dataFolder_;
 		}
+
+		/// <summary>The folder of the saves, read once from the setting.</summary>
+		private static string dataFolder_;
 
 		/// <summary>The host clock in milliseconds.</summary>
 		public static long CurrentTimeMillis()
@@ -240,7 +248,9 @@ namespace UnityEngine
 		{
 			current_ = this;
 			fast_ = Environment.GetEnvironmentVariable("TRADE_FAST") == "1";
-			clock_ = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+			// The fast clock starts at the same instant every run (2026-01-01 00:00 UTC), so runs
+			// of a script are alike.
+			clock_ = 1767225600000L;
 			frameThread_ = Thread.CurrentThread;
 			StartServer();
 			main_ = new main.Main();

@@ -11,10 +11,13 @@ namespace Trade.Tests
 		/// <summary>From the start to the title: the friend name entry the service shows is closed.</summary>
 		private const string TO_TITLE = "wait 60\nkey soft2\nwait 5\n";
 
+		/// <summary>The same at the second start, where the lineup of the maker's other game shows once after it.</summary>
+		private const string LATER_TO_TITLE = "wait 60\nkey soft2\nwait 80\nkey select\nwait 5\n";
+
 		/// <summary>From the title, a new game in the slot (0 or 1) with the name typed ("" keeps the default).</summary>
 		private static string NewGame(int slot, string name)
 		{
-			return "key select\nwait 5\n" + (slot == 1 ? "key down\n" : "") + "key select\nwait 5\ntext " + name + "\nwait 20\n";
+			return "key select\nwait 5\n" + (slot == 1 ? "key down\n" : "") + "key select\nwait 5\ntext " + name + "\nwait 20\nkey select\nwait 5\nkey select\nwait 5\n";
 		}
 
 		/// <summary>From the port, the main menu's save, back to the port.</summary>
@@ -106,7 +109,7 @@ namespace Trade.Tests
 			string folder = ProgramRun.NewDataFolder();
 
 			string first = ProgramRun.Play(TO_TITLE + NewGame(0, "海风港") + "screen\n" + SAVE + "quit\n", folder);
-			ProgramRun.Play(TO_TITLE + NewGame(1, "") + SAVE + "quit\n", folder);
+			ProgramRun.Play(LATER_TO_TITLE + NewGame(1, "") + SAVE + "quit\n", folder);
 			string slots = ProgramRun.Play(TO_TITLE + "key select\nwait 5\nscreen\nquit\n", folder);
 
 			Assert.Contains("1年 1月 1周", first);
@@ -121,7 +124,7 @@ namespace Trade.Tests
 			string folder = ProgramRun.NewDataFolder();
 			ProgramRun.Play(TO_TITLE + NewGame(0, "海风港") + "wait 800\nkey soft1\nwait 5\nscreen\nkey soft2\nwait 5\n" + SAVE + "wait 800\nquit\n", folder);
 
-			string later = ProgramRun.Play(TO_TITLE + SaveMenu(0) + "key soft1\nwait 5\nscreen\nquit\n", folder);
+			string later = ProgramRun.Play(LATER_TO_TITLE + SaveMenu(0) + "key soft1\nwait 5\nscreen\nquit\n", folder);
 
 			Assert.Contains("1年 1月 3周", later);
 			Assert.Contains("(18,288) 0015", later);
@@ -133,7 +136,7 @@ namespace Trade.Tests
 			string folder = ProgramRun.NewDataFolder();
 			ProgramRun.Play(TO_TITLE + NewGame(0, "海风港") + "wait 800\n" + SAVE + "quit\n", folder);
 
-			string anew = ProgramRun.Play(TO_TITLE + SaveMenu(1) + "screen\nkey left\nkey select\nwait 5\ntext 新港\nwait 20\nscreen\n" + SAVE + "quit\n", folder);
+			string anew = ProgramRun.Play(LATER_TO_TITLE + SaveMenu(1) + "screen\nkey left\nkey select\nwait 5\ntext 新港\nwait 20\nscreen\nkey select\nwait 5\nkey select\nwait 5\n" + SAVE + "quit\n", folder);
 			string deleted = ProgramRun.Play(TO_TITLE + SaveMenu(2) + "key left\nkey select\nwait 5\nscreen\nquit\n", folder);
 
 			Assert.Contains("覆盖当前存档", anew);

@@ -13,8 +13,6 @@ namespace Trade.Tests
 	/// </summary>
 	public static class ProgramRun
 	{
-		private static string server_;
-
 		/// <summary>
 		/// Starts a server stand-in on a free port of this machine, serving the game's data and
 		/// reporting <paramref name="latestVersion"/> as the app's latest version; returns its address.
@@ -39,7 +37,7 @@ namespace Trade.Tests
 
 		/// <summary>
 		/// Starts the program with the saves in <paramref name="dataFolder"/> (a new one when null)
-		/// and the server at <paramref name="server"/> (a stand-in of the app's own version when
+		/// and the server at <paramref name="server"/> (a new stand-in of the app's own version when
 		/// null), plays the commands and returns what it printed. <paramref name="before"/> gets the
 		/// program's assembly before it starts.
 		/// </summary>
@@ -47,7 +45,7 @@ namespace Trade.Tests
 		{
 			if (server == null)
 			{
-				server = server_ ?? (server_ = StartServer(106));
+				server = StartServer(106);
 			}
 			Environment.SetEnvironmentVariable("TRADE_SERVER", server);
 			Environment.SetEnvironmentVariable("TRADE_DATA", dataFolder ?? NewDataFolder());

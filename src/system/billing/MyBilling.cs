@@ -96,7 +96,7 @@ public class MyBilling : BillingManager
 				apdat_.SaveSystem();
 			} catch (Exception e) {}
 			if (task.notice_) {
-				fm_.Push(tform, SubForm.MakeEvent("0&" +
+				fm_.Push(tform, SubForm.MakeEvent("0," +
 						KairoText.LT("画面更宽<br>以及<co=60,100,200>横向旋转</co><br>已成为可能!"), ""));
 				fm_.Push(tform, SubForm.MakeTalkForm(0,
 						KairoText.LT("已经消除广告显示了！"), ""));

@@ -56,8 +56,6 @@ namespace system.form
 			}
 
 			frame_ = 0;
-
-			close_ = false;
 			
 			SetSoftLabel(string.Empty, string.Empty);
 

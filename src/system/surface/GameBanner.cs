@@ -76,7 +76,7 @@ public class GameBanner : SurfaceBase
 				system.billing.MyBilling.GetInstance();
 				system.form.BillingForm frmBilling = new system.form.BillingForm(3);
 				frmBilling.item_ = system.billing.MyBilling.GetInstance().GetItem(0);
-				fm.Push(frmBilling);
+				fm.Push(new system.form.RestoreForm(frmBilling));
 			}
 			else {
 				Canvas.OpenBrowser(kairo.common.cfg.Config.URL_SITE);

@@ -7,8 +7,7 @@
 //   NUMB_SERVER          = SERVER; RankingForm adds "getEncKeyOpenSSL.php" and "ranking/accessRankData.php"
 //   KAIRO_ACOUNT_SERVER  = SERVER + "account/"; pages the ranking opens in the browser
 //   URL_SITE             = SERVER + "site/"; the site the title and the banners open in the browser
-// NUMB_SERVER, KAIRO_ACOUNT_SERVER and URL_SITE are taken once, when Config is first used;
-// SERVER reads the setting each time.
+// The setting is read once, when Config is first used.
 using System;
 
 namespace kairo.common.cfg
@@ -59,17 +58,19 @@ namespace kairo.common.cfg
 		{
 			get
 			{
-				string server = Environment.GetEnvironmentVariable(SERVER_VARIABLE);
-				if (string.IsNullOrEmpty(server))
+				if (server_ == null)
 				{
-					server = DEFAULT_SERVER;
+					string server = Environment.GetEnvironmentVariable(SERVER_VARIABLE);
+					if (string.IsNullOrEmpty(server))
+					{
+						server = DEFAULT_SERVER;
+					}
+					server_ = server.EndsWith("/") ? server : server + "/";
 				}
-				if (!server.EndsWith("/"))
-				{
-					server += "/";
-				}
-				return server;
+				return server_;
 			}
 		}
+
+		private static string server_;
 	}
 }
