@@ -672,11 +672,11 @@ namespace form
 			}
 			else if (state_ == STATE_BUILD)
 			{
-				UpdateBuild();
+				UpdatePlacement(true);
 			}
 			else if (state_ == STATE_DESTRUCT)
 			{
-				UpdateDestruct();
+				UpdatePlacement(false);
 			}
 			else
 			{
@@ -1101,63 +1101,40 @@ namespace form
 		}
 
 		/**
-		 * 建設: カーソルを動かし, 決定 (またはカーソルのマスをもう一度タップ) で建てる.
-		 * 「返回」で港に戻る.
+		 * 建設・撤去: カーソルを動かし, 決定 (またはカーソルのマスをもう一度タップ) で建てる (撤去モードでは
+		 * カーソルの上のものを壊す; ターミナルは撤去予定になる). 「返回」で港に戻る.
 		 */
-		private void UpdateBuild()
+		private void UpdatePlacement(bool build)
 		{
 			if (apdat_.IsPushSoftLabel(SOFT_BACK))
 			{
 				EndMode();
 				return;
 			}
+			bool confirm = false;
 			if (tapPending_)
 			{
 				tapPending_ = false;
 				int[] cell = GetCellAtView(tapX_, tapY_);
 				if (cell[0] == cursorXi_ && cell[1] == cursorYi_)
 				{
-					TryBuild();
+					confirm = true;
 				}
 				else if (apdat_.GetOnCell(cell[0], cell[1]) != null)
 				{
 					SetCursor(cell[0], cell[1]);
 				}
-				return;
 			}
-			MoveCursorByKeys();
-			if (buildEffectWait_ <= 0 && (canvas_.CheckKeyPulse(KEY_SELECT) || apdat_.IsPushSoftLabel(SOFT_BUILD)))
+			else
+			{
+				MoveCursorByKeys();
+				confirm = buildEffectWait_ <= 0 && (canvas_.CheckKeyPulse(KEY_SELECT) || apdat_.IsPushSoftLabel(build ? SOFT_BUILD : SOFT_DESTRUCT));
+			}
+			if (confirm && build)
 			{
 				TryBuild();
 			}
-		}
-
-		/**
-		 * 撤去: 建設と同じ操作で, カーソルの上のものを壊す (ターミナルは撤去予定になる).
-		 */
-		private void UpdateDestruct()
-		{
-			if (apdat_.IsPushSoftLabel(SOFT_BACK))
-			{
-				EndMode();
-				return;
-			}
-			if (tapPending_)
-			{
-				tapPending_ = false;
-				int[] cell = GetCellAtView(tapX_, tapY_);
-				if (cell[0] == cursorXi_ && cell[1] == cursorYi_)
-				{
-					TryDestruct();
-				}
-				else if (apdat_.GetOnCell(cell[0], cell[1]) != null)
-				{
-					SetCursor(cell[0], cell[1]);
-				}
-				return;
-			}
-			MoveCursorByKeys();
-			if (buildEffectWait_ <= 0 && (canvas_.CheckKeyPulse(KEY_SELECT) || apdat_.IsPushSoftLabel(SOFT_DESTRUCT)))
+			else if (confirm)
 			{
 				TryDestruct();
 			}

@@ -1,6 +1,4 @@
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using Xunit;
 
 namespace Trade.Tests
@@ -34,23 +32,13 @@ namespace Trade.Tests
 			return keys + "key select\nwait 10\n";
 		}
 
-		/// <summary>An address on this machine where no server listens.</summary>
-		private static string NoServer()
-		{
-			TcpListener l = new TcpListener(IPAddress.Loopback, 0);
-			l.Start();
-			int port = ((IPEndPoint)l.LocalEndpoint).Port;
-			l.Stop();
-			return "http://127.0.0.1:" + port + "/";
-		}
-
 		[Fact]
 		public void FirstBootDownloadsAndLaterBootsLoadWithoutTheServer()
 		{
 			string folder = ProgramRun.NewDataFolder();
 
 			string first = ProgramRun.Play(TO_TITLE + "screen\nquit\n", folder);
-			string later = ProgramRun.Play("wait 60\nscreen\nquit\n", folder, NoServer());
+			string later = ProgramRun.Play("wait 60\nscreen\nquit\n", folder, ProgramRun.NoServer());
 
 			Assert.Contains("开始", first);
 			Assert.Equal(30, Directory.GetFiles(Path.Combine(folder, "rms1")).Length);
@@ -61,7 +49,7 @@ namespace Trade.Tests
 		[Fact]
 		public void FirstBootWithoutServerShowsTheBootErrorAndEnds()
 		{
-			string output = ProgramRun.Play("wait 100\nanswer 2\nwait 5\n", null, NoServer());
+			string output = ProgramRun.Play("wait 100\nanswer 2\nwait 5\n", null, ProgramRun.NoServer());
 
 			Assert.Contains("[dialog] 错误", output);
 			Assert.Contains("(the program has ended)", output);

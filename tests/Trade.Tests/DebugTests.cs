@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Text;
 using Xunit;
@@ -65,21 +63,9 @@ namespace Trade.Tests
 		/// <summary>A server stand-in of this test on a free port, and its address.</summary>
 		private static server.GameServer StartServer(out string address)
 		{
-			TcpListener l = new TcpListener(IPAddress.Loopback, 0);
-			l.Start();
-			int port = ((IPEndPoint)l.LocalEndpoint).Port;
-			l.Stop();
-			address = "http://127.0.0.1:" + port + "/";
-			return new server.GameServer(port, Path.Combine(AppContext.BaseDirectory, "data"), 106);
-		}
-
-		private static string NoServer()
-		{
-			TcpListener l = new TcpListener(IPAddress.Loopback, 0);
-			l.Start();
-			int port = ((IPEndPoint)l.LocalEndpoint).Port;
-			l.Stop();
-			return "http://127.0.0.1:" + port + "/";
+			server.GameServer started;
+			address = ProgramRun.StartServer(106, out started);
+			return started;
 		}
 
 		[Fact]
@@ -183,7 +169,7 @@ namespace Trade.Tests
 		{
 			string folder = ProgramRun.NewDataFolder();
 			string confirmed = ProgramRun.Play(TO_TITLE + HoldPound() + "wait 2\nscreen\nkey star\nanswer 1\nwait 60\nscreen\nquit\n", folder);
-			string debug = ProgramRun.Play(TO_TITLE + "key pound\nwait 100\nscreen\nquit\n", folder, NoServer(), DebugCmdDev);
+			string debug = ProgramRun.Play(TO_TITLE + "key pound\nwait 100\nscreen\nquit\n", folder, ProgramRun.NoServer(), DebugCmdDev);
 
 			Assert.Contains("(2,2) ☆", confirmed);
 			Assert.Contains("[dialog] 数据重新下载", confirmed);

@@ -19,12 +19,30 @@ namespace Trade.Tests
 		/// </summary>
 		public static string StartServer(int latestVersion)
 		{
+			server.GameServer started;
+			return StartServer(latestVersion, out started);
+		}
+
+		public static string StartServer(int latestVersion, out server.GameServer started)
+		{
+			int port = FreePort();
+			started = new server.GameServer(port, Path.Combine(AppContext.BaseDirectory, "data"), latestVersion);
+			return "http://127.0.0.1:" + port + "/";
+		}
+
+		/// <summary>An address on this machine where no server listens.</summary>
+		public static string NoServer()
+		{
+			return "http://127.0.0.1:" + FreePort() + "/";
+		}
+
+		private static int FreePort()
+		{
 			TcpListener l = new TcpListener(IPAddress.Loopback, 0);
 			l.Start();
 			int port = ((IPEndPoint)l.LocalEndpoint).Port;
 			l.Stop();
-			new server.GameServer(port, Path.Combine(AppContext.BaseDirectory, "data"), latestVersion);
-			return "http://127.0.0.1:" + port + "/";
+			return port;
 		}
 
 		/// <summary>A new empty folder for the saves.</summary>
