@@ -214,6 +214,10 @@ namespace main
 				save_.ints[i] = -1;
 			}
 			save_.ints[31] = -1;
+			for (int i = 15; i <= 24; i++)
+			{
+				save_.ints[i] = 1;
+			}
 			save_.lngs[0] = MyConfig.MUCH_MONEY ? MUCH_MONEY : START_MONEY;
 			currentSaveSlot_ = slot;
 			TakeWaitingTickets();
@@ -237,6 +241,7 @@ namespace main
 				}
 			}
 			countries_[0].OpenRoute(false);
+			UpdateFindItem(false, 0xffffffff);
 			ApplyDebugConfig();
 			system.KairoService.GetInstance().NewGameData(false);
 		}

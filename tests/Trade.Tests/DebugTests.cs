@@ -72,11 +72,12 @@ namespace Trade.Tests
 		public void PoundOpensTheDebugFormOnlyWithTheSettingAndFundsMoveByThousands()
 		{
 			string off = ProgramRun.Play(TO_PORT + "key pound\nwait 3\nscreen\nquit\n");
-			string on = Debug(0, "key right\nkey right\nwait 2\nkey left\nwait 2\nscreen\n");
+			// The keys, then a tap on the row's right arrow (over the row's own area).
+			string on = Debug(0, "key right\nkey right\nwait 2\nkey left\nwait 2\ntap 218 37\nwait 2\nscreen\n");
 
 			Assert.DoesNotContain("资金", off);
 			Assert.Contains("LTﾁｪｯｸ ﾎﾟｯﾌﾟｱｯﾌﾟ", on);
-			Assert.Contains("31,000 Ｇ", on);
+			Assert.Contains("32,000 Ｇ", on);
 		}
 
 		[Fact]

@@ -104,7 +104,6 @@ namespace Trade.Tests
 			Assert.Contains("老船长", output);
 			Assert.Contains("我是绿森国的商人。", output);
 			Assert.Contains("和微笑王国的航线开通了！", output);
-			Assert.Contains("可生产的商品增加了", output);
 		}
 
 		[Fact]
@@ -126,13 +125,13 @@ namespace Trade.Tests
 		[Fact]
 		public void TutorialShowsUntilItsTerminalIsBuilt()
 		{
-			// Tutorial 0 ends once the cargo terminal stands; tutorial 1, found by that terminal,
-			// shows under the talks that follow (and ends when the route it tells of opens).
+			// Tutorial 0 ends once the cargo terminal stands; the production tutorial, found with the
+			// first commodity, shows under the talks that follow.
 			string output = ProgramRun.Play(NEW_GAME + CLOSE_TALK + "wait 60\nscreen\n"
 				+ BUILD_CARGO_TERMINAL + "wait 300\nscreen\n" + CLOSE_TALK + CLOSE_TALK + WaitTapping(4, 100, true) + "quit\n");
 
 			int shown = output.IndexOf(TUTORIAL_0);
-			int next = output.IndexOf("货运码头建好后，外国的船就会开进港口");
+			int next = output.IndexOf("在菜单的「生产」里选择商品");
 			Assert.True(shown >= 0 && shown < next, "tutorial 0 not shown first");
 			Assert.Contains("提示", output);
 			Assert.DoesNotContain(TUTORIAL_0, output.Substring(next));

@@ -61,7 +61,7 @@ namespace Trade.Tests
 			return string.Concat(Enumerable.Repeat(Wait(60) + SCREEN + Settle(2), frames / 60));
 		}
 
-		/// <summary>From the main menu: 生产, its first slot, 罐头 (found in the second week).</summary>
+		/// <summary>From the main menu: 生产, its first slot, 罐头.</summary>
 		private static readonly string PRODUCE_CANS = Wait(400) + Settle(3)
 			+ Keys("soft1", "select", "select", "select", "select", "select", "soft2", "soft2");
 
@@ -175,7 +175,7 @@ namespace Trade.Tests
 			Assert.Contains("绿森国的小型货船到达", output);
 			List<(int x, int y, string text)> menu = screens.Last();
 			Assert.False(Shows(menu, "1年 1月 1周"), "weeks have passed");
-			Assert.StartsWith("木材 3个", Row(menu, "木材"));
+			Assert.StartsWith("木材 4个", Row(menu, "木材"));
 		}
 
 		[Fact]
@@ -244,7 +244,8 @@ namespace Trade.Tests
 		[Fact]
 		public void AProductionSlotTakesACommodityAndIsSwitchedOff()
 		{
-			string output = Play(Wait(400) + Settle(3) + Keys("soft1", "select", "select", "select", "select") + SCREEN
+			// In the first week: a new game has already checked which commodities are found.
+			string output = Play(Keys("soft1", "select", "select", "select", "select") + SCREEN
 				+ Keys("select") + SCREEN + Keys("soft1") + SCREEN);
 
 			List<List<(int x, int y, string text)>> s = Screens(output);
@@ -265,10 +266,10 @@ namespace Trade.Tests
 				+ Watch(600));
 
 			List<List<(int x, int y, string text)>> s = Screens(output);
-			Assert.True(Shows(s[0], "食材出售了3个，") && Shows(s[0], "得到了24Ｇ。"), "three of the farms' 食材 sold");
+			Assert.True(Shows(s[0], "食材出售了4个，") && Shows(s[0], "得到了32Ｇ。"), "four of the farms' 食材 sold");
 			Assert.True(Shows(s[1], "和进口国『椰子岛』之间"), "no route to 椰子岛: import refused");
 			Assert.True(Shows(s[2], "下单订了木材。"), "wood ordered from 绿森国");
-			Assert.StartsWith("搬运 3个", Row(s[2], "搬运"));
+			Assert.StartsWith("搬运 4个", Row(s[2], "搬运"));
 			Assert.Contains("自动进口 ON", Row(s[3], "自动进口"));
 			Assert.Contains("向绿森国订了木材", output);
 		}

@@ -143,22 +143,25 @@ namespace Trade.Tests
 		}
 
 		[Fact]
-		public void NewFriendIsPaidInTicketsInTheGame()
+		public void NewFriendAndItsPlayTimeArePaidInTicketsInTheGame()
 		{
 			string server = ProgramRun.StartServer(106);
 			string a = ProgramRun.NewDataFolder();
 			ProgramRun.Play(SKIP_NAME + QUIT, a, server);
 			ProgramRun.Play(NameAndApply("船长乙", "10000001"), null, server);
+			// 船长乙 has played 85 minutes: two bonuses of 40 minutes.
+			new System.Net.Http.HttpClient().GetStringAsync(server + "friend/regist_friend.php?uid=10000002&m=85").Wait();
 			Assembly program = null;
 
-			// Approved, then in a new game the talks, the bonus prompt (accepted) and its result are closed alike.
+			// Approved, then in a new game the talks, the two bonus prompts (accepted) and their results are closed alike.
 			string output = ProgramRun.Play(Name("船长甲") + "wait 100\nkey select\nwait 5\nkey select\nwait 5\n"
 				+ "key up\nkey up\nkey select\nwait 5\nkey select\nwait 100\nkey select\nwait 100\nkey soft2\nwait 5\n" + NEW_GAME
-				+ string.Concat(System.Linq.Enumerable.Repeat("wait 60\nscreen\nkey select\n", 8)) + "wait 10\n" + QUIT, a, server, p => program = p);
+				+ string.Concat(System.Linq.Enumerable.Repeat("wait 60\nscreen\nkey select\n", 12)) + "wait 10\n" + QUIT, a, server, p => program = p);
 
 			Assert.Contains("增加了1位好友!", output);
 			Assert.Contains("已经成为好友了!", output);
-			Assert.Equal(7, Tickets(program));
+			Assert.Contains("从好友处获得 1小时25分", output);
+			Assert.Equal(7 + 2, Tickets(program));
 		}
 
 		[Fact]

@@ -2,7 +2,8 @@
 // A rectangle of the screen with a scale, that draws itself and takes touches. Touch areas are
 // registered anew every frame while drawing (AddTouchComponent); the canvas clears them before each
 // frame's drawing, so a touch is matched against the areas of the last frame drawn. When several
-// areas overlap, the one registered last (drawn on top) takes the touch.
+// areas overlap, the one registered last (drawn on top) takes the touch; an area whose option has
+// flag 2 (a background: the whole screen of a talk, the rows of a list) yields to the others.
 // A touch goes to OnTouchEvent with the area under the finger: on START and MOVE the area there (no
 // event when there is none); on RELEASE the area there if it has the id of the area first touched,
 // otherwise the area first touched (so the end of a drag reaches the dragged area).
@@ -215,20 +216,27 @@ namespace kairo.unity.surface
 			}
 		}
 
-		/// <summary>The area under (x, y), the last registered first, or null.</summary>
+		/// <summary>The area under (x, y), the last registered first, a background (flag 2) last, or null.</summary>
 		private TouchComponent HitTest(int x, int y)
 		{
+			TouchComponent background = null;
 			lock (components_)
 			{
 				for (int i = components_.Count - 1; i >= 0; i--)
 				{
-					if (components_[i].Contains(x, y))
+					TouchComponent c = components_[i];
+					if (!c.Contains(x, y))
 					{
-						return components_[i];
+						continue;
 					}
+					if (c.option == null || (c.option.flags_ & 2) == 0)
+					{
+						return c;
+					}
+					background = background ?? c;
 				}
 			}
-			return null;
+			return background;
 		}
 	}
 }
