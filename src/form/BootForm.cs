@@ -157,7 +157,7 @@ namespace form
                     // closing.
                     if ((this.canvas_.GetKeypadState() & 2048) != 0)
                     {
-                        this.apdat_.SendSaveData("ERR[" + this.errorInfo_ + ":" + this.errorException_ + "]", true);
+                        this.apdat_.SendSaveData("ERR[" + this.error_ + ":" + this.e_ + "]", true);
                     }
 
                     return this.formMan_.RemoveAllForms();
@@ -195,7 +195,7 @@ namespace form
                         dialog2.Show();
                         if ((this.canvas_.GetKeypadState() & 2048) != 0)
                         {
-                            this.apdat_.SendSaveData("ERR[" + this.errorInfo_ + ":" + this.errorException_ + "]", true);
+                            this.apdat_.SendSaveData("ERR[" + this.error_ + ":" + this.e_ + "]", true);
                         }
                     }
 

@@ -553,7 +553,7 @@ namespace form {
 				AppData.DrawTextLayout(g, LT("材料仓库"), 55, rowY, 60, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, TYPE_ENEMY_SELECT);
 				int stockMax = apdat_.GetMaterilStockMax();
 				int stockTotal = apdat_.GetStockTotal(0, 4);
-				AppData.DrawTextLayout(g, LT("<0>/<1>", stockTotal + value1_ + "\t" + stockMax), 92, rowY, 80, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, TYPE_AUTO_TOUR);
+				AppData.DrawTextLayout(g, LT("<0>/<1>", stockTotal - value1_ + "\t" + stockMax), 92, rowY, 80, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, TYPE_AUTO_TOUR);
 				AppData.DrawTextLayout(g, LT("个"), 173, rowY, 12, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, TYPE_ENEMY_SELECT);
 				rowY += TYPE_RESEARCH_SELECT;
 				g.SetColor(Graphics.GetColorOfRGB(150, 150, 255));

@@ -511,11 +511,6 @@ namespace form
 						return formMan_.Push(dialog_);
 					}
 				}
-				if (apdat_.IsPushSoftLabel(3))
-				{
-					result_ = -1;
-					return formMan_.Pop();
-				}
 			}
 			else if (type_ == 6)
 			{

@@ -56,6 +56,23 @@ namespace Trade.Tests
 		}
 
 		[Fact]
+		public void BootErrorReportCarriesTheErrorAndTheException()
+		{
+			string folder = ProgramRun.NewDataFolder();
+			ProgramRun.Play(TO_TITLE + "quit\n", folder);
+			File.WriteAllBytes(Path.Combine(folder, "rms1", "29.rec"), new byte[100]);
+			server.GameServer server;
+			string address = ProgramRun.StartServer(106, out server);
+
+			string output = ProgramRun.Play("wait 60\nscreen\nkey select\nkey pound\nwait 5\n", folder, address);
+			server.Stop();
+
+			Assert.Contains("读取失败了。", output);
+			Assert.Single(server.Received);
+			Assert.Matches("ERR\\[读取失败了。:System\\.[\\w.]+Exception", System.Text.Encoding.UTF8.GetString(server.Received[0]));
+		}
+
+		[Fact]
 		public void NewerServerVersionAsksForTheUpdateAndEnds()
 		{
 			string output = ProgramRun.Play("wait 100\nscreen\nkey select\nwait 5\n", null, ProgramRun.StartServer(107));
@@ -125,10 +142,14 @@ namespace Trade.Tests
 			ProgramRun.Play(TO_TITLE + NewGame(0, "海风港") + "wait 800\n" + SAVE + "quit\n", folder);
 
 			string anew = ProgramRun.Play(LATER_TO_TITLE + SaveMenu(1) + "screen\nkey left\nkey select\nwait 5\ntext 新港\nwait 20\nscreen\nkey select\nwait 5\nkey select\nwait 5\n" + SAVE + "quit\n", folder);
+			string back = ProgramRun.Play(TO_TITLE + "key select\nwait 5\nkey select\nwait 5\nkey soft2\nwait 5\nscreen\nquit\n", folder);
 			string deleted = ProgramRun.Play(TO_TITLE + SaveMenu(2) + "key left\nkey select\nwait 5\nscreen\nquit\n", folder);
 
 			Assert.Contains("覆盖当前存档", anew);
 			Assert.Contains("1年 1月 1周", anew);
+			Assert.Contains("请选择存档", back);
+			Assert.Contains("新港", back);
+			Assert.DoesNotContain("(the program has ended)", back);
 			Assert.Contains("请选择存档", deleted);
 			Assert.DoesNotContain("新港", deleted);
 		}

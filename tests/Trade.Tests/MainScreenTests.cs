@@ -259,18 +259,20 @@ namespace Trade.Tests
 		public void MaterialsAreSoldRefusedWithoutARouteImportedAndAutoImported()
 		{
 			string material = Keys("soft1", "down", "select", "select");
-			string output = Play(Run(1500) + material + Keys("down", "down", "select", "right", "right", "right", "select") + SCREEN
+			string output = Play(Run(1500) + material + Keys("down", "down", "select", "right", "right", "right") + SCREEN + Keys("select") + SCREEN
 				+ Keys("select", "up", "select") + SCREEN + Keys("select", "soft2", "soft2", "soft2") + CargoTerminal(0)
 				+ material + Keys("right", "down", "select", "right", "right", "right", "select") + SCREEN
 				+ Keys("select", "up", "select", "left", "down", "down", "down", "select") + SCREEN + Keys("soft2", "soft2", "soft2")
 				+ Watch(600));
 
 			List<List<(int x, int y, string text)>> s = Screens(output);
-			Assert.True(Shows(s[0], "食材出售了4个，") && Shows(s[0], "得到了32Ｇ。"), "four of the farms' 食材 sold");
-			Assert.True(Shows(s[1], "和进口国『椰子岛』之间"), "no route to 椰子岛: import refused");
-			Assert.True(Shows(s[2], "下单订了木材。"), "wood ordered from 绿森国");
-			Assert.StartsWith("搬运 4个", Row(s[2], "搬运"));
-			Assert.Contains("自动进口 ON", Row(s[3], "自动进口"));
+			Assert.EndsWith("/30 个", Row(s[0], "出售数"));
+			Assert.Contains("26/200", Row(s[0], "材料仓库"));
+			Assert.True(Shows(s[1], "食材出售了4个，") && Shows(s[1], "得到了32Ｇ。"), "four of the farms' 食材 sold");
+			Assert.True(Shows(s[2], "和进口国『椰子岛』之间"), "no route to 椰子岛: import refused");
+			Assert.True(Shows(s[3], "下单订了木材。"), "wood ordered from 绿森国");
+			Assert.StartsWith("搬运 4个", Row(s[3], "搬运"));
+			Assert.Contains("自动进口 ON", Row(s[4], "自动进口"));
 			Assert.Contains("向绿森国订了木材", output);
 		}
 
