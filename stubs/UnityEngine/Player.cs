@@ -3,7 +3,8 @@
 // takes the player's commands from standard input, one a line:
 //   wait N            run N frames
 //   key NAME          press a key for one frame: up down left right select soft1 soft2 back pound star 0..9
-//   tap X Y           press and release at (X,Y) in game coordinates on the game view (two frames)
+//   tap X Y           press and release at (X,Y) in game coordinates (two frames): on the surface
+//                     with a touch area there (the house banner below the view), else the game view
 //   drag X1 Y1 X2 Y2  press at (X1,Y1), move to (X2,Y2) in steps, release there (one frame a step)
 //   answer N          the N-th button of the native dialog that is showing (or shows next; at the
 //                     end of the input the frames go on until a reply given early is taken)
@@ -12,7 +13,8 @@
 //   screen            prints the texts drawn in the last frame and the touch areas registered
 //   quit              ends the program
 // Unless TRADE_SERVER names a server, the player starts the game's server stand-in on its default
-// address, http://127.0.0.1:18080/.
+// address, http://127.0.0.1:18080/, reporting TRADE_SERVER_VERSION (default the app's own, 106) as
+// the app's latest version.
 // The host clock is the wall clock with frames paced at the form manager's target rate; with
 // TRADE_FAST=1 the clock starts at a fixed instant, frames run back to back and the clock moves on
 // by one frame's time per frame, and
@@ -223,10 +225,7 @@ namespace UnityEngine
 		/// <summary>Whether one of this player's workers is working, or due to wake from a sleep.</summary>
 		private bool WorkersBusy()
 		{
-			if (Interlocked.CompareExchange(ref busyWorkers_, 0, 0) > 0)
-			{
-				return true;
-			}
+			// The sleepers first: a worker that wakes counts as working before it leaves them.
 			long now = CurrentTimeMillis();
 			lock (sleepers_)
 			{
@@ -238,7 +237,7 @@ namespace UnityEngine
 					}
 				}
 			}
-			return false;
+			return Interlocked.CompareExchange(ref busyWorkers_, 0, 0) > 0;
 		}
 
 		/// <summary>
@@ -273,12 +272,17 @@ namespace UnityEngine
 				quit_ = true;
 				Monitor.PulseAll(replies_);
 			}
+			if (server_ != null)
+			{
+				server_.Stop();
+				server_ = null;
+			}
 			Out.Flush();
 		}
 
 		/// <summary>
 		/// Starts the server stand-in on the default address, serving the data next to the program
-		/// and reporting the app's own version (106) as the latest.
+		/// and reporting TRADE_SERVER_VERSION (default the app's own version, 106) as the latest.
 		/// </summary>
 		private static void StartServer()
 		{
@@ -288,7 +292,8 @@ namespace UnityEngine
 			}
 			try
 			{
-				server_ = new server.GameServer(18080, Path.Combine(AppContext.BaseDirectory, "data"), 106);
+				string version = Environment.GetEnvironmentVariable("TRADE_SERVER_VERSION");
+				server_ = new server.GameServer(18080, Path.Combine(AppContext.BaseDirectory, "data"), string.IsNullOrEmpty(version) ? 106 : int.Parse(version));
 			}
 			catch (System.Net.HttpListenerException e)
 			{
@@ -343,11 +348,12 @@ namespace UnityEngine
 				p.quit_ = true;
 				return "cancel";
 			}
-			object token = WorkerWaitBegin();
+			object token = null;
 			try
 			{
 				lock (p.replies_)
 				{
+					token = WorkerWaitBegin();
 					p.replyWaiter_ = token;
 					while (p.replies_.Count == 0 && !p.quit_)
 					{

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using Xunit;
 
@@ -75,7 +76,16 @@ namespace Trade.Tests
 		[Fact]
 		public void NewerServerVersionAsksForTheUpdateAndEnds()
 		{
-			string output = ProgramRun.Play("wait 100\nscreen\nkey select\nwait 5\n", null, ProgramRun.StartServer(107));
+			Environment.SetEnvironmentVariable("TRADE_SERVER_VERSION", "107");
+			string output;
+			try
+			{
+				output = ProgramRun.Play("wait 100\nscreen\nkey select\nwait 5\n", null, "");
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("TRADE_SERVER_VERSION", null);
+			}
 
 			Assert.Contains("进行版本升级", output);
 			Assert.Contains("[version up]", output);

@@ -192,13 +192,15 @@ namespace Trade.Tests
 		}
 
 		[Fact]
-		public void HouseBannerRotatesAndHidesTheAdOffBannerAtTheTitle()
+		public void HouseBannerRotatesAndHidesTheAdOffBannerAtTheTitleAndTheSiteBannerOpensTheSite()
 		{
-			string output = ProgramRun.Play(SKIP_NAME + "screen\nwait 450\nscreen\nwait 450\nscreen\n" + QUIT);
+			string server = ProgramRun.StartServer(106);
+			string output = ProgramRun.Play(SKIP_NAME + "screen\nwait 450\nscreen\ntap 120 400\nwait 5\nwait 450\nscreen\n" + QUIT, null, server);
 
-			Assert.Contains("touch id=0 value=0 rect=27,0,426,71", output);
-			Assert.Contains("touch id=0 value=2 rect=27,0,426,71", output);
-			Assert.DoesNotContain("touch id=0 value=1 rect=27,0,426,71", output);
+			Assert.Contains("touch id=0 value=0 rect=13,391,213,36", output);
+			Assert.Contains("touch id=0 value=2 rect=13,391,213,36", output);
+			Assert.DoesNotContain("touch id=0 value=1 rect=13,391,213,36", output);
+			Assert.Contains("[browser] " + server + "site/", output);
 		}
 
 		[Fact]
@@ -235,46 +237,16 @@ namespace Trade.Tests
 			Assert.Equal(10, Tickets(program));
 		}
 
-		/// <summary>
-		/// Taps house banner <paramref name="banner"/> once the title is up. The player taps the game
-		/// view only, so the touch is handed to the banner's surface as the canvas would.
-		/// </summary>
-		private static Action<Assembly> TapBannerAtTitle(int banner)
-		{
-			return p => new System.Threading.Thread(() =>
-			{
-				// The program's singletons are asked for only once its start class has made them (a form is up).
-				object fm = null;
-				while (fm == null || (int)fm.GetType().GetMethod("GetFormsNum").Invoke(fm, null) == 0)
-				{
-					System.Threading.Thread.Sleep(1);
-					object app = p.GetType("kairo.unity.ui.IApplication").GetMethod("GetCurrentApp").Invoke(null, null);
-					fm = app == null ? null : app.GetType().GetMethod("GetFormManager").Invoke(app, null);
-				}
-				object title = Field(p, "main.AppData", "frmTitle_");
-				while (fm.GetType().GetMethod("GetTopForm").Invoke(fm, null) != title)
-				{
-					System.Threading.Thread.Sleep(1);
-				}
-				BindingFlags any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
-				Type component = p.GetType("kairo.unity.surface.TouchComponent");
-				object touched = component.GetConstructors(any)[0].Invoke(new object[] { 0, 0, 0, 1, 1, banner, null });
-				object e = Activator.CreateInstance(p.GetType("kairo.unity.surface.TouchEvent"), 5, 0, 0, touched);
-				Type gban = p.GetType("system.surface.GameBanner");
-				gban.GetMethod("OnTouchEvent", any).Invoke(gban.GetMethod("GetInstance").Invoke(null, null), new object[] { e });
-			}) { IsBackground = true }.Start();
-		}
-
 		[Fact]
-		public void AdOffBannerRestoresPurchasesBeforeTheBuyScreen()
+		public void AdOffBannerTappedRestoresNothingAndTheBuyEndsUnpaid()
 		{
-			string output = ProgramRun.Play(SKIP_NAME + "wait 30000\nscreen\nkey select\nwait 5\nscreen\nkey select\nwait 5\nscreen\n" + QUIT,
-				null, null, TapBannerAtTitle(1));
+			string output = ProgramRun.Play(SKIP_NAME + NEW_GAME + "wait 600\nkey select\nwait 3\nkey soft2\nwait 3\nscreen\ntap 120 400\nwait 20\nscreen\n"
+				+ "key select\nwait 5\nkey select\nwait 20\nscreen\n" + QUIT);
 
-			Assert.Contains("[store] restore asked: no purchase found", output);
+			Assert.Contains("touch id=0 value=1 rect=13,391,213,36", output);
 			Assert.Contains("没有找到可以恢复的购买记录。", output);
 			Assert.Contains("关闭广告+横屏旋转", output);
-			Assert.Contains("[store] purchase of ad_off_case0 asked: not paid (cancelled)", output);
+			Assert.Contains("购买没有完成。", output);
 		}
 	}
 }

@@ -1,6 +1,5 @@
 // Stand-in for the Java class library: java.util.Random (Java's 48-bit linear congruential
 // generator, time seeded), written from the callers in src/.
-using System.Diagnostics;
 using System.Threading;
 
 namespace java.util
@@ -15,7 +14,10 @@ namespace java.util
 
 		private long seed_;
 
-		/// <summary>Java <c>new Random()</c>: seeded from a per-instance number and the high-resolution clock.</summary>
+		/// <summary>
+		/// Java <c>new Random()</c>: seeded from a per-instance number and the clock (the host's, which
+		/// with TRADE_FAST=1 starts at the same instant every run, so runs of a script are alike).
+		/// </summary>
 		public JRandom()
 		{
 			long current, next;
@@ -25,7 +27,7 @@ namespace java.util
 				next = unchecked(current * 1181783497276652981L);
 			}
 			while (Interlocked.CompareExchange(ref seedUniquifier_, next, current) != current);
-			seed_ = ((next ^ Stopwatch.GetTimestamp()) ^ MULTIPLIER) & MASK;
+			seed_ = ((next ^ java.lang.JSystem.CurrentTimeMillis()) ^ MULTIPLIER) & MASK;
 		}
 
 		/// <summary>Java <c>nextInt()</c>: uniformly over the whole int range, negative values included.</summary>

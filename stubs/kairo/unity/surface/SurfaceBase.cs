@@ -217,7 +217,7 @@ namespace kairo.unity.surface
 		}
 
 		/// <summary>The area under (x, y), the last registered first, a background (flag 2) last, or null.</summary>
-		private TouchComponent HitTest(int x, int y)
+		internal TouchComponent HitTest(int x, int y)
 		{
 			TouchComponent background = null;
 			lock (components_)

@@ -6,8 +6,10 @@
 //   2. the surface layout, when the surface manager was installed or the canvas size changed (once
 //      there is a form to show);
 //   3. the back key: the form manager's DoTerminationDialog, which may end the application;
-//   4. the touches since the last frame, to the game surface, matched against the touch areas of
-//      the last frame drawn;
+//   4. the touches since the last frame, matched against the touch areas of the last frame drawn.
+//      A touch is in game coordinates (the game view's); a press goes to the last surface that has
+//      an area under it (in that surface's own coordinates), else to the game view, and the rest of
+//      that touch goes to the same surface;
 //   5. the keys: every key pressed since the last frame (HostKey, KeyClick) is down in this frame
 //      and up in the next;
 //   6. the form manager's update, then a fresh Graphics for the form manager's draw and the
@@ -70,6 +72,9 @@ namespace kairo.unity.ui
 
 		private Graphics lastFrame_;
 
+		/// <summary>The surface the current touch went to.</summary>
+		private SurfaceBase touched_;
+
 		/// <summary>The application of the last frame; a new one gets its surfaces laid out anew.</summary>
 		private IApplication app_;
 
@@ -131,12 +136,16 @@ namespace kairo.unity.ui
 				app.End();
 				return;
 			}
-			SurfaceBase game = GetGameSurface();
-			if (game != null)
+			foreach (int[] t in touches)
 			{
-				foreach (int[] t in touches)
+				if (t[0] == TouchEvent.START)
 				{
-					game.HandleTouch(t[0], t[1], t[2]);
+					touched_ = SurfaceAt(t[1], t[2]);
+				}
+				if (touched_ != null)
+				{
+					int[] p = ToSurface(touched_, t[1], t[2]);
+					touched_.HandleTouch(t[0], p[0], p[1]);
 				}
 			}
 
@@ -215,8 +224,9 @@ namespace kairo.unity.ui
 
 		/// <summary>
 		/// Prints the last frame: each text with its absolute position, top to bottom then left to
-		/// right, as "  (x,y) text"; then each touch area of each surface as
-		/// "  touch id=I value=V rect=x,y,w,h".
+		/// right, as "  (x,y) text"; then, for each surface that has touch areas, a line
+		/// "  surface NAME" (its class: GameView, GameBanner, ...) and its areas as
+		/// "  touch id=I value=V rect=x,y,w,h" in game coordinates, those a tap takes.
 		/// </summary>
 		public void PrintScreen(TextWriter w)
 		{
@@ -233,9 +243,16 @@ namespace kairo.unity.ui
 			{
 				foreach (SurfaceBase s in sm.surfaceList_.ToArray())
 				{
-					foreach (TouchComponent c in s.GetComponents())
+					List<TouchComponent> areas = s.GetComponents();
+					if (areas.Count > 0)
 					{
-						w.WriteLine("  touch id=" + c.id + " value=" + c.value + " rect=" + c.rect.X + "," + c.rect.Y + "," + c.rect.Width + "," + c.rect.Height);
+						w.WriteLine("  surface " + s.GetType().Name);
+					}
+					foreach (TouchComponent c in areas)
+					{
+						int[] a = FromSurface(s, c.rect.X, c.rect.Y);
+						int[] b = FromSurface(s, c.rect.X + c.rect.Width, c.rect.Y + c.rect.Height);
+						w.WriteLine("  touch id=" + c.id + " value=" + c.value + " rect=" + a[0] + "," + a[1] + "," + (b[0] - a[0]) + "," + (b[1] - a[1]));
 					}
 				}
 			}
@@ -461,6 +478,50 @@ namespace kairo.unity.ui
 			layoutWidth_ = w;
 			layoutHeight_ = h;
 			sm.AdjustSurfaceLayout();
+		}
+
+		/// <summary>The surface a press at (x, y) in game coordinates goes to (see the top of this file).</summary>
+		private SurfaceBase SurfaceAt(int x, int y)
+		{
+			SurfaceManagerBase sm = surfaceManager_;
+			if (sm == null)
+			{
+				return null;
+			}
+			List<SurfaceBase> list = new List<SurfaceBase>(sm.surfaceList_.ToArray());
+			for (int i = list.Count - 1; i >= 0; i--)
+			{
+				int[] p = ToSurface(list[i], x, y);
+				if (list[i].HitTest(p[0], p[1]) != null)
+				{
+					return list[i];
+				}
+			}
+			return GetGameSurface();
+		}
+
+		/// <summary>A point in game coordinates in the coordinates of surface s (the game view's are the same).</summary>
+		private int[] ToSurface(SurfaceBase s, int x, int y)
+		{
+			SurfaceBase game = GetGameSurface();
+			if (s == game)
+			{
+				return new int[] { x, y };
+			}
+			float scale = game.GetScaleRatio() / 100f;
+			return new int[] { (int) (game.GetX() + x * scale) - s.GetX(), (int) (game.GetY() + y * scale) - s.GetY() };
+		}
+
+		/// <summary>A point of surface s in game coordinates.</summary>
+		private int[] FromSurface(SurfaceBase s, int x, int y)
+		{
+			SurfaceBase game = GetGameSurface();
+			if (s == game)
+			{
+				return new int[] { x, y };
+			}
+			float scale = game.GetScaleRatio() / 100f;
+			return new int[] { (int) ((s.GetX() + x - game.GetX()) / scale), (int) ((s.GetY() + y - game.GetY()) / scale) };
 		}
 
 		private SurfaceBase GetGameSurface()

@@ -124,12 +124,13 @@ namespace kairo.unity.ui
 			UiTask task = new UiTask();
 			task.action_ = action;
 			task.waited_ = wait;
-			if (wait)
-			{
-				task.wait_ = UnityEngine.Player.WorkerWaitBegin();
-			}
+			// The wait begins with the task queued, so no frame passes that does not see the task.
 			lock (uiTasks_)
 			{
+				if (wait)
+				{
+					task.wait_ = UnityEngine.Player.WorkerWaitBegin();
+				}
 				uiTasks_.Add(task);
 			}
 			if (!wait)
