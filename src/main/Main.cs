@@ -14,7 +14,7 @@ namespace main
 	{
 		private static Main instance_;
 
-		/** 起動処理のスレッド (起動画面が終わってから) */
+		/** 起動処理のスレッド (起動画面が読み込みを終えてから) */
 		private JThread service_;
 
 		public static Main GetInstance()
@@ -52,10 +52,11 @@ namespace main
 			if (IApplication.GetCurrentApp().IsFinished()) {
 				return;
 			}
-			// The service starts on its own thread once the boot form has loaded the system data
-			// and the game's resources; its startup waits while the forms it shows are up.
-			FormManager fm = FormManager.GetInstance();
-			if (service_ == null && fm.GetFormsNum() > 0 && fm.GetFormIndex(AppData.GetInstance().frmBoot_) == -1) {
+			// The service starts on its own thread once the boot form has loaded the system data and
+			// the game's resources (the sounds come last), while the boot form is still up; its
+			// startup waits while the forms it shows are up, and the boot goes on to the title when
+			// they have closed.
+			if (service_ == null && AppData.GetInstance().resSound_ != null) {
 				service_ = new JThread(delegate() {
 					KairoService.GetInstance().Start();
 				});

@@ -39,7 +39,7 @@ namespace Trade.Tests
 			string folder = ProgramRun.NewDataFolder();
 
 			string first = ProgramRun.Play(TO_TITLE + "screen\nquit\n", folder);
-			string later = ProgramRun.Play("wait 60\nscreen\nquit\n", folder, ProgramRun.NoServer());
+			string later = ProgramRun.Play(TO_TITLE + "screen\nquit\n", folder, ProgramRun.NoServer());
 
 			Assert.Contains("开始", first);
 			Assert.Equal(30, Directory.GetFiles(Path.Combine(folder, "rms1")).Length);
@@ -88,7 +88,7 @@ namespace Trade.Tests
 			}
 
 			Assert.Contains("进行版本升级", output);
-			Assert.Contains("[version up]", output);
+			Assert.Contains("[browser] market://details?id=app.trade", output);
 			Assert.Contains("(the program has ended)", output);
 		}
 

@@ -9,7 +9,7 @@ namespace Trade.Tests
 	public class EventTests
 	{
 		/// <summary>From the start, a new game in slot 0 with the default name 微笑王国; the port's opening talk shows.</summary>
-		private const string NEW_GAME = "wait 60\nkey soft2\nkey select\nwait 5\nkey select\nwait 5\ntext\nwait 20\n";
+		private const string NEW_GAME = "wait 60\nkey soft2\nwait 5\nkey select\nwait 5\nkey select\nwait 5\ntext\nwait 20\n";
 
 		/// <summary>Closes a talk of two pages.</summary>
 		private const string CLOSE_TALK = "key select\nwait 5\nkey select\nwait 5\n";

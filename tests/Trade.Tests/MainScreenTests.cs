@@ -18,7 +18,7 @@ namespace Trade.Tests
 	public class MainScreenTests
 	{
 		/// <summary>From the start to the port of a new game (the default country name).</summary>
-		private const string NEW_GAME = "wait 120\nkey soft2\nkey select\nwait 5\nkey select\nwait 5\ntext\nwait 20\n";
+		private const string NEW_GAME = "wait 120\nkey soft2\nwait 5\nkey select\nwait 5\nkey select\nwait 5\ntext\nwait 20\n";
 
 		private const string SCREEN = "screen\n";
 

@@ -22,11 +22,14 @@ namespace Trade.Tests
 		/// <summary>From the title, a new game in slot 0.</summary>
 		private const string NEW_GAME = "key select\nwait 5\nkey select\nwait 5\ntext 海港\nwait 20\n";
 
-		/// <summary>The friend name entry at the start answered with the name: the list opens, with the about page on it.</summary>
+		/// <summary>The friend name entry at the start answered with the name: the title follows.</summary>
 		private static string Name(string name)
 		{
 			return BOOT + "key select\ntext " + name + "\nkey down\nkey select\nwait 100\n";
 		}
+
+		/// <summary>The friend banner (the first the title shows) tapped: the friend list opens, with the about page on it.</summary>
+		private const string LIST = "tap 120 400\nwait 20\n";
 
 		/// <summary>From the friend list (about page closed), the search for the id and the application.</summary>
 		private static string Apply(string id)
@@ -37,7 +40,7 @@ namespace Trade.Tests
 		/// <summary>A first start that names the player "name" and applies to the player "id".</summary>
 		private static string NameAndApply(string name, string id)
 		{
-			return Name(name) + "key soft2\nwait 5\n" + Apply(id) + "screen\n" + QUIT;
+			return Name(name) + LIST + "key soft2\nwait 5\n" + Apply(id) + "screen\n" + QUIT;
 		}
 
 		/// <summary>A public field of a singleton of the program.</summary>
@@ -80,10 +83,23 @@ namespace Trade.Tests
 		}
 
 		[Fact]
+		public void NamedPlayerOpensTheFriendListFromTheFriendBanner()
+		{
+			string server = ProgramRun.StartServer(106);
+			string folder = ProgramRun.NewDataFolder();
+			ProgramRun.Play(Name("船长甲") + QUIT, folder, server);
+
+			string later = ProgramRun.Play(BOOT + "key select\nwait 5\n" + LIST + "screen\n" + QUIT, folder, server);
+
+			Assert.DoesNotContain("请输入你的昵称", later);
+			Assert.Contains("(14,61) 船长甲", later);
+		}
+
+		[Fact]
 		public void EmptyNameIsRefusedAndTheNameAndRenameShowInTheList()
 		{
 			string output = ProgramRun.Play(BOOT + "key down\nkey select\nwait 5\nscreen\nkey select\nwait 5\nkey up\n"
-				+ "key select\ntext 船长甲\nkey down\nkey select\nwait 100\nkey soft2\nwait 5\nscreen\n"
+				+ "key select\ntext 船长甲\nkey down\nkey select\nwait 100\n" + LIST + "key soft2\nwait 5\nscreen\n"
 				+ "key soft1\nwait 5\nkey select\ntext 新船长\nkey down\nkey select\nwait 100\nscreen\n" + QUIT);
 
 			Assert.Contains("请输入昵称", output);
@@ -97,7 +113,7 @@ namespace Trade.Tests
 			string server = ProgramRun.StartServer(106);
 			ProgramRun.Play(SKIP_NAME + QUIT, null, server);
 
-			string output = ProgramRun.Play(Name("船长乙") + "key soft2\nwait 5\n" + Apply("10000001") + "screen\n"
+			string output = ProgramRun.Play(Name("船长乙") + LIST + "key soft2\nwait 5\n" + Apply("10000001") + "screen\n"
 				+ "key right\nkey select\nwait 5\nkey up\nkey select\ntext 99999999\nkey down\nkey select\nwait 100\nscreen\n" + QUIT, null, server);
 
 			Assert.Contains("已申请。", output);
@@ -114,9 +130,10 @@ namespace Trade.Tests
 			ProgramRun.Play(NameAndApply("船长乙", "10000001"), null, server);
 			ProgramRun.Play(NameAndApply("船长丙", "10000001"), null, server);
 
-			// The second start: the name, then the lineup and the about page over the list. The first
-			// application (乙) is refused, the next (丙) approved, and then deleted.
-			string output = ProgramRun.Play(Name("船长甲") + "wait 100\nkey select\nwait 5\nkey select\nwait 5\nscreen\n"
+			// The second start: the name, then the lineup over the title; the friend banner opens the
+			// list (each application once), the about page over it. The first application (乙) is
+			// refused, the next (丙) approved, and then deleted.
+			string output = ProgramRun.Play(Name("船长甲") + "wait 100\nkey select\nwait 5\n" + LIST + "key select\nwait 5\nscreen\n"
 				+ "key up\nkey up\nkey select\nwait 5\nkey right\nkey select\nwait 5\nkey select\nwait 100\nscreen\n"
 				+ "key left\nkey select\nwait 100\nscreen\nkey select\nwait 100\nscreen\n"
 				+ "key up\nkey up\nkey up\nkey up\nkey select\nwait 5\nkey select\nwait 5\nkey select\nwait 100\nscreen\n" + QUIT, a, server);
@@ -124,6 +141,7 @@ namespace Trade.Tests
 			string[] screens = output.Split("(14,61) 船长甲");
 			Assert.Contains("(29,227) 船长乙", screens[1]);
 			Assert.Contains("发来的申请。", screens[1]);
+			Assert.Contains("其他1件", screens[1]);
 			Assert.Contains("(99,145) 船长丙", screens[2]);
 			Assert.Contains("已经通过了。", screens[3]);
 			Assert.Contains("(29,107) 船长丙", screens[4]);
@@ -134,7 +152,7 @@ namespace Trade.Tests
 		[Fact]
 		public void AboutPageShowsFirstAndTheInviteMailCarriesTheId()
 		{
-			string output = ProgramRun.Play(Name("船长甲") + "screen\nkey soft2\nwait 5\nkey up\nkey right\nkey select\nwait 5\n" + QUIT,
+			string output = ProgramRun.Play(Name("船长甲") + LIST + "screen\nkey soft2\nwait 5\nkey up\nkey right\nkey select\nwait 5\n" + QUIT,
 				null, ProgramRun.StartServer(106));
 
 			Assert.Contains("最多可以在全国范围内", output);
@@ -154,7 +172,7 @@ namespace Trade.Tests
 			Assembly program = null;
 
 			// Approved, then in a new game the talks, the two bonus prompts (accepted) and their results are closed alike.
-			string output = ProgramRun.Play(Name("船长甲") + "wait 100\nkey select\nwait 5\nkey select\nwait 5\n"
+			string output = ProgramRun.Play(Name("船长甲") + "wait 100\nkey select\nwait 5\n" + LIST + "key select\nwait 5\n"
 				+ "key up\nkey up\nkey select\nwait 5\nkey select\nwait 100\nkey select\nwait 100\nkey soft2\nwait 5\n" + NEW_GAME
 				+ string.Concat(System.Linq.Enumerable.Repeat("wait 60\nscreen\nkey select\n", 12)) + "wait 10\n" + QUIT, a, server, p => program = p);
 
@@ -240,7 +258,7 @@ namespace Trade.Tests
 		[Fact]
 		public void AdOffBannerTappedRestoresNothingAndTheBuyEndsUnpaid()
 		{
-			string output = ProgramRun.Play(SKIP_NAME + NEW_GAME + "wait 600\nkey select\nwait 3\nkey soft2\nwait 3\nscreen\ntap 120 400\nwait 20\nscreen\n"
+			string output = ProgramRun.Play(SKIP_NAME + NEW_GAME + "wait 850\nkey select\nwait 3\nkey soft2\nwait 3\nscreen\ntap 120 400\nwait 20\nscreen\n"
 				+ "key select\nwait 5\nkey select\nwait 20\nscreen\n" + QUIT);
 
 			Assert.Contains("touch id=0 value=1 rect=13,391,213,36", output);

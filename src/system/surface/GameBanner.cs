@@ -69,6 +69,7 @@ public class GameBanner : SurfaceBase
 				string input = friendBanner_ + "\nhttp://banner-friends.example/friend/?gm=" + kairo.common.cfg.Config.PID + "&dl=store" + "\n\n";
 
 				IApplication app = IApplication.GetCurrentApp();
+				FormManager.GetInstance().Push(system.friend.MyFriend.GetInstance().GetCurrentForm());
 			}
 			else if(comp.value == 1) {
 				FormManager fm = FormManager.GetInstance();
