@@ -1462,7 +1462,9 @@ namespace form
 				else if (canvas_.CheckKeyPulse(1048576))
 				{
 					result_ = tourList_[select_];
-					return formMan_.Pop();
+					formMan_.Pop();
+					// Opened from the ship menu (which has closed), the list starts the ship's tour itself.
+					return ship_ == null || StartTour(ship_, result_);
 				}
 				AppData.ERR_FORM_LINE = TYPE_ENTERPRISE;
 			}
@@ -1871,11 +1873,7 @@ namespace form
 						{
 							if (select_ == selectTour)
 							{
-								ship.moveReadyTerminalType_ = 1;
-								ship.tour_ = dialogResult;
-								ship.tourMode_ = 1;
-								ship.visitLength_ = 1036800000;
-								return formMan_.Push(MakeDialog(LT("开始\n<0>观光的募集", apdat_.countries_[ship.tour_].name_)));
+								return StartTour(ship, dialogResult);
 							}
 						}
 					}
@@ -2245,6 +2243,16 @@ namespace form
 			}
 			// No branch closed or opened a form on this frame.
 			return true;
+		}
+
+		/// <summary>The ship gathers tourists for the country and leaves on the tour; the notice shows.</summary>
+		private bool StartTour(Ship ship, int country)
+		{
+			ship.moveReadyTerminalType_ = 1;
+			ship.tour_ = country;
+			ship.tourMode_ = 1;
+			ship.visitLength_ = 1036800000;
+			return formMan_.Push(MakeDialog(LT("开始\n<0>观光的募集", apdat_.countries_[ship.tour_].name_)));
 		}
 	}
 }

@@ -308,6 +308,20 @@ namespace Trade.Tests
 		}
 
 		[Fact]
+		public void AShipsMenuStartsATour()
+		{
+			// The cursor on the ship waiting in the anchorage (12,1): its menu, 观光, the first country.
+			string output = Play(PASSENGER_SHIP + Keys("soft2", "soft2", "soft2") + Run(300) + Keys("right", "right", "right", "right")
+				+ Keys("up", "up", "up", "up", "up", "up", "select", "select") + SCREEN + Keys("select") + SCREEN + Keys("select") + Watch(600),
+				"MUCH_MONEY", "ALL_TOURS");
+
+			List<List<(int x, int y, string text)>> s = Screens(output);
+			Assert.True(Shows(s[0], "选择观光地"));
+			Assert.True(Shows(s[1], "绿森国观光的募集"), "the tour's notice");
+			Assert.Contains("海鸥号出发去绿森国", output);
+		}
+
+		[Fact]
 		public void AWarshipBeatsThePiratesAndTheRouteOpens()
 		{
 			string navy = CargoTerminal(1)
