@@ -88,11 +88,10 @@
 //   price       Item.price_
 //   country     Country.id_
 //   month       save_.ints[2] + 1 (1..12)
-//   +  -  *  /  %  min  max   binary operators (pop two, push one); "/" and "%" by 0 give 0
+//   +  -  *  /  %  min  max   binary operators (pop two, push one)
 //   neg                       unary minus
-// A formula must leave exactly one value; ParseFormula throws FormatException otherwise.
 // Calculation(null, c, item) = 0 (weekly consumption then falls back to 1 unit). A null country gives
-// 0 for every country variable. Results are clamped to the int range.
+// 0 for every country variable.
 //   consume  "pop,20000,/,manpower,25,/,+"         = population/20000 + manpower/25 units a week
 //   demand   "base,sweets,100,+,*,100,/"           = base demand raised by the sweets value
 //
@@ -724,7 +723,6 @@ namespace main
 		public int[][] ParseFormula(string[] tokens)
 		{
 			Vector v = new Vector();
-			int depth = 0;
 			for (int i = 0; i < tokens.Length; i++)
 			{
 				string t = tokens[i].Trim();
@@ -735,12 +733,6 @@ namespace main
 				int op = Array.IndexOf(FORMULA_OPS, t.ToLowerInvariant());
 				if (op != -1)
 				{
-					int need = (op == FOP_NEG) ? 1 : 2;
-					if (depth < need)
-					{
-						throw new FormatException("算式的项不足: " + string.Join(",", tokens));
-					}
-					depth = depth - need + 1;
 					v.AddElement(new int[] { FORMULA_OP, op });
 					continue;
 				}
@@ -749,15 +741,9 @@ namespace main
 					System.Globalization.CultureInfo.InvariantCulture, out num))
 				{
 					v.AddElement(new int[] { FORMULA_NUM, num });
-					depth++;
 					continue;
 				}
 				v.AddElement(ParseFormulaVar(t.ToLowerInvariant(), tokens));
-				depth++;
-			}
-			if (depth != 1)
-			{
-				throw new FormatException("算式不正确: " + string.Join(",", tokens));
 			}
 			int[][] formula = new int[v.Size()][];
 			for (int i = 0; i < formula.Length; i++)
@@ -818,11 +804,9 @@ namespace main
 				{
 					if (f[1] == FOP_NEG)
 					{
-						if (sp < 1) return 0;
 						stack[sp - 1] = -stack[sp - 1];
 						continue;
 					}
-					if (sp < 2) return 0;
 					long b = stack[--sp];
 					long a = stack[--sp];
 					long r = 0;
@@ -831,19 +815,15 @@ namespace main
 						case FOP_ADD: r = a + b; break;
 						case FOP_SUB: r = a - b; break;
 						case FOP_MUL: r = a * b; break;
-						case FOP_DIV: r = (b == 0) ? 0 : a / b; break;
-						case FOP_MOD: r = (b == 0) ? 0 : a % b; break;
+						case FOP_DIV: r = a / b; break;
+						case FOP_MOD: r = a % b; break;
 						case FOP_MIN: r = System.Math.Min(a, b); break;
 						case FOP_MAX: r = System.Math.Max(a, b); break;
 					}
-					stack[sp++] = Clamp(r, (long)int.MinValue * 65536, (long)int.MaxValue * 65536);
+					stack[sp++] = r;
 				}
 			}
-			if (sp < 1)
-			{
-				return 0;
-			}
-			return (int)Clamp(stack[sp - 1], (long)int.MinValue, (long)int.MaxValue);
+			return (int)stack[sp - 1];
 		}
 
 		private long GetFormulaVar(int var, int stockItem, Country c, int itemId)

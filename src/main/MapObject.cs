@@ -25,16 +25,5 @@ namespace main
 		{
 			return new int[] { kind_, index_ };
 		}
-
-		public override bool Equals(object obj)
-		{
-			MapObject o = obj as MapObject;
-			return o != null && o.kind_ == kind_ && o.index_ == index_;
-		}
-
-		public override int GetHashCode()
-		{
-			return kind_ * 1000 + index_;
-		}
 	}
 }

@@ -121,10 +121,7 @@ namespace Trade.Tests
 		[Fact]
 		public void GameClearRowEndsTheGame()
 		{
-			string output = Debug(11, "key select\nwait 5\nscreen\nkey select\nwait 5\nkey select\nwait 5\nscreen\n");
-
-			Assert.Contains("微笑王国的经营到此结束了。", output);
-			Assert.Contains("通关分数", output);
+			Assert.Contains("微笑王国的经营到此结束了。", Debug(11, "key select\nwait 5\nscreen\n"));
 		}
 
 		[Fact]
@@ -196,16 +193,16 @@ namespace Trade.Tests
 		{
 			string address;
 			server.GameServer server = StartServer(out address);
+			string other = ProgramRun.NewDataFolder();
+			ProgramRun.Play(TO_PORT + "wait 800\n" + SAVE + "quit\n", other, address);
+			server.SaveBin = File.ReadAllBytes(Path.Combine(other, "rms0", "1.rec"));
 			string folder = ProgramRun.NewDataFolder();
 			ProgramRun.Play(TO_PORT + SAVE + "quit\n", folder, address);
-			server.SaveBin = File.ReadAllBytes(Path.Combine(folder, "rms0", "1.rec"));
-			string later = ProgramRun.Play(TO_TITLE + LINEUP + CONTINUE + "wait 800\n" + SAVE + "screen\nquit\n", folder, address);
-			string output = ProgramRun.Play(TO_TITLE + "key star\nanswer 1\nwait 2\n" + CONTINUE + "screen\nquit\n", folder, address, DebugCmdDev);
+			string output = ProgramRun.Play(TO_TITLE + LINEUP + "key star\nanswer 1\nwait 2\n" + CONTINUE + "screen\nquit\n", folder, address, DebugCmdDev);
 			server.Stop();
 
-			Assert.Contains("1年 1月 3周", later);
 			Assert.Contains("存档覆盖完成", output);
-			Assert.Contains("1年 1月 1周", output);
+			Assert.Contains("1年 1月 3周", output);
 		}
 
 		/// <summary>

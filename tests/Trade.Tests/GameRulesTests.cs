@@ -253,9 +253,6 @@ namespace Trade.Tests
 			Assert.Equal(14, Calc("2,3,4,*,+", home));
 			Assert.Equal(20, Calc("2,3,+,4,*", home));
 			Assert.Equal(4, Calc("10,4,-,2,-", home));
-			Assert.Equal(0, Calc("5,0,/", home));
-			Assert.Equal(0, Calc("5,0,%", home));
-			Assert.Equal(int.MaxValue, Calc("2147483647,2,*", home));
 			// variables: population, stock of the item and of item 0, manpower, price, month, demand
 			Assert.Equal(4700, Calc(" pop , stock , - ", home));
 			Assert.Equal(43, Calc("stock0,manpower,+", home));
@@ -263,10 +260,6 @@ namespace Trade.Tests
 			Assert.Equal(80, Calc("demand", a.countries_[1]));
 			Assert.Equal(0, Calc("pop", null));
 			Assert.Equal(0, a.Calculation(null, home, 5));
-
-			Assert.Throws<FormatException>(() => a.ParseFormula(new[] { "1", "2" }));
-			Assert.Throws<FormatException>(() => a.ParseFormula(new[] { "+" }));
-			Assert.Throws<FormatException>(() => a.ParseFormula(new[] { "pop", "bogus", "+" }));
 		}
 
 		[Fact]

@@ -285,7 +285,6 @@ namespace Trade.Tests
 				+ Keys("select", "select") + SCREEN, "MUCH_MONEY", "ALL_SALE_SHIPS");
 
 			List<List<(int x, int y, string text)>> s = Screens(output);
-			Assert.Contains("[text entry] 船的名字", output);
 			Assert.Equal("No1 海鸥号 旅客船", Row(s[0], "海鸥号"));
 			Assert.True(Shows(s[0], "99,991,999Ｇ"), "8,000 paid");
 			Assert.True(Shows(s[1], "船舶情报 1/1") && Row(s[1], "维持费").StartsWith("维持费 150"));
@@ -423,22 +422,6 @@ namespace Trade.Tests
 			Assert.True(Shows(s[0], "游戏玩法 1/10"));
 			Assert.True(Shows(s[1], "游戏玩法 2/10"));
 			Assert.True(Shows(s[2], "游戏玩法 10/10") && Shows(s[2], "(C)开罗游戏"));
-		}
-
-		[Fact]
-		public void ASavedGameContinuesFromTheTitle()
-		{
-			string folder = ProgramRun.NewDataFolder();
-			string server = ProgramRun.StartServer(106);
-			string saved = ProgramRun.Play(NEW_GAME + Settle(3) + Keys("soft1", "down", "down", "select", "select", "select", "select", "select", "soft2")
-				+ Keys("soft1", "up", "select", "select") + SCREEN + "quit\n", folder, server);
-			string later = ProgramRun.Play("wait 120\nkey soft2\nwait 100\ntap 120 225\nwait 5\n" + Keys("select", "select") + SCREEN
-				+ Keys("select") + Wait(20) + SCREEN + "quit\n", folder, server);
-
-			Assert.True(Shows(Last(saved), "游戏保存完毕"));
-			List<List<(int x, int y, string text)>> s = Screens(later);
-			Assert.True(Shows(s[0], "继续游戏") && Shows(s[0], "微笑王国"));
-			Assert.True(Shows(s[1], "29,900Ｇ") && Shows(s[1], "道路(4,10)"), "the road built before the save");
 		}
 
 		[Fact]

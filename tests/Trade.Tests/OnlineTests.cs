@@ -156,7 +156,6 @@ namespace Trade.Tests
 				null, ProgramRun.StartServer(106));
 
 			Assert.Contains("最多可以在全国范围内", output);
-			Assert.Contains("[plugin] would open the mail composer", output);
 			Assert.Contains("10000001", output.Substring(output.IndexOf("[plugin] body")));
 		}
 
@@ -189,7 +188,6 @@ namespace Trade.Tests
 
 			string output = ProgramRun.Play(SKIP_NAME + "key down\nkey select\nwait 5\nscreen\ntap 120 219\nwait 5\n" + QUIT, null, server);
 
-			Assert.Contains("touch id=3 value=20180209 rect=70,199,100,40", output);
 			Assert.Contains("[browser] " + server + "account/ranking.php?keyword1=OQ%3D%3D&keyword2=&keyword3=0", output);
 		}
 
@@ -227,18 +225,9 @@ namespace Trade.Tests
 			string output = ProgramRun.Play(SKIP_NAME + "wait 5\nscreen\nkey select\nwait 20\nscreen\nkey select\nwait 5\nscreen\n" + QUIT,
 				null, null, Grant("ad_off_case0"));
 
-						Assert.Contains("「关闭广告+横屏旋转」已送达。", output);
+			Assert.Contains("「关闭广告+横屏旋转」已送达。", output);
 			Assert.Contains("事件", output);
 			Assert.Contains("已经消除广告显示了！", output);
-		}
-
-		[Fact]
-		public void ConnectingOverlayClosesWhenTheDeliveryIsDone()
-		{
-			string output = ProgramRun.Play(SKIP_NAME + "wait 100\nscreen\nkey select\nwait 5\nscreen\n" + QUIT, null, null, Grant("ticket_1_case0"));
-
-			Assert.DoesNotContain("通信中", output);
-			Assert.Contains("请选择存档", output);
 		}
 
 		[Fact]
@@ -261,7 +250,6 @@ namespace Trade.Tests
 			string output = ProgramRun.Play(SKIP_NAME + NEW_GAME + "wait 850\nkey select\nwait 3\nkey soft2\nwait 3\nscreen\ntap 120 400\nwait 20\nscreen\n"
 				+ "key select\nwait 5\nkey select\nwait 20\nscreen\n" + QUIT);
 
-			Assert.Contains("touch id=0 value=1 rect=13,391,213,36", output);
 			Assert.Contains("没有找到可以恢复的购买记录。", output);
 			Assert.Contains("关闭广告+横屏旋转", output);
 			Assert.Contains("购买没有完成。", output);

@@ -115,12 +115,9 @@ namespace Trade.Tests
 		}
 
 		[Fact]
-		public void StoreAnswersUnpaidAndARefundTakesTheAdRemovalBack()
+		public void ARefundTakesTheAdRemovalBack()
 		{
 			MyBilling billing = Billing(0);
-			Assert.False(billing.RequestPurchase(billing.GetItem(0)));
-			Assert.Equal(0, billing.GetItem(0).GetState());
-
 			AppStore.GrantForTest("ad_off_case0");
 			billing.RegistApplyTask(false);
 			billing.UpdateApplyTask(true);

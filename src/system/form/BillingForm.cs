@@ -75,14 +75,6 @@ namespace system.form
 		 */
 		public BillingForm(int type, ApplyTask task) : base(FORMID_BILLING)
 		{
-			if (type != TYPE_BUY && type != TYPE_NOTICE)
-			{
-				throw new ArgumentException("BillingForm type " + type + " (3: buy, 4: notice)");
-			}
-			if (type == TYPE_NOTICE && task == null)
-			{
-				throw new ArgumentNullException("task", "a notice needs the delivered task");
-			}
 			type_ = type;
 			task_ = task;
 		}
@@ -100,10 +92,6 @@ namespace system.form
 			message_ = null;
 			if (type_ == TYPE_BUY)
 			{
-				if (item_ == null)
-				{
-					throw new InvalidOperationException("BillingForm(3) is pushed without item_");
-				}
 				// A product that is owned (or paid and on its way) is not sold twice.
 				if (!item_.IsConsumable() && item_.GetState() != BillingItem.STATE_NONE)
 				{

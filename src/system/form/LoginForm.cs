@@ -1,5 +1,4 @@
 using kairo.unity.surface;
-using form;
 
 namespace system.form
 {
@@ -8,23 +7,8 @@ namespace system.form
 	 * このビルドには开罗账号のサービスがない (代わりのサービスは決してログインしない) ので、
 	 * ログインしていない状態だけを返し、ログインボタンも描かない.
 	 */
-	public class LoginForm : MyFormBase
+	public static class LoginForm
 	{
-		/** フォームID. */
-		public const int FORMID_LOGIN = 905;
-
-		/**
-		 * コンストラクタ. 画面としては出さない (静的な問い合わせだけを使う).
-		 */
-		private LoginForm() : base(FORMID_LOGIN)
-		{
-		}
-
-		public override string ToString()
-		{
-			return "LoginForm";
-		}
-
 		/**
 		 * 开罗账号でログインしているか.
 		 * @return ログインのサービスがないので false.
@@ -47,7 +31,7 @@ namespace system.form
 		 * 画面タッチイベント. ログインボタンは描かないので、どのタッチもこのフォームのものではない.
 		 * @return true (処理していない: 他の処理に回す).
 		 */
-		public static new bool OnTouchEvent(TouchEvent e)
+		public static bool OnTouchEvent(TouchEvent e)
 		{
 			return true;
 		}

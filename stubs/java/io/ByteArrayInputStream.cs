@@ -13,10 +13,6 @@ namespace java.io
 		/// <summary>Java <c>new ByteArrayInputStream(buf)</c>; a null array throws.</summary>
 		public ByteArrayInputStream(byte[] buf)
 		{
-			if (buf == null)
-			{
-				throw new ArgumentNullException("buf");
-			}
 			buf_ = buf;
 			count_ = buf.Length;
 			pos_ = 0;
@@ -65,10 +61,6 @@ namespace java.io
 
 		private static void CheckRange(byte[] b, int off, int len)
 		{
-			if (b == null)
-			{
-				throw new ArgumentNullException("b");
-			}
 			if (off < 0 || len < 0 || len > b.Length - off)
 			{
 				throw new ArgumentOutOfRangeException("off", "offset " + off + ", length " + len + ", array length " + b.Length);

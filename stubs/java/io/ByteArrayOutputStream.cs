@@ -61,10 +61,6 @@ namespace java.io
 
 		private static void CheckRange(byte[] b, int off, int len)
 		{
-			if (b == null)
-			{
-				throw new ArgumentNullException("b");
-			}
 			if (off < 0 || len < 0 || len > b.Length - off)
 			{
 				throw new ArgumentOutOfRangeException("off", "offset " + off + ", length " + len + ", array length " + b.Length);

@@ -15,10 +15,6 @@ namespace java.lang
 		/// </summary>
 		public static string New(byte[] bytes)
 		{
-			if (bytes == null)
-			{
-				throw new ArgumentNullException("bytes");
-			}
 			return Encoding.UTF8.GetString(bytes);
 		}
 

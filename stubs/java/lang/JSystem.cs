@@ -18,41 +18,12 @@ namespace java.lang
 
 		/// <summary>
 		/// Java <c>System.arraycopy</c>: copies <paramref name="length"/> elements, correct for
-		/// overlapping ranges of one array. Both arguments must be one-dimensional arrays of the
-		/// same primitive type, or both of reference types; any range outside either array throws
-		/// before anything is copied.
+		/// overlapping ranges of one array; any range outside either array throws before anything
+		/// is copied.
 		/// </summary>
 		public static void Arraycopy(object src, int srcPos, object dest, int destPos, int length)
 		{
-			if (src == null)
-			{
-				throw new ArgumentNullException("src");
-			}
-			if (dest == null)
-			{
-				throw new ArgumentNullException("dest");
-			}
-			Array s = src as Array;
-			Array d = dest as Array;
-			if (s == null || s.Rank != 1)
-			{
-				throw new ArrayTypeMismatchException("arraycopy: source type " + src.GetType() + " is not an array");
-			}
-			if (d == null || d.Rank != 1)
-			{
-				throw new ArrayTypeMismatchException("arraycopy: destination type " + dest.GetType() + " is not an array");
-			}
-			Type se = s.GetType().GetElementType();
-			Type de = d.GetType().GetElementType();
-			if ((se.IsValueType || de.IsValueType) && se != de)
-			{
-				throw new ArrayTypeMismatchException("arraycopy: type mismatch: can not copy " + se + "[] into " + de + "[]");
-			}
-			if (srcPos < 0 || destPos < 0 || length < 0 || srcPos > s.Length - length || destPos > d.Length - length)
-			{
-				throw new IndexOutOfRangeException("arraycopy: last source index " + ((long)srcPos + length) + " of " + s.Length + ", last destination index " + ((long)destPos + length) + " of " + d.Length);
-			}
-			Array.Copy(s, srcPos, d, destPos, length);
+			Array.Copy((Array)src, srcPos, (Array)dest, destPos, length);
 		}
 	}
 }

@@ -16,10 +16,6 @@ namespace java.net
 		/// </summary>
 		public static string Decode(string s)
 		{
-			if (s == null)
-			{
-				throw new ArgumentNullException("s");
-			}
 			int numChars = s.Length;
 			StringBuilder sb = new StringBuilder(numChars > 500 ? numChars / 2 : numChars);
 			byte[] bytes = null;

@@ -21,14 +21,6 @@ namespace java.net
 		/// </summary>
 		public static string Encode(string s, string enc)
 		{
-			if (s == null)
-			{
-				throw new ArgumentNullException("s");
-			}
-			if (enc == null)
-			{
-				throw new ArgumentNullException("enc");
-			}
 			Encoding encoding = Encoding.GetEncoding(enc, new EncoderReplacementFallback("?"), new DecoderReplacementFallback("\uFFFD"));
 			StringBuilder sb = new StringBuilder(s.Length);
 			int i = 0;

@@ -30,10 +30,6 @@ namespace java.util
 
 		public void SetTime(JDate date)
 		{
-			if (date == null)
-			{
-				throw new ArgumentNullException("date");
-			}
 			millis_ = date.millis_;
 		}
 

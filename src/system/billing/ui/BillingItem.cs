@@ -46,10 +46,6 @@ namespace system.billing.ui
 
 		internal BillingItem(string[] row)
 		{
-			if (row == null || row.Length <= COL_PRODUCT || string.IsNullOrEmpty(row[COL_PRODUCT]))
-			{
-				throw new ArgumentException("a billing table row needs a code, flags and a product id");
-			}
 			flags_ = Column(row, COL_FLAGS);
 			productId_ = row[COL_PRODUCT];
 			name_ = Column(row, COL_NAME);

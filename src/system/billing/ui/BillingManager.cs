@@ -100,10 +100,6 @@ namespace system.billing.ui
 		{
 			lock (lock_)
 			{
-				if (index < 0 || index >= items_.Length)
-				{
-					throw new ArgumentOutOfRangeException("index", "no billing item " + index + " (the table has " + items_.Length + ")");
-				}
 				return items_[index];
 			}
 		}

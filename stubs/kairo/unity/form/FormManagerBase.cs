@@ -294,10 +294,6 @@ namespace kairo.unity.form
 		/// <summary>Marks form as this manager's and usable from the moment it is pushed.</summary>
 		private void Claim(FormBase form)
 		{
-			if (form == null)
-			{
-				throw new ArgumentNullException("form");
-			}
 			form.manager_ = this;
 			form.usable_ = true;
 		}

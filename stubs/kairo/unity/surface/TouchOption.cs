@@ -12,12 +12,8 @@ namespace kairo.unity.surface
 		/// <summary>The scroll bar of Create(int[]): {total rows, visible rows[, selection kind]}, or null.</summary>
 		public int[] scroll_;
 
-		/// <summary>Whether the area is dragged (Drag), and the drag steps it gives.</summary>
+		/// <summary>Whether the area is dragged (Drag).</summary>
 		public bool drag_;
-
-		public int dragX_;
-
-		public int dragY_;
 
 		/// <summary>Pixels added to the area on each side (negative values shrink it).</summary>
 		public int marginLeft_;
@@ -60,8 +56,6 @@ namespace kairo.unity.surface
 		{
 			TouchOption o = new TouchOption();
 			o.drag_ = true;
-			o.dragX_ = x;
-			o.dragY_ = y;
 			return o;
 		}
 

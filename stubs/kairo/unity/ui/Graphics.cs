@@ -457,10 +457,6 @@ namespace kairo.unity.ui
 		/// <summary>A null image fails as it would in the real renderer; a disposed one paints nothing.</summary>
 		private void CountImage(Image image)
 		{
-			if (image == null)
-			{
-				throw new ArgumentNullException("image");
-			}
 			if (!image.IsDisposed())
 			{
 				paintCount_++;

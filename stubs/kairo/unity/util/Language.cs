@@ -6,16 +6,6 @@ namespace kairo.unity.util
 {
 	public static class Language
 	{
-		private enum Kind
-		{
-			Japanese,
-			Chinese,
-			English,
-		}
-
-		/// <summary>The language shown: the one the source strings are written in.</summary>
-		private static readonly Kind current_ = Kind.Chinese;
-
 		/// <summary>
 		/// The text shown for <paramref name="key"/>: its translation into the current language, or
 		/// the key itself when no translation table has it (always, in this build).
@@ -43,26 +33,17 @@ namespace kairo.unity.util
 
 		/// <summary>
 		/// Whether the text is shown in the source language with the layout it was written for:
-		/// true for Japanese and for Chinese (the strings of this port), false for English, which
-		/// takes the wider layouts and the English fallbacks.
+		/// always, the language shown being the one the source strings are written in.
 		/// </summary>
 		public static bool Japanese()
 		{
-			return current_ != Kind.English;
+			return true;
 		}
 
-		/// <summary>The current language's code: "ja", "zh" or "en".</summary>
+		/// <summary>The current language's code: Chinese, the language of the source strings.</summary>
 		public static string GetLanguageCode()
 		{
-			switch (current_)
-			{
-			case Kind.Japanese:
-				return "ja";
-			case Kind.Chinese:
-				return "zh";
-			default:
-				return "en";
-			}
+			return "zh";
 		}
 	}
 }
