@@ -589,9 +589,9 @@ using kairo.unity.util; using java.lang; using game; using java.io; using java.u
 				if(stocksSlow_[i] > 0 && !BitUtil.Check(apdat_.items_[i].flag_, 1))
 					p += stocksSlow_[i] * apdat_.items_[i].fat_;
 			}
-			// Low outdoor activity reduces fat by up to half. At outdoor 0, a value of 60 becomes
+			// High outdoor activity reduces fat by up to half. At outdoor 100, a value of 60 becomes
 			// 30.
-			p -= p * (100 - GetOutdoor()) / 100 / 2;
+			p -= p * GetOutdoor() / 100 / 2;
 			return AppData.Clamp(p, 0, 100);
 		}
 		

@@ -974,7 +974,7 @@ namespace form {
 				if (model.IsMaterialStore()) {
 					AppData.DrawTextLayout(g, LT("总数"), 102, rowY, 48, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, TYPE_ENEMY_SELECT);
 					g.SetColor(Graphics.GetColorOfRGB(0, 0, 0));
-					string stock = JString.ValueOf(apdat_.GetStockTotal(0, 5));
+					string stock = JString.ValueOf(apdat_.GetStockTotal(0, 4));
 					if (model.IsStore()) {
 						stock = stock + "/" + apdat_.GetMaterilStockMax();
 					}
@@ -1293,7 +1293,7 @@ namespace form {
 					game.Item item = apdat_.items_[itemId];
 					apdat_.DrawIcon(g, 40, listY - 3, item.icon_);
 					AppData.DrawTextLayout(g, item.name_, 65, listY, 88, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, TYPE_ENEMY_SELECT);
-					if (item.price_ > 0 && apdat_.save_.lngs[0] < item.price_) {
+					if (item.researchFunds_ > 0 && apdat_.save_.lngs[0] < item.researchFunds_) {
 						g.SetColor(Graphics.GetColorOfRGB(255, 0, 0));
 					} else {
 						g.SetColor(Graphics.GetColorOfRGB(0, 0, 255));

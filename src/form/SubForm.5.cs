@@ -1089,7 +1089,7 @@ namespace form
 					textLay_.SetText(apdat_.manualTexts_[page_]);
 					textLay_.Flush();
 				}
-				if (apdat_.IsPushSoftLabel(3, 1048576))
+				if (apdat_.IsPushSoftLabel(3))
 				{
 					return formMan_.Pop();
 				}

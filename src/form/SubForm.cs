@@ -867,8 +867,8 @@ namespace form
             form.humanResId_ = chara.resourceId_;
             // -1 means no follow-up talk number for this form.
             form.nextIndex_ = -1;
-            // The tab-separated pages are kept in textAry_ for stepping through with textIdx_. The
-            // layout itself, however, is given the whole unsplit text below.
+            // The tab-separated pages are kept in textAry_ for stepping through with textIdx_; the
+            // layout shows the first page.
             form.textAry_ = StringUtil.Split(text, "\t");
             form.textIdx_ = 0;
 
@@ -881,7 +881,7 @@ namespace form
             form.textLay_.SetColor(Graphics.GetColorOfRGB(37, 35, 54));
             form.textLay_.SetLineSpace(4);
 
-            form.textLay_.SetText(text);
+            form.textLay_.SetText(form.textAry_[form.textIdx_]);
 
             // Only in debug builds does the layout run its text size check.
             if (Config.DEBUG)

@@ -92,11 +92,10 @@ namespace form {
 				}
 			}
 			if (!workers.IsEmpty()) {
-				for (int j = 0; j < this.humanAry_.Length; j++) {
+				for (int j = 0; j < this.humanAry_.Length && !workers.IsEmpty(); j++) {
 					// Picks up to six distinct workers by drawing a random index and removing it,
-					// so no worker repeats. If fewer than six are flagged, RemoveElementAt empties
-					// the vector and a later Random(0) call is reached; with none flagged the
-					// array keeps its zeros.
+					// so no worker repeats. If fewer than six are flagged, the rest of the array
+					// keeps its zeros.
 					int index = AppData.Random(workers.Size());
 					this.humanAry_[j] = ((JInteger)workers.ElementAt(index)).IntValue();
 					workers.RemoveElementAt(index);

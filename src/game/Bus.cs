@@ -88,7 +88,7 @@ namespace game
 						y_ = scr[2];
 						script_.RemoveElementAt(0);
 					}
-					if (v.x_ != 0 || v.y_ != 0)
+					if (v.x_ != 0 || v.z_ != 0)
 					{
 						// Projects the step onto the two diagonal screen axes to pick one of four
 						// facing directions; on an exact tie dir_ keeps its previous value.

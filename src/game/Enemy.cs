@@ -1151,7 +1151,7 @@ public class Enemy
 					battleFrame_ = 1000;
 				}
 			}
-			else if (battleFrame_ >= 20)
+			else if (battleFrame_ > 20)
 			{
 				fromParam[PARAM_VX] = AppData.Clamp(fromParam[PARAM_VX] + dir * 4096, -0x400 * 80, 0x400 * 80);
 			}

@@ -52,7 +52,7 @@ namespace game
 		{
 			// Weeks are converted to milliseconds, for example 1 week is 604,800,000. This is int
 			// math, so 4 weeks or more overflows.
-			return week_ * 24 * 60 * 60 * 1000;
+			return week_ * 7 * 24 * 60 * 60 * 1000;
 		}
 	}
 }

@@ -130,7 +130,7 @@ namespace game
 					// forever; at speed 2 any remaining distance under 3 snaps to the target.
 					bool FINISH = (dx*dx + dy*dy) < (script[3]+1) * (script[3]+1);
 
-					if(v.x_ != 0 || v.y_ != 0)
+					if(v.x_ != 0 || v.z_ != 0)
 					{
 						// 向き.
 						float cx = dx+dy*30/15;
@@ -353,9 +353,8 @@ namespace game
 						int dx = gx - (int)x_;
 						int dy = gy - (int)y_;
 
-						// The standing branch runs when either axis matches, not only on exact
-						// arrival.
-						if(dx == 0 || dy == 0)
+						// The standing branch runs on arrival at the slot.
+						if(dx == 0 && dy == 0)
 						{
 							frame_ = 0;
 
@@ -441,7 +440,7 @@ namespace game
 
 							bool FINISH = (dx*dx + dy*dy) < (rapid+1) * (rapid+1);
 
-							if(v.x_ != 0 || v.y_ != 0)
+							if(v.x_ != 0 || v.z_ != 0)
 							{
 								// 向き.
 								float cx = dx+dy*30/15;

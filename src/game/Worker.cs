@@ -81,20 +81,21 @@ public class Worker {
 	/// </summary>
 	public bool PlantChange() {
 		int startPos = apdat_.SearchCommodityId(workshop_.plantItem_);
+		int plantItem = - 1;
 		for(int i = 0; i < apdat_.save_.ints[13]; i ++) {
 			// ClampMin keeps a -1 result from SearchCommodityId searching from slot 0, so the scan
 			// starts at slot 1.
 			int pos = (AppData.ClampMin(startPos, 0) + i + 1) % apdat_.save_.ints[13];
 			if(apdat_.commoditySlot_[pos][0] != - 1 && apdat_.commoditySlot_[pos][1]==1) {
-				startPos = apdat_.commoditySlot_[pos][0];
+				plantItem = apdat_.commoditySlot_[pos][0];
 				break;
 			}
 		}
-		workshop_.plantItem_ = startPos;
+		workshop_.plantItem_ = plantItem;
 		workshop_.plantNorma_ = 0;
 		workshop_.SetWorkTime(0);
 		workshop_.SetFrame(0);
-		return startPos != - 1;
+		return plantItem != - 1;
 	}
 
 	public bool IsPlantLackMaterial() {
@@ -423,7 +424,7 @@ public class Worker {
 						y_ = tmp[2];
 						script_.RemoveElementAt(0);
 					}
-					if(v.x_ != 0 || v.y_ != 0) {
+					if(v.x_ != 0 || v.z_ != 0) {
 						// Projects the movement onto the two isometric screen axes (2:1 slope) to
 						// pick one of four facing directions; on an exact tie the previous angle
 						// is kept.
@@ -856,7 +857,7 @@ public class Worker {
 				if(dx != 0 || dy != 0) {
 					v.Normalize();
 				}
-				if(v.x_ != 0 || v.y_ != 0) {
+				if(v.x_ != 0 || v.z_ != 0) {
 					float fdt = (float)(dx + dy * 30 / 15);
 					float fdy = (float)(dy - dx * 15 / 30);
 					float fstx = (float)(fdt >= 0 ? fdt : - fdt);
@@ -1039,9 +1040,7 @@ public class Worker {
 		for(int i = limitKey - 1; i >= 0 && rest > 0 && storeReserved > 0; i --) {
 			int storeKey = key + i;
 			if(stocks[storeKey] <= 0) continue;
-			// Index i is relative to key, so for goods this checks item i rather than item
-			// storeKey.
-			bool isStrage = apdat_.CheckStorePutPossible(chip, apdat_.items_[i]);
+			bool isStrage = apdat_.CheckStorePutPossible(chip, apdat_.items_[storeKey]);
 			if(!isStrage) continue;
 			if(!isMaterial && !apdat_.CheckRegistCommodityList(storeKey)) continue;
 			int num = AppData.ClampMax(stocks[storeKey], rest);
@@ -1164,7 +1163,7 @@ public class Worker {
 								continue;
 							}
 							if(node != dtmp[workshop_.yi_][workshop_.xi_]) {
-								cost = node.cost_ * 2;
+								cost += node.cost_ * 2;
 							}
 							vec.AddElement(csPlant[i]);
 							dijkstra.AddElement(new int[]{cost});

@@ -109,6 +109,37 @@ namespace Trade.Tests
 		}
 
 		[Fact]
+		public void TitleShowsWithFewerThanSixCustomersSeen()
+		{
+			string folder = ProgramRun.NewDataFolder();
+			System.Reflection.Assembly program = null;
+			ProgramRun.Play(TO_TITLE + "quit\n", folder, null, p => program = p);
+			// three customers seen so far, stored as a ship's passengers would leave them
+			object apdat = program.GetType("main.AppData").GetMethod("GetInstance").Invoke(null, null);
+			object sys = apdat.GetType().GetField("sysSave_").GetValue(apdat);
+			object seen = ((Array)sys.GetType().GetField("pros").GetValue(sys)).GetValue(1);
+			int[] looks = (int[])seen.GetType().GetField("ints").GetValue(seen);
+			looks[1] = looks[2] = looks[3] = 1;
+			apdat.GetType().GetMethod("SaveSystem").Invoke(apdat, null);
+
+			StringWriter errors = new StringWriter();
+			TextWriter console = Console.Error;
+			Console.SetError(errors);
+			string later;
+			try
+			{
+				later = ProgramRun.Play(LATER_TO_TITLE + "screen\nquit\n", folder);
+			}
+			finally
+			{
+				Console.SetError(console);
+			}
+
+			Assert.Contains("开始", later);
+			Assert.Equal("", errors.ToString());
+		}
+
+		[Fact]
 		public void BackKeyAsksAndQuits()
 		{
 			string output = ProgramRun.Play(TO_TITLE + "key back\nanswer 1\nwait 5\n");

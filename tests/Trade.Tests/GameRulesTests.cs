@@ -234,6 +234,26 @@ namespace Trade.Tests
 		}
 
 		[Fact]
+		public void PlantChangeTakesTheNextEnabledSlotOrStops()
+		{
+			AppData a = Setup();
+			a.save_.ints[13] = 2;
+			MapChip plant = a.port_.chips_[6][10];
+			Worker worker = a.port_.AddWorker(plant);
+			plant.plantItem_ = 5;
+			a.commoditySlot_[0] = new[] { 5, 1, 0 };
+			a.commoditySlot_[1] = new[] { 6, 1, 0 };
+
+			Assert.True(worker.PlantChange());
+			Assert.Equal(6, plant.plantItem_);
+			// every slot switched off: the plant stops
+			a.commoditySlot_[0][1] = 0;
+			a.commoditySlot_[1][1] = 0;
+			Assert.False(worker.PlantChange());
+			Assert.Equal(-1, plant.plantItem_);
+		}
+
+		[Fact]
 		public void FormulaEvaluatesReversePolishWithCountryVariables()
 		{
 			AppData a = Setup();
@@ -258,6 +278,11 @@ namespace Trade.Tests
 			Assert.Equal(43, Calc("stock0,manpower,+", home));
 			Assert.Equal(150, Calc("price,month,*", home));
 			Assert.Equal(80, Calc("demand", a.countries_[1]));
+			// fat falls with outdoor activity, by half at its most
+			home.fat_ = 60;
+			Assert.Equal(60, Calc("fat", home));
+			home.outdoor_ = 100;
+			Assert.Equal(30, Calc("fat", home));
 			Assert.Equal(0, Calc("pop", null));
 			Assert.Equal(0, a.Calculation(null, home, 5));
 		}

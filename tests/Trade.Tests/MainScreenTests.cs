@@ -230,13 +230,14 @@ namespace Trade.Tests
 		[Fact]
 		public void SelectingAStoreShowsItsInfoAndItsContents()
 		{
-			string output = Play(Run(1500) + Keys("up", "up", "up", "up", "select") + SCREEN + Keys("select") + SCREEN);
+			// Cans made on the way are goods: the material store counts only its materials.
+			string output = Play(PRODUCE_CANS + Run(1500) + Keys("up", "up", "up", "up", "select") + SCREEN + Keys("select") + SCREEN);
 
 			List<List<(int x, int y, string text)>> s = Screens(output);
 			Assert.True(Shows(s[0], "建筑情报") && Shows(s[0], "原料仓库"));
 			Assert.Equal("维持费 20Ｇ", Row(s[0], "维持费"));
-			Assert.Equal("总数 30/200", Row(s[0], "总数"));
-			Assert.Equal("食材 30个", Row(s[1], "食材"));
+			Assert.Equal("总数 37/200", Row(s[0], "总数"));
+			Assert.Equal("食材 37个", Row(s[1], "食材"));
 		}
 
 		// ------------------------------------------------------------------------------ production and materials
@@ -416,12 +417,13 @@ namespace Trade.Tests
 		public void TheManualTurnsItsPagesToTheCredits()
 		{
 			string output = Play(Keys("soft1", "up", "select", "down", "down", "select") + SCREEN + Keys("right") + SCREEN
-				+ Keys("left", "left") + SCREEN);
+				+ Keys("left", "left") + SCREEN + Keys("select") + SCREEN);
 
 			List<List<(int x, int y, string text)>> s = Screens(output);
 			Assert.True(Shows(s[0], "游戏玩法 1/10"));
 			Assert.True(Shows(s[1], "游戏玩法 2/10"));
 			Assert.True(Shows(s[2], "游戏玩法 10/10") && Shows(s[2], "(C)开罗游戏"));
+			Assert.True(Shows(s[3], "游戏玩法 1/10"), "select turns the page too");
 		}
 
 		[Fact]

@@ -283,13 +283,12 @@ namespace system.form
 				yield break;
 			}
 
+			ret_ = string.Empty;
 			if("0" != value && string.Empty != value)
 			{
 				yield return main_.StartCoroutine(SetRankData(value, type, pid));
 			}
 
-			// ret_ can still hold a value from an earlier run here, because a "0" or empty score
-			// skips SetRankData.
 			if(string.Empty != ret_)
 			{
 				// The server result and the raw score are joined with "#" before encryption, as in
@@ -328,9 +327,8 @@ namespace system.form
 			// ログインしていないと、登録しない
 			if(LoginForm.IsLogined() && "0" != value && string.Empty != value)
 			{
-				// Started without waiting, so the page opens while the score may still be in
-				// flight and may not show it yet.
-				main_.StartCoroutine(SetRankData(value, type, pid));
+				// Waited for, so the page opens once the score is registered.
+				yield return main_.StartCoroutine(SetRankData(value, type, pid));
 			}
 
 			main_.StartCoroutine(OpenRankPage(type, pid));

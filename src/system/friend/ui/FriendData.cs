@@ -367,7 +367,7 @@ namespace system.friend.ui
 				throw new Exception();
 			}
 
-			String idQuery = BririlinBase.MakeQuery("friendid=", friendId);
+			String idQuery = BririlinBase.MakeQuery("friendid", friendId);
 			String maxQuery = BririlinBase.MakeQuery("max", JString.ValueOf(FRIEND_MAX));
 
 			BririlinBase.Connect("friend/friend_approve.php" + idQuery + maxQuery);
@@ -380,7 +380,7 @@ namespace system.friend.ui
 				throw new Exception();
 			}
 
-			String idQuery = BririlinBase.MakeQuery("friendid=", friendId);
+			String idQuery = BririlinBase.MakeQuery("friendid", friendId);
 
 			BririlinBase.Connect("friend/friend_refuse.php" + idQuery);
 		}
@@ -619,7 +619,7 @@ namespace system.friend.ui
 		/// <summary>
 		/// Fills the rectangle in 4-pixel bands, and each band steps the colour by 1/(h/4+1) of the
 		/// total change. For example, h=40 gives 11 steps. A non-zero sy starts partway into the
-		/// gradient, and the first band is shortened to sy%4 rows so that later bands line up.
+		/// gradient, and the first band is shortened to 4-sy%4 rows so that later bands line up.
 		/// </summary>
 		private static void DrawGradation(Graphics g, int dx, int dy, int sx, int sy, int w, int h, int sr, int sg, int sb, int dr, int dg, int db)
 		{
@@ -657,7 +657,7 @@ namespace system.friend.ui
 				int hh = 0;
 				if (y0_ == dy && (sy % 4) != 0)
 				{
-					hh = sy % 4;
+					hh = System.Math.Min(4 - sy % 4, y1_ - y0_);
 				}
 				else if (y0_ + 4 > y1_)
 				{

@@ -48,6 +48,7 @@ public abstract class Tapjoy : MonoBehaviour, bririlin.unity.system.tapjoy.ui.IT
 		this.movieOnly_ = false;
 
 		Print("[Tapjoy] Create(" + ((offerwallName_==null) ? "null" : offerwallName_) + "," + ((movieName_==null) ? "null" : movieName_) + ")    movieOnly_:" + movieOnly_);
+		Init();
 	}
 
 
@@ -66,6 +67,7 @@ public abstract class Tapjoy : MonoBehaviour, bririlin.unity.system.tapjoy.ui.IT
 		}
 
 		Print("[Tapjoy] Create(" + ((offerwallName_==null) ? "null" : offerwallName_) + "," + ((movieName_==null) ? "null" : movieName_) + ")    movieOnly_:" + movieOnly_);
+		Init();
 	}
 
 

@@ -237,18 +237,13 @@ namespace kairo.unity.system
 
 		/// <summary>
 		/// A query piece "&amp;key=value" (value URL-encoded, UTF-8) to add after a CGI path. A null
-		/// value gives "" (the parameter is left out); "" gives "&amp;key=". A key given with its
-		/// '=' ("friendid=") does not get a second one.
+		/// value gives "" (the parameter is left out); "" gives "&amp;key=".
 		/// </summary>
 		public static string MakeQuery(string key, string value)
 		{
 			if (value == null)
 			{
 				return "";
-			}
-			if (key.EndsWith("="))
-			{
-				key = key.Substring(0, key.Length - 1);
 			}
 			return "&" + java.net.URLEncoder.Encode(key) + "=" + java.net.URLEncoder.Encode(value);
 		}
