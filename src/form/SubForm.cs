@@ -2,7 +2,6 @@ using java.lang;
 using java.util;
 using kairo.common.cfg;
 using kairo.unity;
-using kairo.unity.devsys;
 using kairo.unity.io;
 using kairo.unity.type;
 using kairo.unity.ui;

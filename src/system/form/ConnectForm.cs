@@ -4,7 +4,6 @@ using java.lang;
 
 using kairo.unity.io;
 using kairo.unity.ui;
-using kairo.util;
 
 namespace system.form
 {
