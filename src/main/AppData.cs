@@ -14,8 +14,9 @@ namespace main
 	/// The game's central data: the tables loaded at boot, the state of the game being played, the
 	/// system and game saves, and the helpers every screen and game object shares. One instance,
 	/// created on first use.
-	/// This part: the singleton, the fields, the constant tables, utilities, map geometry, the
-	/// stock and economy rules and sound. Save data and network are in AppData.2.cs.
+	/// This file: the singleton, the fields, the constant tables, utilities, map geometry, the
+	/// stock and economy rules and sound. Save data and network are in AppData.Save.cs, events,
+	/// scripts and tutorials in AppData.Events.cs, drawing helpers in AppData.Draw.cs.
 	/// </summary>
 	public partial class AppData
 	{

@@ -1,4 +1,4 @@
-// AppData part 3: events, scripts, formulas, discovery, popup messages and tutorials.
+// Events, scripts, formulas, discovery, popup messages and tutorials of AppData.
 //
 // ===================================================================================================
 // 1. SCRIPTS (events.txt column 5, commodities.txt column 18 "findScript", enemies.txt column 11)

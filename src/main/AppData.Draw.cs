@@ -1,5 +1,5 @@
-// AppData part 4: drawing helpers shared by the forms, the soft keys, the sale effect and the world
-// map mode.
+// Drawing helpers of AppData shared by the forms, the soft keys, the sale effect and the world map
+// mode.
 //
 // Anchors (DrawTextLayout align, DrawCommand/DrawNumImage anchor): 1 left, 2 centre, 4 right; 32 middle,
 // 64 bottom, top otherwise. The forms pass 32 (left, middle), 34 (centre, middle), 36 (right, middle).
