@@ -515,7 +515,7 @@ namespace form
             RecordStore recordStore = RecordStore.OpenRecordStore(1);
             // Records past the head index of the current file are removed. A file that was only
             // partly downloaded is then fetched again from its start.
-            int num = AppData.dateFileHead_[this.apdat_.sysSave_.ints[2]];
+            int num = AppData.dataFileHead_[this.apdat_.sysSave_.ints[2]];
             int num2 = recordStore.GetNumRecords() - num;
             for (int i = 0; i < num2; i++)
             {
@@ -985,7 +985,7 @@ namespace form
 
             this.apdat_.resSound_ = null;
             this.apdat_.resSound_ = new ResourceManager(null, null, null, null, null, null, null);
-            this.apdat_.resSound_.Load(AppData.RSFILENAMESS[1][14], 3);
+            this.apdat_.resSound_.Load(AppData.RS_FILE_NAMES[1][14], 3);
             // The sound settings are applied on the UI thread because this method runs on the
             // worker thread.
             IApplication.GetCurrentApp().RunOnUiThread(() =>

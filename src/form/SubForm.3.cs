@@ -263,7 +263,7 @@ namespace form {
 
 						int commodityStockMax = apdat_.GetCommodityStockMax();
 						int commodityTotal = apdat_.GetStockTotal(5, apdat_.items_.Length - 1);
-						int materialStockMax = apdat_.GetMaterilStockMax();
+						int materialStockMax = apdat_.GetMaterialStockMax();
 						int materialTotal = apdat_.GetStockTotal(0, 4);
 
 						apdat_.DrawNumImage(g, 19, commodityTotal, 18 + o, 167 + offsetY, 4);
@@ -516,7 +516,7 @@ namespace form {
 				AppData.DrawTextLayout(g, LT("Ｇ"), 173, rowY, 12, 12, costColor, 12, TYPE_ENEMY_SELECT);
 				rowY += 16;
 				AppData.DrawTextLayout(g, LT("材料仓库"), 55, rowY, 60, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, TYPE_ENEMY_SELECT);
-				int stockMax = apdat_.GetMaterilStockMax();
+				int stockMax = apdat_.GetMaterialStockMax();
 				int stockTotal = apdat_.GetStockTotal(0, 4);
 				AppData.DrawTextLayout(g, LT("<0>/<1>", stockTotal + value1_ + "\t" + stockMax), 92, rowY, 80, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, TYPE_AUTO_TOUR);
 				AppData.DrawTextLayout(g, LT("个"), 173, rowY, 12, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, TYPE_ENEMY_SELECT);
@@ -551,7 +551,7 @@ namespace form {
 				AppData.DrawTextLayout(g, LT("Ｇ"), 173, rowY, 12, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, TYPE_ENEMY_SELECT);
 				rowY += 16;
 				AppData.DrawTextLayout(g, LT("材料仓库"), 55, rowY, 60, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, TYPE_ENEMY_SELECT);
-				int stockMax = apdat_.GetMaterilStockMax();
+				int stockMax = apdat_.GetMaterialStockMax();
 				int stockTotal = apdat_.GetStockTotal(0, 4);
 				AppData.DrawTextLayout(g, LT("<0>/<1>", stockTotal - value1_ + "\t" + stockMax), 92, rowY, 80, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, TYPE_AUTO_TOUR);
 				AppData.DrawTextLayout(g, LT("个"), 173, rowY, 12, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, TYPE_ENEMY_SELECT);
@@ -976,7 +976,7 @@ namespace form {
 					g.SetColor(Graphics.GetColorOfRGB(0, 0, 0));
 					string stock = JString.ValueOf(apdat_.GetStockTotal(0, 4));
 					if (model.IsStore()) {
-						stock = stock + "/" + apdat_.GetMaterilStockMax();
+						stock = stock + "/" + apdat_.GetMaterialStockMax();
 					}
 					DrawStringR(g, LT("<0>", stock), 211, rowY);
 					rowY += 16;
@@ -1382,7 +1382,7 @@ namespace form {
 				int commodityTotal = apdat_.GetStockTotal(5, apdat_.items_.Length - 1);
 				AppData.DrawTextLayout(g, LT("<0>/<1>个", commodityTotal + "\t" + commodityStockMax), boxX + boxW - boxW / 2 - 5 - 60, rowY, 60, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, TYPE_AUTO_TOUR);
 				AppData.DrawTextLayout(g, LT("材料"), boxX + boxW - boxW / 2 + 3, rowY, TYPE_AUTO_TOUR, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, TYPE_ENEMY_SELECT);
-				int materialStockMax = apdat_.GetMaterilStockMax();
+				int materialStockMax = apdat_.GetMaterialStockMax();
 				int materialTotal = apdat_.GetStockTotal(0, 4);
 				AppData.DrawTextLayout(g, LT("<0>/<1>个", materialTotal + "\t" + materialStockMax), boxX + boxW - 5 - 60, rowY, 60, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, TYPE_AUTO_TOUR);
 				rowY += 18;

@@ -791,7 +791,7 @@ namespace game {
 			// store's max) is dropped as items, taking from material 0 upward until the overflow
 			// is used up.
 			if(chip.GetModel().IsMaterialStore()) {
-				int v1 = this.apdat_.GetMaterilStockMax() - chip.GetModel().GetStockMax();
+				int v1 = this.apdat_.GetMaterialStockMax() - chip.GetModel().GetStockMax();
 				int v2 = this.apdat_.GetStockTotal(0, 4);
 				v2 -= v1;
 				if(v2 > 0) {

@@ -541,7 +541,7 @@ public class Worker {
 					} else if(chipPutModel.IsCommodityStore()) {
 						reserved = chipPut.GetRestStockReserved(this);
 					} else {
-						reserved = apdat_.GetRestMaterilStockReserved(this);
+						reserved = apdat_.GetRestMaterialStockReserved(this);
 					}
 					for(int i = 0; i < stocks_.Length && reserved > 0; i ++) {
 						if(stocks_[i] <= 0) continue;
@@ -1032,7 +1032,7 @@ public class Worker {
 		int rest = GetCarryWeight();
 		int storeReserved = 0;
 		if(isMaterial) {
-			storeReserved = apdat_.GetRestMaterilStockReserved(this);
+			storeReserved = apdat_.GetRestMaterialStockReserved(this);
 		} else {
 			storeReserved = store.GetRestStockReserved(this);
 		}
@@ -1457,7 +1457,7 @@ public class Worker {
 		}
 		int reserved = 0;
 		if(isMaterial) {
-			reserved = apdat_.GetRestMaterilStockReserved(this);
+			reserved = apdat_.GetRestMaterialStockReserved(this);
 		}
 		if(tmp == null) {
 			for(int i = 0; i < stores.Length; i ++) {

@@ -13,7 +13,7 @@
 //   dl.php?file=<name>                                                      GET
 //       One of the data files of strDatFileName_. Reply: binary, big-endian (StreamUtil):
 //       int n, then n records, each int byte count + bytes; the records go to record store 1 in
-//       this order, file i starting at record dateFileHead_[i].
+//       this order, file i starting at record dataFileHead_[i].
 //   sendsave.php?slot=<slot>&err=<0|1>&pid=<Config.PID>                     POST
 //       Sends the saves to support. Body: binary (StreamUtil): string message, int
 //       ERR_FORM_LINE, string ERR_OBJ_FUNC, int ERR_OBJ_LINE, block system save (record 0 of store
@@ -94,13 +94,13 @@ namespace main
 		};
 
 		/** ファイル i の最初の記録番号; 最後は記録の総数 */
-		public static readonly int[] dateFileHead_ = new int[] { 0, 2, 8, 14, 15, 24, 26, 29, 30 };
+		public static readonly int[] dataFileHead_ = new int[] { 0, 2, 8, 14, 15, 24, 26, 29, 30 };
 
 		/**
 		 * [記録ストア][記録] のファイル名. [1][14] のサウンドはアプリに同梱のファイル
 		 * (Storage 3) から読む.
 		 */
-		public static readonly string[][] RSFILENAMESS = new string[][]
+		public static readonly string[][] RS_FILE_NAMES = new string[][]
 		{
 			new string[] { "system.sav", "save0.sav", "save1.sav", "save2.sav", "save3.sav" },
 			new string[]

@@ -574,7 +574,7 @@ namespace main
 			return GetStockMax(port_.GetCommodityStores());
 		}
 
-		public int GetMaterilStockMax()
+		public int GetMaterialStockMax()
 		{
 			return GetStockMax(port_.GetMaterialStores());
 		}
@@ -627,9 +627,9 @@ namespace main
 		/// Room left in the material stores less the materials other workers are carrying to a
 		/// material store.
 		/// </summary>
-		public int GetRestMaterilStockReserved(Worker exclude)
+		public int GetRestMaterialStockReserved(Worker exclude)
 		{
-			int num = GetMaterilStockMax() - GetStockTotal(0, MATERIAL_NUM - 1);
+			int num = GetMaterialStockMax() - GetStockTotal(0, MATERIAL_NUM - 1);
 			Vector workers = port_.workers_;
 			for (int i = 0; i < workers.Size(); i++)
 			{

@@ -450,8 +450,8 @@ namespace server
 			{
 				return null;
 			}
-			int first = main.AppData.dateFileHead_[file];
-			int end = main.AppData.dateFileHead_[file + 1];
+			int first = main.AppData.dataFileHead_[file];
+			int end = main.AppData.dataFileHead_[file + 1];
 			ByteArrayOutputStream os = new ByteArrayOutputStream();
 			StreamUtil.WriteInt(os, end - first);
 			for (int n = first; n < end; n++)

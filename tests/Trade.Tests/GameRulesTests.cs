@@ -209,7 +209,7 @@ namespace Trade.Tests
 			Assert.Equal(9, a.GetStock(5));
 			Assert.Equal(14, a.GetStockTotal(0, 4));
 			Assert.Equal(23, a.GetStockTotal(0, 7));
-			Assert.Equal(60, a.GetMaterilStockMax());
+			Assert.Equal(60, a.GetMaterialStockMax());
 
 			Assert.True(w0.PickItems(new[] { new[] { 0, 8 } }, chips[6][2], null));
 			Assert.Equal(2, a.GetStockReserved(0, null));
@@ -225,8 +225,8 @@ namespace Trade.Tests
 
 			// room: capacity less the pool less what others carry in
 			Assert.True(w2.PutItems(new[] { new[] { 1, 7 } }, chips[6][2], null));
-			Assert.Equal(60 - 14 - 7, a.GetRestMaterilStockReserved(null));
-			Assert.Equal(60 - 14, a.GetRestMaterilStockReserved(w2));
+			Assert.Equal(60 - 14 - 7, a.GetRestMaterialStockReserved(null));
+			Assert.Equal(60 - 14, a.GetRestMaterialStockReserved(w2));
 			// the same for a goods store: what a worker carries there is no longer room
 			MapChip store = chips[6][6];
 			Assert.True(w1.PutItems(new[] { new[] { 5, 4 } }, store, null));
