@@ -9,7 +9,7 @@ namespace java.lang
 	{
 		/// <summary>
 		/// Java <c>System.currentTimeMillis()</c>: milliseconds since the Unix epoch (UTC), read from
-		/// the host's clock (see DESIGN.md, "The start and the host's part").
+		/// the host's clock (UnityEngine.Player.CurrentTimeMillis).
 		/// </summary>
 		public static long CurrentTimeMillis()
 		{

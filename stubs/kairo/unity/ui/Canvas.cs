@@ -1,5 +1,5 @@
 // Stand-in for the maker's framework (kairo.unity.ui.Canvas), written from its callers.
-// With the host contract (shared_contract.md) it is the screen, its keys and its frame. The player
+// It is the screen, its keys and its frame. The player (UnityEngine.Player)
 // feeds it keys, the back key and touches (HostKey, HostBack, HostTouch) and runs one frame per Tick:
 //   1. the frame boundary: delegates queued by RunOnUiThread, then form stack changes queued by
 //      other threads;
