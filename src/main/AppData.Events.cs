@@ -1108,7 +1108,7 @@ namespace main
 		/// <summary>The materials entry of the main menu: shown once any material (ids 0..4) is found.</summary>
 		public bool IsOpenedImportMenu()
 		{
-			for (int i = 0; i < 5 && i < findItems_.Length; i++)
+			for (int i = 0; i < MATERIAL_NUM && i < findItems_.Length; i++)
 			{
 				if (findItems_[i])
 				{
@@ -1226,7 +1226,7 @@ namespace main
 					}
 				}
 			}
-			return (int)ClampMax(total, (long)int.MaxValue);
+			return (int)ClampMax(total, int.MaxValue);
 		}
 
 		// ==========================================================================
@@ -1537,7 +1537,7 @@ namespace main
 				tutorialLayoutText_ = text;
 				obj[2] = false;
 			}
-			int h = AppData.Clamp(tutorialLayout_.GetHeight(), 12, viewH / 2) + 22;
+			int h = Clamp(tutorialLayout_.GetHeight(), 12, viewH / 2) + 22;
 
 			// slides down when it arrives, up when it closes
 			int frame = info[0];
@@ -1548,7 +1548,7 @@ namespace main
 			}
 			else if (info[2] == 1)
 			{
-				offset = AppData.ClampMax(frame, TUTORIAL_SLIDE) * h / TUTORIAL_SLIDE;
+				offset = ClampMax(frame, TUTORIAL_SLIDE) * h / TUTORIAL_SLIDE;
 			}
 			int top = y - offset;
 

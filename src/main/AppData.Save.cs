@@ -510,7 +510,7 @@ namespace main
 				int num = 0;
 				for (int k = 0; k < items_.Length; k++)
 				{
-					if (items_[k].type_ == 2 || items_[k].type_ == 3)
+					if (items_[k].type_ == Item.TYPE_INDUSTRY || items_[k].type_ == Item.TYPE_FUEL)
 					{
 						items_[k].LoadDemand(lines[num++]);
 					}
@@ -519,7 +519,7 @@ namespace main
 				num = 0;
 				for (int k = 0; k < items_.Length; k++)
 				{
-					if (items_[k].type_ == 0 || items_[k].type_ == 3)
+					if (items_[k].type_ == Item.TYPE_MATERIAL || items_[k].type_ == Item.TYPE_FUEL)
 					{
 						items_[k].LoadProduct(lines[num++]);
 					}

@@ -896,7 +896,7 @@ namespace main
 		/// <summary>The music of the port: 2 at normal speed, 3 at high speed, 4 on the sea chart.</summary>
 		public int GetGameBGM()
 		{
-			if (frmGame_.state_ == 2)
+			if (frmGame_.state_ == GameForm.STATE_MAP)
 			{
 				return 4;
 			}
