@@ -15,7 +15,7 @@ namespace form
 	/// talk on top pauses the game), and it takes the player's input in four states: the port view
 	/// (STATE_PORT), build placement (STATE_BUILD, entered by BuildMode), demolition (STATE_DESTRUCT,
 	/// entered by DestructMode) and the sea chart (STATE_MAP, 2).
-	/// This part: fields, the life cycle, the simulation and the input. GameForm.2.cs draws.
+	/// Here: the fields, the life cycle, the simulation and the input; GameForm.Draw.cs draws.
 	/// </summary>
 	public partial class GameForm : MyFormBase
 	{
