@@ -282,17 +282,17 @@ namespace form
 					chip = apdat_.port_.GetChip(54);
 				}
 
-				int temp = str.Length;
+				int rowCount = str.Length;
 
 				if (canvas_.CheckKeyRepeat(131072))
 				{
-					// Adding temp before % keeps the result non-negative, so moving up from row 0
+					// Adding rowCount before % keeps the result non-negative, so moving up from row 0
 					// goes to the last row.
-					select_ = (select_ - 1 + temp) % temp;
+					select_ = (select_ - 1 + rowCount) % rowCount;
 				}
 				if (canvas_.CheckKeyRepeat(524288))
 				{
-					select_ = (select_ + 1 + temp) % temp;
+					select_ = (select_ + 1 + rowCount) % rowCount;
 				}
 				if (select_ == DEBUG_MONEY)
 				{
@@ -626,7 +626,7 @@ namespace form
 					if (i == select2_)
 					{
 						g.SetColor(Graphics.GetColorOfRGB(0x80, 0x80, 0xFF));
-						if (select2_ == 2)
+						if (select2_ == DEBUG_FUKIDASHI_BACK)
 						{
 							g.FillRect(20, 24 + i * tate - 1, tate, 14);
 						}else{
@@ -642,14 +642,11 @@ namespace form
 					}
 					if (i == DEBUG_FUKIDASHI_NORMAL)
 					{
-						// DEBUG_POPUP and, further down, DEBUG_TALK, DEBUG_NEWS and
-						// DEBUG_MAKED_SEACHART are used here as plain numbers (16, 14, 15, 10),
-						// not as row meanings.
-						apdat_.DrawFukidashi(g, 170, DEBUG_POPUP + (i + 1) * tate, fukiIndex_);
+						apdat_.DrawFukidashi(g, 170, 16 + (i + 1) * tate, fukiIndex_);
 					}
 					else if (i == DEBUG_FUKIDASHI_COUNTRY)
 					{
-						apdat_.DrawFukidashiCountry(g, 170, DEBUG_POPUP + (i + 1) * tate, fukiCountryIndex_, 0, (fukiCountryStrFlg_) ? LT("个") : LT("人"));
+						apdat_.DrawFukidashiCountry(g, 170, 16 + (i + 1) * tate, fukiCountryIndex_, 0, (fukiCountryStrFlg_) ? LT("个") : LT("人"));
 					}
 					GameView.AddTouch(g, 0x03, 20, 25 + i * tate, 220, 16, 917504 | i);
 
@@ -677,11 +674,11 @@ namespace form
 				ptn = apdat_.resBattleSeb_.seb[23].GetSprite(0, 3);
 				// resDebugBattleImg_ is loaded by ChangeState when this page is entered, which is
 				// why it is non-null here.
-				apdat_.resBattleSeb_.seb[DEBUG_TALK].DrawFrame(g, (float)(centerX + ptn[6]), (float)(centerY + ptn[7]), resDebugBattleImg_.img, DEBUG_NEWS, -1);
+				apdat_.resBattleSeb_.seb[14].DrawFrame(g, (float)(centerX + ptn[6]), (float)(centerY + ptn[7]), resDebugBattleImg_.img, 15, -1);
 				AppData.DrawTextLayout(g, Language.LT("开炮！"), centerX + ptn[6] - 20 - 2,
 				centerY + ptn[7] - 25, 24, 7, Graphics.GetColorOfRGB(0, 0, 0), 7, 34);
 
-				apdat_.frmGame_.resPort_.seb[DEBUG_MAKED_SEACHART].Draw(g, 170, 120, apdat_.frmGame_.resPort_.img, -1);
+				apdat_.frmGame_.resPort_.seb[10].Draw(g, 170, 120, apdat_.frmGame_.resPort_.img, -1);
 
 				AppData.DrawTextLayout(g, LT("预计拆毁地"), 150, 110, 60, 20,
 				Graphics.GetColorOfRGB(0xFF, 0xFF, 200), 10, 32);

@@ -235,9 +235,8 @@ namespace form {
 						this.NewGame();
 					}
 					else if (this.dialog_.result_ == 2) {
-						// ints[11 + slot] holds the save date, and -1 marks an empty slot. The
-						// constant's value 11 is reused here only as that offset.
-						this.apdat_.sysSave_.ints[TitleForm.RESTITLE_SEB_WORKER + this.selectSave_] = -1;
+						// ints[11 + slot] holds the save date, and -1 marks an empty slot.
+						this.apdat_.sysSave_.ints[11 + this.selectSave_] = -1;
 						try {
 							this.apdat_.SaveSystem();
 						}
@@ -248,7 +247,7 @@ namespace form {
 				}
 				if (this.canvas_.CheckKeyPulse(1048576)) {
 					// An empty slot skips the dialog and goes straight to naming a new country.
-					if (this.apdat_.sysSave_.ints[TitleForm.RESTITLE_SEB_WORKER + this.selectSave_] != -1) {
+					if (this.apdat_.sysSave_.ints[11 + this.selectSave_] != -1) {
 						int addHeight = this.view_.GetGameHeight() - 240;
 						// The dialog's y follows the chosen row: 40 pixels per slot, plus a
 						// quarter of the extra screen height.
@@ -347,7 +346,7 @@ namespace form {
 				// Once the camera is within 110, the logo eases up toward y = 70 by a fifth of the
 				// distance each frame, clamped to 1..10. For example, at 170 it moves (170 - 70) /
 				// 5 = 20, clamped to 10.
-				this.titleY_ -= AppData.Clamp((this.titleY_ - 70) / 5, 1, TitleForm.RESTITLE_SEB_TITLE);
+				this.titleY_ -= AppData.Clamp((this.titleY_ - 70) / 5, 1, 10);
 			}
 			if (this.titleY_ < 70) {
 				this.titleY_ = 70;
@@ -373,9 +372,8 @@ namespace form {
 				this.chimpanX_ = 0;
 			}
 			if (this.chimpanX_ == 0) {
-				// Once the figure is in place it bobs. The constant 10 is used here as degrees per
-				// frame.
-				this.chimpanWave_ = (this.chimpanWave_ + TitleForm.RESTITLE_SEB_TITLE) % 360;
+				// Once the figure is in place it bobs, 10 degrees per frame.
+				this.chimpanWave_ = (this.chimpanWave_ + 10) % 360;
 			}
 			// Layout is designed for a height of 240; extra height shifts the scene downward.
 			int addHeight = this.view_.GetGameHeight() - 240;
@@ -413,12 +411,11 @@ namespace form {
 					int packet = 50;
 					for (int i = 0; i < items.Length; i++) {
 						if (i == this.selMenu_) {
-							// MENU_GAMESTART and MENU_RANKING are used here as frame indexes:
-							// frame 0 for the selected button, frame 1 for the others.
-							this.resTitle_.seb[TitleForm.RESTITLE_SEB_MENU2].DrawFrame(g, 40, top + packet * i, this.resTitle_.img, TitleForm.MENU_GAMESTART, -1);
+							// Frame 0 for the selected button, frame 1 for the others.
+							this.resTitle_.seb[TitleForm.RESTITLE_SEB_MENU2].DrawFrame(g, 40, top + packet * i, this.resTitle_.img, 0, -1);
 						}
 						else {
-							this.resTitle_.seb[TitleForm.RESTITLE_SEB_MENU2].DrawFrame(g, 40, top + packet * i, this.resTitle_.img, TitleForm.MENU_RANKING, -1);
+							this.resTitle_.seb[TitleForm.RESTITLE_SEB_MENU2].DrawFrame(g, 40, top + packet * i, this.resTitle_.img, 1, -1);
 						}
 						int color;
 						if (i == this.selMenu_) {
@@ -456,7 +453,7 @@ namespace form {
 					if (this.selectSave_ == i && this.apdat_.IsTopForm(this)) {
 						this.apdat_.resCom_.seb[1].Draw(g, left, top + 20, this.apdat_.resCom_.img, -1);
 					}
-					int date = this.apdat_.sysSave_.ints[TitleForm.RESTITLE_SEB_WORKER + i];
+					int date = this.apdat_.sysSave_.ints[11 + i];
 					if (date == -1) {
 						g.SetColor(Graphics.GetColorOfRGB(128, 128, 128));
 						g.DrawString(MyFormBase.LT("没有存档"), left + 20, top + 12);
@@ -467,10 +464,10 @@ namespace form {
 					}
 					else {
 						g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
-						g.DrawString(MyFormBase.LT("名字"), left + TitleForm.RESTITLE_SEB_TITLE, top);
+						g.DrawString(MyFormBase.LT("名字"), left + 10, top);
 						string str = this.apdat_.sysSave_.strs[2 + i];
 						g.SetColor(Graphics.GetColorOfRGB(0, 0, 0));
-						g.DrawString(str, left + width - TitleForm.RESTITLE_SEB_TITLE - backFont.StringWidth(str), top);
+						g.DrawString(str, left + width - 10 - backFont.StringWidth(str), top);
 						GameView.AddTouch(g, 3, left, top, width, 30, 131072 | i);
 						top += 20;
 						// The date is packed as year*10000 + month*100 + week, each stored
@@ -480,9 +477,9 @@ namespace form {
 						int week = date % 100;
 						str = MyFormBase.LT("<0>年 <1>月 <2>周", StringUtil.FormatString(JString.ValueOf(year + 1), 2, ' ', false) + "\t" + StringUtil.FormatString(JString.ValueOf(month + 1), 2, ' ', false) + "\t" + StringUtil.FormatString(JString.ValueOf(week + 1), 2, ' ', false));
 						g.SetColor(Graphics.GetColorOfRGB(0, 0, 0));
-						g.DrawString(str, left + width - TitleForm.RESTITLE_SEB_TITLE - backFont.StringWidth(str), top);
+						g.DrawString(str, left + width - 10 - backFont.StringWidth(str), top);
 						int ss = this.apdat_.GetSeason(month);
-						this.apdat_.resCom_.seb[15].DrawFrame(g, left + TitleForm.RESTITLE_SEB_TITLE, top - 6, this.apdat_.resCom_.img, ss, -1);
+						this.apdat_.resCom_.seb[15].DrawFrame(g, left + 10, top - 6, this.apdat_.resCom_.img, ss, -1);
 					}
 					top += 16;
 					if (i == 0) {
