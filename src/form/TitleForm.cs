@@ -49,8 +49,8 @@ namespace form {
 		private int chimpanX_;
 		private int chimpanWave_;
 		private bool playLoopBgm_;
-		private int POUND_PRESS_CNT;
-		private bool SEND_OK;
+		private int poundPressCnt_;
+		private bool sendOk_;
 		public TitleForm():base(1) {
 			// do nothing
 		}
@@ -101,8 +101,8 @@ namespace form {
 					workers.RemoveElementAt(index);
 				}
 			}
-			this.POUND_PRESS_CNT = 0;
-			this.SEND_OK = false;
+			this.poundPressCnt_ = 0;
+			this.sendOk_ = false;
 			Graphics.SetOutlineQuality(1);
 			return true;
 		}
@@ -116,15 +116,15 @@ namespace form {
 				this.playLoopBgm_ = true;
 			}
 			if (this.canvas_.CheckKeyState(2048)) {
-				this.POUND_PRESS_CNT++;
-				// Holding key 2048 for more than 40 consecutive updates arms SEND_OK; releasing it
-				// resets the count, but SEND_OK stays set for the life of this form.
-				if (this.POUND_PRESS_CNT > 40) {
-					this.SEND_OK = true;
+				this.poundPressCnt_++;
+				// Holding key 2048 for more than 40 consecutive updates arms sendOk_; releasing it
+				// resets the count, but sendOk_ stays set for the life of this form.
+				if (this.poundPressCnt_ > 40) {
+					this.sendOk_ = true;
 				}
 			}
 			else {
-				this.POUND_PRESS_CNT = 0;
+				this.poundPressCnt_ = 0;
 			}
 			if (this.state_ == TitleForm.STATE_MENU) {
 				if (Config.DEBUG_CMD_DEV && this.canvas_.CheckKeyPulse(2048)) {
@@ -263,14 +263,14 @@ namespace form {
 				if (this.apdat_.IsPushSoftLabel(3)) {
 					this.ChangeState(TitleForm.STATE_MENU);
 				}
-				else if (this.SEND_OK) {
+				else if (this.sendOk_) {
 					if (this.canvas_.CheckKeyPulse(1)) {
 						AppData.currentSaveSlot_ = this.selectSave_;
 						this.apdat_.SendSaveData(MyFormBase.LT("发送给玩家"));
 					}
 				}
 			}
-			if (this.SEND_OK && this.canvas_.CheckKeyPulse(1024)) {
+			if (this.sendOk_ && this.canvas_.CheckKeyPulse(1024)) {
 				Dialog dlg = new Dialog(3, MyFormBase.LT("数据重新下载"));
 				dlg.SetText(MyFormBase.LT("要重新下载数据吗？\n※存档不会消失"));
 				// 4 is the dialog result taken as confirmation. The reset matches the debug path
@@ -489,7 +489,7 @@ namespace form {
 					top += 4;
 				}
 			}
-			if (this.SEND_OK) {
+			if (this.sendOk_) {
 				g.SetColor(Graphics.GetColorOfRGB(255, 0, 0));
 				g.DrawString(MyFormBase.LT("☆"), 2, 2);
 			}
