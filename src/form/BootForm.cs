@@ -96,7 +96,7 @@ namespace form
             byte[] bytes = Storage.Read(3, false, "load.dat");
             this.resLoad_.Load(bytes, 3);
             Graphics.SetAutoTextLayout(true);
-            this.ChangeState(0);
+            this.ChangeState(STATE_BOOT);
             this.error_ = null;
             this.regist_ = null;
             // The worker thread is started last, after the state, error_ and regist_ are set,
@@ -111,10 +111,10 @@ namespace form
             base.Update();
             if (this.resLoad_ != null)
             {
-                this.resLoad_.seb[0].Frame();
+                this.resLoad_.seb[RESLOAD_SEB_LOAD].Frame();
             }
 
-            if (this.state_ == 2)
+            if (this.state_ == STATE_LOAD)
             {
                 base.SetFrameRate(60, -1, false);
                 if (this.lastTime_ == 0)
@@ -147,7 +147,7 @@ namespace form
                 this.frame_ = (this.frame_ + 1) % 16;
             }
 
-            if (this.state_ == 4)
+            if (this.state_ == STATE_ERROR)
             {
                 // The dialog is pushed on one update. On a later update, when dialog_ is already
                 // set, every form is removed, which ends the app.
@@ -202,12 +202,12 @@ namespace form
                     return this.formMan_.RemoveAllForms();
                 }
             }
-            else if (this.state_ == 6)
+            else if (this.state_ == STATE_VERSIONUP)
             {
                 Canvas.VersionUp(null);
                 return this.formMan_.RemoveAllForms();
             }
-            else if (this.state_ == 5)
+            else if (this.state_ == STATE_FINISH)
             {
                 if (this.regist_ == null)
                 {
@@ -222,7 +222,7 @@ namespace form
                     if (JInteger.ParseInt(array[1]) > 106)
                     {
                         this.formMan_.Push(SubForm.MakeDialog(MyFormBase.LT("进行版本升级")));
-                        this.ChangeState(6);
+                        this.ChangeState(STATE_VERSIONUP);
                     }
                     else
                     {
@@ -239,10 +239,10 @@ namespace form
             base.Draw(g);
             g.SetColor(Graphics.GetColorOfRGB(113, 157, 255));
             g.FillRect(0, 0, 240, this.view_.GetGameHeight());
-            if (this.state_ == 0)
+            if (this.state_ == STATE_BOOT)
             {
             }
-            else if (this.state_ == 1)
+            else if (this.state_ == STATE_DOWNLOAD)
             {
                 string text = MyFormBase.LT("初次启动中");
                 // One dot is added for every 4 frames past the fourth. Frame 5 shows one dot and
@@ -254,7 +254,7 @@ namespace form
 
                 this.LoadBox(g, text, this.loadCnt_, this.loadMax_);
             }
-            else if (this.state_ == 2)
+            else if (this.state_ == STATE_LOAD)
             {
                 string text2 = MyFormBase.LT("游戏启动中");
                 for (int j = 4; j < this.frame_; j += 4)
@@ -264,7 +264,7 @@ namespace form
 
                 this.LoadBox(g, text2, this.loadCnt_, this.loadMax_);
             }
-            else if (this.state_ == 3)
+            else if (this.state_ == STATE_REGIST)
             {
                 string text3 = MyFormBase.LT("验证中");
                 for (int k = 4; k < this.frame_; k += 4)
@@ -303,8 +303,8 @@ namespace form
             // height. A game height of 320 gives an offset of 20.
             int num2 = (this.view_.GetGameHeight() - 240) / 4;
             Image[] array = this.resLoad_.img;
-            int num3 = this.frame_ % this.resLoad_.seb[0].GetMaxFrame();
-            int[][] spriteList = this.resLoad_.seb[0].GetSprites(num3);
+            int num3 = this.frame_ % this.resLoad_.seb[RESLOAD_SEB_LOAD].GetMaxFrame();
+            int[][] spriteList = this.resLoad_.seb[RESLOAD_SEB_LOAD].GetSprites(num3);
             for (int i = 0; i < spriteList.Length; i++)
             {
                 int[] array2 = spriteList[i];
@@ -396,7 +396,7 @@ namespace form
             this.loadCnt_ = 0;
             try
             {
-                if (this.state_ == 0)
+                if (this.state_ == STATE_BOOT)
                 {
                     try
                     {
@@ -415,11 +415,11 @@ namespace form
                         this.apdat_.SaveSystem();
                         if (this.apdat_.sysSave_.ints[6] <= 0 && Config.REGIST_ENABLE)
                         {
-                            this.ChangeState(3);
+                            this.ChangeState(STATE_REGIST);
                         }
                         else
                         {
-                            this.ChangeState(2);
+                            this.ChangeState(STATE_LOAD);
                         }
                     }
                     catch (System.Exception ex)
@@ -431,12 +431,12 @@ namespace form
 
                         this.e_ = ex;
                         this.error_ = MyFormBase.LT("读取失败了。");
-                        this.ChangeState(4);
+                        this.ChangeState(STATE_ERROR);
                         return;
                     }
                 }
 
-                if (this.state_ == 3)
+                if (this.state_ == STATE_REGIST)
                 {
                     try
                     {
@@ -445,21 +445,21 @@ namespace form
                         this.regist_ = this.apdat_.CgiRegist("-1", "0");
                         this.apdat_.sysSave_.ints[6] = 30;
                         this.apdat_.SaveSystem();
-                        this.ChangeState(2);
+                        this.ChangeState(STATE_LOAD);
                     }
                     catch (System.Exception)
                     {
                         this.error_ = this.apdat_.GetHttpErrorText();
-                        this.ChangeState(4);
+                        this.ChangeState(STATE_ERROR);
                         return;
                     }
                 }
 
                 // Until every data file has been stored (bit 1 of ints[1]: the first start, or after
                 // the title's reset), the files are downloaded before they are loaded.
-                if (this.state_ == 2 && !BitUtil.Check(this.apdat_.sysSave_.ints[1], 1))
+                if (this.state_ == STATE_LOAD && !BitUtil.Check(this.apdat_.sysSave_.ints[1], 1))
                 {
-                    this.ChangeState(1);
+                    this.ChangeState(STATE_DOWNLOAD);
                     try
                     {
                         Download();
@@ -468,14 +468,14 @@ namespace form
                     {
                         this.e_ = ex3;
                         this.error_ = this.apdat_.GetHttpErrorText();
-                        this.ChangeState(4);
+                        this.ChangeState(STATE_ERROR);
                         return;
                     }
 
-                    this.ChangeState(2);
+                    this.ChangeState(STATE_LOAD);
                 }
 
-                if (this.state_ == 2)
+                if (this.state_ == STATE_LOAD)
                 {
                     try
                     {
@@ -491,7 +491,7 @@ namespace form
                         this.e_ = ex2;
                         Log.Info(string.Empty + this.e_, null);
                         this.error_ = MyFormBase.LT("读取失败了。");
-                        this.ChangeState(4);
+                        this.ChangeState(STATE_ERROR);
                         return;
                     }
                 }
@@ -499,7 +499,7 @@ namespace form
                 // The states run in order within one thread pass: 0, then 3 or 2 (with 1 first when
                 // the data is not downloaded yet), then 5. Any
                 // failure returns early and leaves the form in state 4 for Update to report.
-                this.ChangeState(5);
+                this.ChangeState(STATE_FINISH);
             }
             finally
             {
