@@ -125,19 +125,19 @@ namespace form
                 // Elapsed time is counted in 50 ms ticks. For example, 130 ms gives 2 ticks, and
                 // the 30 ms left over carries into the next update because lastTime_ only moves
                 // ahead by 100.
-                int num = (int) ((JSystem.CurrentTimeMillis() - this.lastTime_) / 50);
+                int ticks = (int) ((JSystem.CurrentTimeMillis() - this.lastTime_) / 50);
                 // A gap over 10 ticks (more than 500 ms, such as after a stall or a pause) resyncs
                 // the clock without advancing the animation, so the frame does not jump.
-                if (num > 10)
+                if (ticks > 10)
                 {
                     this.lastTime_ = JSystem.CurrentTimeMillis();
                 }
-                else if (num > 0)
+                else if (ticks > 0)
                 {
                     // frame_ always stays in 0..15, which is the range the dot animation and the
                     // sprite frame selection read.
-                    this.frame_ = (this.frame_ + num) % 16;
-                    this.lastTime_ += num * 50;
+                    this.frame_ = (this.frame_ + ticks) % 16;
+                    this.lastTime_ += ticks * 50;
                 }
             }
             else
@@ -190,9 +190,9 @@ namespace form
                     }
                     else
                     {
-                        Dialog dialog2 = new Dialog(0, MyFormBase.LT("错误"));
-                        dialog2.SetText(this.error_);
-                        dialog2.Show();
+                        Dialog dialog = new Dialog(0, MyFormBase.LT("错误"));
+                        dialog.SetText(this.error_);
+                        dialog.Show();
                         if ((this.canvas_.GetKeypadState() & 2048) != 0)
                         {
                             this.apdat_.SendSaveData("ERR[" + this.error_ + ":" + this.e_ + "]", true);
@@ -218,8 +218,8 @@ namespace form
                     // The second line of the registration reply is taken as the server's version
                     // number. A number above 106 switches to the upgrade state instead of the
                     // title form.
-                    string[] array = StringUtil.Split(JString.New(this.regist_), "\n");
-                    if (JInteger.ParseInt(array[1]) > 106)
+                    string[] lines = StringUtil.Split(JString.New(this.regist_), "\n");
+                    if (JInteger.ParseInt(lines[1]) > 106)
                     {
                         this.formMan_.Push(SubForm.MakeDialog(MyFormBase.LT("进行版本升级")));
                         this.ChangeState(STATE_VERSIONUP);
@@ -256,23 +256,23 @@ namespace form
             }
             else if (this.state_ == STATE_LOAD)
             {
-                string text2 = MyFormBase.LT("游戏启动中");
-                for (int j = 4; j < this.frame_; j += 4)
+                string text = MyFormBase.LT("游戏启动中");
+                for (int i = 4; i < this.frame_; i += 4)
                 {
-                    text2 += ".";
+                    text += ".";
                 }
 
-                this.LoadBox(g, text2, this.loadCnt_, this.loadMax_);
+                this.LoadBox(g, text, this.loadCnt_, this.loadMax_);
             }
             else if (this.state_ == STATE_REGIST)
             {
-                string text3 = MyFormBase.LT("验证中");
-                for (int k = 4; k < this.frame_; k += 4)
+                string text = MyFormBase.LT("验证中");
+                for (int i = 4; i < this.frame_; i += 4)
                 {
-                    text3 += ".";
+                    text += ".";
                 }
 
-                this.LoadBox(g, text3, 0, 0);
+                this.LoadBox(g, text, 0, 0);
             }
         }
 
@@ -296,64 +296,64 @@ namespace form
             return true;
         }
 
-        public void LoadBox(Graphics g, string str, int cnt, int num)
+        public void LoadBox(Graphics g, string str, int cnt, int max)
         {
             Canvas instance = Canvas.GetInstance();
             // The layout is built for a 240-pixel-high area and centred by a quarter of the extra
             // height. A game height of 320 gives an offset of 20.
-            int num2 = (this.view_.GetGameHeight() - 240) / 4;
-            Image[] array = this.resLoad_.img;
-            int num3 = this.frame_ % this.resLoad_.seb[RESLOAD_SEB_LOAD].GetMaxFrame();
-            int[][] spriteList = this.resLoad_.seb[RESLOAD_SEB_LOAD].GetSprites(num3);
+            int offsetY = (this.view_.GetGameHeight() - 240) / 4;
+            Image[] images = this.resLoad_.img;
+            int frame = this.frame_ % this.resLoad_.seb[RESLOAD_SEB_LOAD].GetMaxFrame();
+            int[][] spriteList = this.resLoad_.seb[RESLOAD_SEB_LOAD].GetSprites(frame);
             for (int i = 0; i < spriteList.Length; i++)
             {
-                int[] array2 = spriteList[i];
-                if (array2[1] >= 0)
+                int[] sprite = spriteList[i];
+                if (sprite[1] >= 0)
                 {
-                    int num4 = num2;
+                    int y = offsetY;
                     if (i == 1)
                     {
                         // Sprite 1 is pinned to the bottom by using the full extra height rather
                         // than a quarter of it.
-                        num4 = this.view_.GetGameHeight() - 240;
+                        y = this.view_.GetGameHeight() - 240;
                     }
 
-                    g.DrawImage(array[array2[1]], array2[6], array2[7] + num4, array2[2], array2[3], array2[4], array2[5]);
+                    g.DrawImage(images[sprite[1]], sprite[6], sprite[7] + y, sprite[2], sprite[3], sprite[4], sprite[5]);
                 }
             }
 
-            // num of zero skips the bar, which also avoids dividing by zero. The registering state
+            // max of zero skips the bar, which also avoids dividing by zero. The registering state
             // passes 0, 0 for this reason.
-            if (num > 0)
+            if (max > 0)
             {
                 g.SetColor(Graphics.GetColorOfRGB(64, 40, 50));
                 // The bar width is scaled to 72 pixels using integer division. For example, cnt 15
-                // of num 30 gives 36 pixels.
-                g.FillRect(58, 130 + num2, cnt * 72 / num, 4);
+                // of max 30 gives 36 pixels.
+                g.FillRect(58, 130 + offsetY, cnt * 72 / max, 4);
                 g.SetColor(Graphics.GetColorOfRGB(234, 63, 60));
-                g.FillRect(58, 129 + num2, cnt * 72 / num, 1);
+                g.FillRect(58, 129 + offsetY, cnt * 72 / max, 1);
                 g.SetColor(Graphics.GetColorOfRGB(235, 82, 80));
-                g.FillRect(58, 130 + num2, cnt * 72 / num, 1);
+                g.FillRect(58, 130 + offsetY, cnt * 72 / max, 1);
                 g.SetColor(Graphics.GetColorOfRGB(235, 110, 107));
-                g.FillRect(58, 131 + num2, cnt * 72 / num, 1);
+                g.FillRect(58, 131 + offsetY, cnt * 72 / max, 1);
                 g.SetColor(Graphics.GetColorOfRGB(237, 139, 138));
-                g.FillRect(58, 132 + num2, cnt * 72 / num, 1);
+                g.FillRect(58, 132 + offsetY, cnt * 72 / max, 1);
             }
 
             // The dark copy is drawn one pixel lower first, so it appears as a shadow under the
             // light text.
             g.SetColor(Graphics.GetColorOfRGB(20, 60, 120));
-            g.DrawString(str, 58, 110 + num2);
+            g.DrawString(str, 58, 110 + offsetY);
             g.SetColor(Graphics.GetColorOfRGB(240, 240, 240));
-            g.DrawString(str, 58, 109 + num2);
+            g.DrawString(str, 58, 109 + offsetY);
         }
 
         private void ChangeState(int state)
         {
             // Each state value indexes a row of softLabels_, so there must be one row for each of
             // states 0 to 6.
-            int[] array = BootForm.softLabels_[state];
-            base.SetSoftLabel(AppData.softLabels_[array[0]], AppData.softLabels_[array[1]], null, null);
+            int[] soft = BootForm.softLabels_[state];
+            base.SetSoftLabel(AppData.softLabels_[soft[0]], AppData.softLabels_[soft[1]], null, null);
             this.state_ = state;
             // frame_ is reset so the dot animation restarts in each new state.
             this.frame_ = 0;
@@ -464,9 +464,9 @@ namespace form
                     {
                         Download();
                     }
-                    catch (System.Exception ex3)
+                    catch (System.Exception ex)
                     {
-                        this.e_ = ex3;
+                        this.e_ = ex;
                         this.error_ = this.apdat_.GetHttpErrorText();
                         this.ChangeState(STATE_ERROR);
                         return;
@@ -481,14 +481,14 @@ namespace form
                     {
                         Load();
                     }
-                    catch (System.Exception ex2)
+                    catch (System.Exception ex)
                     {
                         if (Config.PRINT)
                         {
-                            Log.Info(ex2);
+                            Log.Info(ex);
                         }
 
-                        this.e_ = ex2;
+                        this.e_ = ex;
                         Log.Info(string.Empty + this.e_, null);
                         this.error_ = MyFormBase.LT("读取失败了。");
                         this.ChangeState(STATE_ERROR);
@@ -511,28 +511,28 @@ namespace form
 
         public void Download()
         {
-            string[] array = AppData.strDatFileName_;
+            string[] fileNames = AppData.strDatFileName_;
             RecordStore recordStore = RecordStore.OpenRecordStore(1);
             // Records past the head index of the current file are removed. A file that was only
             // partly downloaded is then fetched again from its start.
-            int num = AppData.dateFileHead_[this.apdat_.sysSave_.ints[2]];
-            int num2 = recordStore.GetNumRecords() - num;
-            for (int i = 0; i < num2; i++)
+            int head = AppData.dateFileHead_[this.apdat_.sysSave_.ints[2]];
+            int excess = recordStore.GetNumRecords() - head;
+            for (int i = 0; i < excess; i++)
             {
                 recordStore.RemoveLastRecord();
             }
 
             // Each file counts one step before and one after, plus one per record. The extra 29
             // covers the records already held.
-            this.loadMax_ = array.Length * 2 + 29;
+            this.loadMax_ = fileNames.Length * 2 + 29;
             this.loadCnt_ = this.apdat_.sysSave_.ints[2] * 2 + recordStore.GetNumRecords();
-            for (int j = this.apdat_.sysSave_.ints[2]; j < array.Length; j++)
+            for (int j = this.apdat_.sysSave_.ints[2]; j < fileNames.Length; j++)
             {
-                byte[][] array2 = this.apdat_.PhpDlFile(null, array[j]);
+                byte[][] records = this.apdat_.PhpDlFile(null, fileNames[j]);
                 this.loadCnt_++;
-                for (int k = 0; k < array2.Length; k++)
+                for (int k = 0; k < records.Length; k++)
                 {
-                    recordStore.AddRecord(array2[k]);
+                    recordStore.AddRecord(records[k]);
                     this.loadCnt_++;
                 }
 
@@ -575,29 +575,29 @@ namespace form
                 jarInflater = new JarInflater(bytes);
                 this.loadCnt_++;
                 //商品讀取
-                string[] array = StringUtil.LoadStringArray(jarInflater, "commodities.txt");
-                this.apdat_.items_ = new Item[array.Length];
+                string[] commodities = StringUtil.LoadStringArray(jarInflater, "commodities.txt");
+                this.apdat_.items_ = new Item[commodities.Length];
                 for (int k = 0; k < this.apdat_.items_.Length; k++)
                 {
-                    this.apdat_.items_[k] = new Item(k, array[k]);
+                    this.apdat_.items_[k] = new Item(k, commodities[k]);
                 }
 
                 this.loadCnt_++;
                 //船艦讀取
-                string[] array2 = StringUtil.LoadStringArray(jarInflater, "ships.txt");
-                this.apdat_.shipModels_ = new game.Ship[array2.Length];
-                for (int k = 0; k < array2.Length; k++)
+                string[] ships = StringUtil.LoadStringArray(jarInflater, "ships.txt");
+                this.apdat_.shipModels_ = new game.Ship[ships.Length];
+                for (int k = 0; k < ships.Length; k++)
                 {
-                    this.apdat_.shipModels_[k] = new Ship(array2[k]);
+                    this.apdat_.shipModels_[k] = new Ship(ships[k]);
                 }
 
                 this.loadCnt_++;
                 //角色讀取
-                string[] array3 = StringUtil.LoadStringArray(jarInflater, "characters.txt");
-                this.apdat_.characters_ = new Character[array3.Length];
-                for (int k = 0; k < array3.Length; k++)
+                string[] characters = StringUtil.LoadStringArray(jarInflater, "characters.txt");
+                this.apdat_.characters_ = new Character[characters.Length];
+                for (int k = 0; k < characters.Length; k++)
                 {
-                    this.apdat_.characters_[k] = new game.Character(array3[k]);
+                    this.apdat_.characters_[k] = new game.Character(characters[k]);
                 }
 
                 this.loadCnt_++;
@@ -644,16 +644,16 @@ namespace form
                     byte[] src3 = StreamUtil.Read(inputStream);
                     // Entries are separated by "|". Each entry holds a type, a title and a text
                     // separated by tabs, and needs all three fields.
-                    string[] array4 = StringUtil.Split(JString.New(src3), "|");
-                    this.apdat_.newsTypes_ = new int[array4.Length];
-                    this.apdat_.newsTitles_ = new string[array4.Length];
-                    this.apdat_.newsTexts_ = new string[array4.Length];
-                    for (int k = 0; k < array4.Length; k++)
+                    string[] news = StringUtil.Split(JString.New(src3), "|");
+                    this.apdat_.newsTypes_ = new int[news.Length];
+                    this.apdat_.newsTitles_ = new string[news.Length];
+                    this.apdat_.newsTexts_ = new string[news.Length];
+                    for (int k = 0; k < news.Length; k++)
                     {
-                        string[] array5 = StringUtil.Split(array4[k], "\t");
-                        this.apdat_.newsTypes_[k] = JInteger.ParseInt(array5[0]);
-                        this.apdat_.newsTitles_[k] = array5[1];
-                        this.apdat_.newsTexts_[k] = array5[2];
+                        string[] fields = StringUtil.Split(news[k], "\t");
+                        this.apdat_.newsTypes_[k] = JInteger.ParseInt(fields[0]);
+                        this.apdat_.newsTitles_[k] = fields[1];
+                        this.apdat_.newsTexts_[k] = fields[2];
                     }
                 }
                 finally
@@ -667,11 +667,11 @@ namespace form
                 }
 
                 this.loadCnt_++;
-                string[] array6 = StringUtil.LoadStringArray(jarInflater, "events.txt");
-                this.apdat_.eventData_ = new EventData[array6.Length];
-                for (int k = 0; k < array6.Length; k++)
+                string[] events = StringUtil.LoadStringArray(jarInflater, "events.txt");
+                this.apdat_.eventData_ = new EventData[events.Length];
+                for (int k = 0; k < events.Length; k++)
                 {
-                    this.apdat_.eventData_[k] = new EventData(k, array6[k]);
+                    this.apdat_.eventData_[k] = new EventData(k, events[k]);
                 }
 
                 this.loadCnt_++;
@@ -693,19 +693,19 @@ namespace form
                 }
 
                 this.loadCnt_++;
-                string[] array7 = StringUtil.LoadStringArray(jarInflater, "countries.txt");
-                this.apdat_.countries_ = new Country[array7.Length];
-                for (int k = 0; k < array7.Length; k++)
+                string[] countries = StringUtil.LoadStringArray(jarInflater, "countries.txt");
+                this.apdat_.countries_ = new Country[countries.Length];
+                for (int k = 0; k < countries.Length; k++)
                 {
-                    this.apdat_.countries_[k] = new Country(k, array7[k]);
+                    this.apdat_.countries_[k] = new Country(k, countries[k]);
                 }
 
                 this.loadCnt_++;
-                string[] array8 = StringUtil.LoadStringArray(jarInflater, "chips.txt");
-                this.apdat_.chipModels_ = new ChipModel[array8.Length];
-                for (int k = 0; k < array8.Length; k++)
+                string[] chips = StringUtil.LoadStringArray(jarInflater, "chips.txt");
+                this.apdat_.chipModels_ = new ChipModel[chips.Length];
+                for (int k = 0; k < chips.Length; k++)
                 {
-                    this.apdat_.chipModels_[k] = new ChipModel(k, array8[k]);
+                    this.apdat_.chipModels_[k] = new ChipModel(k, chips[k]);
                 }
 
                 this.apdat_.sortChipModels_ = new int[this.apdat_.chipModels_.Length];
@@ -723,26 +723,26 @@ namespace form
                     {
                         if (this.apdat_.chipModels_[this.apdat_.sortChipModels_[l]].sort_ < this.apdat_.chipModels_[this.apdat_.sortChipModels_[l - 1]].sort_)
                         {
-                            int num = this.apdat_.sortChipModels_[l];
+                            int tmp = this.apdat_.sortChipModels_[l];
                             this.apdat_.sortChipModels_[l] = this.apdat_.sortChipModels_[l - 1];
-                            this.apdat_.sortChipModels_[l - 1] = num;
+                            this.apdat_.sortChipModels_[l - 1] = tmp;
                         }
                     }
                 }
 
                 //結束
                 this.loadCnt_++;
-                string[] array9 = StringUtil.LoadStringArray(jarInflater, "terminals.txt");
-                this.apdat_.terminals_ = new TerminalData[array9.Length];
-                for (int k = 0; k < array9.Length; k++)
+                string[] terminals = StringUtil.LoadStringArray(jarInflater, "terminals.txt");
+                this.apdat_.terminals_ = new TerminalData[terminals.Length];
+                for (int k = 0; k < terminals.Length; k++)
                 {
-                    this.apdat_.terminals_[k] = new TerminalData(k, array9[k]);
+                    this.apdat_.terminals_[k] = new TerminalData(k, terminals[k]);
                 }
 
-                this.apdat_.terminalChips_ = new MapChip[array9.Length][][];
+                this.apdat_.terminalChips_ = new MapChip[terminals.Length][][];
                 this.apdat_.terminalArrivePoints_ = JTool.MakeArray<int[][]>(new int[]
                 {
-                    array9.Length,
+                    terminals.Length,
                     2
                 });
                 for (int k = 0; k < this.apdat_.terminalChips_.Length; k++)
@@ -750,71 +750,71 @@ namespace form
                     // In each terminal file, the first line is the arrival point "x,y" and each
                     // following line is a map row. The width is taken from the first row, and each
                     // cell is "model-frame".
-                    string[] array10 = StringUtil.LoadStringArray(jarInflater, "terminal" + k + ".txt");
-                    string[] array11 = StringUtil.Split(array10[0], ",");
-                    this.apdat_.terminalArrivePoints_[k][0] = JInteger.ParseInt(array11[0]);
-                    this.apdat_.terminalArrivePoints_[k][1] = JInteger.ParseInt(array11[1]);
-                    int num2 = StringUtil.Split(array10[1], ",").Length;
-                    int num3 = array10.Length - 1;
-                    MapChip[][] array12 = JTool.MakeArray<MapChip[][]>(new int[]
+                    string[] terminalLines = StringUtil.LoadStringArray(jarInflater, "terminal" + k + ".txt");
+                    string[] arrivePoint = StringUtil.Split(terminalLines[0], ",");
+                    this.apdat_.terminalArrivePoints_[k][0] = JInteger.ParseInt(arrivePoint[0]);
+                    this.apdat_.terminalArrivePoints_[k][1] = JInteger.ParseInt(arrivePoint[1]);
+                    int width = StringUtil.Split(terminalLines[1], ",").Length;
+                    int height = terminalLines.Length - 1;
+                    MapChip[][] terminalChips = JTool.MakeArray<MapChip[][]>(new int[]
                     {
-                        num3,
-                        num2
+                        height,
+                        width
                     });
-                    int num4;
-                    for (num4 = 0; num4 < array12.Length; num4++)
+                    int row;
+                    for (row = 0; row < terminalChips.Length; row++)
                     {
-                        string[] array13 = StringUtil.Split(array10[num4 + 1], ",");
-                        for (int l = 0; l < array13.Length; l++)
+                        string[] cells = StringUtil.Split(terminalLines[row + 1], ",");
+                        for (int l = 0; l < cells.Length; l++)
                         {
-                            MapChip mapChip = new MapChip(l, num4);
-                            string[] array14 = StringUtil.Split(array13[l], "-");
-                            mapChip.SetModelId(JInteger.ParseInt(array14[0]));
-                            mapChip.SetFrame(JInteger.ParseInt(array14[1]));
-                            array12[num4][l] = mapChip;
+                            MapChip mapChip = new MapChip(l, row);
+                            string[] modelFrame = StringUtil.Split(cells[l], "-");
+                            mapChip.SetModelId(JInteger.ParseInt(modelFrame[0]));
+                            mapChip.SetFrame(JInteger.ParseInt(modelFrame[1]));
+                            terminalChips[row][l] = mapChip;
                         }
                     }
 
-                    this.apdat_.terminalChips_[k] = array12;
+                    this.apdat_.terminalChips_[k] = terminalChips;
                 }
 
                 this.loadCnt_++;
-                string[] array15 = StringUtil.LoadStringArray(jarInflater, "enterprise.txt");
-                this.apdat_.enterprise_ = new Enterprise[array15.Length];
-                for (int k = 0; k < array15.Length; k++)
+                string[] enterprises = StringUtil.LoadStringArray(jarInflater, "enterprise.txt");
+                this.apdat_.enterprise_ = new Enterprise[enterprises.Length];
+                for (int k = 0; k < enterprises.Length; k++)
                 {
-                    this.apdat_.enterprise_[k] = new Enterprise(array15[k]);
+                    this.apdat_.enterprise_[k] = new Enterprise(enterprises[k]);
                 }
 
-                string[] array16 = StringUtil.LoadStringArray(jarInflater, "enemies.txt");
-                this.apdat_.enemies_ = new Enemy[array16.Length];
-                for (int k = 0; k < array16.Length; k++)
+                string[] enemies = StringUtil.LoadStringArray(jarInflater, "enemies.txt");
+                this.apdat_.enemies_ = new Enemy[enemies.Length];
+                for (int k = 0; k < enemies.Length; k++)
                 {
-                    this.apdat_.enemies_[k] = new Enemy(k, array16[k]);
+                    this.apdat_.enemies_[k] = new Enemy(k, enemies[k]);
                 }
 
                 this.loadCnt_++;
-                string[] array17 = StringUtil.LoadStringArray(jarInflater, "item.txt");
-                int num5 = 0;
+                string[] lines = StringUtil.LoadStringArray(jarInflater, "item.txt");
+                int line = 0;
                 // item.txt has one line for each item of type 2 or 3, in item order. The line
                 // count must match, or the index runs past the array.
                 for (int k = 0; k < this.apdat_.items_.Length; k++)
                 {
                     if (this.apdat_.items_[k].type_ == 2 || this.apdat_.items_[k].type_ == 3)
                     {
-                        string str = array17[num5++];
+                        string str = lines[line++];
                         this.apdat_.items_[k].LoadDemand(str);
                     }
                 }
 
-                array17 = StringUtil.LoadStringArray(jarInflater, "product.txt");
-                num5 = 0;
+                lines = StringUtil.LoadStringArray(jarInflater, "product.txt");
+                line = 0;
                 // product.txt likewise has one line for each item of type 0 or 3, in item order.
                 for (int k = 0; k < this.apdat_.items_.Length; k++)
                 {
                     if (this.apdat_.items_[k].type_ == 0 || this.apdat_.items_[k].type_ == 3)
                     {
-                        string str2 = array17[num5++];
+                        string str2 = lines[line++];
                         this.apdat_.items_[k].LoadProduct(str2);
                     }
                 }
@@ -833,11 +833,11 @@ namespace form
 
                 this.apdat_.demandList_ = this.apdat_.IntegerVectorToIntAry(vector);
                 this.loadCnt_++;
-                string[] array18 = StringUtil.LoadStringArray(jarInflater, "tutorial.txt");
-                this.apdat_.tutorials_ = new Tutorial[array18.Length];
-                for (int k = 0; k < array18.Length; k++)
+                string[] tutorials = StringUtil.LoadStringArray(jarInflater, "tutorial.txt");
+                this.apdat_.tutorials_ = new Tutorial[tutorials.Length];
+                for (int k = 0; k < tutorials.Length; k++)
                 {
-                    this.apdat_.tutorials_[k] = new Tutorial(k, array18[k]);
+                    this.apdat_.tutorials_[k] = new Tutorial(k, tutorials[k]);
                 }
 
                 this.loadCnt_++;
@@ -998,7 +998,7 @@ namespace form
                     3,
                     4
                 };
-                int[] array20 = new int[]
+                int[] effectSounds = new int[]
                 {
                     5,
                     6,
@@ -1014,9 +1014,9 @@ namespace form
 
                 // Sound 0 is set back to no loop after the loop above, so it plays once.
                 this.apdat_.resSound_.sound[0].SetLoop(0);
-                for (int l = 0; l < array20.Length; l++)
+                for (int l = 0; l < effectSounds.Length; l++)
                 {
-                    this.apdat_.resSound_.sound[array20[l]].SetSoundType(1);
+                    this.apdat_.resSound_.sound[effectSounds[l]].SetSoundType(1);
                 }
             }, true);
             this.loadCnt_++;
@@ -1028,22 +1028,22 @@ namespace form
             byte[] src = this.apdat_.CgiGetScore("0");
             // Only the second line of the reply is used, as a comma-separated list. Each entry
             // overwrites the same slots, so the last entry wins.
-            string[] array = StringUtil.Split(StringUtil.Split(JString.New(src), "\n")[1], ",");
-            for (int i = 0; i < array.Length; i++)
+            string[] scores = StringUtil.Split(StringUtil.Split(JString.New(src), "\n")[1], ",");
+            for (int i = 0; i < scores.Length; i++)
             {
                 // An empty entry clears all four score slots instead of parsing.
-                if (StringEx.Length(array[i]) == 0)
+                if (StringEx.Length(scores[i]) == 0)
                 {
                     this.apdat_.sysSave_.ints[7] = (this.apdat_.sysSave_.ints[8] = 0);
                     this.apdat_.sysSave_.ints[9] = (this.apdat_.sysSave_.ints[10] = 0);
                 }
                 else
                 {
-                    long num = JLong.ParseLong(array[i]);
+                    long score = JLong.ParseLong(scores[i]);
                     // The upper 32 bits go into slots 7 and 9 and the lower 32 bits into slots 8
                     // and 10. For example, 0x0000000500000003 stores 5 and 3.
-                    this.apdat_.sysSave_.ints[7] = (this.apdat_.sysSave_.ints[9] = (int) (((num & -4294967296L) >> 32)));
-                    this.apdat_.sysSave_.ints[8] = (this.apdat_.sysSave_.ints[10] = (int) ((num & 4294967295L)));
+                    this.apdat_.sysSave_.ints[7] = (this.apdat_.sysSave_.ints[9] = (int) (((score & -4294967296L) >> 32)));
+                    this.apdat_.sysSave_.ints[8] = (this.apdat_.sysSave_.ints[10] = (int) ((score & 4294967295L)));
                     this.apdat_.sysSave_.strs[0] = MyFormBase.LT("[以前的分数]");
                 }
             }
