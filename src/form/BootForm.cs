@@ -64,10 +64,6 @@ namespace form
 
         private int state_;
 
-        private string errorInfo_;
-
-        private string errorException_;
-
         private long lastTime_;
 
         public BootForm() : base(0)
