@@ -58,11 +58,11 @@ public class TouchEffect
 	
 	public bool Frame()
 	{
-		int time = 8;
+		int lifeSteps = 8;
 		
 		// Age in 50 ms steps. For example, 260 ms gives 5.
 		int timeLag = ((int) (JSystem.CurrentTimeMillis()-time_))/50;
-		if (timeLag >= time) {
+		if (timeLag >= lifeSteps) {
 			return true;
 		}
 		
