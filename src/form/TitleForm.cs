@@ -235,8 +235,8 @@ namespace form {
 						this.NewGame();
 					}
 					else if (this.dialog_.result_ == 2) {
-						// ints[11 + slot] holds the save date, and -1 marks an empty slot.
-						this.apdat_.sysSave_.ints[11 + this.selectSave_] = -1;
+						// A save date of -1 marks an empty slot.
+						this.apdat_.sysSave_.ints[AppData.SYS_SLOT_DATE + this.selectSave_] = -1;
 						try {
 							this.apdat_.SaveSystem();
 						}
@@ -247,7 +247,7 @@ namespace form {
 				}
 				if (this.canvas_.CheckKeyPulse(1048576)) {
 					// An empty slot skips the dialog and goes straight to naming a new country.
-					if (this.apdat_.sysSave_.ints[11 + this.selectSave_] != -1) {
+					if (this.apdat_.sysSave_.ints[AppData.SYS_SLOT_DATE + this.selectSave_] != -1) {
 						int addHeight = this.view_.GetGameHeight() - 240;
 						// The dialog's y follows the chosen row: 40 pixels per slot, plus a
 						// quarter of the extra screen height.
@@ -453,7 +453,7 @@ namespace form {
 					if (this.selectSave_ == i && this.apdat_.IsTopForm(this)) {
 						this.apdat_.resCom_.seb[1].Draw(g, left, top + 20, this.apdat_.resCom_.img, -1);
 					}
-					int date = this.apdat_.sysSave_.ints[11 + i];
+					int date = this.apdat_.sysSave_.ints[AppData.SYS_SLOT_DATE + i];
 					if (date == -1) {
 						g.SetColor(Graphics.GetColorOfRGB(128, 128, 128));
 						g.DrawString(MyFormBase.LT("没有存档"), left + 20, top + 12);

@@ -66,7 +66,7 @@ namespace main
 		private const int SYS_STR_NUM = 6;
 		private const int SYS_PRO_NUM = 2;
 		/** sysSave_.ints: 枠 0..3 の日付 */
-		private const int SYS_SLOT_DATE = 11;
+		public const int SYS_SLOT_DATE = 11;
 		/** sysSave_.ints: ゲーム外で受け取ったチケット */
 		private const int SYS_TICKET = 19;
 		private const int SAVE_SLOT_NUM = 4;
