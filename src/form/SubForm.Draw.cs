@@ -30,7 +30,7 @@ namespace form {
 					offsetY = (view_.GetGameHeight() - 240) / 2;
 				}
 				apdat_.DrawWindow(g, 210, 110, offsetY, LT("消息"));
-				apdat_.DrawBox(g, TYPE_RESEARCH_SELECT, 90 + offsetY, 213, 148 + offsetY);
+				apdat_.DrawBox(g, 26, 90 + offsetY, 213, 148 + offsetY);
 				textLay_.Draw(g, text_x_, text_y_ + offsetY);
 				AppData.ERR_FORM_LINE = 1;
 
@@ -65,7 +65,7 @@ namespace form {
 				frame_ = maxFrame;
 
 				int winX = 64;
-				int winY = TYPE_COMMODITY_SELECT;
+				int winY = 24;
 				int winW = 173;
 				int winH = 167;
 				int graphW = 144;
@@ -75,7 +75,7 @@ namespace form {
 				AppData.ERR_FORM_LINE = 4;
 				if (menus_[select_][0] == 9 || menus_[select_][0] == 14) {
 					// ウインドウ枠
-					g.SetColor(Graphics.GetColorOfRGB(TYPE_ENTERPRISE, TYPE_ENTERPRISE, TYPE_ENTERPRISE));
+					g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
 					g.DrawRect(winX, winY, winW * frame_ / maxFrame, winH * frame_ / maxFrame);
 					g.SetColor(Graphics.GetColorOfRGB(52, 38, 53));
 					g.DrawRect(winX, winY, (winW - 1) * frame_ / maxFrame, (winH - 1) * frame_ / maxFrame);
@@ -90,7 +90,7 @@ namespace form {
 				if (menus_[select_][0] == 9) {
 					// 商品スロット
 					AppData.ERR_FORM_LINE = 6;
-					int top = TYPE_AUTO_IMPORT;
+					int top = 35;
 					int slotY = top;
 					apdat_.DrawBox(g, 70, top - 5, 232, 170 + top - 20);
 					AppData.ERR_FORM_LINE = 7;
@@ -99,34 +99,34 @@ namespace form {
 						int[] commodity = apdat_.commoditySlot_[slot];
 						int itemId = commodity[0];
 						if (itemId == -1) {
-							apdat_.resCom_.seb[TYPE_PORT_INFO].DrawFrame(g, slotX, slotY, apdat_.resCom_.img, 0, -1);
+							apdat_.resCom_.seb[28].DrawFrame(g, slotX, slotY, apdat_.resCom_.img, 0, -1);
 							apdat_.DrawIcon(g, slotX + 5, slotY + 5, 7 + slot);
 							if (menuInSelect_ == slot && menuIn_) {
 								g.SetColor(Graphics.GetColorOfRGB(166, 216, 252));
-								g.FillRect(slotX + TYPE_TRADE, slotY + 10, 88, 14);
+								g.FillRect(slotX + 29, slotY + 10, 88, 14);
 							}
-							AppData.DrawTextLayout(g, LT("商品未登录"), slotX + TYPE_SHIP_SLOT, slotY + 11, 95, 12, Graphics.GetColorOfRGB(128, 128, 128), 12, TYPE_PORT_MENU);
+							AppData.DrawTextLayout(g, LT("商品未登录"), slotX + 27, slotY + 11, 95, 12, Graphics.GetColorOfRGB(128, 128, 128), 12, 34);
 						} else {
-							apdat_.resCom_.seb[TYPE_PORT_INFO].DrawFrame(g, slotX, slotY, apdat_.resCom_.img, 1 + commodity[1], -1);
+							apdat_.resCom_.seb[28].DrawFrame(g, slotX, slotY, apdat_.resCom_.img, 1 + commodity[1], -1);
 							apdat_.DrawIcon(g, slotX + 5, slotY + 5, 7 + slot);
-							AppData.DrawStringCover(g, LT("商品"), slotX + TYPE_SHIP_SLOT, slotY + 2, Graphics.GetColorOfRGB(128, 128, 128), 8);
+							AppData.DrawStringCover(g, LT("商品"), slotX + 27, slotY + 2, Graphics.GetColorOfRGB(128, 128, 128), 8);
 							AppData.DrawStringCover(g, LT("人气"), slotX + 120, slotY + 2, Graphics.GetColorOfRGB(128, 128, 128), 8);
-							AppData.DrawStringCover(g, LT("库存"), slotX + 40, slotY + TYPE_SHIP_SLOT, Graphics.GetColorOfRGB(128, 128, 128), 8);
-							AppData.DrawStringCover(g, LT("价格"), slotX + 100, slotY + TYPE_SHIP_SLOT, Graphics.GetColorOfRGB(128, 128, 128), 8);
-							AppData.DrawTextLayout(g, LT("个"), slotX + 88, slotY + TYPE_SHIP_SLOT, 12, 9, Graphics.GetColorOfRGB(0, 0, 0), 9, TYPE_ENEMY_SELECT);
-							AppData.DrawStringCover(g, LT("Ｇ"), slotX + 144, slotY + TYPE_SHIP_SLOT, Graphics.GetColorOfRGB(0, 0, 0), 11);
-							AppData.DrawTextLayout(g, LT("生产"), slotX + 2, slotY + TYPE_RESEARCH_SELECT, TYPE_ENTERPRISE, 9, Graphics.GetColorOfRGB(128, 128, 128), 9, TYPE_ENEMY_SELECT);
+							AppData.DrawStringCover(g, LT("库存"), slotX + 40, slotY + 27, Graphics.GetColorOfRGB(128, 128, 128), 8);
+							AppData.DrawStringCover(g, LT("价格"), slotX + 100, slotY + 27, Graphics.GetColorOfRGB(128, 128, 128), 8);
+							AppData.DrawTextLayout(g, LT("个"), slotX + 88, slotY + 27, 12, 9, Graphics.GetColorOfRGB(0, 0, 0), 9, 32);
+							AppData.DrawStringCover(g, LT("Ｇ"), slotX + 144, slotY + 27, Graphics.GetColorOfRGB(0, 0, 0), 11);
+							AppData.DrawTextLayout(g, LT("生产"), slotX + 2, slotY + 26, 30, 9, Graphics.GetColorOfRGB(128, 128, 128), 9, 32);
 							if (commodity[1] == 1) {
-								AppData.DrawTextLayout(g, LT("ON"), slotX + TYPE_TOUR_SELECT, slotY + TYPE_RESEARCH_SELECT, 16, 10, Graphics.GetColorOfRGB(0, 128, 0), 8, TYPE_PORT_MENU);
+								AppData.DrawTextLayout(g, LT("ON"), slotX + 25, slotY + 26, 16, 10, Graphics.GetColorOfRGB(0, 128, 0), 8, 34);
 							} else {
-								AppData.DrawTextLayout(g, LT("OFF"), slotX + TYPE_TOUR_SELECT, slotY + TYPE_RESEARCH_SELECT, 16, 10, Graphics.GetColorOfRGB(255, 0, 0), 8, TYPE_PORT_MENU);
+								AppData.DrawTextLayout(g, LT("OFF"), slotX + 25, slotY + 26, 16, 10, Graphics.GetColorOfRGB(255, 0, 0), 8, 34);
 							}
 							if (menuInSelect_ == slot && menuIn_) {
 								g.SetColor(Graphics.GetColorOfRGB(166, 216, 252));
-								g.FillRect(slotX + TYPE_TRADE, slotY + 10, 88, 14);
+								g.FillRect(slotX + 29, slotY + 10, 88, 14);
 							}
 							int demandId = apdat_.ConvItemIdToDemandId(itemId);
-							AppData.DrawTextLayout(g, apdat_.items_[itemId].name_, slotX + TYPE_SHIP_SLOT, slotY + 11, 95, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, TYPE_PORT_MENU);
+							AppData.DrawTextLayout(g, apdat_.items_[itemId].name_, slotX + 27, slotY + 11, 95, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, 34);
 							if (planPlantNowDemand_[demandId] >= 100) {
 								g.SetColor(Graphics.GetColorOfRGB(0, 0, 255));
 							} else {
@@ -135,15 +135,15 @@ namespace form {
 							DrawStringR(g, planPlantNowDemand_[demandId] + "%", slotX + 153, slotY + 12);
 							int bonusPrice = apdat_.GetItemBonusPrice(itemId);
 							g.SetColor(Graphics.GetColorOfRGB(64, 0, 64));
-							DrawStringR(g, JString.ValueOf(bonusPrice), slotX + 141, slotY + TYPE_TOUR_SELECT);
+							DrawStringR(g, JString.ValueOf(bonusPrice), slotX + 141, slotY + 25);
 							g.SetColor(Graphics.GetColorOfRGB(0, 15, 142));
-							DrawStringR(g, JString.ValueOf(apdat_.GetStock(itemId)), slotX + 86, slotY + TYPE_TOUR_SELECT);
+							DrawStringR(g, JString.ValueOf(apdat_.GetStock(itemId)), slotX + 86, slotY + 25);
 						}
 						if (menuInSelect_ == slot && menuIn_) {
 							apdat_.resCom_.seb[0].Draw(g, slotX + 120, slotY + 18, apdat_.resCom_.img, -1);
 						}
 						surface.GameView.AddTouch(g, 3, slotX + 50, slotY, 144, top, 0x0C0000 | slot);
-						surface.GameView.AddTouch(g, 4, slotX, slotY, TYPE_ENTERPRISE, top, 0x0D0000 | slot);
+						surface.GameView.AddTouch(g, 4, slotX, slotY, 30, top, 0x0D0000 | slot);
 						slotY += 40;
 					}
 					AppData.ERR_FORM_LINE = 8;
@@ -153,13 +153,13 @@ namespace form {
 						int selectedDemand = apdat_.ConvItemIdToDemandId(selected[0]);
 						DrawGraph(g, graphX, top + 140 - 18, graphW, graphH, planPlantAvgDemand_, selectedDemand, planPlantNowDemand_[selectedDemand], 200, Graphics.GetColorOfRGB(0, 0, 0), Graphics.GetColorOfRGB(255, 0, 0), true);
 						if (apdat_.save_.ints[13] < 3) {
-							AppData.DrawTextLayout(g, LT("<0>的人气曲线", apdat_.items_[selected[0]].name_), graphX, top + 140 - 18 - 12, 150, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, TYPE_ENEMY_SELECT);
+							AppData.DrawTextLayout(g, LT("<0>的人气曲线", apdat_.items_[selected[0]].name_), graphX, top + 140 - 18 - 12, 150, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, 32);
 						}
 					}
 					AppData.ERR_FORM_LINE = 9;
 				} else if (menus_[select_][0] == 14) {
 					// 材料リスト
-					int top = TYPE_AUTO_IMPORT;
+					int top = 35;
 					int rowY = top + 15;
 					apdat_.DrawBox(g, 70, top - 5, 232, 185 + top - 45);
 					AppData.ERR_FORM_LINE = 10;
@@ -167,10 +167,10 @@ namespace form {
 					apdat_.resCom_.seb[21].DrawFrame(g, 144, top + 2, apdat_.resCom_.img, 8, -1);
 					apdat_.resCom_.seb[21].DrawFrame(g, 175, top + 2, apdat_.resCom_.img, 3, -1);
 					apdat_.resCom_.seb[21].DrawFrame(g, 207, top + 2, apdat_.resCom_.img, 9, -1);
-					AppData.DrawTextLayout(g, LT("材料"), 95, top + 2, TYPE_ENTERPRISE, 8, Graphics.GetColorOfRGB(128, 128, 128), 9, TYPE_ENEMY_SELECT);
-					AppData.DrawTextLayout(g, LT("所持"), 140, top + 2, TYPE_TOUR_SELECT, 8, Graphics.GetColorOfRGB(128, 128, 128), 9, TYPE_ENEMY_SELECT);
-					AppData.DrawTextLayout(g, LT("价格"), 173, top + 2, TYPE_TOUR_SELECT, 8, Graphics.GetColorOfRGB(128, 128, 128), 9, TYPE_ENEMY_SELECT);
-					AppData.DrawTextLayout(g, LT("行市"), 200, top + 2, TYPE_ENTERPRISE, 8, Graphics.GetColorOfRGB(128, 128, 128), 9, TYPE_ENEMY_SELECT);
+					AppData.DrawTextLayout(g, LT("材料"), 95, top + 2, 30, 8, Graphics.GetColorOfRGB(128, 128, 128), 9, 32);
+					AppData.DrawTextLayout(g, LT("所持"), 140, top + 2, 25, 8, Graphics.GetColorOfRGB(128, 128, 128), 9, 32);
+					AppData.DrawTextLayout(g, LT("价格"), 173, top + 2, 25, 8, Graphics.GetColorOfRGB(128, 128, 128), 9, 32);
+					AppData.DrawTextLayout(g, LT("行市"), 200, top + 2, 30, 8, Graphics.GetColorOfRGB(128, 128, 128), 9, 32);
 					g.SetColor(Graphics.GetColorOfRGB(207, 207, 232));
 					g.DrawLine(72, top + 10, 229, top + 10, 1);
 					g.SetColor(Graphics.GetColorOfRGB(165, 165, 198));
@@ -184,7 +184,7 @@ namespace form {
 							g.SetColor(Graphics.GetColorOfRGB(166, 216, 237));
 							g.FillRect(102, rowY + 1, 125, 14);
 						}
-						AppData.DrawTextLayout(g, apdat_.items_[materialId].name_, 105, rowY + 2, 40, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, TYPE_ENEMY_SELECT);
+						AppData.DrawTextLayout(g, apdat_.items_[materialId].name_, 105, rowY + 2, 40, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, 32);
 						string text = LT("<0>个", (long)apdat_.GetStock(materialId));
 						g.DrawString(text, 166 - font.StringWidth(text), rowY + 2);
 						g.SetColor(Graphics.GetColorOfRGB(64, 64, 255));
@@ -204,7 +204,7 @@ namespace form {
 								ratioColor = Graphics.GetColorOfRGB(255, 0, 0);
 							}
 						}
-						AppData.DrawTextLayout(g, text, 200, rowY + 2, TYPE_SHIP_SLOT, 12, ratioColor, 12, TYPE_AUTO_TOUR);
+						AppData.DrawTextLayout(g, text, 200, rowY + 2, 27, 12, ratioColor, 12, 36);
 						if (menuInSelect_ == i && menuIn_) {
 							apdat_.resCom_.seb[1].Draw(g, 96, rowY + 10, apdat_.resCom_.img, -1);
 						}
@@ -233,7 +233,7 @@ namespace form {
 						DrawGraph(g, graphX, top + 130 - 18, graphW, graphH, selectedCountry.productGraph_, selectedMaterial, selectedCountry.GetItemProductPriceRatio(selectedMaterial), 200, Graphics.GetColorOfRGB(0, 0, 0), Graphics.GetColorOfRGB(255, 0, 0), true);
 					}
 					if (materialList_.Length <= 4) {
-						AppData.DrawTextLayout(g, LT("<0>的价格曲线", apdat_.items_[selectedMaterial].name_), graphX, top + 130 - 18 - 12, 150, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, TYPE_ENEMY_SELECT);
+						AppData.DrawTextLayout(g, LT("<0>的价格曲线", apdat_.items_[selectedMaterial].name_), graphX, top + 130 - 18 - 12, 150, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, 32);
 					}
 					AppData.ERR_FORM_LINE = 13;
 				} else {
@@ -259,7 +259,7 @@ namespace form {
 						apdat_.resCom_.seb[38].Draw(g, o, 164 + offsetY, apdat_.resCom_.img, -1);
 
 						AppData.DrawStringCover(g, LT("商品"), 0, 164 + offsetY + 3, Graphics.GetColorOfRGB(0, 0, 0), 8);
-						AppData.DrawStringCover(g, LT("材料"), 0, 164 + offsetY + TYPE_ENDING, Graphics.GetColorOfRGB(0, 0, 0), 8);
+						AppData.DrawStringCover(g, LT("材料"), 0, 164 + offsetY + 22, Graphics.GetColorOfRGB(0, 0, 0), 8);
 
 						int commodityStockMax = apdat_.GetCommodityStockMax();
 						int commodityTotal = apdat_.GetStockTotal(5, apdat_.items_.Length - 1);
@@ -292,7 +292,7 @@ namespace form {
 
 						apdat_.resCom_.seb[46].Draw(g, 85, 192 + offsetY, apdat_.resCom_.img, -1);
 
-						AppData.DrawTextLayout(g, LT("等待到港"), 87, 192 + offsetY + 1, 40, 9, Graphics.GetColorOfRGB(0, 0, 0), 9, TYPE_PORT_MENU);
+						AppData.DrawTextLayout(g, LT("等待到港"), 87, 192 + offsetY + 1, 40, 9, Graphics.GetColorOfRGB(0, 0, 0), 9, 34);
 
 						for (int ma = 0; ma < 5; ma++) {
 							int materialNum = 0;
@@ -308,26 +308,26 @@ namespace form {
 							}
 
 							if (materialNum > 0) {
-								apdat_.resCom_.seb[47].Draw(g, 130 + TYPE_ENDING * ma, 192 + offsetY, apdat_.resCom_.img, -1);
-								apdat_.DrawNumImage(g, 19, materialNum, 131 + TYPE_ENDING * ma, 194 + offsetY, 4);
+								apdat_.resCom_.seb[47].Draw(g, 130 + 22 * ma, 192 + offsetY, apdat_.resCom_.img, -1);
+								apdat_.DrawNumImage(g, 19, materialNum, 131 + 22 * ma, 194 + offsetY, 4);
 							}
 						}
 					}
 				}
-				surface.GameView.AddTouch(4, TYPE_ENDING, TouchOption.Create(2));
+				surface.GameView.AddTouch(4, 22, TouchOption.Create(2));
 				AppData.ERR_FORM_LINE = 18;
 			} else if (type_ == 3) {
 				DrawMenu(g, 1);
-				surface.GameView.AddTouch(4, TYPE_ENDING, TouchOption.Create(2));
+				surface.GameView.AddTouch(4, 22, TouchOption.Create(2));
 			} else if (type_ == 4) {
 				DrawMenu(g, 1);
-				surface.GameView.AddTouch(4, TYPE_ENDING, TouchOption.Create(2));
+				surface.GameView.AddTouch(4, 22, TouchOption.Create(2));
 			} else if (type_ == 5) {
 				DrawMenu(g, 1);
-				surface.GameView.AddTouch(4, TYPE_ENDING, TouchOption.Create(2));
+				surface.GameView.AddTouch(4, 22, TouchOption.Create(2));
 			} else if (type_ == TYPE_SAVE_MENU) {
 				DrawMenu(g, 1);
-				surface.GameView.AddTouch(4, TYPE_ENDING, TouchOption.Create(2));
+				surface.GameView.AddTouch(4, 22, TouchOption.Create(2));
 			} else if (type_ == 6) {
 				// 建設メニュー
 				AppData.ERR_FORM_LINE = 19;
@@ -342,7 +342,7 @@ namespace form {
 				frame_++;
 				if (frame_ > maxFrame) frame_ = maxFrame;
 
-				g.SetColor(Graphics.GetColorOfRGB(TYPE_ENTERPRISE, TYPE_ENTERPRISE, TYPE_ENTERPRISE));
+				g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
 				g.DrawRect(64, 24, winW * frame_ / maxFrame, winH * frame_ / maxFrame);
 				g.SetColor(Graphics.GetColorOfRGB(52, 38, 53));
 				g.DrawRect(64, 24, (winW - 1) * frame_ / maxFrame, (winH - 1) * frame_ / maxFrame);
@@ -354,9 +354,9 @@ namespace form {
 				// タブ
 				for (int tab = 0; tab < 2; tab++) {
 					int scale = 1000 * frame_ / maxFrame;
-					apdat_.DrawSeb(g, 66 + 84 * tab, TYPE_RESEARCH_SELECT, apdat_.resCom_.seb[4], apdat_.resCom_.img, 2, scale, scale);
+					apdat_.DrawSeb(g, 66 + 84 * tab, 26, apdat_.resCom_.seb[4], apdat_.resCom_.img, 2, scale, scale);
 					if (tab == buildCategory_) {
-						apdat_.DrawSeb(g, 66 + 84 * tab + 2, TYPE_PORT_INFO, apdat_.resCom_.seb[2], apdat_.resCom_.img, 0, scale, scale, 81, -1);
+						apdat_.DrawSeb(g, 66 + 84 * tab + 2, 28, apdat_.resCom_.seb[2], apdat_.resCom_.img, 0, scale, scale, 81, -1);
 					}
 					bool hasNew = false;
 					if (tab == 0) {
@@ -378,8 +378,8 @@ namespace form {
 				}
 				AppData.ERR_FORM_LINE = 20;
 				g.SetColor(Graphics.GetColorOfRGB(255, 255, 255));
-				AppData.DrawTextLayout(g, LT("陆地设施"), 73, TYPE_ENTERPRISE, 66, 12, Graphics.GetColorOfRGB(255, 255, 255), 12, TYPE_PORT_MENU);
-				AppData.DrawTextLayout(g, LT("码头"), 157, TYPE_ENTERPRISE, 66, 12, Graphics.GetColorOfRGB(255, 255, 255), 12, TYPE_PORT_MENU);
+				AppData.DrawTextLayout(g, LT("陆地设施"), 73, 30, 66, 12, Graphics.GetColorOfRGB(255, 255, 255), 12, 34);
+				AppData.DrawTextLayout(g, LT("码头"), 157, 30, 66, 12, Graphics.GetColorOfRGB(255, 255, 255), 12, 34);
 
 				int cellW = 82;
 				int cellH = 55;
@@ -388,9 +388,9 @@ namespace form {
 					int row = cell / 2;
 					g.SetColor(Graphics.GetColorOfRGB(54, 40, 55));
 					g.FillRect(66 + 82 * col, 46 + 55 * row, 83 * frame_ / 3, 57 * frame_ / 3);
-					g.SetColor(Graphics.GetColorOfRGB(46, TYPE_PORT_MENU, 47));
+					g.SetColor(Graphics.GetColorOfRGB(46, 34, 47));
 					g.DrawRect(67 + 82 * col, 47 + 55 * row, 80 * frame_ / maxFrame, 54 * frame_ / maxFrame);
-					g.SetColor(Graphics.GetColorOfRGB(TYPE_ENDING, 16, TYPE_ENDING));
+					g.SetColor(Graphics.GetColorOfRGB(22, 16, 22));
 					g.DrawRect(68 + 82 * col, 48 + 55 * row, 78 * frame_ / maxFrame, 52 * frame_ / maxFrame);
 					surface.GameView.AddTouch(g, 11, 66 + cellW * col, 46 + cellH * row, (cellW + 1) * frame_ / 3, (cellH + 2) * frame_ / maxFrame, 0x020000 | (scrollValue_ * 2 + cell), TouchOption.Create(16).Margin(col == 0 ? 10 : 0, 0, 0, 0));
 					g.SetColor(Graphics.GetColorOfRGB(78, 102, 148));
@@ -405,15 +405,15 @@ namespace form {
 						int[] build = buildList_[buildCategory_][index];
 						if (build[0] == -1) {
 							// 撤去
-							apdat_.frmGame_.resPort_.seb[1].Draw(g, 80 + 82 * col, 49 + 55 * row + 44 - 2 - TYPE_ENDING, apdat_.frmGame_.resPort_.img, -1);
+							apdat_.frmGame_.resPort_.seb[1].Draw(g, 80 + 82 * col, 49 + 55 * row + 44 - 2 - 22, apdat_.frmGame_.resPort_.img, -1);
 						} else if (build[0] == 0) {
 							game.ChipModel model = apdat_.chipModels_[build[1]];
-							apdat_.frmGame_.resChip_.seb[model.sebId_].DrawFrame(g, 80 + 82 * col, 49 + 55 * row + 44 - 2 - TYPE_ENDING, apdat_.frmGame_.resChip_.img, model.frame_, model.backLayer_);
+							apdat_.frmGame_.resChip_.seb[model.sebId_].DrawFrame(g, 80 + 82 * col, 49 + 55 * row + 44 - 2 - 22, apdat_.frmGame_.resChip_.img, model.frame_, model.backLayer_);
 							if (apdat_.chipModels_[model.id_].new_) {
 								apdat_.resCom_.DrawSeb(g, 80 + 82 * col - 10, 49 + 55 * row + 3, 50);
 							}
 						} else {
-							DrawTerminal(g, apdat_.terminals_[build[1]], 80 + 82 * col - 18, 49 + 55 * row + 44 - 2 - 20 - TYPE_ENEMY_SELECT);
+							DrawTerminal(g, apdat_.terminals_[build[1]], 80 + 82 * col - 18, 49 + 55 * row + 44 - 2 - 20 - 32);
 							if (apdat_.terminals_[build[1]].new_) {
 								apdat_.resCom_.DrawSeb(g, 80 + 82 * col - 10, 49 + 55 * row + 3, 50);
 							}
@@ -425,12 +425,12 @@ namespace form {
 				surface.GameView.AddTouch(g, 14, 64 + winW - 6, 47, 3, 164 + (showNum_ - 3) * 55, 0x040000, TouchOption.Create(new int[] { (buildList_[buildCategory_].Length + 1) / 2, showNum_, 0x020000 }));
 				for (int tab = 0; tab < 2; tab++) {
 					int tabX = 66 + 84 * tab + 5;
-					surface.GameView.AddTouch(g, 3, tabX, TYPE_RESEARCH_SELECT, 85, 20, 0x050000 | tab, TouchOption.Create().Margin(5, 0, 20, 0));
+					surface.GameView.AddTouch(g, 3, tabX, 26, 85, 20, 0x050000 | tab, TouchOption.Create().Margin(5, 0, 20, 0));
 				}
 
 				// 下部の説明欄
 				int gameHeight = view_.GetGameHeight();
-				apdat_.resCom_.seb[5].Draw(g, 0, gameHeight - TYPE_ENDING, apdat_.resCom_.img, -1);
+				apdat_.resCom_.seb[5].Draw(g, 0, gameHeight - 22, apdat_.resCom_.img, -1);
 				if (select_ < buildList_[buildCategory_].Length) {
 					int[] build = buildList_[buildCategory_][select_];
 					string name;
@@ -448,31 +448,31 @@ namespace form {
 						upkeep = apdat_.terminals_[build[1]].upkeep_;
 					}
 					g.SetColor(Graphics.GetColorOfRGB(255, 255, 255));
-					AppData.DrawTextLayout(g, name, 4, gameHeight - 17 + 1, 82, 12, Graphics.GetColorOfRGB(255, 255, 255), 12, TYPE_ENEMY_SELECT);
+					AppData.DrawTextLayout(g, name, 4, gameHeight - 17 + 1, 82, 12, Graphics.GetColorOfRGB(255, 255, 255), 12, 32);
 					if (price != -1) {
 						int textY = gameHeight - 17 + 1;
-						AppData.DrawTextLayout(g, LT("维持"), 92, textY, TYPE_AUTO_TOUR, 12, Graphics.GetColorOfRGB(255, 255, 255), 12, TYPE_ENEMY_SELECT);
+						AppData.DrawTextLayout(g, LT("维持"), 92, textY, 36, 12, Graphics.GetColorOfRGB(255, 255, 255), 12, 32);
 						DrawStringR(g, LT("<0>Ｇ", AppData.CommaSeparate(upkeep)), 148, textY);
-						AppData.DrawTextLayout(g, LT("建设"), 160, textY, TYPE_AUTO_TOUR, 12, Graphics.GetColorOfRGB(255, 255, 255), 12, TYPE_ENEMY_SELECT);
+						AppData.DrawTextLayout(g, LT("建设"), 160, textY, 36, 12, Graphics.GetColorOfRGB(255, 255, 255), 12, 32);
 						if (price > apdat_.save_.lngs[0]) {
 							g.SetColor(Graphics.GetColorOfRGB(255, 0, 0));
 						}
 						DrawStringR(g, LT("<0>Ｇ", AppData.CommaSeparate(price)), 232, textY);
 					}
 				}
-				AppData.ERR_FORM_LINE = TYPE_COMMODITY_SELECT;
+				AppData.ERR_FORM_LINE = 24;
 				// カーソル
 				int cursorCol = (select_ - scrollValue_ * 2) % 2;
 				int cursorRow = (select_ - scrollValue_ * 2) / 2;
 				apdat_.resCom_.seb[0].Draw(g, 135 + 82 * cursorCol, 80 + 55 * cursorRow, apdat_.resCom_.img, -1);
-				surface.GameView.AddTouch(4, TYPE_ENDING, TouchOption.Create(2));
+				surface.GameView.AddTouch(4, 22, TouchOption.Create(2));
 				g.PushOrigin(0, 0, false);
 				surface.GameView.AddTouch(g, 6, MainMenuRect.X, MainMenuRect.Y, MainMenuRect.Width, MainMenuRect.Height, 0, TouchOption.Create(2).Keys(0x2000000));
 				g.PopOrigin();
-				AppData.ERR_FORM_LINE = TYPE_COMMODITY_SELECT;
+				AppData.ERR_FORM_LINE = 24;
 			} else if (type_ == 0) {
 				// 会話
-				AppData.ERR_FORM_LINE = TYPE_TOUR_SELECT;
+				AppData.ERR_FORM_LINE = 25;
 				int offsetY = (GameForm.VIEW_H - 240) / 2;
 				apdat_.DrawWindow(g, 209, 132, offsetY, LT("对话窗口"));
 				apdat_.DrawBox(g, 21, 81 + offsetY, 218, 158 + offsetY);
@@ -489,89 +489,89 @@ namespace form {
 					apdat_.DrawHuman(g, 186, 179 + offsetY, humanResId_, 2, 0);
 				}
 				surface.GameView.AddTouch(2);
-				AppData.ERR_FORM_LINE = TYPE_RESEARCH_SELECT;
+				AppData.ERR_FORM_LINE = 26;
 			} else if (type_ == 7) {
 				// 輸入
-				AppData.ERR_FORM_LINE = TYPE_SHIP_SLOT;
+				AppData.ERR_FORM_LINE = 27;
 				int offsetY = (GameForm.VIEW_H - 240) / 2;
 				int selectNum = 0;
 				int selectImport = 1;
 				apdat_.DrawWindow(g, 160, 107, y_ + offsetY, LT("<0>的进口", item_.name_));
 				apdat_.DrawBox(g, 50, y_ + 90 + offsetY, 190, y_ + 148 + offsetY);
 				int rowY = y_ + 97 + offsetY;
-				AppData.DrawTextLayout(g, LT("进口数"), 55, rowY, 48, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, TYPE_ENEMY_SELECT);
+				AppData.DrawTextLayout(g, LT("进口数"), 55, rowY, 48, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, 32);
 				string maxText = LT("/<0>", (long)importMaterialMax_[item_.id_]);
-				AppData.DrawTextLayout(g, maxText, 136, rowY, TYPE_AUTO_TOUR, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, TYPE_AUTO_TOUR);
-				AppData.DrawTextLayout(g, LT("个"), 173, rowY, 12, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, TYPE_ENEMY_SELECT);
-				surface.GameView.AddTouch(g, 4, 50, rowY - 5, 160, TYPE_TOUR_SELECT, 0x020000 | selectNum);
+				AppData.DrawTextLayout(g, maxText, 136, rowY, 36, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, 36);
+				AppData.DrawTextLayout(g, LT("个"), 173, rowY, 12, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, 32);
+				surface.GameView.AddTouch(g, 4, 50, rowY - 5, 160, 25, 0x020000 | selectNum);
 				DrawInputValue(g, 160 - font.StringWidth(maxText), rowY, value1_, true, select_ == 0, Graphics.GetColorOfRGB(0, 0, 0), 4);
 				rowY += 16;
-				AppData.DrawTextLayout(g, LT("价格"), 55, rowY, TYPE_AUTO_TOUR, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, TYPE_ENEMY_SELECT);
+				AppData.DrawTextLayout(g, LT("价格"), 55, rowY, 36, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, 32);
 				int cost = country_.GetBuyPrice(item_.id_) * value1_;
 				int costColor = Graphics.GetColorOfRGB(0, 0, 0);
 				if (cost > apdat_.save_.lngs[0]) {
 					costColor = Graphics.GetColorOfRGB(255, 0, 0);
 				}
-				AppData.DrawTextLayout(g, LT("<0>", AppData.CommaSeparate(cost)), 40, rowY, 132, 12, costColor, 12, TYPE_AUTO_TOUR);
-				AppData.DrawTextLayout(g, LT("Ｇ"), 173, rowY, 12, 12, costColor, 12, TYPE_ENEMY_SELECT);
+				AppData.DrawTextLayout(g, LT("<0>", AppData.CommaSeparate(cost)), 40, rowY, 132, 12, costColor, 12, 36);
+				AppData.DrawTextLayout(g, LT("Ｇ"), 173, rowY, 12, 12, costColor, 12, 32);
 				rowY += 16;
-				AppData.DrawTextLayout(g, LT("材料仓库"), 55, rowY, 60, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, TYPE_ENEMY_SELECT);
+				AppData.DrawTextLayout(g, LT("材料仓库"), 55, rowY, 60, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, 32);
 				int stockMax = apdat_.GetMaterilStockMax();
 				int stockTotal = apdat_.GetStockTotal(0, 4);
-				AppData.DrawTextLayout(g, LT("<0>/<1>", stockTotal + value1_ + "\t" + stockMax), 92, rowY, 80, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, TYPE_AUTO_TOUR);
-				AppData.DrawTextLayout(g, LT("个"), 173, rowY, 12, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, TYPE_ENEMY_SELECT);
-				rowY += TYPE_RESEARCH_SELECT;
+				AppData.DrawTextLayout(g, LT("<0>/<1>", stockTotal + value1_ + "\t" + stockMax), 92, rowY, 80, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, 36);
+				AppData.DrawTextLayout(g, LT("个"), 173, rowY, 12, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, 32);
+				rowY += 26;
 				g.SetColor(Graphics.GetColorOfRGB(150, 150, 255));
 				if (select_ == 1) {
 					g.SetColor(Graphics.GetColorOfRGB(200, 200, 255));
 				}
 				g.FillRect(90, rowY - 1, 60, 14);
-				AppData.DrawTextLayout(g, LT("进口"), 90, rowY - 1, 60, 14, Graphics.GetColorOfRGB(255, 255, 255), 12, TYPE_PORT_MENU);
+				AppData.DrawTextLayout(g, LT("进口"), 90, rowY - 1, 60, 14, Graphics.GetColorOfRGB(255, 255, 255), 12, 34);
 				surface.GameView.AddTouch(g, 3, 100, rowY + 3, 40, 5, 0x020000 | selectImport);
-				AppData.ERR_FORM_LINE = TYPE_PORT_INFO;
+				AppData.ERR_FORM_LINE = 28;
 			} else if (type_ == 8) {
 				// 売却
-				AppData.ERR_FORM_LINE = TYPE_TRADE;
+				AppData.ERR_FORM_LINE = 29;
 				int offsetY = (GameForm.VIEW_H - 240) / 2;
 				int selectNum = 0;
 				int selectSell = 1;
 				apdat_.DrawWindow(g, 160, 107, y_ + offsetY, LT("<0>的出售", item_.name_));
 				apdat_.DrawBox(g, 50, y_ + 90 + offsetY, 190, y_ + 148 + offsetY);
 				int rowY = y_ + 97 + offsetY;
-				AppData.DrawTextLayout(g, LT("出售数"), 55, rowY, 48, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, TYPE_ENEMY_SELECT);
+				AppData.DrawTextLayout(g, LT("出售数"), 55, rowY, 48, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, 32);
 				string maxText = LT("/<0>", (long)apdat_.GetStock(item_.id_));
-				AppData.DrawTextLayout(g, maxText, 142, rowY, TYPE_ENTERPRISE, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, TYPE_AUTO_TOUR);
-				AppData.DrawTextLayout(g, LT("个"), 173, rowY, 12, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, TYPE_ENEMY_SELECT);
-				surface.GameView.AddTouch(g, 4, 50, rowY - 5, 160, TYPE_TOUR_SELECT, 0x020000 | selectNum);
+				AppData.DrawTextLayout(g, maxText, 142, rowY, 30, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, 36);
+				AppData.DrawTextLayout(g, LT("个"), 173, rowY, 12, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, 32);
+				surface.GameView.AddTouch(g, 4, 50, rowY - 5, 160, 25, 0x020000 | selectNum);
 				DrawInputValue(g, 160 - font.StringWidth(maxText), rowY, value1_, true, select_ == 0, Graphics.GetColorOfRGB(0, 0, 0), 4);
 				rowY += 16;
-				AppData.DrawTextLayout(g, LT("营业额"), 55, rowY, TYPE_AUTO_TOUR, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, TYPE_ENEMY_SELECT);
+				AppData.DrawTextLayout(g, LT("营业额"), 55, rowY, 36, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, 32);
 				int sales = item_.GetSalePrice() * value1_;
-				AppData.DrawTextLayout(g, LT("<0>", AppData.CommaSeparate(sales)), 40, rowY, 132, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, TYPE_AUTO_TOUR);
-				AppData.DrawTextLayout(g, LT("Ｇ"), 173, rowY, 12, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, TYPE_ENEMY_SELECT);
+				AppData.DrawTextLayout(g, LT("<0>", AppData.CommaSeparate(sales)), 40, rowY, 132, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, 36);
+				AppData.DrawTextLayout(g, LT("Ｇ"), 173, rowY, 12, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, 32);
 				rowY += 16;
-				AppData.DrawTextLayout(g, LT("材料仓库"), 55, rowY, 60, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, TYPE_ENEMY_SELECT);
+				AppData.DrawTextLayout(g, LT("材料仓库"), 55, rowY, 60, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, 32);
 				int stockMax = apdat_.GetMaterilStockMax();
 				int stockTotal = apdat_.GetStockTotal(0, 4);
-				AppData.DrawTextLayout(g, LT("<0>/<1>", stockTotal - value1_ + "\t" + stockMax), 92, rowY, 80, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, TYPE_AUTO_TOUR);
-				AppData.DrawTextLayout(g, LT("个"), 173, rowY, 12, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, TYPE_ENEMY_SELECT);
-				rowY += TYPE_RESEARCH_SELECT;
+				AppData.DrawTextLayout(g, LT("<0>/<1>", stockTotal - value1_ + "\t" + stockMax), 92, rowY, 80, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, 36);
+				AppData.DrawTextLayout(g, LT("个"), 173, rowY, 12, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, 32);
+				rowY += 26;
 				g.SetColor(Graphics.GetColorOfRGB(150, 150, 255));
 				if (select_ == 1) {
 					g.SetColor(Graphics.GetColorOfRGB(200, 200, 255));
 				}
 				g.FillRect(90, rowY - 1, 60, 14);
-				AppData.DrawTextLayout(g, LT("出售"), 90, rowY - 1, 60, 14, Graphics.GetColorOfRGB(255, 255, 255), 12, TYPE_PORT_MENU);
+				AppData.DrawTextLayout(g, LT("出售"), 90, rowY - 1, 60, 14, Graphics.GetColorOfRGB(255, 255, 255), 12, 34);
 				surface.GameView.AddTouch(g, 3, 100, rowY + 3, 40, 5, 0x020000 | selectSell);
-				AppData.ERR_FORM_LINE = TYPE_ENTERPRISE;
+				AppData.ERR_FORM_LINE = 30;
 			} else if (type_ == 11) {
 				// 船の購入
-				AppData.ERR_FORM_LINE = TYPE_SHIP;
+				AppData.ERR_FORM_LINE = 31;
 				int offsetY = (GameForm.VIEW_H - 240) / 2;
 				apdat_.DrawWindow(g, 200, 150, y_ + offsetY, LT("船的购买 <0>/<1>", (page_ + 1) + "\t" + pagesNum_));
 				surface.GameView.AddTouch(g, 18, 44 - frame_ / 5, y_ + 47 + 4 + offsetY, apdat_.resCom_.seb[9], 3, 16, TouchOption.Create().Margin(-5, 0, 0, 0));
 				surface.GameView.AddTouch(g, 18, 193 + frame_ / 5, y_ + 47 + 4 + offsetY, apdat_.resCom_.seb[9], 1, 18, TouchOption.Create().Margin(0, -5, 0, 0));
-				int boxX = TYPE_ENTERPRISE;
+				int boxX = 30;
 				int boxW = 179;
 				int rowY = y_ + 85 + offsetY;
 				apdat_.DrawBox(g, boxX, rowY, boxX + boxW, y_ + 80 + 90 + offsetY);
@@ -581,22 +581,22 @@ namespace form {
 				g.SetColor(Graphics.GetColorOfRGB(255, 255, 255));
 				DrawStringC(g, ship.name_, 120, rowY - 15);
 				textLay_.Draw(g, text_x_, text_y_ + offsetY);
-				AppData.ERR_FORM_LINE = TYPE_ENEMY_SELECT;
+				AppData.ERR_FORM_LINE = 32;
 				rowY += 52;
 				if (ship.IsWarShip()) {
 					g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
 					g.DrawString(LT("ＨＰ"), boxX + 5, rowY);
 					g.SetColor(Graphics.GetColorOfRGB(0, 0, 0));
-					g.DrawString(JString.ValueOf(ship.hpMax_), boxX + 5 + TYPE_PORT_INFO, rowY);
-					AppData.DrawTextLayout(g, LT("强度"), boxX + 5, rowY + 16, TYPE_COMMODITY_SELECT, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, TYPE_ENEMY_SELECT);
+					g.DrawString(JString.ValueOf(ship.hpMax_), boxX + 5 + 28, rowY);
+					AppData.DrawTextLayout(g, LT("强度"), boxX + 5, rowY + 16, 24, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, 32);
 					for (int i = 0; i < ship.strength_; i++) {
-						apdat_.resCom_.seb[41].Draw(g, boxX + 5 + TYPE_PORT_INFO + i * 14, rowY + 16 - 2, apdat_.resCom_.img, -1);
+						apdat_.resCom_.seb[41].Draw(g, boxX + 5 + 28 + i * 14, rowY + 16 - 2, apdat_.resCom_.img, -1);
 					}
 				}
-				AppData.DrawTextLayout(g, LT("维持费"), 120, rowY, 48, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, TYPE_ENEMY_SELECT);
+				AppData.DrawTextLayout(g, LT("维持费"), 120, rowY, 48, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, 32);
 				g.SetColor(Graphics.GetColorOfRGB(0, 0, 0));
 				DrawStringR(g, LT("<0>Ｇ", AppData.CommaSeparate(ship.upkeep_)), boxX + boxW - 5, rowY);
-				AppData.DrawTextLayout(g, LT("购买费"), 120, rowY + 16, 42, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, TYPE_ENEMY_SELECT);
+				AppData.DrawTextLayout(g, LT("购买费"), 120, rowY + 16, 42, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, 32);
 				if (ship.price_ > apdat_.save_.lngs[0]) {
 					g.SetColor(Graphics.GetColorOfRGB(255, 0, 0));
 				} else {
@@ -606,18 +606,18 @@ namespace form {
 				g.SetColor(Graphics.GetColorOfRGB(200, 200, 255));
 				g.FillRect(80, y_ + 177 - 1 + offsetY, 80, 14);
 				g.SetColor(Graphics.GetColorOfRGB(255, 255, 255));
-				AppData.DrawTextLayout(g, LT("购入"), 80, y_ + 177 - 1 + offsetY, 80, 14, Graphics.GetColorOfRGB(255, 255, 255), 12, TYPE_PORT_MENU);
-				surface.GameView.AddTouch(g, 4, 70, y_ + 177 - 10 + offsetY, 100, TYPE_PORT_MENU, 20, TouchOption.Create(TYPE_ENEMY_SELECT));
-				AppData.ERR_FORM_LINE = TYPE_SAVE_MENU;
+				AppData.DrawTextLayout(g, LT("购入"), 80, y_ + 177 - 1 + offsetY, 80, 14, Graphics.GetColorOfRGB(255, 255, 255), 12, 34);
+				surface.GameView.AddTouch(g, 4, 70, y_ + 177 - 10 + offsetY, 100, 34, 20, TouchOption.Create(32));
+				AppData.ERR_FORM_LINE = 33;
 			} else if (type_ == 9) {
 				// イベント
 				if (!apdat_.IsTopForm(this)) {
 					return;
 				}
-				AppData.ERR_FORM_LINE = TYPE_PORT_MENU;
+				AppData.ERR_FORM_LINE = 34;
 				int offsetY = (GameForm.VIEW_H - 240) / 2;
 				apdat_.DrawWindow(g, 200, 182, offsetY, LT("事件"));
-				apdat_.DrawBox(g, TYPE_RESEARCH_SELECT, 48 + offsetY, 212, 205 + offsetY);
+				apdat_.DrawBox(g, 26, 48 + offsetY, 212, 205 + offsetY);
 				int eventId = eventIds_[page_];
 				resEvents_[eventId].seb[0].Draw(g, 29, 52 + offsetY, resEvents_[eventId].img, -1);
 				if (eventId == 0) {
@@ -632,7 +632,7 @@ namespace form {
 				int textH = frame_ * 3;
 				if (textH >= 49) textH = 49;
 				g.SetClip(28, 144 + offsetY, 182, textH);
-				g.SetColor(Graphics.GetColorOfRGB(TYPE_ENTERPRISE, 70, 170));
+				g.SetColor(Graphics.GetColorOfRGB(30, 70, 170));
 				for (int line = 0; line < eventTexts_[page_].Length; line++) {
 					g.DrawString(eventTexts_[page_][line], 120 - font.StringWidth(eventTexts_[page_][line]) / 2, 157 + 16 * line - 12 + offsetY);
 				}
@@ -664,15 +664,15 @@ namespace form {
 				}
 				// 会話と同じく画面のタッチで次へ
 				surface.GameView.AddTouch(2);
-				AppData.ERR_FORM_LINE = TYPE_AUTO_IMPORT;
+				AppData.ERR_FORM_LINE = 35;
 			} else if (type_ == 10) {
 				// 船の選択
 				SHOW_SHIP_H = (view_.GetGameHeight() - 120) / 65;
-				AppData.ERR_FORM_LINE = TYPE_AUTO_TOUR;
+				AppData.ERR_FORM_LINE = 36;
 				int offsetY = (GameForm.VIEW_H - 240) / 2;
 				apdat_.DrawWindow(g, 200, 170 + (SHOW_SHIP_H - 2) * 65, y_ + offsetY, LT("船的选择"));
 				int listY = y_ + 68 + 6 - 16 + offsetY - (SHOW_SHIP_H - 2) * 65 / 2;
-				int listX = TYPE_SHIP;
+				int listX = 31;
 				int listW = 240 - listX * 2 + 1;
 				int listH = 140 + (SHOW_SHIP_H - 2) * 65;
 				apdat_.DrawBox(g, listX, listY, listX + listW, listY + listH);
@@ -697,7 +697,7 @@ namespace form {
 				apdat_.DrawWindow(g, 200, 100, y_ + offsetY, LT("仓库"));
 				int[] items = stockList_;
 				int[] nums = stockNum_;
-				int listX = TYPE_SHIP;
+				int listX = 31;
 				int listY = 92 + offsetY;
 				int listW = 240 - listX * 2 + 1;
 				int listH = 70;
@@ -709,7 +709,7 @@ namespace form {
 						int itemId = items[i];
 						game.Item item = apdat_.items_[itemId];
 						apdat_.DrawIcon(g, listX + 10, listY, item.icon_);
-						AppData.DrawTextLayout(g, apdat_.items_[itemId].name_, listX + TYPE_AUTO_IMPORT, listY + 3, 96, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, TYPE_ENEMY_SELECT);
+						AppData.DrawTextLayout(g, apdat_.items_[itemId].name_, listX + 35, listY + 3, 96, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, 32);
 						DrawStringR(g, LT("<0>个", (long)nums[i]), listX + listW - 10, listY + 3);
 					}
 					if (select_ == i && i < items.Length) {
@@ -725,7 +725,7 @@ namespace form {
 				apdat_.DrawWindow(g, 210, 150, offsetY, LT("维持费的详情"));
 				int[] list = upkeepList_[upkeepCategory_];
 				string[] tabs = new string[] { LT("设备"), LT("船舶") };
-				int listX = TYPE_SHIP;
+				int listX = 31;
 				int listY = 72 + offsetY;
 				int listW = 240 - listX * 2 + 1;
 				int listH = 100;
@@ -740,12 +740,12 @@ namespace form {
 						g.SetColor(Graphics.GetColorOfRGB(200, 200, 255));
 						g.FillRect(listX + tab * tabW + 2, listY + 3 - 1, tabW - 4, 14);
 					}
-					AppData.DrawTextLayout(g, tabs[tab], listX + tab * tabW + 2, listY + 3 - 1, tabW - 4, 14, Graphics.GetColorOfRGB(0, 0, 0), 12, TYPE_PORT_MENU);
+					AppData.DrawTextLayout(g, tabs[tab], listX + tab * tabW + 2, listY + 3 - 1, tabW - 4, 14, Graphics.GetColorOfRGB(0, 0, 0), 12, 34);
 					g.SetColor(Graphics.GetColorOfRGB(128, 128, 128));
 					if (tab != tabs.Length - 1) {
 						g.DrawLine(listX + tab * tabW + tabW, listY + 3, listX + tab * tabW + tabW, listY + 16, 1);
 					}
-					surface.GameView.AddTouch(g, 3, listX + tab * tabW + 10, listY, tabW - TYPE_TOUR_SELECT, 16, 0x020000 | tab);
+					surface.GameView.AddTouch(g, 3, listX + tab * tabW + 10, listY, tabW - 25, 16, 0x020000 | tab);
 				}
 				g.SetColor(Graphics.GetColorOfRGB(128, 128, 128));
 				g.DrawLine(listX + 5, listY + 16, listX + listW - 10, listY + 16, 1);
@@ -772,7 +772,7 @@ namespace form {
 						name = ship.name_;
 						upkeep = ship.upkeep_;
 					}
-					AppData.DrawTextLayout(g, name, listX + 10, listY, 108, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, TYPE_ENEMY_SELECT);
+					AppData.DrawTextLayout(g, name, listX + 10, listY, 108, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, 32);
 					DrawStringR(g, LT("<0>Ｇ", AppData.CommaSeparate(upkeep)), listX + listW - 10, listY);
 					listY += 13;
 				}
@@ -781,7 +781,7 @@ namespace form {
 				// 設定
 				int offsetY = (GameForm.VIEW_H - 240) / 2;
 				apdat_.DrawWindow(g, 194, 150, offsetY, LT("设定"));
-				apdat_.DrawBox(g, TYPE_ENTERPRISE, 70 + offsetY, 210, 156 + offsetY);
+				apdat_.DrawBox(g, 30, 70 + offsetY, 210, 156 + offsetY);
 				string[][] options = new string[][] {
 					new string[] { LT("速度优先"), LT("画质优先") },
 					new string[] { LT("普通"), LT("高速") }
@@ -800,7 +800,7 @@ namespace form {
 							g.SetColor(Graphics.GetColorOfRGB(159, 189, 255));
 							g.FillRect(x, y, w, h);
 						}
-						AppData.DrawTextLayout(g, options[row][i], x, y, w, h, Graphics.GetColorOfRGB(TYPE_ENTERPRISE, TYPE_ENTERPRISE, TYPE_ENTERPRISE), 12, TYPE_PORT_MENU);
+						AppData.DrawTextLayout(g, options[row][i], x, y, w, h, Graphics.GetColorOfRGB(30, 30, 30), 12, 34);
 					}
 					for (int i = 0; i < volumes.Length; i++) {
 						int volume = apdat_.sysSave_.ints[4];
@@ -811,9 +811,9 @@ namespace form {
 						int width;
 						if (i == 0) {
 							ox = 0;
-							width = TYPE_COMMODITY_SELECT;
+							width = 24;
 						} else {
-							ox = TYPE_ENTERPRISE + (i - 1) * 12;
+							ox = 30 + (i - 1) * 12;
 							width = 6;
 						}
 						int x = 111 + ox;
@@ -824,22 +824,22 @@ namespace form {
 							g.SetColor(Graphics.GetColorOfRGB(159, 189, 255));
 							g.FillRect(x, y, w, h);
 						}
-						AppData.DrawTextLayout(g, volumes[i], x, y, w, h, Graphics.GetColorOfRGB(TYPE_ENTERPRISE, TYPE_ENTERPRISE, TYPE_ENTERPRISE), 12, TYPE_PORT_MENU);
+						AppData.DrawTextLayout(g, volumes[i], x, y, w, h, Graphics.GetColorOfRGB(30, 30, 30), 12, 34);
 					}
 				}
-				AppData.DrawTextLayout(g, LT("画面"), 40, 80 + offsetY, TYPE_AUTO_TOUR, 12, Graphics.GetColorOfRGB(TYPE_ENTERPRISE, TYPE_ENTERPRISE, TYPE_ENTERPRISE), 12, TYPE_ENEMY_SELECT);
+				AppData.DrawTextLayout(g, LT("画面"), 40, 80 + offsetY, 36, 12, Graphics.GetColorOfRGB(30, 30, 30), 12, 32);
 				surface.GameView.AddTouch(g, 4, 40, 80 + offsetY, 180, 14, 0x020000);
-				AppData.DrawTextLayout(g, LT("速度"), 40, 98 + offsetY, 42, 12, Graphics.GetColorOfRGB(TYPE_ENTERPRISE, TYPE_ENTERPRISE, TYPE_ENTERPRISE), 12, TYPE_ENEMY_SELECT);
+				AppData.DrawTextLayout(g, LT("速度"), 40, 98 + offsetY, 42, 12, Graphics.GetColorOfRGB(30, 30, 30), 12, 32);
 				surface.GameView.AddTouch(g, 4, 40, 98 + offsetY, 180, 14, 0x020001);
-				AppData.DrawTextLayout(g, LT("BGM"), 40, 116 + offsetY, TYPE_AUTO_TOUR, 12, Graphics.GetColorOfRGB(TYPE_ENTERPRISE, TYPE_ENTERPRISE, TYPE_ENTERPRISE), 12, TYPE_ENEMY_SELECT);
+				AppData.DrawTextLayout(g, LT("BGM"), 40, 116 + offsetY, 36, 12, Graphics.GetColorOfRGB(30, 30, 30), 12, 32);
 				surface.GameView.AddTouch(g, 4, 40, 116 + offsetY, 180, 14, 0x020002);
-				AppData.DrawTextLayout(g, LT("音效"), 40, 134 + offsetY, TYPE_AUTO_TOUR, 12, Graphics.GetColorOfRGB(TYPE_ENTERPRISE, TYPE_ENTERPRISE, TYPE_ENTERPRISE), 12, TYPE_ENEMY_SELECT);
+				AppData.DrawTextLayout(g, LT("音效"), 40, 134 + offsetY, 36, 12, Graphics.GetColorOfRGB(30, 30, 30), 12, 32);
 				surface.GameView.AddTouch(g, 4, 40, 134 + offsetY, 180, 14, 0x020003);
 				// 左右の矢印
 				int leftX = 86;
 				int rightX = 197;
-				surface.GameView.AddTouch(g, 18, leftX - frame_ / 5 - 3, 80 + 18 * select_ + 4 + offsetY, apdat_.resCom_.seb[9], 3, 16, TouchOption.Create().Margin(5, TYPE_AUTO_IMPORT, -5, -5));
-				surface.GameView.AddTouch(g, 18, rightX + frame_ / 5 + 3, 80 + 18 * select_ + 4 + offsetY, apdat_.resCom_.seb[9], 1, 18, TouchOption.Create().Margin(TYPE_AUTO_IMPORT, -5, -5, -5));
+				surface.GameView.AddTouch(g, 18, leftX - frame_ / 5 - 3, 80 + 18 * select_ + 4 + offsetY, apdat_.resCom_.seb[9], 3, 16, TouchOption.Create().Margin(5, 35, -5, -5));
+				surface.GameView.AddTouch(g, 18, rightX + frame_ / 5 + 3, 80 + 18 * select_ + 4 + offsetY, apdat_.resCom_.seb[9], 1, 18, TouchOption.Create().Margin(35, -5, -5, -5));
 				g.SetColor(Graphics.GetColorOfRGB(255, 255, 255));
 				if (select_ == 0) {
 					g.DrawString(LT("以速度为优先的话，部分效果"), 36, 160 + offsetY);
@@ -860,8 +860,8 @@ namespace form {
 				AppData.ERR_FORM_LINE = 44;
 				int offsetY = (GameForm.VIEW_H - 240) / 2;
 				apdat_.DrawWindow(g, 180 + wide, 180, offsetY, LT("游戏玩法 <0>/<1>", (page_ + 1) + "\t" + apdat_.manualTexts_.Length));
-				surface.GameView.AddTouch(g, 18, 64 - frame_ / 5 - wide / 2, y_ + TYPE_ENEMY_SELECT + 4 + offsetY, apdat_.resCom_.seb[9], 3, 16);
-				surface.GameView.AddTouch(g, 18, 173 + frame_ / 5 + wide / 2, y_ + TYPE_ENEMY_SELECT + 4 + offsetY, apdat_.resCom_.seb[9], 1, 18);
+				surface.GameView.AddTouch(g, 18, 64 - frame_ / 5 - wide / 2, y_ + 32 + 4 + offsetY, apdat_.resCom_.seb[9], 3, 16);
+				surface.GameView.AddTouch(g, 18, 173 + frame_ / 5 + wide / 2, y_ + 32 + 4 + offsetY, apdat_.resCom_.seb[9], 1, 18);
 				apdat_.DrawBox(g, 37 - wide / 2, 55 + offsetY, 203 + wide / 2, 202 + offsetY);
 				if (page_ == apdat_.manualTexts_.Length - 1) {
 					// 最終ページはクレジット
@@ -910,9 +910,9 @@ namespace form {
 				if (button != null) {
 					g.SetColor(Graphics.GetColorOfRGB(200, 200, 255));
 					g.FillRect(95, 183 + offsetY, 50, 14);
-					AppData.DrawTextLayout(g, button, 95, 183 + offsetY, 50, 14, Graphics.GetColorOfRGB(255, 255, 255), 12, TYPE_PORT_MENU);
+					AppData.DrawTextLayout(g, button, 95, 183 + offsetY, 50, 14, Graphics.GetColorOfRGB(255, 255, 255), 12, 34);
 				}
-				surface.GameView.AddTouch(g, 4, 75, 173 + offsetY, 90, TYPE_PORT_MENU, 20, TouchOption.Create(TYPE_ENEMY_SELECT));
+				surface.GameView.AddTouch(g, 4, 75, 173 + offsetY, 90, 34, 20, TouchOption.Create(32));
 				g.SetClip(26, 80 + offsetY, 72, 65);
 				AppData.ERR_FORM_LINE = 47;
 				if (terminal == null) {
@@ -926,7 +926,7 @@ namespace form {
 					}
 					res.seb[model.sebId_ % 100].DrawFrame(g, 29, 115 + offsetY, res.img, frame, model.backLayer_);
 					if (model.IsStore() || model.IsGarbageBox()) {
-						apdat_.frmGame_.DrawStockPanel(g, TYPE_TRADE, 115 + offsetY, build_);
+						apdat_.frmGame_.DrawStockPanel(g, 29, 115 + offsetY, build_);
 					}
 					ResourceManager workerRes = apdat_.frmGame_.resWorker_;
 					Seb workerSeb = null;
@@ -951,7 +951,7 @@ namespace form {
 				g.ClearClip();
 				int rowY = 84 + offsetY;
 				if (upkeep > 0 || build_.freeUpkeep_) {
-					AppData.DrawTextLayout(g, LT("维持费"), 102, rowY, 48, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, TYPE_ENEMY_SELECT);
+					AppData.DrawTextLayout(g, LT("维持费"), 102, rowY, 48, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, 32);
 					if (build_.freeUpkeep_) {
 						g.SetColor(60, 100, 200);
 						DrawStringR(g, "免费", 211, rowY);
@@ -962,7 +962,7 @@ namespace form {
 					rowY += 16;
 				}
 				if (model.IsCommodityStore() || model.IsGarbageBox()) {
-					AppData.DrawTextLayout(g, LT("格納"), 102, rowY, 48, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, TYPE_ENEMY_SELECT);
+					AppData.DrawTextLayout(g, LT("格納"), 102, rowY, 48, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, 32);
 					g.SetColor(Graphics.GetColorOfRGB(0, 0, 0));
 					string stock = JString.ValueOf(build_.GetStockTotalNum());
 					if (model.IsStore()) {
@@ -972,7 +972,7 @@ namespace form {
 					rowY += 16;
 				}
 				if (model.IsMaterialStore()) {
-					AppData.DrawTextLayout(g, LT("总数"), 102, rowY, 48, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, TYPE_ENEMY_SELECT);
+					AppData.DrawTextLayout(g, LT("总数"), 102, rowY, 48, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, 32);
 					g.SetColor(Graphics.GetColorOfRGB(0, 0, 0));
 					string stock = JString.ValueOf(apdat_.GetStockTotal(0, 4));
 					if (model.IsStore()) {
@@ -982,31 +982,31 @@ namespace form {
 					rowY += 16;
 				}
 				if (model.IsPlant()) {
-					AppData.DrawTextLayout(g, LT("生产"), 102, rowY, 48, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, TYPE_ENEMY_SELECT);
+					AppData.DrawTextLayout(g, LT("生产"), 102, rowY, 48, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, 32);
 					g.SetColor(Graphics.GetColorOfRGB(0, 0, 0));
 					string product = "--------";
 					if (build_.plantItem_ != -1) {
 						product = apdat_.items_[build_.plantItem_].name_;
 					}
-					AppData.DrawTextLayout(g, LT(product), 91, rowY, 120, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, TYPE_AUTO_TOUR);
+					AppData.DrawTextLayout(g, LT(product), 91, rowY, 120, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, 36);
 					rowY += 16;
 				}
 				if (model.IsLaboratory()) {
-					AppData.DrawTextLayout(g, LT("研究"), 102, rowY, 48, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, TYPE_ENEMY_SELECT);
+					AppData.DrawTextLayout(g, LT("研究"), 102, rowY, 48, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, 32);
 					g.SetColor(Graphics.GetColorOfRGB(0, 0, 0));
 					int researchItem = apdat_.save_.ints[5];
 					string research = "--------";
 					if (researchItem != -1) {
 						research = apdat_.items_[researchItem].name_;
 					}
-					AppData.DrawTextLayout(g, LT(research), 91, rowY, 120, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, TYPE_AUTO_TOUR);
+					AppData.DrawTextLayout(g, LT(research), 91, rowY, 120, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, 36);
 					if (researchItem != -1) {
 						DrawStringR(g, apdat_.GetResearchRatio() + "%", 211, rowY + 16);
 					}
-					rowY += TYPE_ENEMY_SELECT;
+					rowY += 32;
 				}
 				for (int i = 0; i < nolinkedStore_.Length; i++) {
-					AppData.DrawTextLayout(g, nolinkedStore_[i], 102, rowY, 116, 12, Graphics.GetColorOfRGB(255, 0, 0), 12, TYPE_ENEMY_SELECT);
+					AppData.DrawTextLayout(g, nolinkedStore_[i], 102, rowY, 116, 12, Graphics.GetColorOfRGB(255, 0, 0), 12, 32);
 					rowY += 16;
 				}
 				AppData.ERR_FORM_LINE = 49;
@@ -1016,15 +1016,15 @@ namespace form {
 				int offsetY = (GameForm.VIEW_H - 240) / 2;
 				apdat_.DrawWindow(g, 180, 180, offsetY, LT("集装箱时代 <0>/<1>", (page_ + 1) + "\t" + pagesNum_));
 				if (pagesNum_ > 1) {
-					surface.GameView.AddTouch(g, 1, 64 - frame_ / 5, y_ + TYPE_ENEMY_SELECT + 4 + offsetY, apdat_.resCom_.seb[9], 3, 16);
-					surface.GameView.AddTouch(g, 1, 173 + frame_ / 5, y_ + TYPE_ENEMY_SELECT + 4 + offsetY, apdat_.resCom_.seb[9], 1, 18);
+					surface.GameView.AddTouch(g, 1, 64 - frame_ / 5, y_ + 32 + 4 + offsetY, apdat_.resCom_.seb[9], 3, 16);
+					surface.GameView.AddTouch(g, 1, 173 + frame_ / 5, y_ + 32 + 4 + offsetY, apdat_.resCom_.seb[9], 1, 18);
 				}
 				g.SetColor(Graphics.GetColorOfRGB(255, 255, 255));
 				string date = LT("<0>年 <1>月 <2>周", (apdat_.save_.ints[1] + 1) + "\t" + (apdat_.save_.ints[2] + 1) + "\t" + (apdat_.save_.ints[3] + 1));
 				g.DrawString(date, 170 - font.StringWidth(date), 57 + offsetY);
 				apdat_.DrawBox(g, 37, 73 + offsetY, 203, 202 + offsetY);
-				apdat_.resCom_.seb[TYPE_ENDING].DrawFrame(g, 40, 70 + offsetY, apdat_.resCom_.img, 0, -1);
-				apdat_.resCom_.seb[TYPE_ENDING].DrawFrame(g, 175, 72 + offsetY, apdat_.resCom_.img, 1, -1);
+				apdat_.resCom_.seb[22].DrawFrame(g, 40, 70 + offsetY, apdat_.resCom_.img, 0, -1);
+				apdat_.resCom_.seb[22].DrawFrame(g, 175, 72 + offsetY, apdat_.resCom_.img, 1, -1);
 				int linesPerPage = 6;
 				if (Language.GetLanguageCode() == "th") {
 					linesPerPage = 7;
@@ -1046,20 +1046,20 @@ namespace form {
 				apdat_.DrawWindow(g, 180, 190, y_ + offsetY, text);
 				int top = y_ - 10 + offsetY;
 				apdat_.DrawBox(g, 37, 55 + top, 203, 218 + top);
-				AppData.DrawTextLayout(g, LT("材料"), 45, 59 + top, 42, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, TYPE_ENEMY_SELECT);
+				AppData.DrawTextLayout(g, LT("材料"), 45, 59 + top, 42, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, 32);
 				if (materialList_.Length > 1 && type_ == ((SubForm)formMan_.GetTopForm()).type_) {
-					surface.GameView.AddTouch(g, 18, 70 - frame_ / 5, y_ + TYPE_ENEMY_SELECT + offsetY, apdat_.resCom_.seb[9], 3, 16, TouchOption.Create().Margin(-5, 0, 0, 0));
-					surface.GameView.AddTouch(g, 18, 167 + frame_ / 5, y_ + TYPE_ENEMY_SELECT + offsetY, apdat_.resCom_.seb[9], 1, 18, TouchOption.Create().Margin(0, -5, 0, 0));
+					surface.GameView.AddTouch(g, 18, 70 - frame_ / 5, y_ + 32 + offsetY, apdat_.resCom_.seb[9], 3, 16, TouchOption.Create().Margin(-5, 0, 0, 0));
+					surface.GameView.AddTouch(g, 18, 167 + frame_ / 5, y_ + 32 + offsetY, apdat_.resCom_.seb[9], 1, 18, TouchOption.Create().Margin(0, -5, 0, 0));
 				}
-				AppData.DrawTextLayout(g, material.name_, 80, 59 + top, 120, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, TYPE_PORT_MENU);
+				AppData.DrawTextLayout(g, material.name_, 80, 59 + top, 120, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, 34);
 				g.SetColor(Graphics.GetColorOfRGB(175, 175, 255));
 				g.DrawLine(40, 73 + top, 200, 73 + top, 1);
-				AppData.DrawTextLayout(g, LT("价格"), 45, 78 + top, TYPE_ENEMY_SELECT, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, TYPE_ENEMY_SELECT);
+				AppData.DrawTextLayout(g, LT("价格"), 45, 78 + top, 32, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, 32);
 				int price = country.GetBuyPrice(material.id_);
 				g.SetColor(Graphics.GetColorOfRGB(0, 0, 0));
 				text = LT("<0>", (long)price);
 				g.DrawString(text, 108 - font.StringWidth(text), 78 + top);
-				AppData.DrawTextLayout(g, LT("库存"), 45, 95 + top, TYPE_ENEMY_SELECT, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, TYPE_ENEMY_SELECT);
+				AppData.DrawTextLayout(g, LT("库存"), 45, 95 + top, 32, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, 32);
 				g.SetColor(Graphics.GetColorOfRGB(0, 0, 0));
 				text = LT("<0>个", (long)apdat_.GetStock(material.id_));
 				g.DrawString(text, 108 - font.StringWidth(text), 95 + top);
@@ -1071,8 +1071,8 @@ namespace form {
 				if (!country.isOpenedRoute_ || !apdat_.port_.IsExistChip(6) && !apdat_.port_.IsExistChip(12)) {
 					importColor = Graphics.GetColorOfRGB(128, 128, 128);
 				}
-				AppData.DrawTextLayout(g, LT("进口"), 60, 192 + top, 50, 12, importColor, 12, TYPE_PORT_MENU);
-				AppData.DrawTextLayout(g, LT("搬运"), 45, 112 + top, TYPE_ENEMY_SELECT, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, TYPE_ENEMY_SELECT);
+				AppData.DrawTextLayout(g, LT("进口"), 60, 192 + top, 50, 12, importColor, 12, 34);
+				AppData.DrawTextLayout(g, LT("搬运"), 45, 112 + top, 32, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, 32);
 				g.SetColor(Graphics.GetColorOfRGB(0, 0, 0));
 				text = LT("<0>个", (long)GetTransportMaterialNum(material.id_));
 				g.DrawString(text, 108 - font.StringWidth(text), 112 + top);
@@ -1080,10 +1080,10 @@ namespace form {
 					g.SetColor(Graphics.GetColorOfRGB(200, 200, 255));
 					g.FillRect(130, 192 + top - 1, 50, 14);
 				}
-				AppData.DrawTextLayout(g, LT("出售"), 130, 192 + top, 50, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, TYPE_PORT_MENU);
+				AppData.DrawTextLayout(g, LT("出售"), 130, 192 + top, 50, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, 34);
 				g.SetColor(Graphics.GetColorOfRGB(175, 175, 255));
 				g.DrawLine(40, 130 + top, 200, 130 + top, 1);
-				AppData.DrawTextLayout(g, LT("自动进口"), 120, 78 + top, 52, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, TYPE_ENEMY_SELECT);
+				AppData.DrawTextLayout(g, LT("自动进口"), 120, 78 + top, 52, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, 32);
 				surface.GameView.AddTouch(g, 3, 60, 187 + top, 50, 20, 0x020000 | selectImport);
 				surface.GameView.AddTouch(g, 3, 130, 187 + top, 50, 20, 0x020000 | selectSell);
 				surface.GameView.AddTouch(g, 3, 135, 78 + top, 50, 45, 0x020000 | selectAuto);
@@ -1101,13 +1101,13 @@ namespace form {
 				if (apdat_.materialConfig_[configIndex] == 0) {
 					configColor = Graphics.GetColorOfRGB(128, 128, 128);
 				}
-				AppData.DrawTextLayout(g, LT("个未满"), 146, 95 + top, 52, 12, configColor, 12, TYPE_ENEMY_SELECT);
-				AppData.DrawTextLayout(g, LT("个进口"), 146, 112 + top, 52, 12, configColor, 12, TYPE_ENEMY_SELECT);
+				AppData.DrawTextLayout(g, LT("个未满"), 146, 95 + top, 52, 12, configColor, 12, 32);
+				AppData.DrawTextLayout(g, LT("个进口"), 146, 112 + top, 52, 12, configColor, 12, 32);
 				g.SetColor(Graphics.GetColorOfRGB(175, 175, 255));
 				g.DrawLine(40, 163 + top, 200, 163 + top, 1);
 				DrawInputValue(g, 142, 95 + top, apdat_.materialConfig_[configIndex + 1], inputMode_, false, configColor);
 				DrawInputValue(g, 142, 112 + top, apdat_.materialConfig_[configIndex + 2], inputMode_, false, configColor);
-				AppData.DrawTextLayout(g, LT("<0>的价格曲线", material.name_), 48, 138 + top, 118, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, TYPE_ENEMY_SELECT);
+				AppData.DrawTextLayout(g, LT("<0>的价格曲线", material.name_), 48, 138 + top, 118, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, 32);
 				int ratio = 0;
 				if (country.isOpenedRoute_) {
 					ratio = country.GetItemProductPriceRatio(material.id_);
@@ -1146,14 +1146,14 @@ namespace form {
 				}
 				for (; i <= select_ && i < POINT_PAGE[page_]; i++) {
 					if (i == POINT_PAGE[page_] - 1) {
-						AppData.DrawTextLayout(g, edItems_[i], 10, top + 186, 210, 12, Graphics.GetColorOfRGB(255, 255, 255), 12, TYPE_PORT_MENU);
+						AppData.DrawTextLayout(g, edItems_[i], 10, top + 186, 210, 12, Graphics.GetColorOfRGB(255, 255, 255), 12, 34);
 						break;
 					}
 					int width = 114;
 					if (i == 0 || i == 3) {
 						width = 180;
 					}
-					AppData.DrawTextLayout(g, edItems_[i], TYPE_RESEARCH_SELECT, top + 76 + 6 + 16 * line, width, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, TYPE_ENEMY_SELECT);
+					AppData.DrawTextLayout(g, edItems_[i], 26, top + 76 + 6 + 16 * line, width, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, 32);
 					if (POINT_LINES[i] == 2) {
 						line++;
 					}
@@ -1166,9 +1166,9 @@ namespace form {
 					g.FillRect(197, top + 198 - 12 - 1, 26, 14);
 					g.SetColor(Graphics.GetColorOfRGB(0, 0, 60));
 					g.DrawString(LT("继续"), 198, top + 186);
-					surface.GameView.AddTouch(g, 4, 187, top + 198 - TYPE_ENDING - 1, 46, TYPE_PORT_MENU, 20, TouchOption.Create(TYPE_ENEMY_SELECT));
+					surface.GameView.AddTouch(g, 4, 187, top + 198 - 22 - 1, 46, 34, 20, TouchOption.Create(32));
 				} else {
-					surface.GameView.AddTouch(g, 4, 8, top + 73, 223, 120, 20, TouchOption.Create(TYPE_ENEMY_SELECT));
+					surface.GameView.AddTouch(g, 4, 8, top + 73, 223, 120, 20, TouchOption.Create(32));
 				}
 				AppData.ERR_FORM_LINE = 53;
 			} else if (type_ == TYPE_ENDING) {
@@ -1179,15 +1179,15 @@ namespace form {
 				apdat_.DrawWindow(g, 220, 174, y_ + offsetY, LT("商品的选择"));
 				AppData.ERR_FORM_LINE = 54;
 				int listX = 17;
-				int listY = 55 + y_ - 10 + TYPE_ENDING + offsetY;
+				int listY = 55 + y_ - 10 + 22 + offsetY;
 				int listW = 204;
 				int listH = 136;
 				apdat_.DrawBox(g, listX, listY, listX + listW, listY + listH);
 				surface.GameView.AddTouch(g, 12, listX + listW + 2, listY + 1, 3, listH - 2, 0x040000, TouchOption.Create(new int[] { commodityList_.Length, 5, 0x020000 }));
 				int bottom = listY + listH;
-				AppData.DrawTextLayout(g, LT("价格"), 110, listY - 14, TYPE_ENTERPRISE, 12, Graphics.GetColorOfRGB(200, 220, 255), 12, TYPE_ENEMY_SELECT);
-				AppData.DrawTextLayout(g, LT("人气"), 145, listY - 14, TYPE_ENTERPRISE, 12, Graphics.GetColorOfRGB(200, 220, 255), 12, TYPE_ENEMY_SELECT);
-				AppData.DrawTextLayout(g, LT("材料"), 183, listY - 14, TYPE_ENTERPRISE, 12, Graphics.GetColorOfRGB(200, 220, 255), 12, TYPE_ENEMY_SELECT);
+				AppData.DrawTextLayout(g, LT("价格"), 110, listY - 14, 30, 12, Graphics.GetColorOfRGB(200, 220, 255), 12, 32);
+				AppData.DrawTextLayout(g, LT("人气"), 145, listY - 14, 30, 12, Graphics.GetColorOfRGB(200, 220, 255), 12, 32);
+				AppData.DrawTextLayout(g, LT("材料"), 183, listY - 14, 30, 12, Graphics.GetColorOfRGB(200, 220, 255), 12, 32);
 				listY += 7;
 				for (int i = scrollValue_; i < scrollValue_ + 5; i++) {
 					if (select_ == i) {
@@ -1207,11 +1207,11 @@ namespace form {
 						}
 					}
 					if (itemId == -1) {
-						AppData.DrawTextLayout(g, LT("[解除商品的交易]"), TYPE_SHIP_SLOT, listY, 180, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, TYPE_ENEMY_SELECT);
+						AppData.DrawTextLayout(g, LT("[解除商品的交易]"), 27, listY, 180, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, 32);
 					} else {
 						game.Item item = apdat_.items_[itemId];
 						g.SetColor(Graphics.GetColorOfRGB(0, 0, 0));
-						AppData.DrawTextLayout(g, item.name_, TYPE_SHIP_SLOT, listY, 86, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, TYPE_ENEMY_SELECT);
+						AppData.DrawTextLayout(g, item.name_, 27, listY, 86, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, 32);
 						g.SetColor(Graphics.GetColorOfRGB(0, 0, 0));
 						DrawStringR(g, LT("<0>Ｇ", (long)item.price_), 140, listY);
 						int demand = planPlantNowDemand_[apdat_.ConvItemIdToDemandId(item.id_)];
@@ -1219,13 +1219,13 @@ namespace form {
 						if (demand < 100) {
 							demandColor = Graphics.GetColorOfRGB(255, 0, 0);
 						}
-						AppData.DrawTextLayout(g, demand + "%", 143, listY, TYPE_SHIP_SLOT, 12, demandColor, 12, TYPE_AUTO_TOUR);
+						AppData.DrawTextLayout(g, demand + "%", 143, listY, 27, 12, demandColor, 12, 36);
 						int iconCount = 0;
 						for (int m = 0; m < item.plantMaterials_.Length; m++) {
 							if (item.plantMaterials_[m] == 0) {
 								continue;
 							}
-							int iconX = 174 + TYPE_NO_MYMENU * iconCount;
+							int iconX = 174 + 23 * iconCount;
 							apdat_.DrawIcon(g, iconX, listY - 3, m);
 							apdat_.DrawNumImage(g, 16, item.plantMaterials_[m], iconX + 8, listY + 6, 2);
 							iconCount++;
@@ -1235,15 +1235,15 @@ namespace form {
 					listY += 20;
 				}
 				g.SetColor(Graphics.GetColorOfRGB(128, 128, 128));
-				g.DrawLine(listX + 2, bottom - TYPE_ENEMY_SELECT, listX + listW - 4, bottom - TYPE_ENEMY_SELECT, 1);
+				g.DrawLine(listX + 2, bottom - 32, listX + listW - 4, bottom - 32, 1);
 				int graphW = 192;
 				int graphX = listX + listW / 2 - graphW / 2;
 				int graphH = 15;
-				DrawGraphBack(g, graphX, bottom - TYPE_PORT_INFO, graphW, graphH, false);
+				DrawGraphBack(g, graphX, bottom - 28, graphW, graphH, false);
 				if (commodityList_[select_] != -1) {
 					int itemId = commodityList_[select_];
 					int demandId = apdat_.ConvItemIdToDemandId(itemId);
-					DrawGraph(g, graphX, bottom - TYPE_PORT_INFO, graphW, graphH, planPlantAvgDemand_, demandId, planPlantNowDemand_[demandId], 200, Graphics.GetColorOfRGB(0, 0, 0), Graphics.GetColorOfRGB(255, 0, 0), true);
+					DrawGraph(g, graphX, bottom - 28, graphW, graphH, planPlantAvgDemand_, demandId, planPlantNowDemand_[demandId], 200, Graphics.GetColorOfRGB(0, 0, 0), Graphics.GetColorOfRGB(255, 0, 0), true);
 				}
 				AppData.ERR_FORM_LINE = 55;
 			} else if (type_ == TYPE_TOUR_SELECT) {
@@ -1251,17 +1251,17 @@ namespace form {
 				int offsetY = (GameForm.VIEW_H - 240) / 2;
 				apdat_.DrawWindow(g, 140, 140, y_ + offsetY, LT("选择观光地"));
 				int listX = 60;
-				int listY = 70 + y_ - 10 + TYPE_COMMODITY_SELECT + offsetY;
+				int listY = 70 + y_ - 10 + 24 + offsetY;
 				int listW = 240 - listX * 2;
 				int listH = 95;
 				apdat_.DrawBox(g, listX, listY, listX + listW, listY + listH);
-				AppData.DrawTextLayout(g, LT("友好点数"), listX + listW - 72, listY - 14, 72, 12, Graphics.GetColorOfRGB(200, 220, 255), 12, TYPE_AUTO_TOUR);
+				AppData.DrawTextLayout(g, LT("友好点数"), listX + listW - 72, listY - 14, 72, 12, Graphics.GetColorOfRGB(200, 220, 255), 12, 36);
 				listY += 7;
 				for (int i = 0; i < tourList_.Length; i++) {
 					game.Country country = apdat_.countries_[tourList_[i]];
 					apdat_.resCom_.seb[20].DrawFrame(g, listX + 10, listY, apdat_.resCom_.img, country.id_, -1);
 					if (country.id_ >= 1 && country.id_ <= 5) {
-						AppData.DrawTextLayout(g, LT(apdat_.countries_[country.id_].name_), listX + TYPE_COMMODITY_SELECT, listY + 1, 60, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, TYPE_ENEMY_SELECT);
+						AppData.DrawTextLayout(g, LT(apdat_.countries_[country.id_].name_), listX + 24, listY + 1, 60, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, 32);
 					}
 					g.SetColor(Graphics.GetColorOfRGB(0, 0, 0));
 					DrawStringR(g, country.friendship_ + "P", listX + listW - 10, listY);
@@ -1275,8 +1275,8 @@ namespace form {
 				// 研究の選択
 				int offsetY = (GameForm.VIEW_H - 240) / 2;
 				apdat_.DrawWindow(g, 190, 174, y_ + offsetY, LT("选择研究的道具"));
-				int listX = TYPE_ENEMY_SELECT;
-				int listY = 55 + y_ - 10 + TYPE_TOUR_SELECT + offsetY;
+				int listX = 32;
+				int listY = 55 + y_ - 10 + 25 + offsetY;
 				int listW = 174;
 				int listH = 131;
 				apdat_.DrawBox(g, listX, listY, listX + listW, listY + listH);
@@ -1292,7 +1292,7 @@ namespace form {
 					int itemId = researchList_[i];
 					game.Item item = apdat_.items_[itemId];
 					apdat_.DrawIcon(g, 40, listY - 3, item.icon_);
-					AppData.DrawTextLayout(g, item.name_, 65, listY, 88, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, TYPE_ENEMY_SELECT);
+					AppData.DrawTextLayout(g, item.name_, 65, listY, 88, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, 32);
 					if (item.researchFunds_ > 0 && apdat_.save_.lngs[0] < item.researchFunds_) {
 						g.SetColor(Graphics.GetColorOfRGB(255, 0, 0));
 					} else {
@@ -1316,16 +1316,16 @@ namespace form {
 				g.DrawLine(listX + 3, bottom - 48, listX + listW - 3, bottom - 48, 1);
 				game.Item selected = apdat_.items_[researchList_[select_]];
 				if (selected.type_ == 2) {
-					AppData.DrawTextLayout(g, LT("商品价格"), listX + 10, bottom - 15, 60, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, TYPE_ENEMY_SELECT);
+					AppData.DrawTextLayout(g, LT("商品价格"), listX + 10, bottom - 15, 60, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, 32);
 					g.SetColor(Graphics.GetColorOfRGB(0, 0, 0));
 					DrawStringR(g, LT("<0>Ｇ", AppData.CommaSeparate(selected.price_)), listX + 100, bottom - 15);
-					AppData.DrawTextLayout(g, LT("材料"), listX + listW - 48, bottom - TYPE_AUTO_TOUR, TYPE_AUTO_TOUR, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, TYPE_AUTO_TOUR);
+					AppData.DrawTextLayout(g, LT("材料"), listX + listW - 48, bottom - 36, 36, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, 36);
 					int iconCount = 0;
 					for (int m = selected.plantMaterials_.Length - 1; m >= 0; m--) {
 						if (selected.plantMaterials_[m] <= 0) {
 							continue;
 						}
-						int iconX = listX + 140 + iconCount * TYPE_COMMODITY_SELECT;
+						int iconX = listX + 140 + iconCount * 24;
 						apdat_.DrawIcon(g, iconX, bottom - 15 - 6, m);
 						apdat_.DrawNumImage(g, 16, selected.plantMaterials_[m], iconX + 8, bottom - 15 - 6 + 9, 2);
 						iconCount--;
@@ -1339,7 +1339,7 @@ namespace form {
 				int offsetY = (GameForm.VIEW_H - 240) / 2;
 				apdat_.DrawWindow(g, 200, 170 + (SHOW_SHIP_H - 2) * 65, y_ + offsetY, LT("持有船舶"));
 				int listY = y_ + 68 + 6 - 16 + offsetY - (SHOW_SHIP_H - 2) * 65 / 2;
-				int listX = TYPE_SHIP;
+				int listX = 31;
 				int listW = 240 - listX * 2 + 1;
 				int listH = 140 + (SHOW_SHIP_H - 2) * 65;
 				apdat_.DrawBox(g, listX, listY, listX + listW, listY + listH);
@@ -1369,39 +1369,39 @@ namespace form {
 				apdat_.DrawBox(g, boxX, rowY, boxX + boxW, rowY + boxH);
 				int valueX = boxX + boxW - boxW / 3;
 				rowY += 10;
-				AppData.DrawTextLayout(g, LT("维持费"), boxX + 5, rowY, TYPE_AUTO_TOUR, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, TYPE_ENEMY_SELECT);
+				AppData.DrawTextLayout(g, LT("维持费"), boxX + 5, rowY, 36, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, 32);
 				surface.GameView.AddTouch(g, 2, valueX - 100, rowY + 5, 140, 5, 0x020000);
 				if (select_ == 0) {
 					g.SetColor(Graphics.GetColorOfRGB(200, 200, 255));
 					g.FillRect(valueX - 50, rowY - 1, 100, 14);
 				}
-				AppData.DrawTextLayout(g, LT("<0>Ｇ/月", AppData.CommaSeparate(planTotalUpkeep_)), valueX - 50, rowY - 1, 100, 14, Graphics.GetColorOfRGB(0, 0, 0), 12, TYPE_PORT_MENU);
+				AppData.DrawTextLayout(g, LT("<0>Ｇ/月", AppData.CommaSeparate(planTotalUpkeep_)), valueX - 50, rowY - 1, 100, 14, Graphics.GetColorOfRGB(0, 0, 0), 12, 34);
 				rowY += 18;
-				AppData.DrawTextLayout(g, LT("商品"), boxX + 5, rowY, TYPE_AUTO_TOUR, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, TYPE_ENEMY_SELECT);
+				AppData.DrawTextLayout(g, LT("商品"), boxX + 5, rowY, 36, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, 32);
 				int commodityStockMax = apdat_.GetCommodityStockMax();
 				int commodityTotal = apdat_.GetStockTotal(5, apdat_.items_.Length - 1);
-				AppData.DrawTextLayout(g, LT("<0>/<1>个", commodityTotal + "\t" + commodityStockMax), boxX + boxW - boxW / 2 - 5 - 60, rowY, 60, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, TYPE_AUTO_TOUR);
-				AppData.DrawTextLayout(g, LT("材料"), boxX + boxW - boxW / 2 + 3, rowY, TYPE_AUTO_TOUR, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, TYPE_ENEMY_SELECT);
+				AppData.DrawTextLayout(g, LT("<0>/<1>个", commodityTotal + "\t" + commodityStockMax), boxX + boxW - boxW / 2 - 5 - 60, rowY, 60, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, 36);
+				AppData.DrawTextLayout(g, LT("材料"), boxX + boxW - boxW / 2 + 3, rowY, 36, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, 32);
 				int materialStockMax = apdat_.GetMaterilStockMax();
 				int materialTotal = apdat_.GetStockTotal(0, 4);
-				AppData.DrawTextLayout(g, LT("<0>/<1>个", materialTotal + "\t" + materialStockMax), boxX + boxW - 5 - 60, rowY, 60, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, TYPE_AUTO_TOUR);
+				AppData.DrawTextLayout(g, LT("<0>/<1>个", materialTotal + "\t" + materialStockMax), boxX + boxW - 5 - 60, rowY, 60, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, 36);
 				rowY += 18;
-				AppData.DrawTextLayout(g, LT("来客"), boxX + 5, rowY, TYPE_AUTO_TOUR, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, TYPE_ENEMY_SELECT);
-				AppData.DrawTextLayout(g, LT("<0>人", (long)apdat_.save_.ints[11]), boxX + boxW - boxW / 2 - 5 - 60, rowY, 60, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, TYPE_AUTO_TOUR);
-				AppData.DrawTextLayout(g, LT("生产"), boxX + boxW - boxW / 2 + 3, rowY, TYPE_AUTO_TOUR, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, TYPE_ENEMY_SELECT);
+				AppData.DrawTextLayout(g, LT("来客"), boxX + 5, rowY, 36, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, 32);
+				AppData.DrawTextLayout(g, LT("<0>人", (long)apdat_.save_.ints[11]), boxX + boxW - boxW / 2 - 5 - 60, rowY, 60, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, 36);
+				AppData.DrawTextLayout(g, LT("生产"), boxX + boxW - boxW / 2 + 3, rowY, 36, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, 32);
 				int productCount = 0;
 				for (int i = 0; i < apdat_.items_.Length; i++) {
 					if (apdat_.items_[i].type_ == 2 && apdat_.findItems_[i]) {
 						productCount++;
 					}
 				}
-				AppData.DrawTextLayout(g, LT("<0>", (long)productCount), boxX + boxW - 5 - 60, rowY, 60, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, TYPE_AUTO_TOUR);
+				AppData.DrawTextLayout(g, LT("<0>", (long)productCount), boxX + boxW - 5 - 60, rowY, 60, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, 36);
 			} else if (type_ == TYPE_TRADE) {
 				// 交易情報
 				int offsetY = (GameForm.VIEW_H - 240) / 2;
 				apdat_.DrawWindow(g, 190, 190, y_ + offsetY, LT("<0>的交易情报", country_.name_));
-				int boxX = TYPE_ENEMY_SELECT;
-				int rowY = TYPE_AUTO_IMPORT + y_ - 10 + TYPE_TOUR_SELECT + offsetY;
+				int boxX = 32;
+				int rowY = 35 + y_ - 10 + 25 + offsetY;
 				int boxW = 174;
 				int boxH = 143;
 				apdat_.DrawBox(g, boxX, rowY, boxX + boxW, rowY + boxH);
@@ -1413,16 +1413,16 @@ namespace form {
 					}
 				}
 				rowY += 14;
-				AppData.DrawTextLayout(g, LT("输出材料"), boxX + 10, rowY, 60, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, TYPE_ENEMY_SELECT);
-				AppData.DrawTextLayout(g, apdat_.items_[materialId].name_, boxX + boxW - 40 - 60, rowY, 60, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, TYPE_AUTO_TOUR);
-				apdat_.DrawIcon(g, boxX + boxW - TYPE_ENTERPRISE, rowY - 6, materialId);
+				AppData.DrawTextLayout(g, LT("输出材料"), boxX + 10, rowY, 60, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, 32);
+				AppData.DrawTextLayout(g, apdat_.items_[materialId].name_, boxX + boxW - 40 - 60, rowY, 60, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, 36);
+				apdat_.DrawIcon(g, boxX + boxW - 30, rowY - 6, materialId);
 				rowY += 18;
-				AppData.DrawTextLayout(g, LT("友好点数"), boxX + 10, rowY, 60, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, TYPE_ENEMY_SELECT);
+				AppData.DrawTextLayout(g, LT("友好点数"), boxX + 10, rowY, 60, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, 32);
 				g.SetColor(Graphics.GetColorOfRGB(0, 0, 0));
 				DrawStringR(g, country_.friendship_ + "P", boxX + boxW - 40, rowY);
 				rowY += 18;
 				rowY += 8;
-				AppData.DrawTextLayout(g, LT("合作事业"), boxX + 10, rowY, 60, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, TYPE_ENEMY_SELECT);
+				AppData.DrawTextLayout(g, LT("合作事业"), boxX + 10, rowY, 60, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, 32);
 				int slotCount = 0;
 				for (int slot = country_.shipSlot_.Length - 1; slot >= 0; slot--) {
 					int icon = 6;
@@ -1433,29 +1433,29 @@ namespace form {
 							icon = 10 + country_.enterpriseLevel_[slot];
 						}
 					}
-					int iconX = boxX + boxW - TYPE_ENTERPRISE - slotCount * TYPE_ENTERPRISE;
+					int iconX = boxX + boxW - 30 - slotCount * 30;
 					apdat_.DrawIcon(g, iconX, rowY - 6, icon);
 					if (icon != 6) {
-						apdat_.DrawNumImage(g, TYPE_TRADE, country_.enterpriseLevel_[slot] + 1, iconX + 13, rowY + 1, 1);
+						apdat_.DrawNumImage(g, 29, country_.enterpriseLevel_[slot] + 1, iconX + 13, rowY + 1, 1);
 					}
 					surface.GameView.AddTouch(g, 3, iconX + 6, rowY - 6, 7, 16, 0x020000 | slot);
 					slotCount++;
 				}
-				apdat_.resCom_.seb[1].Draw(g, boxX + boxW - TYPE_ENTERPRISE - (country_.shipSlot_.Length - 1 - select_) * TYPE_ENTERPRISE - 5, rowY + 3, apdat_.resCom_.img, -1);
+				apdat_.resCom_.seb[1].Draw(g, boxX + boxW - 30 - (country_.shipSlot_.Length - 1 - select_) * 30 - 5, rowY + 3, apdat_.resCom_.img, -1);
 				rowY += 18;
 				int enterprise = GetEnterprise(select_);
-				AppData.DrawTextLayout(g, LT("事业内容"), boxX + 10, rowY, 60, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, TYPE_ENEMY_SELECT);
-				AppData.DrawTextLayout(g, LT(apdat_.enterprise_[enterprise].name_), boxX + 75, rowY, boxW - boxX - 50, 12, Graphics.GetColorOfRGB(255, 128, 0), 12, TYPE_PORT_MENU);
+				AppData.DrawTextLayout(g, LT("事业内容"), boxX + 10, rowY, 60, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, 32);
+				AppData.DrawTextLayout(g, LT(apdat_.enterprise_[enterprise].name_), boxX + 75, rowY, boxW - boxX - 50, 12, Graphics.GetColorOfRGB(255, 128, 0), 12, 34);
 				textLay_.Draw(g, text_x_, text_y_ + offsetY);
 				game.Ship ship = country_.shipSlot_[select_];
 				g.SetColor(Graphics.GetColorOfRGB(0, 0, 0));
 				if (ship == null) {
-					AppData.DrawTextLayout(g, LT("<0>P可以开展合作事业", (long)apdat_.enterprise_[1].friendship_), boxX, rowY + 72, boxW, 12, Graphics.GetColorOfRGB(255, 255, 255), 12, TYPE_PORT_MENU);
+					AppData.DrawTextLayout(g, LT("<0>P可以开展合作事业", (long)apdat_.enterprise_[1].friendship_), boxX, rowY + 72, boxW, 12, Graphics.GetColorOfRGB(255, 255, 255), 12, 34);
 				} else if (country_.enterpriseLevel_[select_] >= 2) {
-					AppData.DrawTextLayout(g, LT("不能再升级了"), boxX, rowY + 72, boxW, 11, Graphics.GetColorOfRGB(255, 255, 255), 11, TYPE_PORT_MENU);
+					AppData.DrawTextLayout(g, LT("不能再升级了"), boxX, rowY + 72, boxW, 11, Graphics.GetColorOfRGB(255, 255, 255), 11, 34);
 				} else {
 					int nextFriendship = apdat_.enterprise_[enterprise + 1].friendship_;
-					AppData.DrawTextLayout(g, LT("<0>", (long)nextFriendship), boxX, rowY + 72, boxW, 12, Graphics.GetColorOfRGB(255, 255, 255), 12, TYPE_PORT_MENU);
+					AppData.DrawTextLayout(g, LT("<0>", (long)nextFriendship), boxX, rowY + 72, boxW, 12, Graphics.GetColorOfRGB(255, 255, 255), 12, 34);
 				}
 			} else if (type_ == TYPE_ENTERPRISE) {
 				// 新事業
@@ -1469,15 +1469,15 @@ namespace form {
 					surface.GameView.AddTouch(g, 18, 54 - frame_ / 5, y_ + 57 + 4 + offsetY, apdat_.resCom_.seb[9], 3, 16, TouchOption.Create().Margin(-5, 0, 0, 0));
 					surface.GameView.AddTouch(g, 18, 183 + frame_ / 5, y_ + 57 + 4 + offsetY, apdat_.resCom_.seb[9], 1, 18, TouchOption.Create().Margin(0, -5, 0, 0));
 				}
-				int boxX = TYPE_ENEMY_SELECT;
+				int boxX = 32;
 				int boxY = 84 + y_ - 10 + 20 + offsetY;
 				int boxW = 174;
 				int boxH = 64;
 				int enterprise = enterpriseList_[select_];
-				AppData.DrawTextLayout(g, apdat_.enterprise_[enterprise].name_, boxX + 5, y_ + 79 + offsetY, boxW - 10, 12, Graphics.GetColorOfRGB(255, 255, 255), 12, TYPE_PORT_MENU);
+				AppData.DrawTextLayout(g, apdat_.enterprise_[enterprise].name_, boxX + 5, y_ + 79 + offsetY, boxW - 10, 12, Graphics.GetColorOfRGB(255, 255, 255), 12, 34);
 				apdat_.DrawBox(g, boxX, boxY, boxX + boxW, boxY + boxH);
 				textLay_.Draw(g, text_x_, text_y_ + offsetY);
-				AppData.DrawTextLayout(g, LT("友好点数"), boxX + 10, boxY + boxH - 14, 120, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, TYPE_ENEMY_SELECT);
+				AppData.DrawTextLayout(g, LT("友好点数"), boxX + 10, boxY + boxH - 14, 120, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, 32);
 				if (apdat_.enterprise_[enterprise].friendship_ <= country_.friendship_) {
 					g.SetColor(Graphics.GetColorOfRGB(0, 0, 255));
 				} else {
@@ -1490,8 +1490,8 @@ namespace form {
 				}
 				g.SetColor(Graphics.GetColorOfRGB(175, 175, 255));
 				g.FillRect(70, boxY + boxH + 7 - 1, 100, 14);
-				surface.GameView.AddTouch(g, 4, 58, boxY + boxH + 7 - 1 - 12, 124, 38, 20, TouchOption.Create(TYPE_ENEMY_SELECT));
-				AppData.DrawTextLayout(g, button, boxX + 5, boxY + boxH + 7, boxW - 10, 12, Graphics.GetColorOfRGB(255, 255, 255), 12, TYPE_PORT_MENU);
+				surface.GameView.AddTouch(g, 4, 58, boxY + boxH + 7 - 1 - 12, 124, 38, 20, TouchOption.Create(32));
+				AppData.DrawTextLayout(g, button, boxX + 5, boxY + boxH + 7, boxW - 10, 12, Graphics.GetColorOfRGB(255, 255, 255), 12, 34);
 			} else if (type_ == TYPE_SHIP) {
 				// 船舶情報
 				int selectAuto = 0;
@@ -1507,23 +1507,23 @@ namespace form {
 				int offsetY = (GameForm.VIEW_H - 240) / 2;
 				string text = LT("船舶情报 <0>/<1>", (page_ + 1) + "\t" + shipList_.Length);
 				apdat_.DrawWindow(g, 195, 160, y_ + offsetY + 6, text);
-				int top = y_ - 10 + TYPE_PORT_INFO + offsetY;
-				apdat_.DrawBox(g, TYPE_ENEMY_SELECT, 48 + top, 208, 155 + top);
-				AppData.DrawTextLayout(g, LT("船舶"), 45, 55 + top, TYPE_AUTO_TOUR, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, TYPE_ENEMY_SELECT);
+				int top = y_ - 10 + 28 + offsetY;
+				apdat_.DrawBox(g, 32, 48 + top, 208, 155 + top);
+				AppData.DrawTextLayout(g, LT("船舶"), 45, 55 + top, 36, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, 32);
 				if (shipList_.Length > 1 && type_ == ((SubForm)formMan_.GetTopForm()).type_) {
-					surface.GameView.AddTouch(g, 18, 71 - frame_ / 5, TYPE_PORT_MENU + top, apdat_.resCom_.seb[9], 3, 16, TouchOption.Create().Margin(-5, 0, 0, 0));
-					surface.GameView.AddTouch(g, 18, 166 + frame_ / 5, TYPE_PORT_MENU + top, apdat_.resCom_.seb[9], 1, 18, TouchOption.Create().Margin(0, -5, 0, 0));
+					surface.GameView.AddTouch(g, 18, 71 - frame_ / 5, 34 + top, apdat_.resCom_.seb[9], 3, 16, TouchOption.Create().Margin(-5, 0, 0, 0));
+					surface.GameView.AddTouch(g, 18, 166 + frame_ / 5, 34 + top, apdat_.resCom_.seb[9], 1, 18, TouchOption.Create().Margin(0, -5, 0, 0));
 				}
-				AppData.DrawTextLayout(g, ship.name_, 81, 55 + top, 108, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, TYPE_PORT_MENU);
+				AppData.DrawTextLayout(g, ship.name_, 81, 55 + top, 108, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, 34);
 				g.SetColor(Graphics.GetColorOfRGB(175, 175, 255));
 				g.DrawLine(40, 69 + top, 200, 69 + top, 1);
-				AppData.DrawTextLayout(g, LT("维持费"), 45, 72 + top, 48, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, TYPE_ENEMY_SELECT);
+				AppData.DrawTextLayout(g, LT("维持费"), 45, 72 + top, 48, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, 32);
 				int upkeep = ship.upkeep_;
 				g.SetColor(Graphics.GetColorOfRGB(0, 0, 0));
 				text = LT("<0>", (long)upkeep);
 				g.DrawString(text, 120 - font.StringWidth(text), 72 + top);
 				apdat_.resCom_.seb[43].DrawFrame(g, 139, 72 + top - 1, apdat_.resCom_.img, ship.GetCategory(), -1);
-				AppData.DrawTextLayout(g, ship.GetCategoryName(), 157, 72 + top, 41, 12, Graphics.GetColorOfRGB(255, 128, 0), 12, TYPE_ENEMY_SELECT);
+				AppData.DrawTextLayout(g, ship.GetCategoryName(), 157, 72 + top, 41, 12, Graphics.GetColorOfRGB(255, 128, 0), 12, 32);
 				g.SetColor(Graphics.GetColorOfRGB(175, 175, 255));
 				g.DrawLine(40, 85 + top, 200, 85 + top, 1);
 				if (ship.IsPassengerShip()) {
@@ -1533,13 +1533,13 @@ namespace form {
 					}
 					g.FillRect(56, 165 + top - 1, 50, 14);
 					int tourColor = Graphics.GetColorOfRGB(255, 255, 255);
-					if (!ship.IsIdle() || !apdat_.port_.IsExistChip(TYPE_RESEARCH_SELECT)) {
+					if (!ship.IsIdle() || !apdat_.port_.IsExistChip(26)) {
 						tourColor = Graphics.GetColorOfRGB(128, 128, 128);
 					}
 					surface.GameView.AddTouch(g, 3, 59, 165 + top + 4, 50, 4, 0x020000 | selectTour);
-					AppData.DrawTextLayout(g, LT("观光"), 56, 165 + top - 1, 50, 14, tourColor, 12, TYPE_PORT_MENU);
+					AppData.DrawTextLayout(g, LT("观光"), 56, 165 + top - 1, 50, 14, tourColor, 12, 34);
 				} else {
-					AppData.DrawTextLayout(g, LT("强度"), 45, 90 + top, TYPE_COMMODITY_SELECT, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, TYPE_ENEMY_SELECT);
+					AppData.DrawTextLayout(g, LT("强度"), 45, 90 + top, 24, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, 32);
 					for (int i = 0; i < ship.strength_; i++) {
 						apdat_.resCom_.seb[41].Draw(g, 70 + i * 12, 90 + top - 1, apdat_.resCom_.img, -1);
 					}
@@ -1554,7 +1554,7 @@ namespace form {
 					} else {
 						surface.GameView.AddTouch(g, 3, 59, 165 + top + 4, 50, 4, 0x020000 | selectAttack);
 					}
-					AppData.DrawTextLayout(g, LT("消灭"), 56, 165 + top - 1, 50, 14, attackColor, 12, TYPE_PORT_MENU);
+					AppData.DrawTextLayout(g, LT("消灭"), 56, 165 + top - 1, 50, 14, attackColor, 12, 34);
 					g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
 					g.DrawString(LT("ＨＰ"), 130, 90 + top);
 					g.SetColor(Graphics.GetColorOfRGB(0, 0, 0));
@@ -1566,7 +1566,7 @@ namespace form {
 					g.SetColor(Graphics.GetColorOfRGB(200, 200, 255));
 				}
 				g.FillRect(140, 165 + top - 1, 50, 14);
-				AppData.DrawTextLayout(g, LT("放弃"), 140, 165 + top - 1, 50, 14, Graphics.GetColorOfRGB(255, 255, 255), 12, TYPE_PORT_MENU);
+				AppData.DrawTextLayout(g, LT("放弃"), 140, 165 + top - 1, 50, 14, Graphics.GetColorOfRGB(255, 255, 255), 12, 34);
 				surface.GameView.AddTouch(g, 3, 143, 165 + top + 4, 50, 4, 0x020000 | selectDiscard);
 				g.SetColor(Graphics.GetColorOfRGB(175, 175, 255));
 				g.DrawLine(40, 118 + top, 200, 118 + top, 1);
@@ -1574,7 +1574,7 @@ namespace form {
 				if (!ship.IsPassengerShip()) {
 					autoLabel = LT("自动消灭");
 				}
-				AppData.DrawTextLayout(g, autoLabel, 45, 122 + top, 72, 14, Graphics.GetColorOfRGB(60, 100, 200), 12, TYPE_AUTO_TOUR);
+				AppData.DrawTextLayout(g, autoLabel, 45, 122 + top, 72, 14, Graphics.GetColorOfRGB(60, 100, 200), 12, 36);
 				string[] yesNo = new string[] { LT("否"), LT("是") };
 				surface.GameView.AddTouch(g, 3, 132, 122 + top - 1, 46, 17, 0x020000 | selectAuto);
 				g.SetColor(Graphics.GetColorOfRGB(200, 200, 255));
@@ -1590,11 +1590,11 @@ namespace form {
 				}
 				g.SetColor(autoColor);
 				if (ship.IsPassengerShip()) {
-					AppData.DrawTextLayout(g, LT("自动去 <0> 观光", apdat_.countries_[ship.autoCountry_].name_), 45, 137 + top, 156, 12, autoColor, 12, TYPE_ENEMY_SELECT);
+					AppData.DrawTextLayout(g, LT("自动去 <0> 观光", apdat_.countries_[ship.autoCountry_].name_), 45, 137 + top, 156, 12, autoColor, 12, 32);
 				} else {
-					AppData.DrawTextLayout(g, LT("消灭比自己弱的敌人"), 45, 137 + top, 156, 12, autoColor, 12, TYPE_ENEMY_SELECT);
+					AppData.DrawTextLayout(g, LT("消灭比自己弱的敌人"), 45, 137 + top, 156, 12, autoColor, 12, 32);
 				}
-				AppData.DrawTextLayout(g, GetShipState(ship), TYPE_SAVE_MENU, 105 + top, 160, 12, Graphics.GetColorOfRGB(0, 0, 255), 12, TYPE_AUTO_TOUR);
+				AppData.DrawTextLayout(g, GetShipState(ship), 33, 105 + top, 160, 12, Graphics.GetColorOfRGB(0, 0, 255), 12, 36);
 			} else if (type_ == TYPE_ENEMY_SELECT) {
 				// 敵の選択（マップ）
 				if (view_.CheckFirstTouch(17)) {
@@ -1602,12 +1602,12 @@ namespace form {
 				} else {
 					surface.GameView.AddTouch(g, 17, GameForm.VIEW_X, GameForm.VIEW_Y, GameForm.VIEW_W, GameForm.VIEW_H, 0, TouchOption.Drag(1, 1));
 				}
-				g.SetColor(TYPE_ENTERPRISE, TYPE_ENTERPRISE, TYPE_ENTERPRISE);
+				g.SetColor(30, 30, 30);
 				g.FillRect(GameForm.VIEW_X, GameForm.VIEW_Y, GameForm.VIEW_W, GameForm.VIEW_H - 38);
 				apdat_.DrawMapMode(g);
 			} else if (type_ == TYPE_PORT_MENU) {
 				DrawMenu(g, 1);
-				surface.GameView.AddTouch(4, TYPE_ENDING, TouchOption.Create(2));
+				surface.GameView.AddTouch(4, 22, TouchOption.Create(2));
 				// 研究中の項目を表示
 				int researchMenu = -1;
 				for (int i = 0; i < menus_.Length; i++) {
@@ -1617,21 +1617,21 @@ namespace form {
 				}
 				if (researchMenu != -1 && apdat_.save_.ints[5] != -1) {
 					int researchItem = apdat_.save_.ints[5];
-					int menuY = y_ + 5 + TYPE_TRADE * (researchMenu - 1);
+					int menuY = y_ + 5 + 29 * (researchMenu - 1);
 					int labelSize = 10;
 					int labelOffsetY = 9;
 					if (!MyFormBase.Jp()) {
 						labelSize = 6;
 						labelOffsetY = 12;
 					}
-					apdat_.resCom_.seb[TYPE_ENTERPRISE].Draw(g, 70, menuY + 1, apdat_.resCom_.img, -1);
+					apdat_.resCom_.seb[30].Draw(g, 70, menuY + 1, apdat_.resCom_.img, -1);
 					AppData.DrawStringCover(g, LT("研究"), 78, menuY + labelOffsetY, Graphics.GetColorOfRGB(0, 0, 0), Graphics.GetColorOfRGB(167, 248, 255), labelSize);
 					g.SetColor(Graphics.GetColorOfRGB(255, 255, 255));
-					AppData.DrawTextLayout(g, LT("<0>的研究 <1>%", apdat_.items_[researchItem].name_ + "\t" + apdat_.GetResearchRatio()), 97, menuY + 5, 140, 12, Graphics.GetColorOfRGB(255, 255, 255), 12, TYPE_PORT_MENU);
+					AppData.DrawTextLayout(g, LT("<0>的研究 <1>%", apdat_.items_[researchItem].name_ + "\t" + apdat_.GetResearchRatio()), 97, menuY + 5, 140, 12, Graphics.GetColorOfRGB(255, 255, 255), 12, 34);
 				}
 			} else if (type_ == TYPE_AUTO_IMPORT) {
 				// 自動輸入の設定
-				AppData.ERR_FORM_LINE = TYPE_TRADE;
+				AppData.ERR_FORM_LINE = 29;
 				int offsetY = (GameForm.VIEW_H - 240) / 2;
 				int selectAuto = 0;
 				int selectMin = 1;
@@ -1640,21 +1640,21 @@ namespace form {
 				apdat_.DrawWindow(g, 160, 112, y_ + offsetY, LT("自动进口的设定"));
 				apdat_.DrawBox(g, 46, y_ + 85 + offsetY, 194, y_ + 152 + offsetY);
 				int rowY = y_ + 92 + offsetY;
-				AppData.DrawTextLayout(g, LT("自动设定"), 60, rowY, 48, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, TYPE_ENEMY_SELECT);
+				AppData.DrawTextLayout(g, LT("自动设定"), 60, rowY, 48, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, 32);
 				int switchX = 122;
 				if (autoImport_ == 0) {
 					switchX = 150;
 				}
 				g.SetColor(Graphics.GetColorOfRGB(159, 189, 255));
 				g.FillRect(switchX, rowY - 1, 25, 14);
-				g.SetColor(Graphics.GetColorOfRGB(TYPE_ENTERPRISE, TYPE_ENTERPRISE, TYPE_ENTERPRISE));
+				g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
 				g.DrawString("ON   OFF", 127, rowY);
 				surface.GameView.AddTouch(g, 4, 50, rowY, 160, 14, 0x020000 | selectAuto);
 				int leftX = 117;
 				int rightX = 177;
 				if (select_ == selectAuto) {
-					surface.GameView.AddTouch(g, 18, leftX - frame_ / 5 - 3, rowY + 5, apdat_.resCom_.seb[9], 3, 16, TouchOption.Create().Margin(5, TYPE_AUTO_IMPORT, -5, -5));
-					surface.GameView.AddTouch(g, 18, rightX + frame_ / 5 + 3, rowY + 5, apdat_.resCom_.seb[9], 1, 18, TouchOption.Create().Margin(TYPE_AUTO_IMPORT, -5, -5, -5));
+					surface.GameView.AddTouch(g, 18, leftX - frame_ / 5 - 3, rowY + 5, apdat_.resCom_.seb[9], 3, 16, TouchOption.Create().Margin(5, 35, -5, -5));
+					surface.GameView.AddTouch(g, 18, rightX + frame_ / 5 + 3, rowY + 5, apdat_.resCom_.seb[9], 1, 18, TouchOption.Create().Margin(35, -5, -5, -5));
 				}
 				rowY += 20;
 				int valueColor = Graphics.GetColorOfRGB(0, 0, 0);
@@ -1662,10 +1662,10 @@ namespace form {
 					valueColor = Graphics.GetColorOfRGB(128, 128, 128);
 				}
 				g.SetColor(valueColor);
-				AppData.DrawTextLayout(g, LT("库存"), 49, rowY, 53, 12, valueColor, 12, TYPE_AUTO_TOUR);
-				AppData.DrawTextLayout(g, LT("不到的"), 132, rowY, 48, 12, valueColor, 12, TYPE_ENEMY_SELECT);
-				AppData.DrawTextLayout(g, LT("时候进口"), 49, rowY + 20, 53, 12, valueColor, 12, TYPE_AUTO_TOUR);
-				AppData.DrawTextLayout(g, LT("个"), 132, rowY + 20, 60, 12, valueColor, 12, TYPE_ENEMY_SELECT);
+				AppData.DrawTextLayout(g, LT("库存"), 49, rowY, 53, 12, valueColor, 12, 36);
+				AppData.DrawTextLayout(g, LT("不到的"), 132, rowY, 48, 12, valueColor, 12, 32);
+				AppData.DrawTextLayout(g, LT("时候进口"), 49, rowY + 20, 53, 12, valueColor, 12, 36);
+				AppData.DrawTextLayout(g, LT("个"), 132, rowY + 20, 60, 12, valueColor, 12, 32);
 				if (autoImport_ != 0) {
 					surface.GameView.AddTouch(g, 3, 50, rowY + 3, 160, 5, 0x020000 | selectMin);
 					surface.GameView.AddTouch(g, 3, 50, rowY + 3 + 20, 160, 5, 0x020000 | selectNum);
@@ -1678,9 +1678,9 @@ namespace form {
 					g.SetColor(Graphics.GetColorOfRGB(200, 200, 255));
 				}
 				g.FillRect(90, rowY - 1, 60, 14);
-				AppData.DrawTextLayout(g, LT("设定"), 90, rowY - 1, 60, 14, Graphics.GetColorOfRGB(255, 255, 255), 12, TYPE_PORT_MENU);
+				AppData.DrawTextLayout(g, LT("设定"), 90, rowY - 1, 60, 14, Graphics.GetColorOfRGB(255, 255, 255), 12, 34);
 				surface.GameView.AddTouch(g, 3, 100, rowY + 3, 40, 5, 0x020000 | selectOk);
-				AppData.ERR_FORM_LINE = TYPE_ENTERPRISE;
+				AppData.ERR_FORM_LINE = 30;
 			} else if (type_ == TYPE_AUTO_TOUR) {
 				// 自動観光の設定
 				int offsetY = (GameForm.VIEW_H - 240) / 2;
@@ -1694,24 +1694,24 @@ namespace form {
 				apdat_.DrawWindow(g, 160, 112, y_ + offsetY, LT("自动观光的设定"));
 				apdat_.DrawBox(g, 46, y_ + 85 + offsetY, 194, y_ + 152 + offsetY);
 				int rowY = y_ + 97 + offsetY;
-				AppData.DrawTextLayout(g, LT("自动设定"), 55, rowY, 54, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, TYPE_ENEMY_SELECT);
+				AppData.DrawTextLayout(g, LT("自动设定"), 55, rowY, 54, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, 32);
 				int switchX = 122;
 				if (!autoTour_) {
 					switchX = 152;
 				}
 				g.SetColor(Graphics.GetColorOfRGB(159, 189, 255));
 				g.FillRect(switchX, rowY - 1, 25, 14);
-				g.SetColor(Graphics.GetColorOfRGB(TYPE_ENTERPRISE, TYPE_ENTERPRISE, TYPE_ENTERPRISE));
+				g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
 				g.DrawString("ON   OFF", 127, rowY);
 				surface.GameView.AddTouch(g, 4, 50, rowY, 160, 17, 0x020000 | selectAuto);
 				int leftX = 120;
 				int rightX = 177;
 				if (select_ == selectAuto) {
-					surface.GameView.AddTouch(g, 18, leftX - frame_ / 5 - 3, rowY + 5, apdat_.resCom_.seb[9], 3, 16, TouchOption.Create().Margin(5, TYPE_AUTO_IMPORT, -5, -5));
-					surface.GameView.AddTouch(g, 18, rightX + frame_ / 5 + 3, rowY + 5, apdat_.resCom_.seb[9], 1, 18, TouchOption.Create().Margin(TYPE_AUTO_IMPORT, -5, -5, -5));
+					surface.GameView.AddTouch(g, 18, leftX - frame_ / 5 - 3, rowY + 5, apdat_.resCom_.seb[9], 3, 16, TouchOption.Create().Margin(5, 35, -5, -5));
+					surface.GameView.AddTouch(g, 18, rightX + frame_ / 5 + 3, rowY + 5, apdat_.resCom_.seb[9], 1, 18, TouchOption.Create().Margin(35, -5, -5, -5));
 				}
-				rowY += TYPE_TOUR_SELECT;
-				AppData.DrawTextLayout(g, LT("观光地"), 55, rowY, 48, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, TYPE_ENEMY_SELECT);
+				rowY += 25;
+				AppData.DrawTextLayout(g, LT("观光地"), 55, rowY, 48, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, 32);
 				int nameColor = Graphics.GetColorOfRGB(0, 0, 0);
 				g.SetColor(Graphics.GetColorOfRGB(200, 200, 255));
 				if (autoTour_) {
@@ -1731,24 +1731,24 @@ namespace form {
 					g.PopRenderMode();
 				}
 				if (country.id_ >= 1 && country.id_ <= 5) {
-					AppData.DrawTextLayout(g, LT(apdat_.countries_[country.id_].name_), 127, rowY - 1, 60, 14, nameColor, 12, TYPE_PORT_MENU);
+					AppData.DrawTextLayout(g, LT(apdat_.countries_[country.id_].name_), 127, rowY - 1, 60, 14, nameColor, 12, 34);
 				}
 				if (autoTour_) {
 					surface.GameView.AddTouch(g, 3, 107, rowY + 3, 60, 5, 0x020000 | selectCountry);
 				}
-				rowY += TYPE_AUTO_IMPORT;
+				rowY += 35;
 				g.SetColor(Graphics.GetColorOfRGB(150, 150, 255));
 				if (select_ == selectOk) {
 					g.SetColor(Graphics.GetColorOfRGB(200, 200, 255));
 				}
 				g.FillRect(90, rowY - 1, 60, 14);
-				AppData.DrawTextLayout(g, LT("设定"), 90, rowY - 1, 60, 14, Graphics.GetColorOfRGB(255, 255, 255), 12, TYPE_PORT_MENU);
+				AppData.DrawTextLayout(g, LT("设定"), 90, rowY - 1, 60, 14, Graphics.GetColorOfRGB(255, 255, 255), 12, 34);
 				surface.GameView.AddTouch(g, 3, 100, rowY + 3, 40, 5, 0x020000 | selectOk);
 			} else {
 				// その他はメッセージ窓
 				int offsetY = (GameForm.VIEW_H - 240) / 2;
 				apdat_.DrawWindow(g, 192, 132, offsetY, LT("消息"));
-				apdat_.DrawBox(g, TYPE_ENEMY_SELECT, 81 + offsetY, 207, 158 + offsetY);
+				apdat_.DrawBox(g, 32, 81 + offsetY, 207, 158 + offsetY);
 				if ((object)textLay_ != null) {
 					textLay_.Draw(g, text_x_, text_y_ + offsetY);
 				}

@@ -290,7 +290,7 @@ namespace form
 					menuIn_ = true;
 					menuInSelect_ = 0;
 					int[] softLine2 = SubForm.softLabels_[type_];
-					base.SetSoftLabel(AppData.softLabels_[TYPE_NO_MYMENU], AppData.softLabels_[softLine2[1]], null, null);
+					base.SetSoftLabel(AppData.softLabels_[23], AppData.softLabels_[softLine2[1]], null, null);
 					inMaterial_ = false;
 				}
 			}
@@ -372,9 +372,8 @@ namespace form
 				{
 					if ( apdat_.IsOpenedTourMenu() )
 					{
-						// TYPE_RESEARCH_SELECT is passed as a chip id here. Its numeric value is
-						// used for the chip check.
-						if ( ship_.IsIdle() && apdat_.port_.IsExistChip( TYPE_RESEARCH_SELECT ) )
+						// Touring needs chip 26, the passenger centre, on the port map.
+						if ( ship_.IsIdle() && apdat_.port_.IsExistChip( 26 ) )
 						{
 							AddMenu( 11, 1 );
 						}
@@ -716,10 +715,10 @@ namespace form
 				int num = GetEnterprise(select_);
 				textLay_.SetText( apdat_.enterprise_[ num ].explain_ );
 				textLay_.Flush();
-				// The event keyed by TYPE_PORT_INFO fires only the first time this screen opens.
-				if ( ! apdat_.CheckAlreadyEvent( TYPE_PORT_INFO ) )
+				// Event 28 fires only the first time this screen opens.
+				if ( ! apdat_.CheckAlreadyEvent( 28 ) )
 				{
-					apdat_.ExecEvent( TYPE_PORT_INFO, null );
+					apdat_.ExecEvent( 28, null );
 				}
 				AppData.ERR_FORM_LINE = 33;
 			}
@@ -830,7 +829,7 @@ namespace form
 			{
 				if ( apdat_.IsOpenedLabMenu() )
 				{
-					if ( apdat_.port_.IsExistChip( TYPE_TRADE ) )
+					if ( apdat_.port_.IsExistChip( 29 ) )
 					{
 						AddMenu( 10, 1 );
 					}

@@ -120,7 +120,7 @@ namespace form
 
             for (Int32 i = 0; i < 3; i++)
             {
-                Int32 index = TYPE_TOUR_SELECT + i * 2;
+                Int32 index = 25 + i * 2;
                 if (apdat_.save_.ints[index] == itemNow || apdat_.save_.ints[index + 1] == itemNow)
                     apdat_.save_.ints[index] = -1;
             }
@@ -197,7 +197,7 @@ namespace form
         private void DrawMenu(Graphics g, Int32 type)
         {
             Int32 MAXFRAME = 3;
-            Int32 hpMax = TYPE_TRADE;
+            Int32 hpMax = 29;
             Int32 start = 10;
             Int32 h = hpMax * menus_.Length + 3;
             Int32[] wMax = { 56, 75 };
@@ -268,7 +268,7 @@ namespace form
                 }
 
                 Int32 strCol = Graphics.GetColorOfRGB(255, 255, 255);
-                Int32 x2 = x_ + 1 + TYPE_NO_MYMENU - 18 + 6;
+                Int32 x2 = x_ + 1 + 23 - 18 + 6;
                 if (type == 0)
                     x2 += 10;
                 Int32 y2 = y_ + start + hpMax * i;
@@ -276,7 +276,7 @@ namespace form
 
                 if (type == 0)
                 {
-                    w2 = (w - TYPE_TOUR_SELECT);
+                    w2 = (w - 25);
                 }
                 else
                 {
@@ -292,7 +292,7 @@ namespace form
                     strCol = Graphics.GetColorOfRGB(255, 255, 255);
                 }
 
-                AppData.DrawTextLayout(g, MENU_STR[menu[0]], x2, y2, w2, 12, strCol, 12, TYPE_ENEMY_SELECT);
+                AppData.DrawTextLayout(g, MENU_STR[menu[0]], x2, y2, w2, 12, strCol, 12, 32);
 
                 if (type == 0)
                 {
@@ -492,7 +492,7 @@ namespace form
                     resEvents_[i] = null;
                 }
                 resEvents_[id] = new ResourceManager(null, null, null, null, null, null, null);
-                resEvents_[id].Load(RecordStore.ReadRecord(1, TYPE_COMMODITY_SELECT + id), 3);
+                resEvents_[id].Load(RecordStore.ReadRecord(1, 24 + id), 3);
                 frame_ = 0;
 
                 for (Int32 i = 0; i < eventAnim_.Length; i++)
@@ -536,7 +536,7 @@ namespace form
         {
             if (ship == null)
             {
-                AppData.DrawTextLayout(g, LT("<0>", index), x + 10, y, 144, 12, Graphics.GetColorOfRGB(128, 128, 128), 12, TYPE_ENEMY_SELECT);
+                AppData.DrawTextLayout(g, LT("<0>", index), x + 10, y, 144, 12, Graphics.GetColorOfRGB(128, 128, 128), 12, 32);
                 DrawStringR(g, "------", x + w - 10, y);
                 y += 16;
                 y += 16;
@@ -569,9 +569,9 @@ namespace form
                 g.SetColor(Graphics.GetColorOfRGB(0x3C, 0x64, 0xc8));
                 g.DrawString("No" + index, x + 10, y);
 
-                AppData.DrawTextLayout(g, ship.name_, x + 34, y, 80, 11, Graphics.GetColorOfRGB(0, 0, 0), 11, TYPE_ENEMY_SELECT);
+                AppData.DrawTextLayout(g, ship.name_, x + 34, y, 80, 11, Graphics.GetColorOfRGB(0, 0, 0), 11, 32);
                 apdat_.resCom_.seb[43].DrawFrame(g, x + w - 10 - 36 - 18, y - 2, apdat_.resCom_.img, ship.GetCategory(), -1);
-                AppData.DrawTextLayout(g, ship.GetCategoryName(), x + w - 36 - 10, y, 41, 12, Graphics.GetColorOfRGB(255, 128, 0), 12, TYPE_ENEMY_SELECT);
+                AppData.DrawTextLayout(g, ship.GetCategoryName(), x + w - 36 - 10, y, 41, 12, Graphics.GetColorOfRGB(255, 128, 0), 12, 32);
 
                 y += 16;
                 switch (ship.GetCategory())
@@ -579,15 +579,15 @@ namespace form
                     case 0:
                         break;
                     case 1:
-                        AppData.DrawTextLayout(g, LT("观光地"), x + 10 + 12, y, 60, 12, Graphics.GetColorOfRGB(0x3C, 0x64, 0xc8), 12, TYPE_ENEMY_SELECT);
+                        AppData.DrawTextLayout(g, LT("观光地"), x + 10 + 12, y, 60, 12, Graphics.GetColorOfRGB(0x3C, 0x64, 0xc8), 12, 32);
 
                         if (ship.tourMode_ == 0)
                         {
                             if (ship.auto_)
                             {
-                                AppData.DrawTextLayout(g, apdat_.countries_[ship.autoCountry_].name_, x + w - 72 - 10, y, 72, 12, Graphics.GetColorOfRGB(0, 128, 0), 12, TYPE_AUTO_TOUR);
+                                AppData.DrawTextLayout(g, apdat_.countries_[ship.autoCountry_].name_, x + w - 72 - 10, y, 72, 12, Graphics.GetColorOfRGB(0, 128, 0), 12, 36);
                                 y += 16;
-                                AppData.DrawTextLayout(g, LT("定期观光"), x + w - 96 - 10, y, 96, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, TYPE_AUTO_TOUR);
+                                AppData.DrawTextLayout(g, LT("定期观光"), x + w - 96 - 10, y, 96, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, 36);
 
                             }
                             else
@@ -599,12 +599,12 @@ namespace form
                         }
                         else
                         {
-                            AppData.DrawTextLayout(g, apdat_.countries_[ship.tour_].name_, x + w - 72 - 10, y, 72, 12, Graphics.GetColorOfRGB(0, 128, 0), 12, TYPE_AUTO_TOUR);
+                            AppData.DrawTextLayout(g, apdat_.countries_[ship.tour_].name_, x + w - 72 - 10, y, 72, 12, Graphics.GetColorOfRGB(0, 128, 0), 12, 36);
                             y += 16;
 
                             if (ship.state_ == 6)
                             {
-                                AppData.DrawTextLayout(g, LT("剩余停留时间 <0>周", (ship.visitLength_ + 1000 * 60 * 60 * 24 - 1) / (1000 * 60 * 60 * 24)), x + w - 180 - 10, y, 180, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, TYPE_AUTO_TOUR);
+                                AppData.DrawTextLayout(g, LT("剩余停留时间 <0>周", (ship.visitLength_ + 1000 * 60 * 60 * 24 - 1) / (1000 * 60 * 60 * 24)), x + w - 180 - 10, y, 180, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, 36);
                             }
                         }
                         break;
@@ -618,7 +618,7 @@ namespace form
                         apdat_.DrawSeb(g, x + w - 10 - 54 + 2, y + 1 + 2, apdat_.resCom_.seb[45], apdat_.resCom_.img, 0, 1000 * ship.hp_ / ship.hpMax_, 1000);
                         y += 16;
                         // 強さ
-                        AppData.DrawTextLayout(g, LT("强度"), x + 10 + 12, y, 48, 12, Graphics.GetColorOfRGB(0x3C, 0x64, 0xc8), 12, TYPE_ENEMY_SELECT);
+                        AppData.DrawTextLayout(g, LT("强度"), x + 10 + 12, y, 48, 12, Graphics.GetColorOfRGB(0x3C, 0x64, 0xc8), 12, 32);
 
                         for (Int32 i = 0; i < ship.strength_; i++)
                         {
@@ -629,7 +629,7 @@ namespace form
 
                 // 状態種類
                 y += 16;
-                AppData.DrawTextLayout(g, this.GetShipState(ship), x + w - 170 - 10, y, 170, 12, Graphics.GetColorOfRGB(0, 0, 255), 12, TYPE_AUTO_TOUR);
+                AppData.DrawTextLayout(g, this.GetShipState(ship), x + w - 170 - 10, y, 170, 12, Graphics.GetColorOfRGB(0, 0, 255), 12, 36);
                 y += 16;
                 ++y;
             }
@@ -924,7 +924,7 @@ namespace form
                     this.menuInSelect_ = value;
                     this.menuIn_ = true;
                     Int32[] ar = softLabels_[type_];
-                    base.SetSoftLabel(main.AppData.softLabels_[TYPE_NO_MYMENU], main.AppData.softLabels_[ar[1]], null, null);
+                    base.SetSoftLabel(main.AppData.softLabels_[23], main.AppData.softLabels_[ar[1]], null, null);
                     break;
                 case (13 << 16):
                     this.menuInSelect_ = value;

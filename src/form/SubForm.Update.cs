@@ -101,7 +101,7 @@ namespace form
 							subForm.commoditySlot_ = menuInSelect_;
 							return formMan_.Push(subForm);
 						}
-						else if (apdat_.IsPushSoftLabel(TYPE_NO_MYMENU) || menuPlantFlg_)
+						else if (apdat_.IsPushSoftLabel(23) || menuPlantFlg_)
 						{
 							int[] commoditySlot = apdat_.commoditySlot_[menuInSelect_];
 							// Only an occupied slot (commodity not -1) toggles. Its second entry
@@ -185,7 +185,7 @@ namespace form
 						}
 						else if (menuId == 21)
 						{
-							formMan_.Push(new SubForm(TYPE_PORT_MENU, x_ + 54, y_ + TYPE_TRADE * select_));
+							formMan_.Push(new SubForm(TYPE_PORT_MENU, x_ + 54, y_ + 29 * select_));
 						}
 						else if (menuId == 9)
 						{
@@ -194,7 +194,7 @@ namespace form
 							int[] softLabels = softLabels_[type_];
 							// While inside a list, the left soft label changes to the action for
 							// that list. It is restored when the list is left.
-							SetSoftLabel(AppData.softLabels_[TYPE_NO_MYMENU], AppData.softLabels_[softLabels[1]], null, null);
+							SetSoftLabel(AppData.softLabels_[23], AppData.softLabels_[softLabels[1]], null, null);
 						}
 						else if (menuId == 14)
 						{
@@ -391,7 +391,7 @@ namespace form
 							}
 							return formMan_.Push(MakeDialog(s2));
 						}
-						else if (!apdat_.port_.IsExistChip(TYPE_RESEARCH_SELECT))
+						else if (!apdat_.port_.IsExistChip(26))
 						{
 							return formMan_.Push(MakeDialog(LT("要想进行观光的话\n请先建造旅客中心")));
 						}
@@ -455,7 +455,7 @@ namespace form
 					}
 					else if (menuId == 11)
 					{
-						if (!apdat_.port_.IsExistChip(TYPE_RESEARCH_SELECT))
+						if (!apdat_.port_.IsExistChip(26))
 						{
 							return formMan_.Push(MakeDialog(LT("要进行观光旅行\n需要有旅客中心")));
 						}
@@ -872,12 +872,12 @@ namespace form
 						return formMan_.Pop();
 					}
 				}
-				AppData.ERR_FORM_LINE = TYPE_ENDING;
+				AppData.ERR_FORM_LINE = 22;
 			}
 			else if (type_ == 10)
 			{
 				apdat_.resCom_.seb[1].Frame();
-				AppData.ERR_FORM_LINE = TYPE_NO_MYMENU;
+				AppData.ERR_FORM_LINE = 23;
 				if (shipList_.Length > 0)
 				{
 					if (canvas_.CheckKeyRepeat(524288))
@@ -911,7 +911,7 @@ namespace form
 					ship_ = null;
 					return formMan_.Pop();
 				}
-				AppData.ERR_FORM_LINE = TYPE_COMMODITY_SELECT;
+				AppData.ERR_FORM_LINE = 24;
 			}
 			else if (type_ == 13)
 			{
@@ -1183,7 +1183,7 @@ namespace form
 			else if (type_ == 19)
 			{
 				frame_ = (frame_ + 1) % 20;
-				AppData.ERR_FORM_LINE = TYPE_TOUR_SELECT;
+				AppData.ERR_FORM_LINE = 25;
 				Item item = apdat_.items_[materialList_[selectMaterial_]];
 				Country country = apdat_.countries_[apdat_.materialCountry_[item.id_]];
 				// materialConfig_ holds three ints per item: the auto-import flag, the minimum and
@@ -1295,7 +1295,7 @@ namespace form
 				{
 					return formMan_.Pop();
 				}
-				AppData.ERR_FORM_LINE = TYPE_RESEARCH_SELECT;
+				AppData.ERR_FORM_LINE = 26;
 			}
 			else if (type_ == 20)
 			{
@@ -1360,7 +1360,7 @@ namespace form
 			}
 			else if (type_ == TYPE_COMMODITY_SELECT)
 			{
-				AppData.ERR_FORM_LINE = TYPE_SHIP_SLOT;
+				AppData.ERR_FORM_LINE = 27;
 				if (dialog_ != null)
 				{
 					if (dialog_.result_ == 0)
@@ -1375,7 +1375,7 @@ namespace form
 						dialog_ = null;
 					}
 				}
-				AppData.ERR_FORM_LINE = TYPE_PORT_INFO;
+				AppData.ERR_FORM_LINE = 28;
 				apdat_.resCom_.seb[1].Frame();
 				if (canvas_.CheckKeyRepeat(131072))
 				{
@@ -1433,7 +1433,7 @@ namespace form
 						SetSoftLabel(AppData.softLabels_[CSORTSOFT[(commoditySort_ + 1) % 3]], AppData.softLabels_[softLabels[1]], null, null);
 					}
 				}
-				AppData.ERR_FORM_LINE = TYPE_TRADE;
+				AppData.ERR_FORM_LINE = 29;
 				// Five rows are visible. For example, select_ 7 with scroll 2 moves scroll to 3.
 				if (select_ >= scrollValue_ + 5)
 				{
@@ -1466,11 +1466,11 @@ namespace form
 					// Opened from the ship menu (which has closed), the list starts the ship's tour itself.
 					return ship_ == null || StartTour(ship_, result_);
 				}
-				AppData.ERR_FORM_LINE = TYPE_ENTERPRISE;
+				AppData.ERR_FORM_LINE = 30;
 			}
 			else if (type_ == TYPE_RESEARCH_SELECT)
 			{
-				AppData.ERR_FORM_LINE = TYPE_SHIP;
+				AppData.ERR_FORM_LINE = 31;
 				if (dialog_ != null)
 				{
 					if (dialog_.result_ == 0)
@@ -1574,7 +1574,7 @@ namespace form
 			else if (type_ == TYPE_SHIP_SLOT)
 			{
 				apdat_.resCom_.seb[1].Frame();
-				AppData.ERR_FORM_LINE = TYPE_ENEMY_SELECT;
+				AppData.ERR_FORM_LINE = 32;
 				Ship[] shipSlot = apdat_.countries_[0].shipSlot_;
 				if (canvas_.CheckKeyRepeat(131072))
 				{
@@ -1654,7 +1654,7 @@ namespace form
 			}
 			else if (type_ == TYPE_PORT_INFO)
 			{
-				AppData.ERR_FORM_LINE = TYPE_SAVE_MENU;
+				AppData.ERR_FORM_LINE = 33;
 				int selectMax = 1;
 				if (canvas_.CheckKeyRepeat(131072))
 				{
@@ -1806,7 +1806,7 @@ namespace form
 				{
 					selectTour = -1;
 				}
-				AppData.ERR_FORM_LINE = TYPE_PORT_MENU;
+				AppData.ERR_FORM_LINE = 34;
 				if (dialog_ != null)
 				{
 					int dialogType = dialog_.type_;
@@ -1888,7 +1888,7 @@ namespace form
 						}
 					}
 				}
-				AppData.ERR_FORM_LINE = TYPE_AUTO_IMPORT;
+				AppData.ERR_FORM_LINE = 35;
 				if (canvas_.CheckKeyRepeat(131072))
 				{
 					select_ = (select_ - 1 + selectMax) % selectMax;
@@ -1921,7 +1921,7 @@ namespace form
 					{
 						if (ship.IsPassengerShip())
 						{
-							dialog_ = new SubForm(TYPE_AUTO_TOUR, 0, TYPE_ENTERPRISE);
+							dialog_ = new SubForm(TYPE_AUTO_TOUR, 0, 30);
 							dialog_.autoTour_ = ship.auto_;
 							dialog_.autoCountry_ = ship.autoCountry_;
 							return formMan_.Push(dialog_);
@@ -1937,7 +1937,7 @@ namespace form
 				{
 					if (canvas_.CheckKeyPulse(1048576))
 					{
-						if (!apdat_.port_.IsExistChip(TYPE_RESEARCH_SELECT))
+						if (!apdat_.port_.IsExistChip(26))
 						{
 							return formMan_.Push(MakeDialog(LT("要进行观光旅行\n需要有旅客中心")));
 						}
@@ -1968,7 +1968,7 @@ namespace form
 			}
 			else if (type_ == TYPE_ENEMY_SELECT)
 			{
-				AppData.ERR_FORM_LINE = TYPE_AUTO_TOUR;
+				AppData.ERR_FORM_LINE = 36;
 				if (dialog_ != null)
 				{
 					// value1_ 0 marks the departure question, and value1_ 1 the ready notice.
@@ -2044,11 +2044,11 @@ namespace form
 						// instead of the list.
 						if (apdat_.save_.ints[5] != (-1))
 						{
-							apdat_.ExecEvent(TYPE_AUTO_TOUR, apdat_.items_[apdat_.save_.ints[5]].name_ + "\t" + apdat_.GetResearchRatio());
+							apdat_.ExecEvent(36, apdat_.items_[apdat_.save_.ints[5]].name_ + "\t" + apdat_.GetResearchRatio());
 						}
 						else
 						{
-							if (apdat_.port_.IsExistChip(TYPE_TRADE))
+							if (apdat_.port_.IsExistChip(29))
 							{
 								// The list opens only if some item not yet found can be
 								// researched.

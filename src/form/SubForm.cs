@@ -694,8 +694,7 @@ namespace form
 			select_ = 0;
 
 			textLay_ = new TextLayout();
-			// TYPE_SAVE_MENU (33) is used here as an x coordinate value, not as a form type.
-			textLay_SetPos(TYPE_SAVE_MENU, 105);
+			textLay_SetPos(33, 105);
 
 			// 行をまたがないのでサイズを絞る
 			textLay_.SetSize(173f, 38f);
@@ -820,8 +819,7 @@ namespace form
             form.textIdx_ = 0;
 
             form.textLay_ = new TextLayout();
-            // TYPE_SHIP (31) is used here as an x coordinate value, not as a form type.
-            form.textLay_SetPos(TYPE_SHIP, 90);
+            form.textLay_SetPos(31, 90);
 
             // 夜語り用に行をまたがないでサイズを絞る
             form.textLay_.SetSize(182f, 60f);
@@ -875,7 +873,7 @@ namespace form
             form.textLay_ = new TextLayout();
 
             // The text sits in the talk box as in the message-id version.
-            form.textLay_SetPos(TYPE_SHIP, 90);
+            form.textLay_SetPos(31, 90);
             form.textLay_.SetSize(182f, 60f);
             form.textLay_.SetSpeed(3000); // 高速スクロール
             form.textLay_.SetColor(Graphics.GetColorOfRGB(37, 35, 54));
