@@ -58,15 +58,15 @@ namespace form
 						// Slot 0 is set aside here. After filling, the first model moves into slot
 						// 0 and slot 1 becomes the single-element entry {-1}. With models A and B
 						// the list is [A, {-1}, B].
-						int[][] boh = buildList_[ 0 ] = new int[ v.Size() + 1 ][];
+						int[][] entries = buildList_[ 0 ] = new int[ v.Size() + 1 ][];
 						for ( int i = 0; i < v.Size(); ++i )
 						{
-							boh[ i + 1 ] = new int[] { 0, ( (java.lang.JInteger)v.ElementAt( i ) ).IntValue() };
+							entries[ i + 1 ] = new int[] { 0, ( (java.lang.JInteger)v.ElementAt( i ) ).IntValue() };
 						}
-						// If no chip model has been found, boh has length 1 and boh[1] is out of
+						// If no chip model has been found, entries has length 1 and entries[1] is out of
 						// range, so at least one found model is required.
-						boh[ 0 ] = boh[ 1 ];
-						boh[ 1 ] = new int[] { -1 };
+						entries[ 0 ] = entries[ 1 ];
+						entries[ 1 ] = new int[] { -1 };
 						
 					}
 					v.RemoveAllElements();
@@ -78,10 +78,10 @@ namespace form
 						}
 					}
 					{
-						int[][] boh = buildList_[ 1 ] = new int[ v.Size() ][];
+						int[][] entries = buildList_[ 1 ] = new int[ v.Size() ][];
 						for ( int i = 0; i < v.Size(); ++i )
 						{
-							boh[ i ] = new int[] { 1, ( (java.lang.JInteger)v.ElementAt( i ) ).IntValue() };
+							entries[ i ] = new int[] { 1, ( (java.lang.JInteger)v.ElementAt( i ) ).IntValue() };
 						}
 					}
 				}
@@ -420,7 +420,7 @@ namespace form
 			else if ( type_ == 13 )
 			{
 				AppData.ERR_FORM_LINE = 21;
-				java.util.Vector bh = apdat_.port_.GetStores();
+				java.util.Vector stores = apdat_.port_.GetStores();
 				java.util.Vector v = new java.util.Vector();
 				java.util.Vector v2 = new java.util.Vector();
 				// A country's stock is shown when no explicit stocks_ is given. Without either,
@@ -439,9 +439,9 @@ namespace form
 							continue;
 						}
 						int num = 0;
-						for ( int j = 0; j < bh.Size(); j = j + 1 )
+						for ( int j = 0; j < stores.Size(); j = j + 1 )
 						{
-							MapChip mapChip = (MapChip)( bh.ElementAt( j ) );
+							MapChip mapChip = (MapChip)( stores.ElementAt( j ) );
 							num += mapChip.GetStocks()[ i ];
 						}
 						if ( num > 0 )

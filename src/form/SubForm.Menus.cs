@@ -197,9 +197,9 @@ namespace form
         private void DrawMenu(Graphics g, Int32 type)
         {
             Int32 MAXFRAME = 3;
-            Int32 hpMax = 29;
+            Int32 itemH = 29;
             Int32 start = 10;
-            Int32 h = hpMax * menus_.Length + 3;
+            Int32 h = itemH * menus_.Length + 3;
             Int32[] wMax = { 56, 75 };
             Int32 w = wMax[type];
             if (x_ + w > GameForm.VIEW_W)
@@ -260,18 +260,18 @@ namespace form
             {
                 Int32[] menu = menus_[i];
                 Int32 c = 1000 * frame_ / MAXFRAME;
-                apdat_.DrawSeb(g, x_ + 1, y_ + 1 + hpMax * i, apdat_.resCom_.seb[49], apdat_.resCom_.img, type, c, c);
+                apdat_.DrawSeb(g, x_ + 1, y_ + 1 + itemH * i, apdat_.resCom_.seb[49], apdat_.resCom_.img, type, c, c);
 
                 if (i == select_)
                 {
-                    apdat_.DrawSeb(g, x_ + 1 + 2, y_ + 1 + hpMax * i + 2, apdat_.resCom_.seb[2], apdat_.resCom_.img, 0, c, c, w - 6, hpMax - 2);
+                    apdat_.DrawSeb(g, x_ + 1 + 2, y_ + 1 + itemH * i + 2, apdat_.resCom_.seb[2], apdat_.resCom_.img, 0, c, c, w - 6, itemH - 2);
                 }
 
                 Int32 strCol = Graphics.GetColorOfRGB(255, 255, 255);
                 Int32 x2 = x_ + 1 + 23 - 18 + 6;
                 if (type == 0)
                     x2 += 10;
-                Int32 y2 = y_ + start + hpMax * i;
+                Int32 y2 = y_ + start + itemH * i;
                 Int32 w2 = 0;
 
                 if (type == 0)
@@ -349,21 +349,21 @@ namespace form
 
                     // タッチ機能の追加
                     Int32 index = (2 << 16) | i;
-                    surface.GameView.AddTouch(g, 8, x_, y_ + hpMax * i, w, hpMax, index);
+                    surface.GameView.AddTouch(g, 8, x_, y_ + itemH * i, w, itemH, index);
                 }
                 else
                 {
                     // タッチ機能の追加
                     Int32 index = (2 << 16) | i;
-                    surface.GameView.AddTouch(g, 9, x_, y_ + hpMax * i, w, hpMax, index);
+                    surface.GameView.AddTouch(g, 9, x_, y_ + itemH * i, w, itemH, index);
                 }
 
                 // 新着アイコン
                 Boolean new_ = false;
                 Int32 j = 0;
-                Int32 z = menu[0];
+                Int32 menuId = menu[0];
 
-                if (z == 0)
+                if (menuId == 0)
                 {
                     // 新規のモデル or 端子
                     for (j = 0; j < this.apdat_.chipModels_.Length && !new_; j++)
@@ -378,7 +378,7 @@ namespace form
                     }
                 }
 
-                if (z == 21 || z == 10)
+                if (menuId == 21 || menuId == 10)
                 {
                     // 新規のアイテム
                     for (j = 0; j < this.apdat_.items_.Length && !new_; j++)
@@ -388,7 +388,7 @@ namespace form
                     }
                 }
 
-                if (z == 21 || z == 1)
+                if (menuId == 21 || menuId == 1)
                 {
                     // 新規の船
                     for (j = 0; j < this.apdat_.shipModels_.Length && !new_; new_ = this.apdat_.shipModels_[j].new_, j++) { }
@@ -403,7 +403,7 @@ namespace form
                 {
                     g.SetRenderMode(1, 0, 164);
                     g.SetColor(Graphics.GetColorOfRGB(255, 255, 255));
-                    g.FillRect(x_ + 1 + 2, y_ + 1 + hpMax * i + 2, w - 2, hpMax);
+                    g.FillRect(x_ + 1 + 2, y_ + 1 + itemH * i + 2, w - 2, itemH);
                     g.SetRenderMode(0, 0xff, 0);
                 }
 
@@ -411,7 +411,7 @@ namespace form
                 if (i == select_ && apdat_.IsTopForm(this) && !menuIn_)
                 {
                     // カーソル
-                    apdat_.resCom_.seb[0].Draw(g, x_ + 1 + w + 1, y_ + start + hpMax * i + 8, apdat_.resCom_.img, -1);
+                    apdat_.resCom_.seb[0].Draw(g, x_ + 1 + w + 1, y_ + start + itemH * i + 8, apdat_.resCom_.img, -1);
                 }
             }
         }
@@ -923,8 +923,8 @@ namespace form
                 case (12 << 16):
                     this.menuInSelect_ = value;
                     this.menuIn_ = true;
-                    Int32[] ar = softLabels_[type_];
-                    base.SetSoftLabel(main.AppData.softLabels_[23], main.AppData.softLabels_[ar[1]], null, null);
+                    Int32[] softLine = softLabels_[type_];
+                    base.SetSoftLabel(main.AppData.softLabels_[23], main.AppData.softLabels_[softLine[1]], null, null);
                     break;
                 case (13 << 16):
                     this.menuInSelect_ = value;
