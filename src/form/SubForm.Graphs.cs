@@ -1,3 +1,8 @@
+using java.lang;
+using java.util;
+using kairo.unity.ui;
+using main;
+
 namespace form
 {
 	//<summary>
@@ -8,7 +13,7 @@ namespace form
 	//<summary>
 	//OtÌÎO`æiG¿p
 	//</summary>
-	private void DrawGraphBack(kairo.unity.ui.Graphics g, int x, int y, int w, int h)
+	private void DrawGraphBack(Graphics g, int x, int y, int w, int h)
 	{
 		DrawGraphBack(g, x, y, w, h, true);
 	}
@@ -16,10 +21,8 @@ namespace form
 	//<summary>
 	//OtÌÎO`æiG¿p
 	//</summary>
-	private void DrawGraphBack(kairo.unity.ui.Graphics g, int x, int y, int w, int h, bool bg)
+	private void DrawGraphBack(Graphics g, int x, int y, int w, int h, bool bg)
 	{
-		kairo.unity.ui.Font font_tmp = g.GetFont((kairo.unity.ui.Font)null);
-
 		w++;
 		h++;
 
@@ -49,11 +52,11 @@ namespace form
 				// gives 0 for negative multiples of 4 too.
 				if(time_tmp %4 == 0)
 				{
-					g.SetColor(kairo.unity.ui.Graphics.GetColorOfRGB(128, 128, 128));
+					g.SetColor(Graphics.GetColorOfRGB(128, 128, 128));
 				}
 				else
 				{
-					g.SetColor(kairo.unity.ui.Graphics.GetColorOfRGB(200, 200, 200));
+					g.SetColor(Graphics.GetColorOfRGB(200, 200, 200));
 				}
 				g.DrawLine(pos_x, pos_y1, pos_x, pos_y2, 1.0F);//DrawLine
 				if(time_tmp %4 == 0)
@@ -65,21 +68,21 @@ namespace form
 					{
 						time_disp = time_disp +12;
 					}
-					System.String str_time = string.Empty + time_disp;
-					g.SetColor(kairo.unity.ui.Graphics.GetColorOfRGB(0, 0, 0));
+					string str_time = string.Empty + time_disp;
+					g.SetColor(Graphics.GetColorOfRGB(0, 0, 0));
 					// Each digit is 5 pixels wide. The label is centred on the line, then clamped
 					// so it stays inside [x, x+w].
-					int x2 = pos_x -java.lang.StringEx.Length(str_time) *5 / 2;
+					int x2 = pos_x -StringEx.Length(str_time) *5 / 2;
 					if(x2 < x) x2 = x;
-					if(x2 +java.lang.StringEx.Length(str_time) *5 > x +w) x2 = x +w -java.lang.StringEx.Length(str_time) *5;
+					if(x2 +StringEx.Length(str_time) *5 > x +w) x2 = x +w -StringEx.Length(str_time) *5;
 					{
 						int j = 0;
-						for(;j < java.lang.StringEx.Length(str_time); j += 1)
+						for(;j < StringEx.Length(str_time); j += 1)
 						{
 							// Subtracting '0' turns the character into a digit frame index.
 							// time_disp is at least 1 here, so the string has no sign.
-							int num = java.lang.StringEx.CharAt(str_time, j) -48;
-							apdat_.resCom_.seb[16].DrawFrame(g, x2 +j *5, y +h +2, apdat_.resCom_.img, (int)num, -1);
+							int num = StringEx.CharAt(str_time, j) -48;
+							apdat_.resCom_.seb[16].DrawFrame(g, x2 +j *5, y +h +2, apdat_.resCom_.img, num, -1);
 						}
 					}
 				}
@@ -92,17 +95,17 @@ namespace form
 			{
 				if (i == 0)
 				{
-					g.SetColor(kairo.unity.ui.Graphics.GetColorOfRGB(230, 128, 128));
+					g.SetColor(Graphics.GetColorOfRGB(230, 128, 128));
 				}
 				else
 				if (i == 200)
 				{
-					g.SetColor(kairo.unity.ui.Graphics.GetColorOfRGB(128, 128, 230));
+					g.SetColor(Graphics.GetColorOfRGB(128, 128, 230));
 				}
 				else
 				if(i == 100)
 				{
-					g.SetColor(kairo.unity.ui.Graphics.GetColorOfRGB(128, 128, 128));
+					g.SetColor(Graphics.GetColorOfRGB(128, 128, 128));
 				}
 				int num_pos_y = y +h -i *seed_min /100;
 				g.DrawLine(x, num_pos_y, x +w -1, num_pos_y, 1.0F);//DrawLine
@@ -113,7 +116,7 @@ namespace form
 	//<summary>
 	//OtÌÎO`æiGé¿p
 	//</summary>
-	private void DrawGraphBack2(kairo.unity.ui.Graphics g, int x, int y, int w, int h)
+	private void DrawGraphBack2(Graphics g, int x, int y, int w, int h)
 	{
 		w++;
 		h++;
@@ -131,13 +134,13 @@ namespace form
 
 				if(time_tmp == apdat_.save_.ints[2] *4 +apdat_.save_.ints[3])
 				{
-					g.SetColor(kairo.unity.ui.Graphics.GetColorOfRGB(255, 128, 128));
+					g.SetColor(Graphics.GetColorOfRGB(255, 128, 128));
 					g.DrawLine(pos_x, pos_y1, pos_x, pos_y2, 1.0F);//DrawLine
 				}
 				else
 				if(time_tmp %4 == 0)
 				{
-					g.SetColor(kairo.unity.ui.Graphics.GetColorOfRGB(128, 128, 128));
+					g.SetColor(Graphics.GetColorOfRGB(128, 128, 128));
 					g.DrawLine(pos_x, pos_y1, pos_x, pos_y2, 1.0F);//DrawLine
 				}
 			}
@@ -149,20 +152,20 @@ namespace form
 			{
 				if (i == 0)
 				{
-					g.SetColor(kairo.unity.ui.Graphics.GetColorOfRGB(230, 128, 128));
+					g.SetColor(Graphics.GetColorOfRGB(230, 128, 128));
 				}
 				else
 				if (i == 200)
 				{
-					g.SetColor(kairo.unity.ui.Graphics.GetColorOfRGB(128, 128, 230));
+					g.SetColor(Graphics.GetColorOfRGB(128, 128, 230));
 				}
 				else
 				if(i == 100)
 				{
-					g.SetColor(kairo.unity.ui.Graphics.GetColorOfRGB(128, 128, 128));
+					g.SetColor(Graphics.GetColorOfRGB(128, 128, 128));
 				}
 				int num_pos_y = y +h -i *seed_min /100;
-				g.DrawLine(x, num_pos_y, (int)x +w -1, num_pos_y, 1.0F);//DrawLine
+				g.DrawLine(x, num_pos_y, x +w -1, num_pos_y, 1.0F);//DrawLine
 			}
 		}
 	}
@@ -171,9 +174,9 @@ namespace form
 	//OtÌ`æi}bvpj
 	//</summary>
 	//<param name="max"> äâfÌÅål</param>
-	private void DrawGraph(kairo.unity.ui.Graphics g, int x, int y, int w, int h, java.util.Vector graph, int index, int thisValue, int max, int lineColor, int pointColor, bool drawPoint)
+	private void DrawGraph(Graphics g, int x, int y, int w, int h, Vector graph, int index, int thisValue, int max, int lineColor, int pointColor, bool drawPoint)
 	{
-		thisValue = main.AppData.Clamp(thisValue, 0, max);
+		thisValue = AppData.Clamp(thisValue, 0, max);
 
 		w++;
 		h++;
@@ -194,19 +197,19 @@ namespace form
 		g.SetColor(lineColor);
 		{
 			int i = 0;
-			for(;i < ((java.util.Vector<object>)graph).Size() ; i += 1)
+			for(;i < graph.Size() ; i += 1)
 			{
 				// Without the point, drawing stops before the last entry, so no segment runs out
 				// to thisValue.
-				if(!drawPoint && i == ((java.util.Vector<object>)graph).Size() -1)
+				if(!drawPoint && i == graph.Size() -1)
 				{
 					break;
 				}
 				int pos_x1 = x +i *seed_hour;
-				int pos_y1 = y +h -((int[])((java.util.Vector<object>)graph).ElementAt(i))[index] *seed_min /100;
+				int pos_y1 = y +h -((int[])graph.ElementAt(i))[index] *seed_min /100;
 
 				int pos_x2, pos_y2;
-				if(i == ((java.util.Vector<object>)graph).Size() -1)
+				if(i == graph.Size() -1)
 				{//Åãª
 					pos_x2 = pos_x1 +seed_hour *graph_min /100;
 					pos_y2 = y +h -thisValue *seed_min /100;
@@ -214,7 +217,7 @@ namespace form
 				else
 				{//Å
 					pos_x2 = pos_x1 +seed_hour;
-					pos_y2 = y +h -((int[])((java.util.Vector<object>)graph).ElementAt(i +1))[index] *seed_min /100;
+					pos_y2 = y +h -((int[])graph.ElementAt(i +1))[index] *seed_min /100;
 				}
 				g.DrawLine(pos_x1, pos_y1, pos_x2, pos_y2, 1.0F);//DrawLine
 			}
@@ -224,23 +227,23 @@ namespace form
 		{
 			g.SetColor(pointColor);
 			// This starts at Size, so the loop runs once and only marks the current value.
-			int i = ((java.util.Vector<object>)graph).Size();
-			for(;i < ((java.util.Vector<object>)graph).Size() +1 ; i += 1)
+			int i = graph.Size();
+			for(;i < graph.Size() +1 ; i += 1)
 			{
 				int num, pos_x;
-				if(i == ((java.util.Vector<object>)graph).Size())
+				if(i == graph.Size())
 				{//Åãª
 					num = thisValue;
 					pos_x = (i -1) *seed_hour +seed_hour *graph_min /100;
 				}
 				else
 				{//Å
-					num = ((int[])((java.util.Vector<object>)graph).ElementAt(i))[index];
+					num = ((int[])graph.ElementAt(i))[index];
 					pos_x = i *seed_hour;
 				}
-				if(i == ((java.util.Vector<object>)graph).Size())
+				if(i == graph.Size())
 				{
-					g.SetColor(kairo.unity.ui.Graphics.GetColorOfRGB(255, 128, 0));
+					g.SetColor(Graphics.GetColorOfRGB(255, 128, 0));
 					// A 5-pixel orange disc, offset by one more pixel than the 3-pixel dot drawn
 					// over it, forms a ring around it.
 					g.FillArc(x +pos_x -1, y +h -num *seed_min /100 -1 -1, 5, 5, 0, 360);//FillArc
@@ -255,18 +258,18 @@ namespace form
 	//<summary>
 	//EÑ«è·êñ`æ
 	//</summary>
-	private void DrawStringR(kairo.unity.ui.Graphics g, System.String str, int right, int top)
+	private void DrawStringR(Graphics g, string str, int right, int top)
 	{
-		kairo.unity.ui.Font font_tmp = g.GetFont((kairo.unity.ui.Font)null);
+		Font font_tmp = g.GetFont((Font)null);
 		g.DrawString(str, right -font_tmp.StringWidth(str), top);
 	}
 
 	//<summary>
 	//¶Éµ½vê`æ
 	//</summary>
-	private void DrawStringC(kairo.unity.ui.Graphics g, System.String str, int center, int top)
+	private void DrawStringC(Graphics g, string str, int center, int top)
 	{
-		kairo.unity.ui.Font font_tmp = g.GetFont((kairo.unity.ui.Font)null);
+		Font font_tmp = g.GetFont((Font)null);
 		g.DrawString(str, center -font_tmp.StringWidth(str) /2, top);
 	}
 
@@ -285,7 +288,7 @@ namespace form
 				int i = resEvents_.Length -1;
 				for(;i >= 0; i--)
 				{
-					if((System.Object)resEvents_[i] != null)
+					if(resEvents_[i] != null)
 					{
 						resEvents_[i].Dispose();
 					}
@@ -300,17 +303,17 @@ namespace form
 			// after the one that threw stay set.
 			try
 			{
-				if((System.Object)apdat_.resMap_ != null)
+				if(apdat_.resMap_ != null)
 				{
 					apdat_.resMap_.Dispose();
 				}
 				apdat_.resMap_ = null;
-				if((System.Object)apdat_.resBattleImg_ != null)
+				if(apdat_.resBattleImg_ != null)
 				{
 					apdat_.resBattleImg_.Dispose();
 				}
 				apdat_.resBattleImg_ = null;
-				if((System.Object)apdat_.resCountry_ != null)
+				if(apdat_.resCountry_ != null)
 				{
 					apdat_.resCountry_.Dispose();
 				}
