@@ -51,7 +51,7 @@ namespace form
 						int id = apdat_.sortChipModels_[i];
 						if ( apdat_.findChipModels_[id] )
 						{
-							v.AddElement( new java.lang.JInteger( id ) );
+							v.AddElement( new JInteger( id ) );
 						}
 					}
 					{
@@ -61,7 +61,7 @@ namespace form
 						int[][] entries = buildList_[ 0 ] = new int[ v.Size() + 1 ][];
 						for ( int i = 0; i < v.Size(); ++i )
 						{
-							entries[ i + 1 ] = new int[] { 0, ( (java.lang.JInteger)v.ElementAt( i ) ).IntValue() };
+							entries[ i + 1 ] = new int[] { 0, ( (JInteger)v.ElementAt( i ) ).IntValue() };
 						}
 						// If no chip model has been found, entries has length 1 and entries[1] is out of
 						// range, so at least one found model is required.
@@ -74,14 +74,14 @@ namespace form
 					{
 						if ( apdat_.findTerminals_[i] )
 						{
-							v.AddElement( new java.lang.JInteger( i ) );
+							v.AddElement( new JInteger( i ) );
 						}
 					}
 					{
 						int[][] entries = buildList_[ 1 ] = new int[ v.Size() ][];
 						for ( int i = 0; i < v.Size(); ++i )
 						{
-							entries[ i ] = new int[] { 1, ( (java.lang.JInteger)v.ElementAt( i ) ).IntValue() };
+							entries[ i ] = new int[] { 1, ( (JInteger)v.ElementAt( i ) ).IntValue() };
 						}
 					}
 				}
@@ -131,7 +131,7 @@ namespace form
 							{
 								// Stores the index into demandList_, not the item id.
 								// planPlantNowDemand_ is read with these indices later.
-								v.AddElement( new java.lang.JInteger( i ) );
+								v.AddElement( new JInteger( i ) );
 							}
 						}
 					}
@@ -151,7 +151,7 @@ namespace form
 					}
 					// Row count comes from country 0's demand graph, so every country's graph is
 					// assumed to have at least as many rows.
-					for ( int i = 0;i < ((Vector)apdat_.countries_[0].demandGraph_).Size();++i )
+					for ( int i = 0;i < apdat_.countries_[0].demandGraph_.Size();++i )
 					{
 						int[] demands = new int[apdat_.demandList_.Length];
 						for ( int j = 0;j < apdat_.demandList_.Length;++j )
@@ -160,15 +160,14 @@ namespace form
 							{
 								if (apdat_.countries_[k].isOpenedRoute_)
 								{
-									int num2 = demands[j];
-									demands[j] = num2 + ((int[])((Vector)apdat_.countries_[k].demandGraph_).ElementAt(i))[j];
+									demands[j] += ((int[])apdat_.countries_[k].demandGraph_.ElementAt(i))[j];
 								}
 							}
 							// Averages only over countries with an open route. If none are open,
 							// num is 0 and the division throws.
 							demands[j] = demands[j] / num;
 						}
-						((Vector)planPlantAvgDemand_).AddElement(demands);
+						planPlantAvgDemand_.AddElement(demands);
 					}
 				}
 				
@@ -224,9 +223,9 @@ namespace form
 					for ( int j = 0; j < 5; ++j )
 					{
 						planPortMaterials_[j] = apdat_.materialStocks_[j];
-						for (int k = 0; k < ((java.util.Vector)plants).Size(); k++)
+						for (int k = 0; k < plants.Size(); k++)
 						{
-							MapChip plant = (MapChip)((java.util.Vector)plants).ElementAt(k);
+							MapChip plant = (MapChip)plants.ElementAt(k);
 							planPortMaterials_[j] += plant.GetStock(j);
 						}
 						for ( int k = 0; k < apdat_.countries_.Length; ++k )
@@ -238,9 +237,9 @@ namespace form
 							}
 							// This loop runs once per country, so each ship is counted only under
 							// the country matching its homeCountry_.
-							for ( int m = 0; m < ((Vector)apdat_.ships_).Size(); ++m )
+							for ( int m = 0; m < apdat_.ships_.Size(); ++m )
 							{
-								Ship ship = (Ship)( ( (Vector)apdat_.ships_ ).ElementAt(m) );
+								Ship ship = (Ship)apdat_.ships_.ElementAt(m);
 								if ( ship.homeCountry_ == country.id_ )
 								{
 									planPortMaterials_[j] += ship.stocks_[j];
@@ -259,9 +258,7 @@ namespace form
 						Country country = apdat_.countries_[m];
 						if ( country.isOpenedRoute_ )
 						{
-							int[] numArray1 = planCountryMaterials_;
-							int n = j;
-							numArray1[n] = numArray1[n] + country.stocks_[j];
+							planCountryMaterials_[j] += country.stocks_[j];
 						}
 					}
 				}
@@ -276,7 +273,7 @@ namespace form
 					{
 						if ( apdat_.findItems_[i] )
 						{
-							v.AddElement( new java.lang.JInteger( i ) );
+							v.AddElement( new JInteger( i ) );
 						}
 					}
 					materialList_ = apdat_.IntegerVectorToIntAry( v );
@@ -420,9 +417,9 @@ namespace form
 			else if ( type_ == 13 )
 			{
 				AppData.ERR_FORM_LINE = 21;
-				java.util.Vector stores = apdat_.port_.GetStores();
-				java.util.Vector v = new java.util.Vector();
-				java.util.Vector v2 = new java.util.Vector();
+				Vector stores = apdat_.port_.GetStores();
+				Vector v = new Vector();
+				Vector v2 = new Vector();
 				// A country's stock is shown when no explicit stocks_ is given. Without either,
 				// the totals are summed over the port's store chips.
 				if (stocks_ == null && country_ != null)
@@ -446,8 +443,8 @@ namespace form
 						}
 						if ( num > 0 )
 						{
-							v.AddElement( new java.lang.JInteger( i ) );
-							v2.AddElement( new java.lang.JInteger( num ) );
+							v.AddElement( new JInteger( i ) );
+							v2.AddElement( new JInteger( num ) );
 						}
 					}
 				}
@@ -461,8 +458,8 @@ namespace form
 						}
 						if ( stocks_[ i ] > 0 )
 						{
-							v.AddElement( new java.lang.JInteger( i ) );
-							v2.AddElement( new java.lang.JInteger( stocks_[ i ] ) );
+							v.AddElement( new JInteger( i ) );
+							v2.AddElement( new JInteger( stocks_[ i ] ) );
 						}
 					}
 				}
@@ -478,7 +475,7 @@ namespace form
 				upkeepCost_ = new int[ 2 ];
 				Ship[] ships = apdat_.countries_[ 0 ].shipSlot_;
 
-				java.util.Vector v = new java.util.Vector();
+				Vector v = new Vector();
 				// Ship types are listed in this fixed order. Each entry is the ship's index in
 				// apdat_.ships_, so a ship missing from that list yields -1.
 				int[] list = new int[] { 3, 4, 5, 6, 7, 8 };
@@ -488,14 +485,14 @@ namespace form
 					{
 						if ( ships[ i ] != null && ships[ i ].type_ == list[ j ] )
 						{
-							v.AddElement( new java.lang.JInteger( ( (java.util.Vector)apdat_.ships_).IndexOf( ships[ i ] ) ) );
+							v.AddElement( new JInteger( apdat_.ships_.IndexOf( ships[ i ] ) ) );
 							upkeepCost_[ 1 ] += ships[ i ].upkeep_;
 						}
 					}
 				}
 				upkeepList_[ 1 ] = apdat_.IntegerVectorToIntAry( v );
 
-				v = new java.util.Vector();
+				v = new Vector();
 				for ( int i = 0; i < apdat_.terminals_.Length; i = i + 1 )
 				{
 					for ( int j = 0; j < apdat_.port_.terminals_.Size(); j = j + 1 )
@@ -507,7 +504,7 @@ namespace form
 						}
 						// Terminal entries are offset by 1000 so they can be told apart from chip
 						// model ids in the same list. Terminals with free upkeep are omitted.
-						v.AddElement( new java.lang.JInteger( terminal.id_ + 1000 ) );
+						v.AddElement( new JInteger( terminal.id_ + 1000 ) );
 						upkeepCost_[ 0 ] += apdat_.terminals_[ terminal.id_ ].upkeep_;
 					}
 				}
@@ -520,7 +517,7 @@ namespace form
 					}
 					// One entry is added per chip with positive upkeep, so a model id repeats once
 					// for each placed chip.
-					java.util.Vector chips = apdat_.port_.GetChips( id );
+					Vector chips = apdat_.port_.GetChips( id );
 					for ( int j = 0; j < chips.Size(); j = j + 1 )
 					{
 						MapChip mapChip = (MapChip)( chips.ElementAt( j ) );
@@ -528,7 +525,7 @@ namespace form
 						{
 							continue;
 						}
-						v.AddElement( new java.lang.JInteger( id ) );
+						v.AddElement( new JInteger( id ) );
 						upkeepCost_[ 0 ] += mapChip.GetUpkeep();
 					}
 				}
@@ -572,7 +569,7 @@ namespace form
 				materialStoreNum = chips.Length;
 				chips = apdat_.port_.GetLinkedStores( null, false, build_.xi_, build_.yi_ );
 				goodsStoreNum = chips.Length;
-				java.util.Vector v = new java.util.Vector();
+				Vector v = new Vector();
 				ChipModel model = build_.GetModel();
 				Terminal terminal = apdat_.port_.GetTerminalFromMapChip( build_ );
 				// Warnings appear only for facilities that need the missing kind of store.
@@ -666,7 +663,7 @@ namespace form
 					{
 						if ( apdat_.countries_[i].isOpenedRoute_ )
 						{
-							v.AddElement( new java.lang.JInteger( i ) );
+							v.AddElement( new JInteger( i ) );
 						}
 					}
 					tourList_ = apdat_.IntegerVectorToIntAry( v );
@@ -675,7 +672,7 @@ namespace form
 			else if ( type_ == TYPE_RESEARCH_SELECT )
 			{
 				AppData.ERR_FORM_LINE = 30;
-				java.util.Vector v = new java.util.Vector();
+				Vector v = new Vector();
 				for ( int i = 0; i < apdat_.items_.Length; i = i + 1 )
 				{
 					// Lists only items that can be researched and are not yet found.
@@ -683,7 +680,7 @@ namespace form
 					{
 						continue;
 					}
-					v.AddElement( new java.lang.JInteger( i ) );
+					v.AddElement( new JInteger( i ) );
 				}
 				researchList_ = apdat_.IntegerVectorToIntAry( v );
 				if ( textLay_ != null )
@@ -785,7 +782,7 @@ namespace form
 			else if ( type_ == TYPE_SHIP )
 			{
 				AppData.ERR_FORM_LINE = 38;
-				java.util.Vector v = new java.util.Vector();
+				Vector v = new Vector();
 				for ( int i = 0; i < apdat_.countries_[0].shipSlot_.Length; ++i )
 				{
 					Ship ship = apdat_.countries_[ 0 ].shipSlot_[ i ];
@@ -799,7 +796,7 @@ namespace form
 					{
 						page_ = v.Size();
 					}
-					v.AddElement( new java.lang.JInteger( i ) );
+					v.AddElement( new JInteger( i ) );
 				}
 				shipList_ = apdat_.IntegerVectorToIntAry( v );
 				AppData.ERR_FORM_LINE = 39;
@@ -853,7 +850,7 @@ namespace form
 				{
 					if ( apdat_.countries_[i].isOpenedRoute_ )
 					{
-						v.AddElement( new java.lang.JInteger( i ) );
+						v.AddElement( new JInteger( i ) );
 					}
 				}
 				tourList_ = apdat_.IntegerVectorToIntAry( v );
