@@ -14,11 +14,6 @@ namespace form
 {
     public partial class SubForm : MyFormBase
     {
-        public override Int32 GetHashCode()
-        {
-            return base.GetHashCode();
-        }
-
         private static readonly Int32[][] softLabels_ = new[] {
             new Int32[2],   // 0:NONE
             new[] { 0, 3 },
