@@ -413,7 +413,7 @@ namespace form
 
         public Boolean IsMenu()
         {
-            return type_ == 2 || type_ == 3 || type_ == TYPE_PORT_MENU || type_ == TYPE_SAVE_MENU || type_ == 4 || type_ == 5 || type_ == TYPE_NO_MYMENU;
+            return type_ == TYPE_MAIN_MENU || type_ == TYPE_SYSTEM_MENU || type_ == TYPE_PORT_MENU || type_ == TYPE_SAVE_MENU || type_ == TYPE_MAP_MENU || type_ == TYPE_SHIP_MENU || type_ == TYPE_NO_MYMENU;
         }
 
         private Int32[] FrameMenu()
@@ -433,17 +433,17 @@ namespace form
             {
                 select_ = (select_ + 1) % menus_.Length;
             }
-            if (canvas_.CheckKeyPulse(1048576) || ((type_ == 2 || type_ == 3 || type_ == TYPE_PORT_MENU) && canvas_.CheckKeyPulse(262144)))
+            if (canvas_.CheckKeyPulse(1048576) || ((type_ == TYPE_MAIN_MENU || type_ == TYPE_SYSTEM_MENU || type_ == TYPE_PORT_MENU) && canvas_.CheckKeyPulse(262144)))
             {
                 return menus_[select_];
             }
-            else if (apdat_.IsPushSoftLabel(3) || ((type_ == 2 || type_ == 3 || type_ == TYPE_PORT_MENU) && canvas_.CheckKeyPulse(65536)))
+            else if (apdat_.IsPushSoftLabel(3) || ((type_ == TYPE_MAIN_MENU || type_ == TYPE_SYSTEM_MENU || type_ == TYPE_PORT_MENU) && canvas_.CheckKeyPulse(65536)))
             {
                 // Abortキー
 
                 if (surface.GamePad.GetInstance().mode_ != 0)
                 {
-                    if (type_ == TYPE_PORT_MENU || type_ == 3)
+                    if (type_ == TYPE_PORT_MENU || type_ == TYPE_SYSTEM_MENU)
                     {
                         this.RemoveAllMenuForms();
                         return null;
@@ -506,7 +506,7 @@ namespace form
         {
             switch (type)
             {
-                case 26:
+                case TYPE_RESEARCH_SELECT:
                     for (Int32 i = 0; i < apdat_.items_.Length; i++)
                     {
                         Item it = apdat_.items_[i];
@@ -515,7 +515,7 @@ namespace form
                             it.new_ = false;
                     }
                     break;
-                case 27:
+                case TYPE_SHIP_SLOT:
                     for (Int32 i = 0; i < apdat_.shipModels_.Length; i++)
                     {
                         Ship sh = apdat_.shipModels_[i];
@@ -848,7 +848,7 @@ namespace form
         {
             switch (type)
             {
-                case 19:
+                case TYPE_MATERIAL:
                     inMaterial_ = true;
                     this.select_ = 0;
                     this.menuIn_ = true;
@@ -885,10 +885,10 @@ namespace form
             {
                 case (2 << 16):
                     {
-                        if (this.type_ == 2)
+                        if (this.type_ == TYPE_MAIN_MENU)
                             this.menuIn_ = false;
 
-                        if (this.type_ == 12)
+                        if (this.type_ == TYPE_UPKEEP_LIST)
                         {
                             upkeepCategory_ = value;
                             scrollValue_ = 0;
@@ -940,7 +940,7 @@ namespace form
                 OnTouchCamera(e.type, e.component.value, e);
             }
 
-            if (type_ == 6)
+            if (type_ == TYPE_BUILD_SELECT)
             {
                 Boolean ret = true;
                 Int32 add = 0;
