@@ -893,22 +893,22 @@ namespace form
         /// <summary>
         /// 恐らくイベントのポップアップ。
         /// </summary>
-        /// <param name='var_event'>イベント名</param>
+        /// <param name='eventText'>イベント名</param>
         /// <param name='arg'>引数</param>
-        public static SubForm MakeEvent(string var_event, string arg)
+        public static SubForm MakeEvent(string eventText, string arg)
         {
             // Placeholders "<0>", "<1>" and so on are replaced before splitting on tabs, so an
             // argument that contains a tab adds an extra event segment.
             string[] args = StringUtil.Split(arg, "\t");
             for (int i = 0; i < args.Length; i++) {
-                var_event = StringUtil.Replace(
-                    var_event, "<" + i + ">", args[i]
+                eventText = StringUtil.Replace(
+                    eventText, "<" + i + ">", args[i]
                 );
             }
 
             // After substitution, each tab-separated segment becomes one event. The event count
             // sets the length of eventIds_ and eventTexts_.
-            string[] events = StringUtil.Split(var_event, "\t");
+            string[] events = StringUtil.Split(eventText, "\t");
             
             // Only the type, position, event ids, texts and a four-slot animation array are set
             // here. There is no text layout or button list for this form type.
