@@ -693,8 +693,7 @@ namespace form
 			select_ = 0;
 
 			textLay_ = new TextLayout();
-			// TYPE_SAVE_MENU (33) is used here as an x coordinate value, not as a form type.
-			textLay_SetPos(TYPE_SAVE_MENU, 105);
+			textLay_SetPos(33, 105);
 
 			// 行をまたがないのでサイズを絞る
 			textLay_.SetSize(173f, 38f);
@@ -819,8 +818,7 @@ namespace form
             form.textIdx_ = 0;
 
             form.textLay_ = new TextLayout();
-            // TYPE_SHIP (31) is used here as an x coordinate value, not as a form type.
-            form.textLay_SetPos(TYPE_SHIP, 90);
+            form.textLay_SetPos(31, 90);
 
             // 夜語り用に行をまたがないでサイズを絞る
             form.textLay_.SetSize(182f, 60f);
@@ -874,7 +872,7 @@ namespace form
             form.textLay_ = new TextLayout();
 
             // The text sits in the talk box as in the message-id version.
-            form.textLay_SetPos(TYPE_SHIP, 90);
+            form.textLay_SetPos(31, 90);
             form.textLay_.SetSize(182f, 60f);
             form.textLay_.SetSpeed(3000); // 高速スクロール
             form.textLay_.SetColor(Graphics.GetColorOfRGB(37, 35, 54));
@@ -894,22 +892,22 @@ namespace form
         /// <summary>
         /// 恐らくイベントのポップアップ。
         /// </summary>
-        /// <param name='var_event'>イベント名</param>
+        /// <param name='eventText'>イベント名</param>
         /// <param name='arg'>引数</param>
-        public static SubForm MakeEvent(string var_event, string arg)
+        public static SubForm MakeEvent(string eventText, string arg)
         {
             // Placeholders "<0>", "<1>" and so on are replaced before splitting on tabs, so an
             // argument that contains a tab adds an extra event segment.
             string[] args = StringUtil.Split(arg, "\t");
             for (int i = 0; i < args.Length; i++) {
-                var_event = StringUtil.Replace(
-                    var_event, "<" + i + ">", args[i]
+                eventText = StringUtil.Replace(
+                    eventText, "<" + i + ">", args[i]
                 );
             }
 
             // After substitution, each tab-separated segment becomes one event. The event count
             // sets the length of eventIds_ and eventTexts_.
-            string[] events = StringUtil.Split(var_event, "\t");
+            string[] events = StringUtil.Split(eventText, "\t");
             
             // Only the type, position, event ids, texts and a four-slot animation array are set
             // here. There is no text layout or button list for this form type.

@@ -14,11 +14,6 @@ namespace form
 {
     public partial class SubForm : MyFormBase
     {
-        public override Int32 GetHashCode()
-        {
-            return base.GetHashCode();
-        }
-
         private static readonly Int32[][] softLabels_ = new[] {
             new Int32[2],   // 0:NONE
             new[] { 0, 3 },
@@ -120,7 +115,7 @@ namespace form
 
             for (Int32 i = 0; i < 3; i++)
             {
-                Int32 index = TYPE_TOUR_SELECT + i * 2;
+                Int32 index = 25 + i * 2;
                 if (apdat_.save_.ints[index] == itemNow || apdat_.save_.ints[index + 1] == itemNow)
                     apdat_.save_.ints[index] = -1;
             }
@@ -197,9 +192,9 @@ namespace form
         private void DrawMenu(Graphics g, Int32 type)
         {
             Int32 MAXFRAME = 3;
-            Int32 hpMax = TYPE_TRADE;
+            Int32 itemH = 29;
             Int32 start = 10;
-            Int32 h = hpMax * menus_.Length + 3;
+            Int32 h = itemH * menus_.Length + 3;
             Int32[] wMax = { 56, 75 };
             Int32 w = wMax[type];
             if (x_ + w > GameForm.VIEW_W)
@@ -260,23 +255,23 @@ namespace form
             {
                 Int32[] menu = menus_[i];
                 Int32 c = 1000 * frame_ / MAXFRAME;
-                apdat_.DrawSeb(g, x_ + 1, y_ + 1 + hpMax * i, apdat_.resCom_.seb[49], apdat_.resCom_.img, type, c, c);
+                apdat_.DrawSeb(g, x_ + 1, y_ + 1 + itemH * i, apdat_.resCom_.seb[49], apdat_.resCom_.img, type, c, c);
 
                 if (i == select_)
                 {
-                    apdat_.DrawSeb(g, x_ + 1 + 2, y_ + 1 + hpMax * i + 2, apdat_.resCom_.seb[2], apdat_.resCom_.img, 0, c, c, w - 6, hpMax - 2);
+                    apdat_.DrawSeb(g, x_ + 1 + 2, y_ + 1 + itemH * i + 2, apdat_.resCom_.seb[2], apdat_.resCom_.img, 0, c, c, w - 6, itemH - 2);
                 }
 
                 Int32 strCol = Graphics.GetColorOfRGB(255, 255, 255);
-                Int32 x2 = x_ + 1 + TYPE_NO_MYMENU - 18 + 6;
+                Int32 x2 = x_ + 1 + 23 - 18 + 6;
                 if (type == 0)
                     x2 += 10;
-                Int32 y2 = y_ + start + hpMax * i;
+                Int32 y2 = y_ + start + itemH * i;
                 Int32 w2 = 0;
 
                 if (type == 0)
                 {
-                    w2 = (w - TYPE_TOUR_SELECT);
+                    w2 = (w - 25);
                 }
                 else
                 {
@@ -292,7 +287,7 @@ namespace form
                     strCol = Graphics.GetColorOfRGB(255, 255, 255);
                 }
 
-                AppData.DrawTextLayout(g, MENU_STR[menu[0]], x2, y2, w2, 12, strCol, 12, TYPE_ENEMY_SELECT);
+                AppData.DrawTextLayout(g, MENU_STR[menu[0]], x2, y2, w2, 12, strCol, 12, 32);
 
                 if (type == 0)
                 {
@@ -349,21 +344,21 @@ namespace form
 
                     // タッチ機能の追加
                     Int32 index = (2 << 16) | i;
-                    surface.GameView.AddTouch(g, 8, x_, y_ + hpMax * i, w, hpMax, index);
+                    surface.GameView.AddTouch(g, 8, x_, y_ + itemH * i, w, itemH, index);
                 }
                 else
                 {
                     // タッチ機能の追加
                     Int32 index = (2 << 16) | i;
-                    surface.GameView.AddTouch(g, 9, x_, y_ + hpMax * i, w, hpMax, index);
+                    surface.GameView.AddTouch(g, 9, x_, y_ + itemH * i, w, itemH, index);
                 }
 
                 // 新着アイコン
                 Boolean new_ = false;
                 Int32 j = 0;
-                Int32 z = menu[0];
+                Int32 menuId = menu[0];
 
-                if (z == 0)
+                if (menuId == 0)
                 {
                     // 新規のモデル or 端子
                     for (j = 0; j < this.apdat_.chipModels_.Length && !new_; j++)
@@ -378,7 +373,7 @@ namespace form
                     }
                 }
 
-                if (z == 21 || z == 10)
+                if (menuId == 21 || menuId == 10)
                 {
                     // 新規のアイテム
                     for (j = 0; j < this.apdat_.items_.Length && !new_; j++)
@@ -388,7 +383,7 @@ namespace form
                     }
                 }
 
-                if (z == 21 || z == 1)
+                if (menuId == 21 || menuId == 1)
                 {
                     // 新規の船
                     for (j = 0; j < this.apdat_.shipModels_.Length && !new_; new_ = this.apdat_.shipModels_[j].new_, j++) { }
@@ -403,7 +398,7 @@ namespace form
                 {
                     g.SetRenderMode(1, 0, 164);
                     g.SetColor(Graphics.GetColorOfRGB(255, 255, 255));
-                    g.FillRect(x_ + 1 + 2, y_ + 1 + hpMax * i + 2, w - 2, hpMax);
+                    g.FillRect(x_ + 1 + 2, y_ + 1 + itemH * i + 2, w - 2, itemH);
                     g.SetRenderMode(0, 0xff, 0);
                 }
 
@@ -411,14 +406,14 @@ namespace form
                 if (i == select_ && apdat_.IsTopForm(this) && !menuIn_)
                 {
                     // カーソル
-                    apdat_.resCom_.seb[0].Draw(g, x_ + 1 + w + 1, y_ + start + hpMax * i + 8, apdat_.resCom_.img, -1);
+                    apdat_.resCom_.seb[0].Draw(g, x_ + 1 + w + 1, y_ + start + itemH * i + 8, apdat_.resCom_.img, -1);
                 }
             }
         }
 
         public Boolean IsMenu()
         {
-            return type_ == 2 || type_ == 3 || type_ == TYPE_PORT_MENU || type_ == TYPE_SAVE_MENU || type_ == 4 || type_ == 5 || type_ == TYPE_NO_MYMENU;
+            return type_ == TYPE_MAIN_MENU || type_ == TYPE_SYSTEM_MENU || type_ == TYPE_PORT_MENU || type_ == TYPE_SAVE_MENU || type_ == TYPE_MAP_MENU || type_ == TYPE_SHIP_MENU || type_ == TYPE_NO_MYMENU;
         }
 
         private Int32[] FrameMenu()
@@ -438,17 +433,17 @@ namespace form
             {
                 select_ = (select_ + 1) % menus_.Length;
             }
-            if (canvas_.CheckKeyPulse(1048576) || ((type_ == 2 || type_ == 3 || type_ == TYPE_PORT_MENU) && canvas_.CheckKeyPulse(262144)))
+            if (canvas_.CheckKeyPulse(1048576) || ((type_ == TYPE_MAIN_MENU || type_ == TYPE_SYSTEM_MENU || type_ == TYPE_PORT_MENU) && canvas_.CheckKeyPulse(262144)))
             {
                 return menus_[select_];
             }
-            else if (apdat_.IsPushSoftLabel(3) || ((type_ == 2 || type_ == 3 || type_ == TYPE_PORT_MENU) && canvas_.CheckKeyPulse(65536)))
+            else if (apdat_.IsPushSoftLabel(3) || ((type_ == TYPE_MAIN_MENU || type_ == TYPE_SYSTEM_MENU || type_ == TYPE_PORT_MENU) && canvas_.CheckKeyPulse(65536)))
             {
                 // Abortキー
 
                 if (surface.GamePad.GetInstance().mode_ != 0)
                 {
-                    if (type_ == TYPE_PORT_MENU || type_ == 3)
+                    if (type_ == TYPE_PORT_MENU || type_ == TYPE_SYSTEM_MENU)
                     {
                         this.RemoveAllMenuForms();
                         return null;
@@ -492,7 +487,7 @@ namespace form
                     resEvents_[i] = null;
                 }
                 resEvents_[id] = new ResourceManager(null, null, null, null, null, null, null);
-                resEvents_[id].Load(RecordStore.ReadRecord(1, TYPE_COMMODITY_SELECT + id), 3);
+                resEvents_[id].Load(RecordStore.ReadRecord(1, 24 + id), 3);
                 frame_ = 0;
 
                 for (Int32 i = 0; i < eventAnim_.Length; i++)
@@ -511,7 +506,7 @@ namespace form
         {
             switch (type)
             {
-                case 26:
+                case TYPE_RESEARCH_SELECT:
                     for (Int32 i = 0; i < apdat_.items_.Length; i++)
                     {
                         Item it = apdat_.items_[i];
@@ -520,7 +515,7 @@ namespace form
                             it.new_ = false;
                     }
                     break;
-                case 27:
+                case TYPE_SHIP_SLOT:
                     for (Int32 i = 0; i < apdat_.shipModels_.Length; i++)
                     {
                         Ship sh = apdat_.shipModels_[i];
@@ -536,7 +531,7 @@ namespace form
         {
             if (ship == null)
             {
-                AppData.DrawTextLayout(g, LT("<0>", index), x + 10, y, 144, 12, Graphics.GetColorOfRGB(128, 128, 128), 12, TYPE_ENEMY_SELECT);
+                AppData.DrawTextLayout(g, LT("<0>", index), x + 10, y, 144, 12, Graphics.GetColorOfRGB(128, 128, 128), 12, 32);
                 DrawStringR(g, "------", x + w - 10, y);
                 y += 16;
                 y += 16;
@@ -569,9 +564,9 @@ namespace form
                 g.SetColor(Graphics.GetColorOfRGB(0x3C, 0x64, 0xc8));
                 g.DrawString("No" + index, x + 10, y);
 
-                AppData.DrawTextLayout(g, ship.name_, x + 34, y, 80, 11, Graphics.GetColorOfRGB(0, 0, 0), 11, TYPE_ENEMY_SELECT);
+                AppData.DrawTextLayout(g, ship.name_, x + 34, y, 80, 11, Graphics.GetColorOfRGB(0, 0, 0), 11, 32);
                 apdat_.resCom_.seb[43].DrawFrame(g, x + w - 10 - 36 - 18, y - 2, apdat_.resCom_.img, ship.GetCategory(), -1);
-                AppData.DrawTextLayout(g, ship.GetCategoryName(), x + w - 36 - 10, y, 41, 12, Graphics.GetColorOfRGB(255, 128, 0), 12, TYPE_ENEMY_SELECT);
+                AppData.DrawTextLayout(g, ship.GetCategoryName(), x + w - 36 - 10, y, 41, 12, Graphics.GetColorOfRGB(255, 128, 0), 12, 32);
 
                 y += 16;
                 switch (ship.GetCategory())
@@ -579,15 +574,15 @@ namespace form
                     case 0:
                         break;
                     case 1:
-                        AppData.DrawTextLayout(g, LT("观光地"), x + 10 + 12, y, 60, 12, Graphics.GetColorOfRGB(0x3C, 0x64, 0xc8), 12, TYPE_ENEMY_SELECT);
+                        AppData.DrawTextLayout(g, LT("观光地"), x + 10 + 12, y, 60, 12, Graphics.GetColorOfRGB(0x3C, 0x64, 0xc8), 12, 32);
 
                         if (ship.tourMode_ == 0)
                         {
                             if (ship.auto_)
                             {
-                                AppData.DrawTextLayout(g, apdat_.countries_[ship.autoCountry_].name_, x + w - 72 - 10, y, 72, 12, Graphics.GetColorOfRGB(0, 128, 0), 12, TYPE_AUTO_TOUR);
+                                AppData.DrawTextLayout(g, apdat_.countries_[ship.autoCountry_].name_, x + w - 72 - 10, y, 72, 12, Graphics.GetColorOfRGB(0, 128, 0), 12, 36);
                                 y += 16;
-                                AppData.DrawTextLayout(g, LT("定期观光"), x + w - 96 - 10, y, 96, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, TYPE_AUTO_TOUR);
+                                AppData.DrawTextLayout(g, LT("定期观光"), x + w - 96 - 10, y, 96, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, 36);
 
                             }
                             else
@@ -599,12 +594,12 @@ namespace form
                         }
                         else
                         {
-                            AppData.DrawTextLayout(g, apdat_.countries_[ship.tour_].name_, x + w - 72 - 10, y, 72, 12, Graphics.GetColorOfRGB(0, 128, 0), 12, TYPE_AUTO_TOUR);
+                            AppData.DrawTextLayout(g, apdat_.countries_[ship.tour_].name_, x + w - 72 - 10, y, 72, 12, Graphics.GetColorOfRGB(0, 128, 0), 12, 36);
                             y += 16;
 
                             if (ship.state_ == 6)
                             {
-                                AppData.DrawTextLayout(g, LT("剩余停留时间 <0>周", (ship.visitLength_ + 1000 * 60 * 60 * 24 - 1) / (1000 * 60 * 60 * 24)), x + w - 180 - 10, y, 180, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, TYPE_AUTO_TOUR);
+                                AppData.DrawTextLayout(g, LT("剩余停留时间 <0>周", (ship.visitLength_ + 1000 * 60 * 60 * 24 - 1) / (1000 * 60 * 60 * 24)), x + w - 180 - 10, y, 180, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, 36);
                             }
                         }
                         break;
@@ -618,7 +613,7 @@ namespace form
                         apdat_.DrawSeb(g, x + w - 10 - 54 + 2, y + 1 + 2, apdat_.resCom_.seb[45], apdat_.resCom_.img, 0, 1000 * ship.hp_ / ship.hpMax_, 1000);
                         y += 16;
                         // 強さ
-                        AppData.DrawTextLayout(g, LT("强度"), x + 10 + 12, y, 48, 12, Graphics.GetColorOfRGB(0x3C, 0x64, 0xc8), 12, TYPE_ENEMY_SELECT);
+                        AppData.DrawTextLayout(g, LT("强度"), x + 10 + 12, y, 48, 12, Graphics.GetColorOfRGB(0x3C, 0x64, 0xc8), 12, 32);
 
                         for (Int32 i = 0; i < ship.strength_; i++)
                         {
@@ -629,7 +624,7 @@ namespace form
 
                 // 状態種類
                 y += 16;
-                AppData.DrawTextLayout(g, this.GetShipState(ship), x + w - 170 - 10, y, 170, 12, Graphics.GetColorOfRGB(0, 0, 255), 12, TYPE_AUTO_TOUR);
+                AppData.DrawTextLayout(g, this.GetShipState(ship), x + w - 170 - 10, y, 170, 12, Graphics.GetColorOfRGB(0, 0, 255), 12, 36);
                 y += 16;
                 ++y;
             }
@@ -853,7 +848,7 @@ namespace form
         {
             switch (type)
             {
-                case 19:
+                case TYPE_MATERIAL:
                     inMaterial_ = true;
                     this.select_ = 0;
                     this.menuIn_ = true;
@@ -890,10 +885,10 @@ namespace form
             {
                 case (2 << 16):
                     {
-                        if (this.type_ == 2)
+                        if (this.type_ == TYPE_MAIN_MENU)
                             this.menuIn_ = false;
 
-                        if (this.type_ == 12)
+                        if (this.type_ == TYPE_UPKEEP_LIST)
                         {
                             upkeepCategory_ = value;
                             scrollValue_ = 0;
@@ -923,8 +918,8 @@ namespace form
                 case (12 << 16):
                     this.menuInSelect_ = value;
                     this.menuIn_ = true;
-                    Int32[] ar = softLabels_[type_];
-                    base.SetSoftLabel(main.AppData.softLabels_[TYPE_NO_MYMENU], main.AppData.softLabels_[ar[1]], null, null);
+                    Int32[] softLine = softLabels_[type_];
+                    base.SetSoftLabel(main.AppData.softLabels_[23], main.AppData.softLabels_[softLine[1]], null, null);
                     break;
                 case (13 << 16):
                     this.menuInSelect_ = value;
@@ -945,7 +940,7 @@ namespace form
                 OnTouchCamera(e.type, e.component.value, e);
             }
 
-            if (type_ == 6)
+            if (type_ == TYPE_BUILD_SELECT)
             {
                 Boolean ret = true;
                 Int32 add = 0;
