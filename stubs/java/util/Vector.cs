@@ -1,6 +1,6 @@
 // Stand-in for the Java class library: java.util.Vector, written from the callers in src/.
 // Every method locks the vector itself, as Java's synchronized methods do. The non-generic Vector
-// derives from Vector<object>, because callers cast a `new Vector()` to Vector<object>.
+// is a Vector<object>; InstallManager and BonusItem use the generic one.
 using System;
 using System.Collections;
 using System.Collections.Generic;
