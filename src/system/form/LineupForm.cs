@@ -1,4 +1,3 @@
-using BririlinText = system.KairoText;
 using kairo.unity.ui;
 using kairo.unity.io;
 using form;
@@ -73,7 +72,7 @@ public class LineupForm: MyFormBase {
 		int baseY = (view_.GetGameHeight() - (info[5] + 30)) / 2;
 		
 		g.SetColor(255, 255, 255);
-		g.DrawString(BririlinText.LT("推荐游戏情报"), 120, baseY - 31, 2);
+		g.DrawString(KairoText.LT("推荐游戏情报"), 120, baseY - 31, 2);
 		g.DrawScaledImage(resLineupLayout_.img[info[1]], 0, baseY, view_.GetGameWidth(), info[5], info[2], info[3], info[4], info[5]);
 		// Only the first lineup is drawn, so GetShowableLineups must return at least one entry.
 		LineupData lid = linups_[0];
@@ -145,7 +144,7 @@ public class LineupForm: MyFormBase {
 			
 			g.SetColor(255, 255, 254);
 			int[] rc = DrawCommand(g,
-				BririlinText.LT("返回标题画面"),
+				KairoText.LT("返回标题画面"),
 				120,
 				cposy + 14,
 				2,

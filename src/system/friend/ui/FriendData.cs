@@ -1,8 +1,7 @@
 using System;
-using BririlinBase = kairo.unity.system.KairoBase;
+using kairo.unity.system;
 using kairo.unity.util;
 using kairo.unity.ui;
-using BririlinText = system.KairoText;
 using form;
 
 namespace system.friend.ui
@@ -83,13 +82,13 @@ namespace system.friend.ui
 
 		public int FRIEND_MAX = 5;
 
-		public String INTRODUCTION_APPLY_SUBJECT = BririlinText.LT("好友申请 住宅梦物语");
+		public String INTRODUCTION_APPLY_SUBJECT = KairoText.LT("好友申请 住宅梦物语");
 
-		public String INTRODUCTION_APPLY_TEXT = BririlinText.LT("我在安卓版住宅梦物语中\n申请了好友！\n快同意吧。");
+		public String INTRODUCTION_APPLY_TEXT = KairoText.LT("我在安卓版住宅梦物语中\n申请了好友！\n快同意吧。");
 
-		public String INTRODUCTION_SUBJECT = BririlinText.LT("好友申请 住宅梦物语");
+		public String INTRODUCTION_SUBJECT = KairoText.LT("好友申请 住宅梦物语");
 
-		public String INTRODUCTION_TEXT = BririlinText.LT("安装安卓版住宅梦物语，\n在好友中搜索\nID：「<0>」。\n\n下载地址在这里\n") + "http://portal.example/friend/?gm=" + kairo.common.cfg.Config.PID + "&dl=store";
+		public String INTRODUCTION_TEXT = KairoText.LT("安装安卓版住宅梦物语，\n在好友中搜索\nID：「<0>」。\n\n下载地址在这里\n") + "http://portal.example/friend/?gm=" + kairo.common.cfg.Config.PID + "&dl=store";
 
 		private Friend randomFriend_;
 
@@ -277,10 +276,10 @@ namespace system.friend.ui
 
 		public void CgiRegistFriend(String name, long minute)
 		{
-			String nameQuery = BririlinBase.MakeQuery("name", name);
-			String minuteQuery = BririlinBase.MakeQuery("m", (minute == -1L) ? "" : JString.ValueOf(minute));
+			String nameQuery = KairoBase.MakeQuery("name", name);
+			String minuteQuery = KairoBase.MakeQuery("m", (minute == -1L) ? "" : JString.ValueOf(minute));
 
-			BririlinBase.Connect("friend/regist_friend.php" + nameQuery + minuteQuery);
+			KairoBase.Connect("friend/regist_friend.php" + nameQuery + minuteQuery);
 		}
 
 		/// <summary>
@@ -295,7 +294,7 @@ namespace system.friend.ui
 
 			try
 			{
-				byte[] res = BririlinBase.Connect("friend/friend_get.php");
+				byte[] res = KairoBase.Connect("friend/friend_get.php");
 				// An empty reply means no friends or applications, not an error.
 				if (res.Length == 0)
 				{
@@ -335,9 +334,9 @@ namespace system.friend.ui
 			}
 
 			// Trims the typed ID so that pasted spaces do not cause a failed search.
-			String idQuery = BririlinBase.MakeQuery("friendid", friendId.Trim());
+			String idQuery = KairoBase.MakeQuery("friendid", friendId.Trim());
 
-			byte[] res = BririlinBase.Connect("friend/friend_search.php" + idQuery);
+			byte[] res = KairoBase.Connect("friend/friend_search.php" + idQuery);
 			if (res.Length == 0)
 			{
 				return null;
@@ -352,12 +351,12 @@ namespace system.friend.ui
 				throw new Exception();
 			}
 
-			String idQuery = BririlinBase.MakeQuery("friendid", friendId);
+			String idQuery = KairoBase.MakeQuery("friendid", friendId);
 			// The friend limit is sent with the request, so the server can enforce it at the
 			// moment the friendship is created.
-			String maxQuery = BririlinBase.MakeQuery("max", JString.ValueOf(FRIEND_MAX));
+			String maxQuery = KairoBase.MakeQuery("max", JString.ValueOf(FRIEND_MAX));
 
-			BririlinBase.Connect("friend/friend_apply.php" + idQuery + maxQuery);
+			KairoBase.Connect("friend/friend_apply.php" + idQuery + maxQuery);
 		}
 
 		public void CgiApproveFriend(String friendId)
@@ -367,10 +366,10 @@ namespace system.friend.ui
 				throw new Exception();
 			}
 
-			String idQuery = BririlinBase.MakeQuery("friendid", friendId);
-			String maxQuery = BririlinBase.MakeQuery("max", JString.ValueOf(FRIEND_MAX));
+			String idQuery = KairoBase.MakeQuery("friendid", friendId);
+			String maxQuery = KairoBase.MakeQuery("max", JString.ValueOf(FRIEND_MAX));
 
-			BririlinBase.Connect("friend/friend_approve.php" + idQuery + maxQuery);
+			KairoBase.Connect("friend/friend_approve.php" + idQuery + maxQuery);
 		}
 
 		public void CgiRefuseFriend(String friendId)
@@ -380,9 +379,9 @@ namespace system.friend.ui
 				throw new Exception();
 			}
 
-			String idQuery = BririlinBase.MakeQuery("friendid", friendId);
+			String idQuery = KairoBase.MakeQuery("friendid", friendId);
 
-			BririlinBase.Connect("friend/friend_refuse.php" + idQuery);
+			KairoBase.Connect("friend/friend_refuse.php" + idQuery);
 		}
 
 		/// <summary>
@@ -395,7 +394,7 @@ namespace system.friend.ui
 				return null;
 			}
 
-			byte[] res = BririlinBase.Connect("friend/friend_random.php");
+			byte[] res = KairoBase.Connect("friend/friend_random.php");
 			if (res.Length == 0)
 			{
 				return null;
@@ -409,11 +408,11 @@ namespace system.friend.ui
 		}
 
 		/// <summary>
-		/// Returns an empty string while BririlinBase is not yet created.
+		/// Returns an empty string while KairoBase is not yet created.
 		/// </summary>
 		public String GetFriendID()
 		{
-			BririlinBase @base = BririlinBase.GetInstance();
+			KairoBase @base = KairoBase.GetInstance();
 			if (@base == null)
 			{
 				return "";
@@ -566,7 +565,7 @@ namespace system.friend.ui
 					}
 				}
 
-				BririlinBase @base = BririlinBase.GetInstance();
+				KairoBase @base = KairoBase.GetInstance();
 				// Saves immediately so the minute counters and history already credited are not
 				// counted again after a restart.
 				@base.Save();

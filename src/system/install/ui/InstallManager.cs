@@ -2,7 +2,6 @@ namespace system {
 using System;
 using kairo.unity.ui;
 using kairo.unity.util;
-using BririlinService = system.KairoService;
 
 namespace install.ui {
 //==============================================================================
@@ -173,7 +172,7 @@ public abstract class InstallManager {
 		) {
 		// The field order written here is the wire layout the server reads; adding, removing or
 		// reordering any write changes the format on both sides.
-		BririlinService kriSvc = BririlinService.GetInstance();
+		KairoService kriSvc = KairoService.GetInstance();
 
 		java.io.ByteArrayOutputStream baos = new java.io.ByteArrayOutputStream();
 
@@ -375,7 +374,7 @@ public abstract class InstallManager {
 	//==============================================================================
 	public byte[] Write() {
 		// カシコ対策
-		BririlinService bririlinService = BririlinService.GetInstance();
+		KairoService bririlinService = KairoService.GetInstance();
 
 		if( !bririlinService.Check(1) )
 		{
@@ -423,7 +422,7 @@ public abstract class InstallManager {
 		try {
 			baos = new java.io.ByteArrayOutputStream();
 			// カシコ対策
-			BririlinService kriSvc = BririlinService.GetInstance();
+			KairoService kriSvc = KairoService.GetInstance();
 			if(!kriSvc.Check(2097152)) {
 				kriSvc.On(2097152);
 			}
