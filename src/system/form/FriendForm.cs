@@ -1592,31 +1592,31 @@ namespace system.form
 
 				FillRect2(g, x + 24, y + 25, 171, 24, Graphics.GetColorOfRGB(106, 106, 106), Graphics.GetColorOfRGB(152, 152, 152));
 				g.SetColor(COLOR_WHITE);
-				string frinedId_dummy = friendData_.GetFriendID();
-				string baki = string.Empty;
+				string friendId = friendData_.GetFriendID();
+				string formattedId = string.Empty;
 				try
 				{
 					// The ID is rebuilt from the right with a comma before every third digit. For
 					// example, "1234567" becomes "1,234,567". The search path strips commas from
 					// input before sending, so a pasted formatted ID still works.
-					for (int i = StringEx.Length(frinedId_dummy) - 1; i >= 0; i--)
+					for (int i = StringEx.Length(friendId) - 1; i >= 0; i--)
 					{
-						baki = StringEx.SubstringJ(frinedId_dummy, i, i + 1) + baki;
-						int c = StringEx.Length(frinedId_dummy) - 1 - i;
+						formattedId = StringEx.SubstringJ(friendId, i, i + 1) + formattedId;
+						int c = StringEx.Length(friendId) - 1 - i;
 						// With i != 0, no comma is placed before the leading digit. For example,
 						// "123456" gives "123,456" and not ",123,456".
 						if (i != 0 && c % 3 == 2)
 						{
-							baki = "," + baki;
+							formattedId = "," + formattedId;
 						}
 					}
 				}
 				catch (System.Exception)
 				{
-					baki = string.Empty;
+					formattedId = string.Empty;
 				}
 
-				g.DrawString(baki, 120, y + 32, ANCHOR_HCENTER);
+				g.DrawString(formattedId, 120, y + 32, ANCHOR_HCENTER);
 				GameView.AddTouch(g, 3, x + 24, y + 25, 171, 24, TOUCH_SELECT2 | 1, TouchOption.Create().Margin(40, 40, 10, 10));
 
 				g.SetColor(Graphics.GetColorOfRGB(207, 245, 255));
@@ -1776,10 +1776,10 @@ namespace system.form
 					dummyF = 240 - yy;
 				}
 				g.SetClip(0, yy, 240, dummyF);
-				string j = KairoText.LT("<co=0070FF><0></co><br>已经通过了。");
-				j = StringUtil.Replace(j, SecureString.ToString(friend_.name_));
+				string msg = KairoText.LT("<co=0070FF><0></co><br>已经通过了。");
+				msg = StringUtil.Replace(msg, SecureString.ToString(friend_.name_));
 				// The alignment argument differs by language: 1 when Jp() is true, 2 otherwise.
-				TextLayout.Draw(g, j, rect[WNDRET_BOX_LEFT] + 102, yy, 100f, 30f, COLOR_BLACK, 4, Jp() ? 1 : 2);
+				TextLayout.Draw(g, msg, rect[WNDRET_BOX_LEFT] + 102, yy, 100f, 30f, COLOR_BLACK, 4, Jp() ? 1 : 2);
 				g.ClearClip();
 
 				if (frame_ >= PLAY_BONUS_END_FRAME)
@@ -2340,7 +2340,7 @@ namespace system.form
 
 		public override bool OnTouchEvent(TouchEvent e)
 		{
-			TouchComponent circle = e.component;
+			TouchComponent component = e.component;
 
 			return true;
 		}

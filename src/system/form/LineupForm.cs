@@ -184,12 +184,12 @@ public class LineupForm: MyFormBase {
 		if (push_) {
 			// Valid selections run from 0 to linups_.Length, one per lineup plus the return entry;
 			// both cursor keys wrap around this range.
-			int selectmax_ = linups_.Length + 1;
+			int selectMax = linups_.Length + 1;
 			if (canvas_.CheckKeyPulse(131072)) {
-				select_ = (select_ - 1 + selectmax_) % selectmax_;
+				select_ = (select_ - 1 + selectMax) % selectMax;
 			}
 			if (canvas_.CheckKeyPulse(524288)) {
-				select_ = (select_ + 1 + selectmax_) % selectmax_;
+				select_ = (select_ + 1 + selectMax) % selectMax;
 			}
 			if (canvas_.CheckKeyPulse(1048576)) {
 				if (select_ < linups_.Length) {

@@ -154,9 +154,9 @@ namespace system.form
 			// it.
 			if (component.id == 3 && component.value == 20180209)
 			{
-				int terrainType = e.type;
+				int touchType = e.type;
 
-				switch (terrainType)
+				switch (touchType)
 				{
 					// 初めてチェックが押された時
 					case TouchEvent.START:

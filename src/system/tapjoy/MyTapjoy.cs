@@ -9,14 +9,14 @@ using system.form;
 public class MyTapjoy : system.tapjoy.ui.Tapjoy
 {
 	const string SDK_KEY = "";
-	const string OFFEREALL_NAME = "GetFreeTicket";
+	const string OFFERWALL_NAME = "GetFreeTicket";
 
 	/// <summary>
 	/// Built with an empty key and logging on; the offerwall name is GetFreeTicket.
 	/// </summary>
 	public MyTapjoy()
 	:
-	base("", OFFEREALL_NAME, true)
+	base("", OFFERWALL_NAME, true)
 	{
 	}
 
