@@ -90,7 +90,7 @@ public class KairoService : kairo.unity.system.KairoBase
 			}
 		}
 		if (CheckUserId() && !friend_.CheckRegistFriend()) {
-			system.form.FriendForm f = new system.form.FriendForm(0);
+			system.form.FriendForm f = new system.form.FriendForm(system.form.FriendForm.TYPE_INPUT_NAME);
 			fm.Push(f);
 			while (f.CheckUsable()) {
 				try {
@@ -103,8 +103,8 @@ public class KairoService : kairo.unity.system.KairoBase
 		//友達検索・新規ユーザー対応
 		if (friend_.CheckRegistFriend()) {
 			try {
-				friend_.CgiRegistFriend(SecureString.ToString(friend_.friSave_.strs[0]),
-						friend_.friSave_.ints[1].Get());
+				friend_.CgiRegistFriend(SecureString.ToString(friend_.friSave_.strs[system.friend.ui.FriendData.FRISAVES_FRIEND_NAME]),
+						friend_.friSave_.ints[system.friend.ui.FriendData.FRISAVEI_MINUTE_MY].Get());
 				friend_.RefreshFriendList();
 			} catch (System.Exception e) {
 				if (Config.PRINT) {
@@ -127,7 +127,7 @@ public class KairoService : kairo.unity.system.KairoBase
 		// get my lineup
 		system.lineup.MyLineup lineup = system.lineup.MyLineup.GetInstance();
 		if (lineup.CheckShowableLineup()) {
-			system.form.LineupForm f = new system.form.LineupForm(0);
+			system.form.LineupForm f = new system.form.LineupForm(system.form.LineupForm.TYPE_MAIN);
 			fm.Push(f);
 			while (f.CheckUsable()) {
 				try {

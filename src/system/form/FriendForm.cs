@@ -95,7 +95,7 @@ namespace system.form
 			}
 			else if (this.type_ == TYPE_RENAME)
 			{
-				this.text_ = SecureString.ToString(MyFriend.GetInstance().friSave_.strs[0]);
+				this.text_ = SecureString.ToString(MyFriend.GetInstance().friSave_.strs[FriendData.FRISAVES_FRIEND_NAME]);
 			}
 			else if (this.type_ == TYPE_FRIEND_LIST)
 			{
@@ -426,7 +426,7 @@ namespace system.form
 						}
 
 						// An unchanged name closes the form without any server call.
-						if (this.text_.Equals(SecureString.ToString(friendData_.friSave_.strs[0])))
+						if (this.text_.Equals(SecureString.ToString(friendData_.friSave_.strs[FriendData.FRISAVES_FRIEND_NAME])))
 						{
 							return this.Pop();
 						}
@@ -440,7 +440,7 @@ namespace system.form
 								friendData_.CgiRegistFriend(text_, -1);
 								// As with the first entry, the local name is replaced only after
 								// the server call returns.
-								friendData_.friSave_.strs[0] = SecureString.ValueOf(text_);
+								friendData_.friSave_.strs[FriendData.FRISAVES_FRIEND_NAME] = SecureString.ValueOf(text_);
 
 								KairoBase baseObj = KairoBase.GetInstance();
 								baseObj.Save();
@@ -1463,7 +1463,7 @@ namespace system.form
 				// while a single page draws the window without it.
 				int size = (friendData_.FRIEND_MAX + 5 - 1) / 5;
 				// Play minutes are split into hours and minutes. For example, 125 gives 2 and 5.
-				string name = KairoText.LT(	"<0>  <1>小时 <2>分", friendData_.friSave_.strs[0] + "\t" + (friendData_.friSave_.ints[FRI_SAVE_PLAY_MINUTE].Get() / 60) + "\t" + (friendData_.friSave_.ints[FRI_SAVE_PLAY_MINUTE].Get() % 60));
+				string name = KairoText.LT(	"<0>  <1>小时 <2>分", friendData_.friSave_.strs[FriendData.FRISAVES_FRIEND_NAME] + "\t" + (friendData_.friSave_.ints[FRI_SAVE_PLAY_MINUTE].Get() / 60) + "\t" + (friendData_.friSave_.ints[FRI_SAVE_PLAY_MINUTE].Get() % 60));
 				int[] wndinfo = (size > 1) ? this.DrawWindow(g, oX, oY, name, 11, 2, 32 - 5 - 6, WNDFLAG_BOX, page_, size) : this.DrawWindow(g, oX, oY, name, 11, 2, 32 - 5 - 6, WNDFLAG_BOX);
 
 				int yy = wndinfo[WNDRET_BOX_TOP] + 5;

@@ -16,7 +16,7 @@ public class MyTapjoy : system.tapjoy.ui.Tapjoy
 	/// </summary>
 	public MyTapjoy()
 	:
-	base("", OFFERWALL_NAME, true)
+	base(SDK_KEY, OFFERWALL_NAME, true)
 	{
 	}
 

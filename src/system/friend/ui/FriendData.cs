@@ -305,11 +305,11 @@ namespace system.friend.ui
 				for (int i = 0; i < frires.Length; ++i)
 				{
 					Friend f = new Friend(frires[i]);
-					if (f.state_.Get() == 1)
+					if (f.state_.Get() == Friend.STATE_APPLY)
 					{
 						applyList_.AddElement(f);
 					}
-					else if (f.state_.Get() == 3)
+					else if (f.state_.Get() == Friend.STATE_FRIEND)
 					{
 						friendList_.AddElement(f);
 					}
@@ -496,7 +496,7 @@ namespace system.friend.ui
 						{
 							// データが存在するなら
 							exist_data = true;
-							if (f.state_.Get() == 3)
+							if (f.state_.Get() == Friend.STATE_FRIEND)
 							{
 								// 自分を追加していたら
 								int diff = f.minute_.Get() - p.minute_.Get();
@@ -516,7 +516,7 @@ namespace system.friend.ui
 					if (!exist_data)
 					{
 						// 履歴になければ作る
-						if (f.state_.Get() == 3)
+						if (f.state_.Get() == Friend.STATE_FRIEND)
 						{
 							// 自分を追加していたら
 							FriendPlayTimeData d = new FriendPlayTimeData(SecureString.ToString(f.friendId_), f.minute_.Get(), f.state_.Get());
@@ -542,7 +542,7 @@ namespace system.friend.ui
 				for (int i = 0; i < friendHistory_.Size(); ++i)
 				{
 					FriendPlayTimeData d = (FriendPlayTimeData) friendHistory_.ElementAt(i);
-					if (d.state_.Get() != 3)
+					if (d.state_.Get() != Friend.STATE_FRIEND)
 					{
 						// 自分を追加していない
 						continue;
@@ -758,17 +758,17 @@ namespace system.friend.ui
 		{
 			if (!CheckRegistFriend())
 			{
-				FriendForm form = new FriendForm(0);
+				FriendForm form = new FriendForm(FriendForm.TYPE_INPUT_NAME);
 				form.friend_ = friend;
 				return form;
 			}
 			if (friend == null)
 			{
-				return new FriendForm(2);
+				return new FriendForm(FriendForm.TYPE_FRIEND_LIST);
 			}
 			else
 			{
-				FriendForm form = new FriendForm(4);
+				FriendForm form = new FriendForm(FriendForm.TYPE_APPLY);
 				form.friend_ = friend;
 				return form;
 			}
@@ -804,11 +804,11 @@ namespace system.friend.ui
 			// call, and the already-checked flags stop it from repeating.
 			if (!alreadyCheckNewFriendBonus_ && newFriendList_.Size() > 0 && PLAY_NEW_FRIEND_BONUS > 0)
 			{
-				fMgr.Push(new FriendForm(14));
+				fMgr.Push(new FriendForm(FriendForm.TYPE_NEW_FRIEND_BONUS1));
 			}
 			else if (!alreadyCheckPlayTimeBonus_ && friSave_.ints[FRISAVEI_MINUTE_DIFF].Get() >= PLAY_BONUS_INTERVAL_MINUTE && PLAY_BONUS_INTERVAL_MINUTE > 0)
 			{
-				fMgr.Push(new FriendForm(12));
+				fMgr.Push(new FriendForm(FriendForm.TYPE_PLAY_BONUS1));
 			}
 		}
 	}

@@ -376,9 +376,9 @@ public abstract class InstallManager {
 		// カシコ対策
 		KairoService bririlinService = KairoService.GetInstance();
 
-		if( !bririlinService.Check(1) )
+		if( !bririlinService.Check(KairoService.FLAG_INSTALL_BONUS_SYSTEM_SAVE_DATA) )
 		{
-			bririlinService.On(1);
+			bririlinService.On(KairoService.FLAG_INSTALL_BONUS_SYSTEM_SAVE_DATA);
 		}
 
 		// Both binary slots are rebuilt from memory on every save, so the saved slots always match
@@ -423,8 +423,8 @@ public abstract class InstallManager {
 			baos = new java.io.ByteArrayOutputStream();
 			// カシコ対策
 			KairoService kriSvc = KairoService.GetInstance();
-			if(!kriSvc.Check(2097152)) {
-				kriSvc.On(2097152);
+			if(!kriSvc.Check(KairoService.FLAG_INSTALL_BONUS_GAME_SAVE_DATA)) {
+				kriSvc.On(KairoService.FLAG_INSTALL_BONUS_GAME_SAVE_DATA);
 			}
 
 			return baos.ToByteArray();
