@@ -2596,11 +2596,11 @@ namespace system.form
 
 			if ((anchor & ANCHOR_VCENTER) != 0)
 			{
-				y -= (int)(numH / 2);
+				y -= numH / 2;
 			}
 			else if ((anchor & ANCHOR_BOTTOM) != 0)
 			{
-				y -= (int)(numH);
+				y -= numH;
 			}
 
 			if (minusFlag)

@@ -64,15 +64,15 @@ namespace system.friend.ui
 			}
 			if(2 < data.Length)
 			{
-				state_ = new SecureInt((int)JInteger.ValueOf(data[2]));
+				state_ = new SecureInt(JInteger.ValueOf(data[2]));
 			}
 			if(3 < data.Length)
 			{
-				minute_ = new SecureInt((int)JInteger.ValueOf(data[3]));
+				minute_ = new SecureInt(JInteger.ValueOf(data[3]));
 			}
 			if(4 < data.Length)
 			{
-				updated_ = new SecureInt((int)JInteger.ValueOf(data[4]));
+				updated_ = new SecureInt(JInteger.ValueOf(data[4]));
 			}
 			if(!name_.EndsWith("\b")) name_ = new SecureString(name_.ToString() + "\b");
 		}

@@ -632,9 +632,9 @@ namespace system.friend.ui
 			int x1_ = dx + w;
 			int y1_ = dy + h;
 
-			double ra = (double)(dr - sr) / (double)((int)(h / 4) + 1);
-			double ga = (double)(dg - sg) / (double)((int)(h / 4) + 1);
-			double ba = (double)(db - sb) / (double)((int)(h / 4) + 1);
+			double ra = (double)(dr - sr) / (double)(h / 4 + 1);
+			double ga = (double)(dg - sg) / (double)(h / 4 + 1);
+			double ba = (double)(db - sb) / (double)(h / 4 + 1);
 
 			double r = sr + (sy / 4) * ra;
 			double green = sg + (sy / 4) * ga;

@@ -68,11 +68,11 @@ public abstract class InstallManager {
 	public const int KL_NEW_INSTALLSAVEB_GAME_APPLI_STATE_LIST = 3; // ゲームアプリケーションの受領状態リスト
 
 	public const int INSTALLSAVEB_END = 4;
-	public static readonly SecureProperty[] defInstallSaveP_ = new SecureProperty[(int)(INSTALLSAVEP_END)]; // 識別コード
+	public static readonly SecureProperty[] defInstallSaveP_ = new SecureProperty[INSTALLSAVEP_END]; // 識別コード
 	public static readonly int[] defInstallSaveI_ = new int[INSTALLSAVEI_END]; // 数値
 	public static readonly long[] defInstallSaveL_ = new long[INSTALLSAVEL_END]; // 長数値
 	public static readonly string[] defInstallSaveS_ = { String.Empty }; // 文字列
-	public static readonly byte[][] defInstallSaveB_ = java.util.JTool.MakeArray<byte[][]>((int)(INSTALLSAVEB_END), 0); // バイナリ
+	public static readonly byte[][] defInstallSaveB_ = java.util.JTool.MakeArray<byte[][]>(INSTALLSAVEB_END, 0); // バイナリ
 
 	internal static IApplication app_; // アプリケーション
 	internal static global::form.FormManager fm_; // フォームマネージャ
@@ -272,7 +272,7 @@ public abstract class InstallManager {
 	InstallDataInfo SearchInstallDataInfo(int gid // 探すインストールデータのgid
 		) {
 		for(int i=0;i<installList_.Size();i++) {
-			InstallDataInfo info = (InstallDataInfo)installList_.ElementAt(i);
+			InstallDataInfo info = installList_.ElementAt(i);
 			if(info.gid_ == gid) {
 				return info;
 			}
@@ -445,7 +445,7 @@ public abstract class InstallManager {
 		StreamUtil.WriteShort(os, (short)installList_.Size());
 
 		for(int i=0;i<installList_.Size();i++) {
-			InstallDataInfo info = (InstallDataInfo)installList_.ElementAt(i);
+			InstallDataInfo info = installList_.ElementAt(i);
 
 			StreamUtil.WriteInt(os, info.gid_);
 			StreamUtil.WriteLong(os, info.gottenTime_);
@@ -456,7 +456,7 @@ public abstract class InstallManager {
 		) {
 		installList_ = new java.util.Vector<InstallDataInfo>();
 
-		int size = (int)StreamUtil.ReadShort(stream);
+		int size = StreamUtil.ReadShort(stream);
 		for(int i=0;i<size;i++) {
 			InstallDataInfo info = new InstallDataInfo();
 
