@@ -38,7 +38,6 @@ public abstract class Tapjoy : MonoBehaviour, bririlin.unity.system.tapjoy.ui.IT
 
 	protected Tapjoy( string key, string offerwallName, bool log = true ) {
 		instance_ = this;
-		instance_ = this;
 		this.contentIsReadyForPlacement_ = false;
 		this.key_ = key;
 		this.offerwallName_ = offerwallName;
@@ -53,7 +52,6 @@ public abstract class Tapjoy : MonoBehaviour, bririlin.unity.system.tapjoy.ui.IT
 
 
 	protected Tapjoy( string key, string offerwallName, string movieName, string freeMovieName = null, bool log = true ) {
-		instance_ = this;
 		instance_ = this;
 		this.contentIsReadyForPlacement_ = false;
 		this.key_ = key;
