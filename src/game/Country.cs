@@ -1,5 +1,10 @@
 using main;
-using kairo.unity.util; using java.lang; using game; using java.io; using java.util; namespace game {
+using kairo.unity.util;
+using java.lang;
+using game;
+using java.io;
+using java.util;
+namespace game {
 	public class Country {
 		private static AppData apdat_;
 		
