@@ -42,7 +42,7 @@ namespace game {
 		public int[] enterpriseLevel_; // 企業レベル　0:地方　1:中堅 2:大企業
 		
 		public int electricStock_;
-		public int removalNam_;
+		public int removalNum_;
 		
 		public int friendship_; // 親密度　
 		public int friendshipPeriod_; // 親密度 イベント用
@@ -662,7 +662,7 @@ namespace game {
 			StreamUtil.WriteInt(os, (int)(exportId_));
 			StreamUtil.WriteInt(os, (int)(exportNum_));
 			StreamUtil.WriteInt(os, (int)(departureShipWait_));
-			StreamUtil.WriteInt(os, (int)(removalNam_));
+			StreamUtil.WriteInt(os, (int)(removalNum_));
 			StreamUtil.WriteInt(os, (int)(friendship_));
 			StreamUtil.WriteInt(os, (int)(friendshipPeriod_));
 		}
@@ -716,7 +716,7 @@ namespace game {
 			exportId_ = (int)(StreamUtil.ReadInt(stream));
 			exportNum_ = (int)(StreamUtil.ReadInt(stream));
 			departureShipWait_ = (int)(StreamUtil.ReadInt(stream));
-            removalNam_ = (int)(StreamUtil.ReadInt(stream));
+            removalNum_ = (int)(StreamUtil.ReadInt(stream));
 			friendship_ = (int)(StreamUtil.ReadInt(stream));
 			friendshipPeriod_ = (int)(StreamUtil.ReadInt(stream));
 		}

@@ -661,9 +661,9 @@ public class Worker {
 							int mx = 189;
 							int popT = (apdat_.countries_[0].population_ - 10000) / mx - 1;
 							int popN = AppData.ClampMax(20,
-								c.population_ / 2 / 2 - c.removalNam_);
+								c.population_ / 2 / 2 - c.removalNum_);
 							apdat_.countries_[0].population_ += popN;
-							c.removalNam_ += popN;
+							c.removalNum_ += popN;
 							int popR = (apdat_.countries_[0].population_ - 10000) / mx - 1;
 							// Build only when the sale moved population into a new step and the
 							// step is within the list of extra chips.
