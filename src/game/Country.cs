@@ -186,8 +186,8 @@ namespace game {
 			if(!isOpenedRoute_) {
 				return;
 			}
-			main.AppData.ERR_OBJ_FUNC = name_ + ":update";
-			main.AppData.ERR_OBJ_LINE = 0;
+			AppData.ERR_OBJ_FUNC = name_ + ":update";
+			AppData.ERR_OBJ_LINE = 0;
 			if (id_ != 0) {
 				// The counter starts at 0 on a new country, so the first departure try runs on the
 				// first update. After that it runs once every 61 updates.
@@ -197,13 +197,13 @@ namespace game {
 					departureShipWait_ = DEPARTURE_SHIP_INTERVAL;
 				}
 			}
-			main.AppData.ERR_OBJ_LINE = 1;
+			AppData.ERR_OBJ_LINE = 1;
 			// Everything below runs at most once per change of the day value in ints[3].
 			if(oldDay_ == apdat_.save_.ints[3]) {//日付が変わっていないので
 				return;
 			}
 			oldDay_ = apdat_.save_.ints[3];
-			main.AppData.ERR_OBJ_LINE = 2;
+			AppData.ERR_OBJ_LINE = 2;
 		}
 		
 		public void DepartureShip() {//各国ごとの行き先を設定
@@ -282,7 +282,7 @@ namespace game {
 							departOn = ships[2];
 					}
 				}
-				if(purchases != null && departOn != (Ship)null) {
+				if(purchases != null && departOn != null) {
 					for (int i = 0; i < purchases.Size() - 1; i++) {
 						for (int j = purchases.Size() - 1; j > i; j--) {
 							int ii = ((int[])purchases.ElementAt(j))[0];
@@ -323,7 +323,7 @@ namespace game {
 			if(departOnOther == null) {
 				departOnOther = ships[5];
 			}
-			if(departOnOther != (Ship)null && userShipOpen) {
+			if(departOnOther != null && userShipOpen) {
 				departOnOther.tourMode_ = 3;
 				departOnOther.progressMile_ = apdat_.countries_[id_].mile_;
 				departOnOther.isGoUserPort_ = true;
@@ -618,19 +618,19 @@ namespace game {
 
 		#region Serialize
 		public void Serialize(OutputStream os) {
-            StreamUtil.WriteInt(os, (int)(population_));
+            StreamUtil.WriteInt(os, population_);
 			apdat_.SerializeStock(os, stocks_);
 			apdat_.SerializeStock(os, oldStocks_);
 			apdat_.SerializeStock(os, stocksSlow_);
-			StreamUtil.WriteInt(os, (int)(isOpenedRoute_ ? 1 : 0));
-			StreamUtil.WriteInt(os, (int)(oldDay_));
-			StreamUtil.WriteInt(os, (int)(purchaseNums_.Length));
+			StreamUtil.WriteInt(os, isOpenedRoute_ ? 1 : 0);
+			StreamUtil.WriteInt(os, oldDay_);
+			StreamUtil.WriteInt(os, purchaseNums_.Length);
 			for (int i = 0; i < purchaseNums_.Length; i++) {
-				StreamUtil.WriteInt(os, (int)(purchaseNums_[i]));
+				StreamUtil.WriteInt(os, purchaseNums_[i]);
 			}
-			StreamUtil.WriteInt(os, (int)(purchaseMax_.Length));
+			StreamUtil.WriteInt(os, purchaseMax_.Length);
 			for (int i = 0; i < purchaseMax_.Length; i++) {
-				StreamUtil.WriteInt(os, (int)(purchaseMax_[i]));
+				StreamUtil.WriteInt(os, purchaseMax_[i]);
 			}
 			apdat_.SerializeGraph(os, demandGraph_);
 			apdat_.SerializeGraph(os, productGraph_);
@@ -638,33 +638,33 @@ namespace game {
 			// same order before Deserialize runs, with -1 meaning an empty slot.
 			for (int i = 0; i < shipSlot_.Length; i++) {
 				if(shipSlot_[i] == null)
-					StreamUtil.WriteInt(os, (int)(-1));
+					StreamUtil.WriteInt(os, -1);
 				else
-					StreamUtil.WriteInt(os, (int)(apdat_.ships_.IndexOf(shipSlot_[i])));
+					StreamUtil.WriteInt(os, apdat_.ships_.IndexOf(shipSlot_[i]));
 			}
 			for (int i = 0; i < enterpriseLevel_.Length; i++) {
-				StreamUtil.WriteInt(os, (int)(enterpriseLevel_[i]));
+				StreamUtil.WriteInt(os, enterpriseLevel_[i]);
 			}
-			StreamUtil.WriteInt(os, (int)(consumeTermWeek_.Size()));
+			StreamUtil.WriteInt(os, consumeTermWeek_.Size());
 			for (int i = 0; i < consumeTermWeek_.Size(); i++) {
 				short[] data = (short[])consumeTermWeek_.ElementAt(i);
 				StreamUtil.WriteByte(os, (sbyte)(data[0]));
-				StreamUtil.WriteShort(os, (short)(data[1]));
+				StreamUtil.WriteShort(os, data[1]);
 				StreamUtil.WriteByte(os, (sbyte)(data[2]));
 			}
-			StreamUtil.WriteInt(os, (int)(manpower_));
-			StreamUtil.WriteInt(os, (int)(drunk_));
-			StreamUtil.WriteInt(os, (int)(sweets_));
-			StreamUtil.WriteInt(os, (int)(outdoor_));
-			StreamUtil.WriteInt(os, (int)(fat_));
-			StreamUtil.WriteInt(os, (int)(sick_));
-			StreamUtil.WriteInt(os, (int)(wounded_));
-			StreamUtil.WriteInt(os, (int)(exportId_));
-			StreamUtil.WriteInt(os, (int)(exportNum_));
-			StreamUtil.WriteInt(os, (int)(departureShipWait_));
-			StreamUtil.WriteInt(os, (int)(removalNum_));
-			StreamUtil.WriteInt(os, (int)(friendship_));
-			StreamUtil.WriteInt(os, (int)(friendshipPeriod_));
+			StreamUtil.WriteInt(os, manpower_);
+			StreamUtil.WriteInt(os, drunk_);
+			StreamUtil.WriteInt(os, sweets_);
+			StreamUtil.WriteInt(os, outdoor_);
+			StreamUtil.WriteInt(os, fat_);
+			StreamUtil.WriteInt(os, sick_);
+			StreamUtil.WriteInt(os, wounded_);
+			StreamUtil.WriteInt(os, exportId_);
+			StreamUtil.WriteInt(os, exportNum_);
+			StreamUtil.WriteInt(os, departureShipWait_);
+			StreamUtil.WriteInt(os, removalNum_);
+			StreamUtil.WriteInt(os, friendship_);
+			StreamUtil.WriteInt(os, friendshipPeriod_);
 		}
 
 		/// <summary>
@@ -672,53 +672,53 @@ namespace game {
 		/// allocated, for example by Load, because they are filled in place.
 		/// </summary>
 		public void Deserialize(InputStream stream) {
-		    population_ = (int)(StreamUtil.ReadInt(stream));
+		    population_ = StreamUtil.ReadInt(stream);
             apdat_.DeserializeStock(stream, stocks_);
 			apdat_.DeserializeStock(stream, oldStocks_);
 			apdat_.DeserializeStock(stream, stocksSlow_);
-			isOpenedRoute_ = (int)(StreamUtil.ReadInt(stream)) == 1;
-			oldDay_ = (int)(StreamUtil.ReadInt(stream));
-			purchaseNums_ = new int[(int)(StreamUtil.ReadInt(stream))];
+			isOpenedRoute_ = StreamUtil.ReadInt(stream) == 1;
+			oldDay_ = StreamUtil.ReadInt(stream);
+			purchaseNums_ = new int[StreamUtil.ReadInt(stream)];
 			for (int i = 0; i < purchaseNums_.Length; i++) {
-				purchaseNums_[i] = (int)(StreamUtil.ReadInt(stream));
+				purchaseNums_[i] = StreamUtil.ReadInt(stream);
 			}
-			purchaseMax_ = new int[(int)(StreamUtil.ReadInt(stream))];
+			purchaseMax_ = new int[StreamUtil.ReadInt(stream)];
 			for (int i = 0; i < purchaseMax_.Length; i++) {
-				purchaseMax_[i] = (int)(StreamUtil.ReadInt(stream));
+				purchaseMax_[i] = StreamUtil.ReadInt(stream);
 			}
 			demandGraph_ = apdat_.DeserializeGraph(stream);
 			productGraph_ = apdat_.DeserializeGraph(stream);
 			// The slot count is not saved, so it comes from the id set in Init and must match the
 			// count used when saving.
 			for (int i = 0; i < shipSlot_.Length; i++) {
-				int index = (int)(StreamUtil.ReadInt(stream));
+				int index = StreamUtil.ReadInt(stream);
 				if(index == -1)
 					shipSlot_[i] = null;
 				else
 					shipSlot_[i] = (Ship)apdat_.ships_.ElementAt(index);
 			}
 			for (int i = 0; i < enterpriseLevel_.Length; i++) {
-				enterpriseLevel_[i] = (int)(StreamUtil.ReadInt(stream));
+				enterpriseLevel_[i] = StreamUtil.ReadInt(stream);
 			}
 			consumeTermWeek_.RemoveAllElements();
-			int num = (int)(StreamUtil.ReadInt(stream));
+			int num = StreamUtil.ReadInt(stream);
 			for (int i = 0; i < num; i++) {
-				short[] data = new short[]{(short)(StreamUtil.ReadByte(stream)), (short)(StreamUtil.ReadShort(stream)), (short)(StreamUtil.ReadByte(stream))};
+				short[] data = new short[]{StreamUtil.ReadByte(stream), StreamUtil.ReadShort(stream), StreamUtil.ReadByte(stream)};
 				consumeTermWeek_.AddElement(data);
 			}
-			manpower_ = (int)(StreamUtil.ReadInt(stream));
-			drunk_ = (int)(StreamUtil.ReadInt(stream));
-			sweets_ = (int)(StreamUtil.ReadInt(stream));
-			outdoor_ = (int)(StreamUtil.ReadInt(stream));
-			fat_ = (int)(StreamUtil.ReadInt(stream));
-			sick_ = (int)(StreamUtil.ReadInt(stream));
-			wounded_ = (int)(StreamUtil.ReadInt(stream));
-			exportId_ = (int)(StreamUtil.ReadInt(stream));
-			exportNum_ = (int)(StreamUtil.ReadInt(stream));
-			departureShipWait_ = (int)(StreamUtil.ReadInt(stream));
-            removalNum_ = (int)(StreamUtil.ReadInt(stream));
-			friendship_ = (int)(StreamUtil.ReadInt(stream));
-			friendshipPeriod_ = (int)(StreamUtil.ReadInt(stream));
+			manpower_ = StreamUtil.ReadInt(stream);
+			drunk_ = StreamUtil.ReadInt(stream);
+			sweets_ = StreamUtil.ReadInt(stream);
+			outdoor_ = StreamUtil.ReadInt(stream);
+			fat_ = StreamUtil.ReadInt(stream);
+			sick_ = StreamUtil.ReadInt(stream);
+			wounded_ = StreamUtil.ReadInt(stream);
+			exportId_ = StreamUtil.ReadInt(stream);
+			exportNum_ = StreamUtil.ReadInt(stream);
+			departureShipWait_ = StreamUtil.ReadInt(stream);
+            removalNum_ = StreamUtil.ReadInt(stream);
+			friendship_ = StreamUtil.ReadInt(stream);
+			friendshipPeriod_ = StreamUtil.ReadInt(stream);
 		}
 		#endregion
 	}
