@@ -127,7 +127,7 @@ namespace game {
 			if(ship == null) {//最初
 				ship = apdat_.shipModels_[shipModelId].Clone();
 				ship.homeCountry_ = id_;
-				ship.ChangeState(7);
+				ship.ChangeState(Ship.STATE_HOME);
 				apdat_.ships_.AddElement(ship);
 			}
 			else {//乗り換え
@@ -209,7 +209,7 @@ namespace game {
 		public void DepartureShip() {//各国ごとの行き先を設定
 			int num = 0;
 			for (int i = 0; i < shipSlot_.Length; i++) {
-				if(shipSlot_[i] != null && shipSlot_[i].state_ == 7) {
+				if(shipSlot_[i] != null && shipSlot_[i].state_ == Ship.STATE_HOME) {
 					num++;
 				}
 			}
@@ -228,15 +228,15 @@ namespace game {
 			}
 
 			// 船の種類の数とそれぞれの船の数を数える
-			Ship[] ships = new Ship[11];
-			int[] shipNum = new int[11];//船の種類の最大
+			Ship[] ships = new Ship[Ship.TYPE_END];
+			int[] shipNum = new int[Ship.TYPE_END];//船の種類の最大
 			for (int i = 0; i < shipSlot_.Length; i++) {
 				Ship ship = shipSlot_[i];
 				if(ship == null) {
 					continue;
 				}
 				shipNum[ship.type_]++;
-				if(ship.state_ == 7) {
+				if(ship.state_ == Ship.STATE_HOME) {
 					ships[ship.type_] = ship;
 				}
 			}
@@ -310,7 +310,7 @@ namespace game {
 					departOn.progressMile_ = apdat_.countries_[id_].mile_;
 					departOn.isGoUserPort_ = true;
 					departOn.InitMapOffsetPosition();
-					departOn.ChangeState(0);
+					departOn.ChangeState(Ship.STATE_SAILING);
 					return;
 				}
 			}
@@ -324,12 +324,12 @@ namespace game {
 				departOnOther = ships[5];
 			}
 			if(departOnOther != null && userShipOpen) {
-				departOnOther.tourMode_ = 3;
+				departOnOther.tourMode_ = Ship.TOURMODE_LEAVE_START;
 				departOnOther.progressMile_ = apdat_.countries_[id_].mile_;
 				departOnOther.isGoUserPort_ = true;
 				departOnOther.customersNum_ = 0;
 				departOnOther.InitMapOffsetPosition();
-				departOnOther.ChangeState(0);
+				departOnOther.ChangeState(Ship.STATE_SAILING);
 			}
 		}
 		
@@ -358,7 +358,7 @@ namespace game {
 				if(num <= 0)
 					num = 1;
 				Item item = apdat_.items_[i];
-				if(BitUtil.Check(item.flag_, 1)) {//食べ物の場合
+				if(BitUtil.Check(item.flag_, Item.FLAG_FOOD)) {//食べ物の場合
 					manpower_ += item.manpower_ * num;
 					drunk_ += item.drunk_ * num;
 					sweets_ += item.sweets_ * num;
@@ -519,7 +519,7 @@ namespace game {
 					continue;
 				}
 				//その国に船がまだいて輸入品を連続輸出できないとき、
-				if(shipSlot_[i].state_ == 0 && shipSlot_[i].isGoUserPort_ && mile_ - shipSlot_[i].progressMile_ < 200) {
+				if(shipSlot_[i].state_ == Ship.STATE_SAILING && shipSlot_[i].isGoUserPort_ && mile_ - shipSlot_[i].progressMile_ < 200) {
 					return false;
 				}
 			}
@@ -537,7 +537,7 @@ namespace game {
 				if(!enemy.exist_ || enemy.point_ != id_) {
 					continue;
 				}
-				if(!attackOnly || enemy.state_ == 1) {
+				if(!attackOnly || enemy.state_ == Enemy.STATE_ATTACK) {
 					num++;
 				}
 			}
@@ -553,7 +553,7 @@ namespace game {
 			for (int i = 0; i < stocksSlow_.Length; i++) {
 				// Only slow stocks of non-food items add to mood values. Food adds to the base
 				// fields when it is consumed.
-				if(stocksSlow_[i] > 0 && !BitUtil.Check(apdat_.items_[i].flag_, 1))
+				if(stocksSlow_[i] > 0 && !BitUtil.Check(apdat_.items_[i].flag_, Item.FLAG_FOOD))
 					p += stocksSlow_[i] * apdat_.items_[i].manpower_;
 			}
 			// Drunk reduces manpower by up to half. At drunk 100, a value of 80 becomes 40.
@@ -564,7 +564,7 @@ namespace game {
 		public int GetDrunk() {//その国の深酒の数値
 			int p = drunk_;
 			for (int i = 0; i < stocksSlow_.Length; i++) {
-				if(stocksSlow_[i] > 0 && !BitUtil.Check(apdat_.items_[i].flag_, 1))
+				if(stocksSlow_[i] > 0 && !BitUtil.Check(apdat_.items_[i].flag_, Item.FLAG_FOOD))
 					p += stocksSlow_[i] * apdat_.items_[i].drunk_;
 			}
 			return AppData.Clamp(p, 0, 100);
@@ -573,7 +573,7 @@ namespace game {
 		public int GetSweets() {//その国の甘味の数値
 			int p = sweets_;
 			for (int i = 0; i < stocksSlow_.Length; i++) {
-				if(stocksSlow_[i] > 0 && !BitUtil.Check(apdat_.items_[i].flag_, 1))
+				if(stocksSlow_[i] > 0 && !BitUtil.Check(apdat_.items_[i].flag_, Item.FLAG_FOOD))
 					p += stocksSlow_[i] * apdat_.items_[i].sweets_;
 			}
 			return AppData.Clamp(p, 0, 100);
@@ -582,7 +582,7 @@ namespace game {
 		public int GetOutdoor() {//その国の野外活動の数値
 			int p = outdoor_;
 			for (int i = 0; i < stocksSlow_.Length; i++) {
-				if(stocksSlow_[i] > 0 && !BitUtil.Check(apdat_.items_[i].flag_, 1))
+				if(stocksSlow_[i] > 0 && !BitUtil.Check(apdat_.items_[i].flag_, Item.FLAG_FOOD))
 					p += stocksSlow_[i] * apdat_.items_[i].outdoor_;
 			}
 			return AppData.Clamp(p, 0, 100);
@@ -591,7 +591,7 @@ namespace game {
 		public int GetFat() {//その国の肥満の数値
 			int p = fat_;
 			for (int i = 0; i < stocksSlow_.Length; i++) {
-				if(stocksSlow_[i] > 0 && !BitUtil.Check(apdat_.items_[i].flag_, 1))
+				if(stocksSlow_[i] > 0 && !BitUtil.Check(apdat_.items_[i].flag_, Item.FLAG_FOOD))
 					p += stocksSlow_[i] * apdat_.items_[i].fat_;
 			}
 			// High outdoor activity reduces fat by up to half. At outdoor 100, a value of 60 becomes
