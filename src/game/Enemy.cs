@@ -117,7 +117,7 @@ public class Enemy
 	private const int OBJTYPE_MISSILE_SILO = 17;
 
 	private const int OBJTYPE_MISSILE_ATK = 18;
-	private java.util.Vector objects_ = new java.util.Vector();
+	private Vector objects_ = new Vector();
 	private const int PARAM_TYPE = 0;
 
 	private const int PARAM_X = 1;
@@ -246,10 +246,10 @@ public class Enemy
 		}
 
 		AppData.ERR_OBJ_LINE = 2;
-		int[] sprFromCrystal = apdat_.resCom_.seb[OBJTYPE_CHANGE_SHIP].GetSprite(0, 1);
+		int[] sprFromCrystal = apdat_.resCom_.seb[13].GetSprite(0, 1);
 		int ax = sprFromCrystal[6];
 		int ay = sprFromCrystal[7];
-		int[] sprToCountry = apdat_.resCom_.seb[OBJTYPE_CHANGE_SHIP].GetSprite(point_, 1);
+		int[] sprToCountry = apdat_.resCom_.seb[13].GetSprite(point_, 1);
 		int dx = sprToCountry[6] - ax;
 		int dy = sprToCountry[7] - ay;
 		if (point_ < apdat_.countries_.Length)
@@ -315,12 +315,12 @@ public class Enemy
 			}
 			MoveViewSea(dir_, -move);
 			AppData.ERR_OBJ_LINE = 2;
-			if (type_ == OBJTYPE_CANNON)
+			if (type_ == Ship.TYPE_RAFT)
 			{
 				int rapid = 128;
 				waveAngle_ = (waveAngle_ + rapid * move / (1024 * 4)) % 4096;
 			}
-			else if (type_ == OBJTYPE_WORKER_FLY_L || type_ == OBJTYPE_WORKER_FLY_R)
+			else if (type_ == Ship.TYPE_GALLEON || type_ == Ship.TYPE_MISSILE)
 			{
 				int rapid = 128;
 				if (waveAngle_ > 3072 || waveAngle_ < 1024)
@@ -329,12 +329,12 @@ public class Enemy
 				}
 				waveAngle_ = (waveAngle_ + rapid * move / (1024 * 4)) % 4096;
 			}
-			else if (type_ == OBJTYPE_WORKER_DIVE_R)
+			else if (type_ == Ship.TYPE_KRAKEN)
 			{
 				int rapid = 128;
 				waveAngle_ = (waveAngle_ + rapid * move / (1024 * 4)) % 4096;
 			}
-			else if (type_ == OBJTYPE_WORKER_DIVE_L)
+			else if (type_ == Ship.TYPE_TUNA)
 			{
 				int rapid = 256;
 				waveAngle_ = (waveAngle_ + rapid * move / (1024 * 4)) % 4096;
@@ -368,7 +368,7 @@ public class Enemy
 			}
 			else if (state_ == STATE_ATTACK)
 			{
-				int[] sprToCrystal = apdat_.resCom_.seb[OBJTYPE_CHANGE_SHIP].GetSprite(point_, 1);
+				int[] sprToCrystal = apdat_.resCom_.seb[13].GetSprite(point_, 1);
 				if (x_ / 4096 <= sprToCrystal[6])
 				{
 					dir_ = DIR_LEFT;
@@ -406,13 +406,13 @@ public class Enemy
 			}
 
 			AppData.ERR_OBJ_LINE = 9;
-			if (soldierState_ == SSTATE_SHOT && soldierShotFrame_ < apdat_.resBattleSeb_.seb[OBJTYPE_MISSILE_UP].GetMaxFrame() - 1)
+			if (soldierState_ == SSTATE_SHOT && soldierShotFrame_ < apdat_.resBattleSeb_.seb[14].GetMaxFrame() - 1)
 			{
 				soldierShotFrame_++;
 			}
 			if (soldierState_ == SSTATE_EXCITE || soldierState_ == SSTATE_SHOT)
 			{
-				soldierLoopFrame_ = (soldierLoopFrame_ + 1) % apdat_.resBattleSeb_.seb[OBJTYPE_CHANGE_SHIP].GetMaxFrame();
+				soldierLoopFrame_ = (soldierLoopFrame_ + 1) % apdat_.resBattleSeb_.seb[13].GetMaxFrame();
 			}
 			int py = cam[PARAM_X];
 			AppData.ERR_OBJ_LINE = 10;
@@ -460,7 +460,7 @@ public class Enemy
 						{
 							int dd = 1;
 							if (o[PARAM_TYPE] == OBJTYPE_WORKER_FLY_L) dd = -1;
-							o[PARAM_FRAME] = (o[PARAM_FRAME] + dd + apdat_.resBattleSeb_.seb[OBJTYPE_WATER].GetMaxFrame()) % apdat_.resBattleSeb_.seb[OBJTYPE_WATER].GetMaxFrame();
+							o[PARAM_FRAME] = (o[PARAM_FRAME] + dd + apdat_.resBattleSeb_.seb[11].GetMaxFrame()) % apdat_.resBattleSeb_.seb[11].GetMaxFrame();
 						}
 						if (o[PARAM_Y] > 0)
 						{
@@ -477,7 +477,7 @@ public class Enemy
 					case OBJTYPE_WORKER_DIVE_L:
 					case OBJTYPE_WORKER_DIVE_R:
 						{
-							int aspeed = apdat_.resBattleSeb_.seb[OBJTYPE_KRAKEN_ARM].GetMaxFrame();
+							int aspeed = apdat_.resBattleSeb_.seb[12].GetMaxFrame();
 							if (o[PARAM_FRAME] < aspeed - 1)
 							{
 								o[PARAM_FRAME]++;
@@ -550,15 +550,15 @@ public class Enemy
 			{
 				int result = -1;
 				AppData.ERR_OBJ_LINE = 14;
-				if (type_ == OBJTYPE_WORKER_DIVE_R)
+				if (type_ == Ship.TYPE_KRAKEN)
 				{
 					result = AttackKrakenArm(ply, myInfo_, eni, shipInfo_);
 				}
-				else if (type_ == OBJTYPE_WORKER_DIVE_L)
+				else if (type_ == Ship.TYPE_TUNA)
 				{
 					result = AttackTuna(ply, myInfo_, eni, shipInfo_);
 				}
-				else if (type_ == OBJTYPE_WORKER_FLY_R)
+				else if (type_ == Ship.TYPE_MISSILE)
 				{
 					result = AttackMissileShip(ply, myInfo_, eni, shipInfo_);
 				}
@@ -581,11 +581,11 @@ public class Enemy
 				else if (result == 1)
 				{
 					int attack = offense_;
-					if (type_ == OBJTYPE_WORKER_DIVE_R)
+					if (type_ == Ship.TYPE_KRAKEN)
 					{
 						attack /= 2;
 					}
-					if (type_ == OBJTYPE_WORKER_FLY_R)
+					if (type_ == Ship.TYPE_MISSILE)
 					{
 						attack /= 3;
 					}
@@ -613,15 +613,15 @@ public class Enemy
 			{
 				int result = -1;
 				AppData.ERR_OBJ_LINE = 18;
-				if (battleShip_.type_ == OBJTYPE_WORKER_DIVE_R)
+				if (battleShip_.type_ == Ship.TYPE_KRAKEN)
 				{
 					result = AttackKrakenArm(eni, shipInfo_, ply, myInfo_);
 				}
-				else if (battleShip_.type_ == OBJTYPE_WORKER_DIVE_L)
+				else if (battleShip_.type_ == Ship.TYPE_TUNA)
 				{
 					result = AttackTuna(eni, shipInfo_, ply, myInfo_);
 				}
-				else if (battleShip_.type_ == OBJTYPE_WORKER_FLY_R)
+				else if (battleShip_.type_ == Ship.TYPE_MISSILE)
 				{
 					result = AttackMissileShip(eni, shipInfo_, ply, myInfo_);
 				}
@@ -646,11 +646,11 @@ public class Enemy
 				{
 					AppData.ERR_OBJ_LINE = 20;
 					int attack = battleShip_.offense_;
-					if (battleShip_.type_ == OBJTYPE_WORKER_DIVE_R)
+					if (battleShip_.type_ == Ship.TYPE_KRAKEN)
 					{
 						attack /= 2;
 					}
-					if (battleShip_.type_ == OBJTYPE_WORKER_FLY_R)
+					if (battleShip_.type_ == Ship.TYPE_MISSILE)
 					{
 						attack /= 3;
 					}
@@ -733,9 +733,9 @@ public class Enemy
 					else
 					{
 						AppData.ERR_OBJ_LINE = 27;
-						if (battleShip_.type_ == OBJTYPE_WORKER_FLY_R && !apdat_.CheckAlreadyEvent(41))
+						if (battleShip_.type_ == Ship.TYPE_MISSILE && !apdat_.CheckAlreadyEvent(41))
 						{
-							Seb resSeb = apdat_.resCom_.seb[OBJTYPE_CHANGE_SHIP];
+							Seb resSeb = apdat_.resCom_.seb[13];
 
 							AppData.ERR_OBJ_LINE = 28;
 							int minDist = int.MaxValue;
@@ -776,7 +776,7 @@ public class Enemy
 						AppData.ERR_OBJ_LINE = 31;
 					}
 				}
-				else if (battleFrame_ > OBJTYPE_WORKER_DIVE_R)
+				else if (battleFrame_ > 10)
 				{
 					if (target == eni)
 					{
@@ -788,7 +788,7 @@ public class Enemy
 						}
 					}
 				}
-				else if (battleFrame_ == OBJTYPE_WORKER_DIVE_R)
+				else if (battleFrame_ == 10)
 				{
 					if (target == eni)
 					{
@@ -992,13 +992,13 @@ public class Enemy
 			soldierShotFrame_ = 0;
 			missileSilo_[0][PARAM_VY] = missileSilo_[1][PARAM_VY] = missileSilo_[2][PARAM_VY] = 0;
 		}
-		else if (battleFrame_ <= OBJTYPE_WORKER_DIVE_R)
+		else if (battleFrame_ <= 10)
 		{
-			if (battleFrame_ == OBJTYPE_WORKER_DIVE_R)
+			if (battleFrame_ == 10)
 			{
 				soldierState_ = SSTATE_EXCITE;
 				int[] spr = apdat_.resBattleSeb_.seb[23].GetSprite(fromInfo[INFO_DIR], 0);
-				missileSilo_[2] = AddObject(OBJTYPE_MISSILE_SILO, fromParam[PARAM_X] + (spr[6] + (dir) * OBJTYPE_WORKER_DIVE_R) * 4096, fromParam[PARAM_Y] + spr[7] * 4096 + 0x400 * 20, 0, -0x400 * 2);
+				missileSilo_[2] = AddObject(OBJTYPE_MISSILE_SILO, fromParam[PARAM_X] + (spr[6] + (dir) * 10) * 4096, fromParam[PARAM_Y] + spr[7] * 4096 + 0x400 * 20, 0, -0x400 * 2);
 				missileSilo_[1] = AddObject(OBJTYPE_MISSILE_SILO, fromParam[PARAM_X] + (spr[6] + (dir) * 5) * 4096, fromParam[PARAM_Y] + spr[7] * 4096 + 0x400 * 20, 0, -0x400 * 2);
 				missileSilo_[0] = AddObject(OBJTYPE_MISSILE_SILO, fromParam[PARAM_X] + (spr[6] + (dir) * 0) * 4096, fromParam[PARAM_Y] + spr[7] * 4096 + 0x400 * 20, 0, -0x400 * 2);
 			}
@@ -1022,7 +1022,7 @@ public class Enemy
 			fromParam[PARAM_X] = toParam[PARAM_X] + (dir) * 160 * 4096;
 			fromParam[PARAM_Y] = 0x400 * 20;
 			fromParam[PARAM_VY] = 0;
-			fromParam[PARAM_VX] = (-dir) * OBJTYPE_WORKER_DIVE_R * 4096;
+			fromParam[PARAM_VX] = (-dir) * 10 * 4096;
 		}
 		else if (battleFrame_ > 62)
 		{
@@ -1034,7 +1034,7 @@ public class Enemy
 			AddObject(OBJTYPE_EXPL_S, fromParam[PARAM_X], fromParam[PARAM_Y], 0, 0);
 			toParam[PARAM_VX] = -sdist * 4096 * 20;
 			cameraLinkObject_ = toParam;
-			AddObject(OBJTYPE_WATER, fromParam[PARAM_X] + (dir) * 4096 * OBJTYPE_WORKER_DIVE_R, 0x400 * 100, 0, -0x400 * 40);
+			AddObject(OBJTYPE_WATER, fromParam[PARAM_X] + (dir) * 4096 * 10, 0x400 * 100, 0, -0x400 * 40);
 			AddObject(OBJTYPE_WATER, fromParam[PARAM_X], 0x400 * 100, 0, -0x400 * 40);
 			return 1;
 		}
@@ -1237,22 +1237,22 @@ public class Enemy
 		{
 			int rate = 0;
 			float idx = (float)waveAngle_ / 4096;
-			if (type_ == OBJTYPE_CANNON)
+			if (type_ == Ship.TYPE_RAFT)
 			{
 				rate = -(int)((JMath.Sin(idx) - 1) * 2);
 				if (waveAngle_ > 0x800) { rate /= 2; }
 			}
-			else if (type_ == OBJTYPE_WORKER_FLY_L || type_ == OBJTYPE_WORKER_FLY_R)
+			else if (type_ == Ship.TYPE_GALLEON || type_ == Ship.TYPE_MISSILE)
 			{
 				rate = -(int)((JMath.Sin(idx) - 1) * 3);
 				if (waveAngle_ > 0x800) { rate /= 2; }
 			}
-			else if (type_ == OBJTYPE_WORKER_DIVE_R)
+			else if (type_ == Ship.TYPE_KRAKEN)
 			{
 				rate = -(int)((JMath.Sin(idx) + 1) * 3);
 				if (waveAngle_ < 0x800) { rate /= 2; }
 			}
-			else if (type_ == OBJTYPE_WORKER_DIVE_L)
+			else if (type_ == Ship.TYPE_TUNA)
 			{
 				rate = -(int)((JMath.Sin(idx) + 1) * 3);
 				if (waveAngle_ < 0x800) { rate /= 2; }
@@ -1298,9 +1298,9 @@ public class Enemy
 				if (type == OBJTYPE_EXPL_S) img = 4;
 				if (type == OBJTYPE_EXPL_L) img = 5;
 				if (type == OBJTYPE_CANNON) img = 2;
-				if (type == OBJTYPE_WORKER_FLY_L || type == OBJTYPE_WORKER_FLY_R) img = OBJTYPE_WATER;
-				if (type == OBJTYPE_WORKER_DIVE_R || type == OBJTYPE_WORKER_DIVE_L) img = OBJTYPE_KRAKEN_ARM;
-				if (type == OBJTYPE_WATER) img = OBJTYPE_MISSILE_SILO;
+				if (type == OBJTYPE_WORKER_FLY_L || type == OBJTYPE_WORKER_FLY_R) img = 11;
+				if (type == OBJTYPE_WORKER_DIVE_R || type == OBJTYPE_WORKER_DIVE_L) img = 12;
+				if (type == OBJTYPE_WATER) img = 17;
 				if (type == OBJTYPE_KRAKEN_ARM) img = 19;
 				if (type == OBJTYPE_MISSILE_SILO || type == OBJTYPE_MISSILE_UP || type == OBJTYPE_MISSILE_ATK)
 				{
@@ -1379,7 +1379,7 @@ public class Enemy
 				int sdist = dir * 2 - 1;
 				for (int i = 0; i < num; i++)
 				{
-					int st = OBJTYPE_WORKER_DIVE_R;
+					int st = 10;
 					int sf = 0;
 					if ((info == myInfo_ && battleState_ == BSTATE_ATTACK) || (info == shipInfo_ && battleState_ == BSTATE_DEFENSE))
 					{
@@ -1387,11 +1387,11 @@ public class Enemy
 						{
 							if (info[INFO_DIR] == DIR_LEFT)
 							{
-								st = OBJTYPE_MISSILE_UP;
+								st = 14;
 							}
 							else
 							{
-								st = OBJTYPE_MISSILE_DOWN_R;
+								st = 16;
 							}
 							sf = soldierShotFrame_;
 						}
@@ -1399,24 +1399,24 @@ public class Enemy
 						{
 							if (info[INFO_DIR] == DIR_LEFT)
 							{
-								st = OBJTYPE_CHANGE_SHIP;
+								st = 13;
 							}
 							else
 							{
-								st = OBJTYPE_MISSILE_DOWN_L;
+								st = 15;
 							}
 							sf = soldierLoopFrame_ % apdat_.resBattleSeb_.seb[st].GetMaxFrame();
 						}
 					}
 					apdat_.resBattleSeb_.seb[st].DrawFrame(g, x + spr[6] + (sdist) * (i) * 8, y + spr[7], apdat_.resBattleImg_.img, sf);
-					if (sf > 5 && (st == OBJTYPE_MISSILE_UP || st == OBJTYPE_MISSILE_DOWN_R))
+					if (sf > 5 && (st == 14 || st == 16))
 					{
-						if (info == shipInfo_ && battleShip_.type_ == OBJTYPE_WORKER_FLY_R && sf > (19) && st == OBJTYPE_MISSILE_UP) continue;
-						if (info == myInfo_ && type_ == OBJTYPE_WORKER_FLY_R && sf > (19)) continue;
+						if (info == shipInfo_ && battleShip_.type_ == Ship.TYPE_MISSILE && sf > (19) && st == 14) continue;
+						if (info == myInfo_ && type_ == Ship.TYPE_MISSILE && sf > (19)) continue;
 						int tx = 0;
-						if (st == OBJTYPE_MISSILE_UP)
+						if (st == 14)
 							tx = x + spr[6] + (sdist) * (i) * 8 - 20;
-						else if (st == OBJTYPE_MISSILE_DOWN_R)
+						else if (st == 16)
 							tx = x + spr[6] + (sdist) * (i) * 8 - 2;
 						AppData.DrawTextLayout(g, Language.LT("开炮！", ""),
 							tx - 2, y + spr[7] - 25, 24, 7, Graphics.GetColorOfRGB(0, 0, 0), 7, 0x22);
@@ -1431,9 +1431,9 @@ public class Enemy
 	{
 		if (state == STATE_ATTACK)
 		{
-			int[] sprFromCrystal = apdat_.resCom_.seb[OBJTYPE_CHANGE_SHIP].GetSprite(0, 1);
+			int[] sprFromCrystal = apdat_.resCom_.seb[13].GetSprite(0, 1);
 			int ax = sprFromCrystal[6];
-			int[] sprToCountry = apdat_.resCom_.seb[OBJTYPE_CHANGE_SHIP].GetSprite(point_, 1);
+			int[] sprToCountry = apdat_.resCom_.seb[13].GetSprite(point_, 1);
 			int dx = sprToCountry[6] - ax;
 			if (dx >= 0)
 			{
