@@ -285,7 +285,7 @@ namespace game {
 			
 			AppData.ERR_OBJ_LINE = 1;
 			if(funnelNum_ > 0) {
-				int span = TYPE_KRAKEN;
+				int span = 10;
 				smokeWait_ = (smokeWait_ + 1) % 20;
 				for(int i = 0; i < smokes_.Length; i++) {
 					if(smokeWait_ == i * span + span / 2) {
@@ -307,7 +307,7 @@ namespace game {
 					}
 				}
 			}
-			splashFrame_ = (splashFrame_ + 1) % TYPE_KRAKEN;
+			splashFrame_ = (splashFrame_ + 1) % 10;
 			AppData.ERR_OBJ_LINE = 2;
 			while(script_.Size() > 0) {
 				int[] cmd = (int[])script_.FirstElement();
@@ -593,7 +593,7 @@ namespace game {
 									apdat_.bus_.ship_ = this;
 									apdat_.bus_.CallBus(false);
 								}
-								else if(apdat_.bus_.ship_ == this && apdat_.bus_.state_ == 2) {
+								else if(apdat_.bus_.ship_ == this && apdat_.bus_.state_ == Bus.STATE_RIDE) {
 									tourMode_ = TOURMODE_LEAVE;
 								}
 							}
@@ -614,17 +614,17 @@ namespace game {
 								int ni = 0;
 								
 								for(int ngi = 0;ngi < apdat_.save_.ints[13];ngi++) {
-									int g = -1;
+									int itemId = -1;
 									
 									int cnum = 0;
 									if(ngi < apdat_.save_.ints[13]){
 										int[] slot = apdat_.commoditySlot_[ngi];
-										g = slot[0];
-										if(g == -1) { continue; }
+										itemId = slot[0];
+										if(itemId == -1) { continue; }
 										cnum = apdat_.GetCustomerNum(slot[0], apdat_.countries_[homeCountry_]);
 									}
 									else {
-										g = apdat_.demandList_[0];
+										itemId = apdat_.demandList_[0];
 									}
 									if(cnum == 0) {
 										cnum = 1;
@@ -640,7 +640,7 @@ namespace game {
 										
 										int ex = AppData.Random(3) + 2;
 										Human human = new Human();
-										human.ChangeState(1);
+										human.ChangeState(Human.STATE_MOVE);
 										human.offsetX_ = 2 * ex;
 										human.offsetY_ = ex;
 										human.x_ = x_ + human.offsetX_ - 10;
@@ -649,17 +649,17 @@ namespace game {
 										human.exitY_ = (int)human.y_;
 										human.dir_ = 3;
 										human.ship_ = this;
-										human.buyItemId_ = g;
+										human.buyItemId_ = itemId;
 										human.AddScriptCommandMove(tmp[0] + human.offsetX_, tmp[1] + human.offsetY_, 2);
 										human.AddScriptCommandDecideShop();
 										if(npos > 0 && pos1 % npos == 0) {
-											int[] list = (int[])(AppData.COUNTRY_CHARACTER[cid])[1];
+											int[] list = AppData.COUNTRY_CHARACTER[cid][1];
 											human.resourceId_ = list[pos2 % list.Length];
 											human.buyItemNum_ = 4;
 											pos2++;
 										}
 										else {
-											int[] list = (int[])(AppData.COUNTRY_CHARACTER[cid])[0];
+											int[] list = AppData.COUNTRY_CHARACTER[cid][0];
 											human.resourceId_ = list[ni % list.Length];
 											human.buyItemNum_ = 2;
 											ni++;
@@ -750,7 +750,7 @@ namespace game {
 									h.x_ = this.x_;
 									h.y_ = this.y_;
 									h.dir_ = 3;
-									h.ChangeState(1);
+									h.ChangeState(Human.STATE_MOVE);
 									h.AddScriptCommandMove(tmp[0], tmp[1], speed);
 									h.AddScriptCommandRemove();
 									
@@ -796,7 +796,7 @@ namespace game {
 									h.y_ = tmp[1];
 									h.dir_ = 1;
 									h.resourceId_ = -1;
-									h.ChangeState(1);
+									h.ChangeState(Human.STATE_MOVE);
 									h.AddScriptCommandMove((int)this.x_, (int)this.y_, speed);
 									h.AddScriptCommandRideShip();
 									
@@ -844,9 +844,9 @@ namespace game {
 						destEy = enemy_.y_ / 4096;
 					}
 					
-					bool battleship = CheckBattle();
+					bool inBattle = CheckBattle();
 
-					if(!battleship) {
+					if(!inBattle) {
 						Enemy target = null;
 						if(hp_ > 0) {
 							target = GetHitFrontEnemy();
@@ -898,15 +898,15 @@ namespace game {
 
 					Enemy enemy = GetHitFrontEnemy();
 					if(enemy != null && !apdat_.CheckAlreadyEvent(40)) {
-						string goCountryName = null;
+						string shipName = null;
 						if(homeCountry_ == 0) {
-							goCountryName = name_;
+							shipName = name_;
 						}
 						else {
-							goCountryName = Language.LT("<0>的<1>",
+							shipName = Language.LT("<0>的<1>",
 								apdat_.countries_[homeCountry_].name_ + "\t" + name_);
 						}
-						apdat_.ExecEvent(40, apdat_.save_.strs[0] + "\t" + enemy.name_ + "\t" + goCountryName);
+						apdat_.ExecEvent(40, apdat_.save_.strs[0] + "\t" + enemy.name_ + "\t" + shipName);
 						
 					}
 					int rapid = 5;
@@ -1011,10 +1011,10 @@ namespace game {
 						}
 					}
 					if(ei != -1) {
-						int oldEventId = apdat_.eventData_[ei].country_;
+						int oldCountry = apdat_.eventData_[ei].country_;
 						apdat_.eventData_[ei].country_ = tour_;
 						apdat_.ExecEvent(ei, apdat_.save_.strs[0] + "\t" + apdat_.countries_[tour_].name_ + "\t" + name_);
-						apdat_.eventData_[ei].country_ = oldEventId;
+						apdat_.eventData_[ei].country_ = oldCountry;
 					}
 				}
 				if(visitLength_ <= 0 || reservedDestory_) {
@@ -1162,7 +1162,7 @@ namespace game {
 			int[] src = new int[2];
 			for(int i = 0; i < apdat_.port_.terminals_.Size(); i++) {
 				Terminal terminal = (Terminal)apdat_.port_.terminals_.ElementAt(i);
-				if(terminal.state_ != 1
+				if(terminal.state_ != Terminal.STATE_EXECUTION
 					|| AppData.terminalType_[terminal.id_] != terminalType) {
 					continue;
 				}
@@ -1541,8 +1541,8 @@ namespace game {
 			}
 			else {
 				int[] resCP = apdat_.resCom_.seb[13].GetSprite(0, 1);
-				int x1 = (int)resCP[6];
-				int y1 = (int)resCP[7];
+				int x1 = resCP[6];
+				int y1 = resCP[7];
 				
 				int goCountry = goCountry_;
 				if(goCountry == 0) {
@@ -1550,8 +1550,8 @@ namespace game {
 				}
 				Country country = apdat_.countries_[goCountry];
 				int[] resCP2 = apdat_.resCom_.seb[13].GetSprite(goCountry, 1);
-				int x2 = (int)resCP2[6];
-				int y2 = (int)resCP2[7];
+				int x2 = resCP2[6];
+				int y2 = resCP2[7];
 				int x = x2 - x1;
 				int y = y2 - y1;
 		
