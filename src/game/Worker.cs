@@ -11,7 +11,7 @@ public class Worker {
 	private static Canvas canvas_;
 	private static readonly int[] WALK_DIR_TABLE = {1, 2, 3, 4};
 	private static readonly int[] REST_DIR_TABLE = {12, 12, 11, 11};
-	private java.util.Vector script_ = new java.util.Vector();
+	private Vector script_ = new Vector();
 	private int[] scriptTmpPos_ = new int[2];
 	private int[] carryOffset_ = new int[2];
 	private const int FIELD_TIME = 24*60*60*1000;
@@ -161,7 +161,6 @@ public class Worker {
 		} else if(workshopModel.IsLaboratory()) {
 			int key = apdat_.save_.ints[5];
 			Item item = apdat_.items_[key];
-			int deb = item.researchTime_;
 			if(isGather) {
 				if(workshop_.kairo_) {
 					// A kairo workshop advances research at twice the normal speed.
@@ -172,7 +171,7 @@ public class Worker {
 				workshop_.SetFrame(AppData.ClampMin((workshop_.GetFrame() + 1) % apdat_.frmGame_.resChip_.seb[workshop_.GetModel().sebId_].GetMaxFrame(),1));
 				if(item.researchTime_ <= apdat_.save_.ints[6]) {
 					apdat_.SetFindItem(key, true, true);
-					apdat_.AddPopupMessage(1, kairo.unity.util.Language.LT("『<0>』的研究完成了", item.name_));
+					apdat_.AddPopupMessage(1, Language.LT("『<0>』的研究完成了", item.name_));
 					apdat_.save_.ints[5] = - 1;
 					// The count is clamped, so completing research cannot wrap around
 					// int.MaxValue.
@@ -195,7 +194,7 @@ public class Worker {
 			int norma = 0;
 			Item item = apdat_.items_[itemKey];
 			int[] bom = item.plantMaterials_;
-			int sebad = item.plantTime_;
+			int plantTime = item.plantTime_;
 			if(workshop_.plantNorma_ == 0) {
 				workshop_.plantNorma_ = GetPlantNorma();
 			}
@@ -230,7 +229,7 @@ public class Worker {
 							workshop_.SetSmokeFrame(i, 0);	//もくもく開始
 						}
 					}
-					if(workshop_.GetWorkTime() >= sebad) {
+					if(workshop_.GetWorkTime() >= plantTime) {
 						for(int i = 0; i < bom.Length; i ++) {
 							// Materials are consumed per unit, and stock cannot go below zero.
 							workshop_.GetStocks()[i] = AppData.ClampMin(workshop_.GetStocks()[i] - bom[i], 0);
@@ -255,7 +254,7 @@ public class Worker {
 				}
 				workshop_.SetFrame(0);	//原則、回収モード
 				int rest = GetCarryWeight() - apdat_.GetItemsNum(stocks_);
-				java.util.Vector v = new java.util.Vector();
+				Vector v = new Vector();
 				if(norma == 0) {
 					if(!PlantChange()) {
 						assignGather = true;
@@ -299,14 +298,14 @@ public class Worker {
 					for(int n = 0; n < norma; n ++) {
 						for(int i = 0; i < extra.Length; i ++) {
 							int matKey = i;
-							int sebNum = bom[i];
-							if(sebNum <= 0) continue;
+							int unitNum = bom[i];
+							if(unitNum <= 0) continue;
 							// The first pick takes the remainder that is not a full batch, and
 							// later picks take whole batches. For example, needing 5 with 3 per
 							// unit picks 2, then 3.
-							int pickNum = extra[i] % sebNum;
+							int pickNum = extra[i] % unitNum;
 							if(pickNum == 0) {
-								pickNum = AppData.ClampMax(AppData.ClampMax(sebNum, extra[i]), exReserves[i]);
+								pickNum = AppData.ClampMax(AppData.ClampMax(unitNum, extra[i]), exReserves[i]);
 							}
 							if(pickNum == 0) continue;
 							// Stops this pass over the materials once the carry weight would be
@@ -428,10 +427,10 @@ public class Worker {
 						// Projects the movement onto the two isometric screen axes (2:1 slope) to
 						// pick one of four facing directions; on an exact tie the previous angle
 						// is kept.
-						float fdt = (float)(dx + dy * 30 / 15);
-						float fdy = (float)(dy - dx * 15 / 30);
-						float fstx = (float)(fdt >= 0 ? fdt : - fdt);
-						float fsty = (float)(fdy >= 0 ? fdy : - fdy);
+						float fdt = dx + dy * 30 / 15;
+						float fdy = dy - dx * 15 / 30;
+						float fstx = fdt >= 0 ? fdt : - fdt;
+						float fsty = fdy >= 0 ? fdy : - fdy;
 						if(fstx > fsty) {
 							if(fdt < 0) {
 								angle_ = 3;
@@ -477,7 +476,7 @@ public class Worker {
 			case SCR_MOOR_WAIT:
 				anim_ = REST_DIR_TABLE[angle_];
 				// Waits until the ship is gone or reaches ship state 4 before picking up cargo.
-				if(workingShip_ == null || workingShip_.state_ == 4) {
+				if(workingShip_ == null || workingShip_.state_ == Ship.STATE_TERMINAL_MOOR) {
 					script_.RemoveElementAt(0);
 					continue;
 				}
@@ -652,7 +651,7 @@ public class Worker {
 							}
 						} else {
 							human.fukidashiNo_ = 8;
-							human.fukidashiTime_ = WORKER_CARRY_WEIGHT;
+							human.fukidashiTime_ = 10;
 						}
 						if(human.ship_ != null) {
 							// Population threshold step: every 189 population above 10000 unlocks
@@ -706,7 +705,6 @@ public class Worker {
 			if(workshop_ == null) {
 				return;
 			}
-			int chipKey = workshop_.GetModelId();
 			if(workshopModel.IsLaboratory() || workshopModel.IsPlant()) {
 				AppData.ERR_OBJ_LINE = 1;
 				Plant();
@@ -858,10 +856,10 @@ public class Worker {
 					v.Normalize();
 				}
 				if(v.x_ != 0 || v.z_ != 0) {
-					float fdt = (float)(dx + dy * 30 / 15);
-					float fdy = (float)(dy - dx * 15 / 30);
-					float fstx = (float)(fdt >= 0 ? fdt : - fdt);
-					float fsty = (float)(fdy >= 0 ? fdy : - fdy);
+					float fdt = dx + dy * 30 / 15;
+					float fdy = dy - dx * 15 / 30;
+					float fstx = fdt >= 0 ? fdt : - fdt;
+					float fsty = fdy >= 0 ? fdy : - fdy;
 					if(fstx > fsty) {
 						if(fdt < 0) {
 							angle_ = 3;
@@ -1036,7 +1034,7 @@ public class Worker {
 		} else {
 			storeReserved = store.GetRestStockReserved(this);
 		}
-		java.util.Vector v = new java.util.Vector();
+		Vector v = new Vector();
 		for(int i = limitKey - 1; i >= 0 && rest > 0 && storeReserved > 0; i --) {
 			int storeKey = key + i;
 			if(stocks[storeKey] <= 0) continue;
@@ -1066,7 +1064,7 @@ public class Worker {
 	/// </summary>
 	private bool UnloadingContainer(Ship ship) {
 		int rest = GetCarryWeight();
-		java.util.Vector v = new java.util.Vector();
+		Vector v = new Vector();
 		for(int i = 0; i < ship.stocks_.Length; i ++) {
 			if(ship.stocks_[i] <= 0) continue;
 			int num = AppData.ClampMax(ship.stocks_[i], rest);
@@ -1077,7 +1075,7 @@ public class Worker {
 		if(v.Size() == 0) {
 			return false;
 		}
-		pickItems_ = (int[][])JTool.MakeArray<int[][]>(new int[]{v.Size(), 2});
+		pickItems_ = JTool.MakeArray<int[][]>(new int[]{v.Size(), 2});
 		for(int i = 0; i < pickItems_.Length; i ++) {
 			pickItems_[i] = (int[])v.ElementAt(i);
 		}
@@ -1104,7 +1102,7 @@ public class Worker {
 		int[] tmp = new int[2];
 		pickChip_ = null;
 		pickItems_ = new int[0][];
-		Port.Node[][] dtmp = null;
+		Port.Node[][] workshopNodeMap = null;
 		pickItemsChipNum_ = 0;
 		if(chip != null) pickItemsChipNum_ = 1;
 		apdat_.GetCellLocation(x_, y_, tmp);
@@ -1123,8 +1121,8 @@ public class Worker {
 				nodeMap = apdat_.port_.UpdateDijkstra(tmp[0], tmp[1]);
 			}
 			if(chip == null) {
-				java.util.Vector vec = new java.util.Vector();
-				java.util.Vector dijkstra = new java.util.Vector();
+				Vector vec = new Vector();
+				Vector dijkstra = new Vector();
 				MapChip[] cs = GetLinkedStores(nodeMap, isMaterial);
 				for(int i = 0; i < cs.Length; i ++) {
 					Port.Node node = apdat_.port_.GetNearNeighborNode(nodeMap, cs[i].xi_, cs[i].yi_);
@@ -1135,17 +1133,17 @@ public class Worker {
 					dijkstra.AddElement(new int[]{node.cost_});
 				}
 				if(workshop_ != null && workshop_.GetModel().IsPlant()) {
-					dtmp = apdat_.port_.UpdateDijkstra(workshop_.xi_, workshop_.yi_);
-					MapChip[] csPlant = GetLinkedStores(dtmp, isMaterial, workshop_.xi_, workshop_.yi_);
+					workshopNodeMap = apdat_.port_.UpdateDijkstra(workshop_.xi_, workshop_.yi_);
+					MapChip[] csPlant = GetLinkedStores(workshopNodeMap, isMaterial, workshop_.xi_, workshop_.yi_);
 					for(int i = 0; i < csPlant.Length; i ++) {
 						int index = vec.IndexOf(csPlant[i]);
 						if(index != - 1) {
 							//両方知ってる場合
-							Port.Node node = apdat_.port_.GetNearNeighborNode(dtmp, csPlant[i].xi_, csPlant[i].yi_, dtmp[workshop_.yi_][workshop_.xi_]);
+							Port.Node node = apdat_.port_.GetNearNeighborNode(workshopNodeMap, csPlant[i].xi_, csPlant[i].yi_, workshopNodeMap[workshop_.yi_][workshop_.xi_]);
 							if(node == null) {
 								dijkstra.RemoveElementAt(index);
 								vec.RemoveElementAt(index);
-							} else if(node != dtmp[workshop_.yi_][workshop_.xi_]) {
+							} else if(node != workshopNodeMap[workshop_.yi_][workshop_.xi_]) {
 								((int[])dijkstra.ElementAt(index))[0] += node.cost_;
 							}
 						} else {
@@ -1158,11 +1156,11 @@ public class Worker {
 							if(node != nodeMap[workshop_.yi_][workshop_.xi_]) {
 								cost = node.cost_ * 2;
 							}
-							node = apdat_.port_.GetNearNeighborNode(dtmp, csPlant[i].xi_, csPlant[i].yi_, dtmp[workshop_.yi_][workshop_.xi_]);
+							node = apdat_.port_.GetNearNeighborNode(workshopNodeMap, csPlant[i].xi_, csPlant[i].yi_, workshopNodeMap[workshop_.yi_][workshop_.xi_]);
 							if(node == null) {
 								continue;
 							}
-							if(node != dtmp[workshop_.yi_][workshop_.xi_]) {
+							if(node != workshopNodeMap[workshop_.yi_][workshop_.xi_]) {
 								cost += node.cost_ * 2;
 							}
 							vec.AddElement(csPlant[i]);
@@ -1183,18 +1181,18 @@ public class Worker {
 					}
 				}
 				pickItemsChipNum_ = vec.Size();
-				int def = 0;
+				int maxCost = 0;
 				for(int i = 0; i < dijkstra.Size(); i ++) {
 					int cost = ((int[])dijkstra.ElementAt(i))[0];
-					if(def < cost) def = cost;
+					if(maxCost < cost) maxCost = cost;
 				}
-				//def - xにして、任意の数字にして、右寄せする
+				//maxCost - xにして、任意の数字にして、右寄せする
 				for(int i = 0; i < dijkstra.Size(); i ++) {
 					int cost = ((int[])dijkstra.ElementAt(i))[0];
-					if(def == 0) {
-						cost = def = 1;
+					if(maxCost == 0) {
+						cost = maxCost = 1;
 					}
-					((int[])dijkstra.ElementAt(i))[0] = (def - cost) * 999 / def;
+					((int[])dijkstra.ElementAt(i))[0] = (maxCost - cost) * 999 / maxCost;
 				}
 				for(int i = 0; i < vec.Size(); i ++) {
 					MapChip c = (MapChip) vec.ElementAt(i);
@@ -1229,7 +1227,7 @@ public class Worker {
 		//引数itemsがnullなら、行けるとこまで同じ倉庫で行くのが楽
 		bool isMaterialStore = isMaterial && chip.GetModel().IsMaterialStore();
 		if(items == null) {
-			java.util.Vector v = new java.util.Vector();
+			Vector v = new Vector();
 			for(int rest = GetCarryWeight(), i = 0; i < apdat_.items_.Length && rest > 0; i ++) {
 				int num = 0;
 				if(isMaterialStore) {
@@ -1252,7 +1250,7 @@ public class Worker {
 			}
 		}
 		//実際の在庫を元に搬送尽くせる数を調べる
-		java.util.Vector vv = new java.util.Vector();
+		Vector vv = new Vector();
 		for(int i = 0; i < items.Length; i ++) {
 			if(isMaterialStore) {
 				items[i][1] = AppData.ClampMax(items[i][1], apdat_.GetStockReserved(items[i][0], this));
@@ -1272,33 +1270,33 @@ public class Worker {
 		}
 		ClearScript();
 		if(! sameChip) {
-			if(dtmp == null) {
-				dtmp = apdat_.port_.UpdateDijkstra(workshop_.xi_, workshop_.yi_) ;
+			if(workshopNodeMap == null) {
+				workshopNodeMap = apdat_.port_.UpdateDijkstra(workshop_.xi_, workshop_.yi_) ;
 			}
 			Port.Node node = null;
-			long dijIZ = 0;
-			long dijKZ = 0;
+			long workerCost = 0;
+			long workshopCost = 0;
 			node = apdat_.port_.GetNearNeighborNode(nodeMap, chip.xi_, chip.yi_, null);
 			if(node == null) {
-				dijIZ += int.MaxValue;
+				workerCost += int.MaxValue;
 			} else {
-				dijIZ += node.cost_;
+				workerCost += node.cost_;
 			}
 			node = apdat_.port_.GetNearNeighborNode(nodeMap, workshop_.xi_, workshop_.yi_, null);
 			if(node == null) {
-				dijKZ = int.MaxValue;
+				workshopCost = int.MaxValue;
 			} else {
-				dijKZ = node.cost_;
+				workshopCost = node.cost_;
 			}
-			node = apdat_.port_.GetNearNeighborNode(dtmp, chip.xi_, chip.yi_, dtmp[workshop_.yi_][workshop_.xi_]);
+			node = apdat_.port_.GetNearNeighborNode(workshopNodeMap, chip.xi_, chip.yi_, workshopNodeMap[workshop_.yi_][workshop_.xi_]);
 			if(node == null) {
-				dijKZ = int.MaxValue;
-			} else if(node != dtmp[workshop_.yi_][workshop_.xi_]) {
-				dijKZ = node.cost_;
+				workshopCost = int.MaxValue;
+			} else if(node != workshopNodeMap[workshop_.yi_][workshop_.xi_]) {
+				workshopCost = node.cost_;
 			}
 			// When the store is nearer to the workshop than to the worker, the worker goes back to
 			// the workshop first and walks from there, so the route starts at the workshop.
-			if(dijIZ > dijKZ) {
+			if(workerCost > workshopCost) {
 				if(workshop_.xi_ != tmp[0] || workshop_.yi_ != tmp[1]) {
 					if(! MoveStart(workshop_.xi_, workshop_.yi_, GetMoveRapid())) {
 						return false;
@@ -1514,7 +1512,6 @@ public class Worker {
 		if(com == null || com[1] == 0) {
 			return 0;
 		}
-		Vector plants = apdat_.port_.GetPlants();
 		int num = 0;
 		int key = workshop_.GetModelId();
 		if(key == 28) {
@@ -1531,24 +1528,24 @@ public class Worker {
 	/// </summary>
 	public void ReturnWorkshop() {
 		ChipModel model = workshop_.GetModel();
-		int ae = STATE_INDOOR;
+		int homeState = STATE_INDOOR;
 		if(model.IsOutdoor()) {
-			ae = STATE_IDLE;
+			homeState = STATE_IDLE;
 		}
 		apdat_.GetCellLocation(x_, y_, returnWorkshopTmp_);
 		if(workshop_.xi_ == returnWorkshopTmp_[0] && workshop_.yi_ == returnWorkshopTmp_[1]) {
-			if(ae != state_) {
-				ChangeState(ae);
+			if(homeState != state_) {
+				ChangeState(homeState);
 			}
 		} else {
 			if(MoveStart(workshop_.xi_, workshop_.yi_, GetMoveRapid())) {
-				AddScriptCommandState(ae);
+				AddScriptCommandState(homeState);
 				ChangeState(STATE_RETURN_WORKSHOP);
 			} else {
 				apdat_.GetCellCenterPosition(workshop_.xi_, workshop_.yi_, returnWorkshopTmp_);
 				x_ = returnWorkshopTmp_[0];
 				y_ = returnWorkshopTmp_[1];
-				ChangeState(ae);
+				ChangeState(homeState);
 			}
 		}
 	}
@@ -1570,7 +1567,7 @@ public class Worker {
 			}
 			return true;
 		}
-		java.util.Vector ns = new java.util.Vector();
+		Vector ns = new Vector();
 		apdat_.port_.GetWay(fromXi, fromYi, toXi, toYi, ns);
 		if(ns.Size() == 0) {
 			return false;
