@@ -81,116 +81,116 @@ namespace game {
 		/// </summary>
 		public void LoadMap(kairo.unity.util.JarInflater jar) {
 			string[] str = kairo.unity.util.StringUtil.LoadStringArray(jar, "map.txt");
-			Vector vector = new Vector();
-			string[] strArr = kairo.unity.util.StringUtil.Split(str[0], ",");
-			int int3 = java.lang.JInteger.ParseInt(strArr[0]);
-			int int4 = java.lang.JInteger.ParseInt(strArr[1]);
-			int int5 = java.lang.JInteger.ParseInt(strArr[2]);
-			int int6 = java.lang.JInteger.ParseInt(strArr[3]);
-			int int7 = java.lang.JInteger.ParseInt(strArr[4]);
-			int int8 = java.lang.JInteger.ParseInt(strArr[5]);
-			int length = kairo.unity.util.StringUtil.Split(str[1], ",").Length;
-			int length2 = str.Length - 1;
-			MapChip[][] v9 = JTool.MakeArray<MapChip[][]>(new int[] {
-				length2,
-				length
+			Vector waitList = new Vector();
+			string[] header = kairo.unity.util.StringUtil.Split(str[0], ",");
+			int entryX = java.lang.JInteger.ParseInt(header[0]);
+			int entryY = java.lang.JInteger.ParseInt(header[1]);
+			int viewXi = java.lang.JInteger.ParseInt(header[2]);
+			int viewYi = java.lang.JInteger.ParseInt(header[3]);
+			int viewWi = java.lang.JInteger.ParseInt(header[4]);
+			int viewHi = java.lang.JInteger.ParseInt(header[5]);
+			int width = kairo.unity.util.StringUtil.Split(str[1], ",").Length;
+			int height = str.Length - 1;
+			MapChip[][] chips = JTool.MakeArray<MapChip[][]>(new int[] {
+				height,
+				width
 			});
-			for(int x9 = 0; x9 < v9.Length; x9++) {
-				string[] strArr2 = kairo.unity.util.StringUtil.Split(str[x9 + 1], ",");
-				for(int i10 = 0; i10 < strArr2.Length; i10++) {
-					MapChip mp11 = new MapChip(i10, x9);
-					string[] strArr3 = kairo.unity.util.StringUtil.Split(strArr2[i10], "-");
-					mp11.SetModelId(java.lang.JInteger.ParseInt(strArr3[0]));
-					mp11.SetFrame(java.lang.JInteger.ParseInt(strArr3[1]));
-					v9[x9][i10] = mp11;
-					if(mp11.GetModelId() == 16) {
-						vector.AddElement(mp11);
+			for(int y = 0; y < chips.Length; y++) {
+				string[] cells = kairo.unity.util.StringUtil.Split(str[y + 1], ",");
+				for(int x = 0; x < cells.Length; x++) {
+					MapChip chip = new MapChip(x, y);
+					string[] cell = kairo.unity.util.StringUtil.Split(cells[x], "-");
+					chip.SetModelId(java.lang.JInteger.ParseInt(cell[0]));
+					chip.SetFrame(java.lang.JInteger.ParseInt(cell[1]));
+					chips[y][x] = chip;
+					if(chip.GetModelId() == 16) {
+						waitList.AddElement(chip);
 					}
 				}
 			}
-			chips_ = v9;
-			entryPointX_ = int3;
-			entryPointY_ = int4;
+			chips_ = chips;
+			entryPointX_ = entryX;
+			entryPointY_ = entryY;
 			// View bounds come from the isometric steps of 30 px across and 15 px down per cell,
 			// with a 60x29 tile size.
-			int v27 = -(int6 + int8) * 30 + int5 * 30;
-			int v26 = v27 + int7 * 30 + int8 * 30 + 60;
-			int v24 = int6 * 15 + int5 * 15;
-			int v23 = v24 + int7 * 15 + int8 * 15 + 29;
-			viewX_ = v27;
-			viewY_ = v24 - 29;
-			viewW_ = v26 - v27;
-			viewH_ = v23 - viewY_;
-			waitChips_ = new MapChip[vector.Size()];
-			for(int v34 = 0; v34 < waitChips_.Length; v34++) {
-				waitChips_[v34] = (MapChip)vector.ElementAt(v34);
+			int left = -(viewYi + viewHi) * 30 + viewXi * 30;
+			int right = left + viewWi * 30 + viewHi * 30 + 60;
+			int top = viewYi * 15 + viewXi * 15;
+			int bottom = top + viewWi * 15 + viewHi * 15 + 29;
+			viewX_ = left;
+			viewY_ = top - 29;
+			viewW_ = right - left;
+			viewH_ = bottom - viewY_;
+			waitChips_ = new MapChip[waitList.Size()];
+			for(int i = 0; i < waitChips_.Length; i++) {
+				waitChips_[i] = (MapChip)waitList.ElementAt(i);
 			}
 			waitShips_ = new Ship[waitChips_.Length];
 			this.Setup();
 			str = kairo.unity.util.StringUtil.LoadStringArray(jar, "ext.txt");
-			v9 = JTool.MakeArray<MapChip[][]>(new int[] {
+			chips = JTool.MakeArray<MapChip[][]>(new int[] {
 				str.Length - 1,
 				kairo.unity.util.StringUtil.Split(str[1], ",").Length
 			});
-			for(int x39 = 0; x39 < v9.Length; x39++) {
-				string[] v40 = kairo.unity.util.StringUtil.Split(str[x39 + 1], ",");
-				for(int v17 = 0; v17 < v40.Length; v17++) {
-					MapChip v18 = new MapChip(v17, x39);
-					string[] v19 = kairo.unity.util.StringUtil.Split(v40[v17], "-");
-					v18.SetModelId(java.lang.JInteger.ParseInt(v19[0]));
-					v18.SetFrame(java.lang.JInteger.ParseInt(v19[1]));
-					v9[x39][v17] = v18;
+			for(int y = 0; y < chips.Length; y++) {
+				string[] cells = kairo.unity.util.StringUtil.Split(str[y + 1], ",");
+				for(int x = 0; x < cells.Length; x++) {
+					MapChip chip = new MapChip(x, y);
+					string[] cell = kairo.unity.util.StringUtil.Split(cells[x], "-");
+					chip.SetModelId(java.lang.JInteger.ParseInt(cell[0]));
+					chip.SetFrame(java.lang.JInteger.ParseInt(cell[1]));
+					chips[y][x] = chip;
 				}
 			}
 			// In ext.txt, model 19 decorations are listed first, then all the others except 0.
 			// Both go bottom row first, which sets the drawing order.
-			Vector vector1 = new Vector();
-			for(int dy = v9.Length - 1; dy >= 0; dy--) {
-				for(int i3 = 0; i3 < v9[dy].Length; i3++) {
-					int int48 = v9[dy][i3].GetModelId();
-					if(int48 == 19) {
-						vector1.AddElement(v9[dy][i3]);
+			Vector extList = new Vector();
+			for(int y = chips.Length - 1; y >= 0; y--) {
+				for(int x = 0; x < chips[y].Length; x++) {
+					int modelId = chips[y][x].GetModelId();
+					if(modelId == 19) {
+						extList.AddElement(chips[y][x]);
 					}
 				}
 			}
-			for(int i49 = v9.Length - 1; i49 >= 0; i49--) {
-				for(int i5 = 0; i5 < v9[i49].Length; i5++) {
-					int v51 = v9[i49][i5].GetModelId();
-					if(v51 != 0 && v51 != 19) {
-						vector1.AddElement(v9[i49][i5]);
+			for(int y = chips.Length - 1; y >= 0; y--) {
+				for(int x = 0; x < chips[y].Length; x++) {
+					int modelId = chips[y][x].GetModelId();
+					if(modelId != 0 && modelId != 19) {
+						extList.AddElement(chips[y][x]);
 					}
 				}
 			}
-			extChips_ = new MapChip[vector1.Size()];
-			for(int v56 = 0; v56 < extChips_.Length; v56++) {
-				extChips_[v56] = (MapChip)vector1.ElementAt(v56);
+			extChips_ = new MapChip[extList.Size()];
+			for(int i = 0; i < extChips_.Length; i++) {
+				extChips_[i] = (MapChip)extList.ElementAt(i);
 			}
 		}
 
 		public void Setup() {
 			this.ClearNodeCache();
-			this.buildings_ = new Vector[6];
-			for(int v1 = 0; v1 < this.buildings_.Length; v1++) {
-				this.buildings_[v1] = new Vector();
+			this.buildings_ = new Vector[BTYPE_END];
+			for(int i = 0; i < this.buildings_.Length; i++) {
+				this.buildings_[i] = new Vector();
 			}
 
 			// There are 59 model slots, so every model id has to fall below 59.
 			this.modelBuildings = new Vector[59];
-			for(int v2 = 0; v2 < this.modelBuildings.Length; v2++) {
-				this.modelBuildings[v2] = new Vector();
+			for(int i = 0; i < this.modelBuildings.Length; i++) {
+				this.modelBuildings[i] = new Vector();
 			}
 
-			for(int v4 = 0; v4 < this.chips_.Length; v4++) {
-				for(int v3_1 = 0; v3_1 < this.chips_[v4].Length; v3_1++) {
-					MapChip v6 = this.chips_[v4][v3_1];
-					ChipModel v7 = v6.GetModel();
-					for(int v8 = 0; v8 < this.buildings_.Length; v8++) {
-						if(this.CheckBuildType(v7, v8)) {
-							this.buildings_[v8].AddElement(v6);
+			for(int y = 0; y < this.chips_.Length; y++) {
+				for(int x = 0; x < this.chips_[y].Length; x++) {
+					MapChip chip = this.chips_[y][x];
+					ChipModel model = chip.GetModel();
+					for(int btype = 0; btype < this.buildings_.Length; btype++) {
+						if(this.CheckBuildType(model, btype)) {
+							this.buildings_[btype].AddElement(chip);
 						}
 					}
 
-					this.modelBuildings[v7.id_].AddElement(v6);
+					this.modelBuildings[model.id_].AddElement(chip);
 				}
 			}
 		}
@@ -204,11 +204,11 @@ namespace game {
 		}
 
 		public Worker AddWorker(MapChip workshop) {
-			Worker v0 = new Worker();
-			v0.SetWorkshop(workshop);
-			this.workers_.AddElement(v0);
-			workshop.worker_ = v0;
-			return v0;
+			Worker worker = new Worker();
+			worker.SetWorkshop(workshop);
+			this.workers_.AddElement(worker);
+			workshop.worker_ = worker;
+			return worker;
 		}
 
 		public MapChip GetTerminalWorkshop(Terminal terminal) {
@@ -216,25 +216,24 @@ namespace game {
 				return null;
 			}
 			TerminalData terminalData = this.apdat_.terminals_[terminal.id_];
-			MapChip[][] v1 = this.apdat_.terminalChips_[terminalData.id_];
+			MapChip[][] chips = this.apdat_.terminalChips_[terminalData.id_];
 			// Only the middle rows and all columns but the last of the terminal template are
 			// scanned, the same area GetTerminalFromLocate treats as the terminal.
-			for(int v2 = 0; v2 < v1.Length - 2; v2 = v2 + 1) {
-				for(int v3 = 0; v3 < v1[0].Length - 1; v3 = v3 + 1) {
-					MapChip v4 = this.apdat_.port_.chips_[terminal.y_ + v2 + 1][terminal.x_ + v3];
-					if(!v4.GetModel().IsWorkshop()) {
+			for(int y = 0; y < chips.Length - 2; y = y + 1) {
+				for(int x = 0; x < chips[0].Length - 1; x = x + 1) {
+					MapChip chip = this.apdat_.port_.chips_[terminal.y_ + y + 1][terminal.x_ + x];
+					if(!chip.GetModel().IsWorkshop()) {
 						continue;
 					}
 
-					return v4;
+					return chip;
 				}
 			}
 			return null;
 		}
 
 		public int GetWorkshopWorkers(MapChip workshop) {
-			int v1 = workshop.worker_ == null ? 0 : 1;
-			return v1;
+			return workshop.worker_ == null ? 0 : 1;
 		}
 
 		public int GetWay(int fromXi, int fromYi, int toXi, int toYi, Vector wayNodes) {
@@ -265,12 +264,12 @@ namespace game {
 			wayNodes.AddElement(nodeList[toYi][toXi]);
 			// The returned value adds up each node's accumulated cost_ rather than the per-step
 			// costs, so it is a comparison weight and not a path length.
-			int v11 = 0;
-			for(int v4_1 = 0; v4_1 < wayNodes.Size(); v4_1++) {
-				v11 += ((Port.Node)wayNodes.ElementAt(v4_1)).cost_;
+			int cost = 0;
+			for(int i = 0; i < wayNodes.Size(); i++) {
+				cost += ((Port.Node)wayNodes.ElementAt(i)).cost_;
 			}
 
-			return v11;
+			return cost;
 		}
 
 		/// <summary>
@@ -296,30 +295,29 @@ namespace game {
 				heightNum,
 				widthNum
 			});
-			for(int v2 = 0; v2 < this.nodeList_.Length; v2++) {
-				for(int v3 = 0; v3 < this.nodeList_[v2].Length; v3++) {
-					this.nodeList_[v2][v3] = new Port.Node(((sbyte)v3), (sbyte)v2);
+			for(int y = 0; y < this.nodeList_.Length; y++) {
+				for(int x = 0; x < this.nodeList_[y].Length; x++) {
+					this.nodeList_[y][x] = new Port.Node(((sbyte)x), (sbyte)y);
 				}
 			}
 
 			// The grid is cached before the search fills it. The cached object is the same array
 			// that the loop below goes on to fill.
 			this.nodeCache_[fromYi][fromXi] = this.nodeList_;
-			Vector v3_1 = new Vector();
+			Vector queue = new Vector();
 			this.nodeList_[fromYi][fromXi].cost_ = 0;
-			this.PriorityQueuePush(v3_1, this.nodeList_[fromYi][fromXi]);
-			while(v3_1.Size() > 0) {
-				Port.Node v2_1 = this.PriorityQueuePop(v3_1);
-				MapChip v4 = this.apdat_.GetOnCell(v2_1.x_, v2_1.y_);
-				ChipModel v5 = v4.GetModel();
-				v2_1.fix_ = true;
+			this.PriorityQueuePush(queue, this.nodeList_[fromYi][fromXi]);
+			while(queue.Size() > 0) {
+				Port.Node node = this.PriorityQueuePop(queue);
+				MapChip chip = this.apdat_.GetOnCell(node.x_, node.y_);
+				node.fix_ = true;
 				// An unreachable node popped from the queue carries the initial int.MaxValue cost.
 				// Every node left after it is unreachable too, so the search stops here.
-				if(v2_1.cost_ == 0x7FFFFFFF) {
+				if(node.cost_ == int.MaxValue) {
 					break;
 				}
 
-				int[][] v6 = new int[][] {
+				int[][] dirs = new int[][] {
 					new int[] {
 						0,
 						-1
@@ -337,16 +335,15 @@ namespace game {
 						0
 					}
 				};
-				Port.Node[] v7 = new Port.Node[v6.Length];
-				for(int v8 = 0; v8 < v6.Length; v8++) {
-					int v10 = v4.xi_ + v6[v8][0];
-					int v11 = v4.yi_ + v6[v8][1];
-					if(v10 < 0 || widthNum <= v10 || v11 < 0 || heightNum <= v11) {
+				for(int d = 0; d < dirs.Length; d++) {
+					int nx = chip.xi_ + dirs[d][0];
+					int ny = chip.yi_ + dirs[d][1];
+					if(nx < 0 || widthNum <= nx || ny < 0 || heightNum <= ny) {
 						continue;
 					}
-					MapChip v12 = this.apdat_.GetOnCell(v10, v11);
-					ChipModel v13 = v12.GetModel();
-					if(!v13.IsMoveWorkerPossible()) {
+					MapChip nextChip = this.apdat_.GetOnCell(nx, ny);
+					ChipModel nextModel = nextChip.GetModel();
+					if(!nextModel.IsMoveWorkerPossible()) {
 						continue;
 					}
 
@@ -354,16 +351,16 @@ namespace game {
 					// the direction of from_→node (next = 2*node − from) adds 1, and a turn adds
 					// 2. For example, from (3,5) to (4,5), stepping on to (5,5) adds 1 and
 					// stepping to (4,6) adds 2.
-					int costAdd = v2_1.cost_;
-					if(v2_1.from_ == null) {
+					int costAdd = node.cost_;
+					if(node.from_ == null) {
 						++costAdd;
 					}
 					else {
 						// Stepping back onto the predecessor is skipped.
-						if(v2_1.from_.x_ == v10 && v2_1.from_.y_ == v11) {
+						if(node.from_.x_ == nx && node.from_.y_ == ny) {
 							continue;
 						}
-						if(v2_1.x_ + v2_1.x_ - v2_1.from_.x_ == v10 && v2_1.y_ + v2_1.y_ - v2_1.from_.y_ == v11) {
+						if(node.x_ + node.x_ - node.from_.x_ == nx && node.y_ + node.y_ - node.from_.y_ == ny) {
 							++costAdd;
 						}
 						else {
@@ -375,11 +372,11 @@ namespace game {
 					// later-found predecessor wins ties. The Contains check keeps a node from
 					// being queued twice, but a node whose cost has dropped is not moved to its
 					// new place in the queue.
-					if(costAdd <= this.nodeList_[v11][v10].cost_) {
-						this.nodeList_[v11][v10].from_ = v2_1;
-						this.nodeList_[v11][v10].cost_ = costAdd;
-						if(!v3_1.Contains(this.nodeList_[v11][v10])) {
-							this.PriorityQueuePush(v3_1, this.nodeList_[v11][v10]);
+					if(costAdd <= this.nodeList_[ny][nx].cost_) {
+						this.nodeList_[ny][nx].from_ = node;
+						this.nodeList_[ny][nx].cost_ = costAdd;
+						if(!queue.Contains(this.nodeList_[ny][nx])) {
+							this.PriorityQueuePush(queue, this.nodeList_[ny][nx]);
 						}
 					}
 				}
@@ -391,25 +388,25 @@ namespace game {
 		/// Keeps the queue sorted by ascending cost through a linear insert. An equal cost goes
 		/// after the existing entries, so ties come out in FIFO order.
 		/// </summary>
-		private void PriorityQueuePush(java.util.Vector queue, Port.Node node) {
-			int v0;
-			for(v0 = 0; v0 < queue.Size(); v0++) {
-				if(node.cost_ < ((Port.Node)queue.ElementAt(v0)).cost_) {
+		private void PriorityQueuePush(Vector queue, Port.Node node) {
+			int i;
+			for(i = 0; i < queue.Size(); i++) {
+				if(node.cost_ < ((Port.Node)queue.ElementAt(i)).cost_) {
 					break;
 				}
 			}
 
-			queue.InsertElementAt(node, v0);
+			queue.InsertElementAt(node, i);
 		}
 
-		private Port.Node PriorityQueuePop(java.util.Vector queue) {
-			Port.Node v0 = (Port.Node)queue.FirstElement();
+		private Port.Node PriorityQueuePop(Vector queue) {
+			Port.Node node = (Port.Node)queue.FirstElement();
 			queue.RemoveElementAt(0);
-			return v0;
+			return node;
 		}
 
 		public bool IsExistChip(int chipId) {
-			return !(this.GetChip(chipId) == null);
+			return this.GetChip(chipId) != null;
 		}
 
 		public MapChip GetChip(int chipId) {
@@ -433,37 +430,37 @@ namespace game {
 		}
 
 		public Vector GetStores() {
-			return this.buildings_[0];
+			return this.buildings_[BTYPE_STORE];
 		}
 
 		public Vector GetPlants() {
-			return this.buildings_[1];
+			return this.buildings_[BTYPE_PLANT];
 		}
 
 		public Vector GetLaboratories() {
-			return this.buildings_[2];
+			return this.buildings_[BTYPE_LAB];
 		}
 
 		public Vector GetShops() {
-			return this.buildings_[3];
+			return this.buildings_[BTYPE_SHOP];
 		}
 
 		public Vector GetMaterialStores() {
-			return this.buildings_[4];
+			return this.buildings_[BTYPE_MATERIAL_STORE];
 		}
 
 		public Vector GetCommodityStores() {
-			return this.buildings_[5];
+			return this.buildings_[BTYPE_COMMODITY_STORE];
 		}
 
 		private bool CheckBuildType(ChipModel model, int btype) {
-			return btype == 0
+			return btype == BTYPE_STORE
 					? model.IsMaterialStore() || model.IsCommodityStore()
-					: (btype == 1
+					: (btype == BTYPE_PLANT
 							? model.IsPlant()
-							: (btype == 2
+							: (btype == BTYPE_LAB
 									? model.IsLaboratory()
-									: (btype == 3 ? model.IsShop() : (btype == 4 ? model.IsMaterialStore() : (btype != 5 ? false : model.IsCommodityStore())))));
+									: (btype == BTYPE_SHOP ? model.IsShop() : (btype == BTYPE_MATERIAL_STORE ? model.IsMaterialStore() : (btype != BTYPE_COMMODITY_STORE ? false : model.IsCommodityStore())))));
 		}
 
 		public Terminal GetTerminalFromMapChip(MapChip chip) {
@@ -495,9 +492,9 @@ namespace game {
 		/// value.
 		/// </summary>
 		public Port.Node GetNearNeighborNode(Port.Node[][] nodeMap, int x, int y, Port.Node priority) {
-			int v0 = 0x7FFFFFFF;
-			Port.Node v1 = null;
-			int[][] v2 = new int[][] {
+			int minCost = int.MaxValue;
+			Port.Node nearest = null;
+			int[][] dirs = new int[][] {
 				new int[] {
 					0,
 					-1
@@ -515,38 +512,38 @@ namespace game {
 					0
 				}
 			};
-			for(int v3 = 0; v3 < v2.Length; v3++) {
-				int v5 = x + v2[v3][0];
-				int v6 = y + v2[v3][1];
-				if(v6 < 0 || nodeMap.Length <= v6 || v5 < 0 || nodeMap[0].Length <= v5) {
+			for(int d = 0; d < dirs.Length; d++) {
+				int nx = x + dirs[d][0];
+				int ny = y + dirs[d][1];
+				if(ny < 0 || nodeMap.Length <= ny || nx < 0 || nodeMap[0].Length <= nx) {
 					continue;
 				}
 
-				Port.Node v7 = nodeMap[v6][v5];
-				if(priority != null && v7 == priority) {
+				Port.Node node = nodeMap[ny][nx];
+				if(priority != null && node == priority) {
 					return priority;
 				}
 
 				// Adding to an unreachable node's int.MaxValue wraps around to negative. This only
 				// happens when that node has a from_, which an unreachable node never has.
-				int v8 = v7.cost_;
-				if(v7.from_ != null) {
-					if(v7.x_ + v7.x_ - v7.from_.x_ == x && v7.y_ + v7.y_ - v7.from_.y_ == y) {
-						++v8;
+				int cost = node.cost_;
+				if(node.from_ != null) {
+					if(node.x_ + node.x_ - node.from_.x_ == x && node.y_ + node.y_ - node.from_.y_ == y) {
+						++cost;
 					}
 					else {
-						v8 = v8 + 2;
+						cost = cost + 2;
 					}
 				}
 
-				if(v8 >= v0) {
+				if(cost >= minCost) {
 					continue;
 				}
 
-				v0 = v8;
-				v1 = v7;
+				minCost = cost;
+				nearest = node;
 			}
-			return v1;
+			return nearest;
 		}
 
 		/// <summary>
@@ -555,13 +552,13 @@ namespace game {
 		/// chip otherwise, which can be null if a terminal has no workshop.
 		/// </summary>
 		public MapChip Build(int buildId, int xi, int yi, bool isTerminal, bool skipConstruction) {
-			MapChip v0_1 = null;
+			MapChip result = null;
 			if(isTerminal) {
-				MapChip[][] v1_1 = this.apdat_.terminalChips_[buildId];
-				for(int v2 = 0; v2 < v1_1.Length; v2++) {
-					for(int v3 = 0; v3 < v1_1[v2].Length; v3++) {
-						MapChip buildChip = v1_1[v2][v3];
-						MapChip currentChip = this.apdat_.port_.chips_[yi + v2 - 1][xi + v3];
+				MapChip[][] template = this.apdat_.terminalChips_[buildId];
+				for(int y = 0; y < template.Length; y++) {
+					for(int x = 0; x < template[y].Length; x++) {
+						MapChip buildChip = template[y][x];
+						MapChip currentChip = this.apdat_.port_.chips_[yi + y - 1][xi + x];
 						int frame = buildChip.GetFrame();
 						// A quay piece over an existing quay merges using QUAY_MARG[current
 						// frame][new frame]. A value of -1 means the existing tile is kept. A quay
@@ -591,9 +588,9 @@ namespace game {
 
 						if (!currentChip.GetModel().IsSeaAnimation())
 						{
-							var v7_1 = apdat_.terminals_[buildId].buildWait_;
-							currentChip.buildMaxWait_ = v7_1;
-							currentChip.buildWait_ = v7_1;
+							var buildWait = apdat_.terminals_[buildId].buildWait_;
+							currentChip.buildMaxWait_ = buildWait;
+							currentChip.buildWait_ = buildWait;
 						}
 
 						if(skipConstruction) {
@@ -605,47 +602,46 @@ namespace game {
 						}
 
 						if(currentChip.GetModel().IsWorkshop()) {
-							v0_1 = currentChip;
+							result = currentChip;
 						}
 					}
 				}
 
-				Terminal v1 = new Terminal(buildId, xi, yi - 1, this.apdat_.terminals_[buildId].buildWait_);
+				Terminal terminal = new Terminal(buildId, xi, yi - 1, this.apdat_.terminals_[buildId].buildWait_);
 				if(skipConstruction) {
-					v1.buildWait_ = 0;
-					v1.state_ = 1;
+					terminal.buildWait_ = 0;
+					terminal.state_ = Terminal.STATE_EXECUTION;
 				}
 
-				this.apdat_.port_.terminals_.AddElement(v1);
+				this.apdat_.port_.terminals_.AddElement(terminal);
 				// Terminals change walkable cells, so cached routes and linked-store lookups get
 				// rebuilt.
 				this.ClearNodeCache();
 			}
 			else {
-				ChipModel v2_1 = this.apdat_.chipModels_[buildId];
-				MapChip v3_1 = this.apdat_.port_.chips_[yi][xi];
-				this.SetMapChipModelId(v3_1, v2_1.id_, v2_1.frame_);
-				v3_1.SetFrame(0);
-				MapChip currentChip = v3_1;
-				var v4_1 = v2_1.buildWait_;
-				v3_1.buildMaxWait_ = v4_1;
-				currentChip.buildWait_ = v4_1;
+				ChipModel model = this.apdat_.chipModels_[buildId];
+				MapChip currentChip = this.apdat_.port_.chips_[yi][xi];
+				this.SetMapChipModelId(currentChip, model.id_, model.frame_);
+				currentChip.SetFrame(0);
+				var buildWait = model.buildWait_;
+				currentChip.buildMaxWait_ = buildWait;
+				currentChip.buildWait_ = buildWait;
 				if(skipConstruction) {
-					v3_1.buildWait_ = 0;
+					currentChip.buildWait_ = 0;
 				}
 
-				if(v3_1.buildWait_ == 0) {
-					v3_1.BuildEnd();
+				if(currentChip.buildWait_ == 0) {
+					currentChip.BuildEnd();
 				}
 
-				v0_1 = v3_1;
+				result = currentChip;
 				// Only buildings that can be destroyed flush the route cache. Other placements
 				// leave cached routes in place.
-				if(v2_1.IsDestructPossible()) {
+				if(model.IsDestructPossible()) {
 					this.ClearNodeCache();
 				}
 			}
-			return v0_1;
+			return result;
 		}
 
 		/// <summary>
@@ -654,8 +650,8 @@ namespace game {
 		/// buildWait_, so callers set construction time after calling it.
 		/// </summary>
 		public void SetMapChipModelId(MapChip chip, int id, int frame) {
-			for(int v1 = 0; v1 < this.buildings_.Length; v1++) {
-				this.buildings_[v1].RemoveElement(chip);
+			for(int i = 0; i < this.buildings_.Length; i++) {
+				this.buildings_[i].RemoveElement(chip);
 			}
 
 			this.modelBuildings[chip.GetModelId()].RemoveElement(chip);
@@ -663,18 +659,18 @@ namespace game {
 			chip.buildWait_ = 0;
 			ChipModel model = chip.GetModel();
 			this.modelBuildings[id].AddElement(chip);
-			for(int v2 = 0; v2 < this.buildings_.Length; v2++) {
-				if(this.CheckBuildType(model, v2)) {
-					this.buildings_[v2].AddElement(chip);
+			for(int btype = 0; btype < this.buildings_.Length; btype++) {
+				if(this.CheckBuildType(model, btype)) {
+					this.buildings_[btype].AddElement(chip);
 				}
 			}
 
 			// int.MaxValue serves as a sentinel for the offscreen camera position.
-			this.apdat_.offscreenCamX_ = 0x7fffffff;
+			this.apdat_.offscreenCamX_ = int.MaxValue;
 		}
 
 		public void DestructReady(Terminal terminal) {
-			terminal.state_ = 2;
+			terminal.state_ = Terminal.STATE_DESTRUCTION;
 		}
 
 		/// <summary>
@@ -685,70 +681,70 @@ namespace game {
 		/// </summary>
 		public void Destruct(Terminal terminal) {
 			for(int i = this.apdat_.port_.workers_.Size() - 1; i >= 0; --i) {
-				Worker v2 = (Worker)this.apdat_.port_.workers_.ElementAt(i);
-				if(v2.workTerminal_ == terminal) {
-					this.apdat_.ThrowItems(v2.x_, v2.y_ - 20, v2.stocks_, v2);
+				Worker worker = (Worker)this.apdat_.port_.workers_.ElementAt(i);
+				if(worker.workTerminal_ == terminal) {
+					this.apdat_.ThrowItems(worker.x_, worker.y_ - 20, worker.stocks_, worker);
 					this.apdat_.port_.workers_.RemoveElementAt(i);
 				}
 			}
 
-			MapChip[][] v0 = this.apdat_.terminalChips_[terminal.id_];
-			for(int i = 0; i < v0.Length; ++i) {
-				for(int v2_1 = 0; v2_1 < v0[i].Length; v2_1++) {
-					MapChip currentChip = this.apdat_.port_.chips_[i + terminal.y_][v2_1 + terminal.x_];
-					ChipModel v4 = currentChip.GetModel();
-					ChipModel v5 = this.apdat_.chipModels_[24];
-					int v6 = 2;
-					if(v2_1 > 0) {
-						v5 = this.apdat_.chipModels_[5];
-						v6 = 0;
+			MapChip[][] template = this.apdat_.terminalChips_[terminal.id_];
+			for(int i = 0; i < template.Length; ++i) {
+				for(int x = 0; x < template[i].Length; x++) {
+					MapChip currentChip = this.apdat_.port_.chips_[i + terminal.y_][x + terminal.x_];
+					ChipModel model = currentChip.GetModel();
+					ChipModel newModel = this.apdat_.chipModels_[24];
+					int newFrame = 2;
+					if(x > 0) {
+						newModel = this.apdat_.chipModels_[5];
+						newFrame = 0;
 					}
 
-					if(v2_1 == 0 && v4.IsQuay() && !v4.IsTerminalSpace()) {
-						v5 = this.apdat_.chipModels_[7];
-						v6 = 2;
+					if(x == 0 && model.IsQuay() && !model.IsTerminalSpace()) {
+						newModel = this.apdat_.chipModels_[7];
+						newFrame = 2;
 					}
 					else {
-						for(int v7 = 0; v7 < this.apdat_.port_.terminals_.Size(); ++v7) {
-							Terminal v8 = (Terminal)this.apdat_.port_.terminals_.ElementAt(v7);
-							if(v8 == terminal) {
+						for(int j = 0; j < this.apdat_.port_.terminals_.Size(); ++j) {
+							Terminal other = (Terminal)this.apdat_.port_.terminals_.ElementAt(j);
+							if(other == terminal) {
 								continue;
 							}
 
-							if(v8.y_ <= currentChip.yi_ && currentChip.yi_ < v8.y_ + this.apdat_.terminalChips_[v8.id_].Length && v2_1 <
-								this.apdat_.terminalChips_[v8.id_][currentChip.yi_ - v8.y_].Length) {
-								MapChip v8_1 = this.apdat_.terminalChips_[v8.id_][currentChip.yi_ - v8.y_][v2_1];
-								if(v8_1.GetModel().IsQuay() && v5.IsQuay()) {
-									int quayMargine = Port.QUAY_MARG[v6][v8_1.GetFrame()];
+							if(other.y_ <= currentChip.yi_ && currentChip.yi_ < other.y_ + this.apdat_.terminalChips_[other.id_].Length && x <
+								this.apdat_.terminalChips_[other.id_][currentChip.yi_ - other.y_].Length) {
+								MapChip otherChip = this.apdat_.terminalChips_[other.id_][currentChip.yi_ - other.y_][x];
+								if(otherChip.GetModel().IsQuay() && newModel.IsQuay()) {
+									int quayMargine = Port.QUAY_MARG[newFrame][otherChip.GetFrame()];
 									if(quayMargine != -1) {
-										v6 = quayMargine;
+										newFrame = quayMargine;
 									}
 								}
-								else if(!v8_1.GetModel().IsQuay() || (v5.IsQuay()) || v5.IsSea()) {
-									v5 = v8_1.GetModel();
-									v6 = v8_1.GetFrame();
+								else if(!otherChip.GetModel().IsQuay() || (newModel.IsQuay()) || newModel.IsSea()) {
+									newModel = otherChip.GetModel();
+									newFrame = otherChip.GetFrame();
 								}
 							}
 						}
 					}
 
-					if(v5.id_ != currentChip.GetModelId()) {
-						ChipModel v8_1 = currentChip.GetModel();
+					if(newModel.id_ != currentChip.GetModelId()) {
+						ChipModel oldModel = currentChip.GetModel();
 						// Smoke is shown only where a real structure is removed, never for sea or
 						// quay.
-						if(!v8_1.IsSea() && !v8_1.IsQuay()) {
-							int[] v9 = this.apdat_.GetCellPosition(terminal.x_ + v2_1, terminal.y_ + i, null);
+						if(!oldModel.IsSea() && !oldModel.IsQuay()) {
+							int[] pos = this.apdat_.GetCellPosition(terminal.x_ + x, terminal.y_ + i, null);
 							this.apdat_.destructSmokes_.AddElement(new int[] {
-								v9[0],
-								v9[1],
+								pos[0],
+								pos[1],
 								0
 							});
 						}
 
-						this.SetMapChipModelId(currentChip, v5.id_, v6);
+						this.SetMapChipModelId(currentChip, newModel.id_, newFrame);
 					}
 					else {
-						currentChip.SetFrame(v6);
+						currentChip.SetFrame(newFrame);
 					}
 
 					currentChip.buildWait_ = 0;
@@ -770,17 +766,17 @@ namespace game {
 			}
 
 			for(int i = this.apdat_.port_.workers_.Size() - 1; i >= 0; --i) {
-				Worker v2 = (Worker)this.apdat_.port_.workers_.ElementAt(i);
-				if(v2.workshop_ == chip) {
-					this.apdat_.ThrowItems(v2.x_, v2.y_ - 20, v2.stocks_, v2);
+				Worker worker = (Worker)this.apdat_.port_.workers_.ElementAt(i);
+				if(worker.workshop_ == chip) {
+					this.apdat_.ThrowItems(worker.x_, worker.y_ - 20, worker.stocks_, worker);
 					this.apdat_.port_.workers_.RemoveElementAt(i);
 				}
 			}
 
-			int[] v0 = this.apdat_.GetCellPosition(chip.xi_, chip.yi_, null);
+			int[] pos = this.apdat_.GetCellPosition(chip.xi_, chip.yi_, null);
 			this.apdat_.destructSmokes_.AddElement(new int[] {
-				v0[0],
-				v0[1],
+				pos[0],
+				pos[1],
 				0
 			});
 			if(chip.GetModelId() == 17) {
@@ -791,30 +787,30 @@ namespace game {
 			// store's max) is dropped as items, taking from material 0 upward until the overflow
 			// is used up.
 			if(chip.GetModel().IsMaterialStore()) {
-				int v1 = this.apdat_.GetMaterilStockMax() - chip.GetModel().GetStockMax();
-				int v2 = this.apdat_.GetStockTotal(0, 4);
-				v2 -= v1;
-				if(v2 > 0) {
+				int storeMax = this.apdat_.GetMaterilStockMax() - chip.GetModel().GetStockMax();
+				int over = this.apdat_.GetStockTotal(0, 4);
+				over -= storeMax;
+				if(over > 0) {
 					for(int i = 0; i < 5; i++) {
-						int v4 = main.AppData.ClampMax(v2, this.apdat_.GetStock(i));
-						if(v4 <= 0) {
+						int num = AppData.ClampMax(over, this.apdat_.GetStock(i));
+						if(num <= 0) {
 							continue;
 						}
 
-						this.apdat_.materialStocks_[i] -= v4;
-						this.apdat_.ThrowItems(v0[0], v0[1], new int[][] {
+						this.apdat_.materialStocks_[i] -= num;
+						this.apdat_.ThrowItems(pos[0], pos[1], new int[][] {
 							new int[] {
 								i,
-								v4
+								num
 							}
 						}, null);
-						v2 -= v4;
+						over -= num;
 					}
 				}
 			}
 
 			if(chip.GetStockTotalNum() > 0) {
-				this.apdat_.ThrowItems(v0[0], v0[1], chip.GetStocks(), null);
+				this.apdat_.ThrowItems(pos[0], pos[1], chip.GetStocks(), null);
 			}
 
 			this.SetMapChipModelId(chip, 2, 1);
@@ -824,9 +820,9 @@ namespace game {
 
 		public Terminal SearchTerminal(int terminalId) {
 			for(int i = 0; i < this.terminals_.Size(); ++i) {
-				Terminal v1 = (Terminal)this.terminals_.ElementAt(i);
-				if(v1.id_ == terminalId) {
-					return v1;
+				Terminal terminal = (Terminal)this.terminals_.ElementAt(i);
+				if(terminal.id_ == terminalId) {
+					return terminal;
 				}
 			}
 
@@ -842,28 +838,28 @@ namespace game {
 		/// cache is always used with one kind of store list, so the results stay consistent.
 		/// </summary>
 		public MapChip[] GetLinkedStores(Port.Node[][] nodeMap, bool isMaterial, int xi, int yi) {
-			MapChip[][][] v0 = null;
+			MapChip[][][] cache = null;
 			if(isMaterial) {
-				v0 = this.linkedCommodityStoresCache_;
+				cache = this.linkedCommodityStoresCache_;
 			}
 			else {
-				v0 = this.linkedMaterialStoresCache_;
+				cache = this.linkedMaterialStoresCache_;
 			}
 
-			if(v0[yi][xi] != null) {
-				return v0[yi][xi];
+			if(cache[yi][xi] != null) {
+				return cache[yi][xi];
 			}
 
-			Vector v1 = null;
+			Vector stores = null;
 			if(isMaterial) {
-				v1 = this.apdat_.port_.GetMaterialStores();
+				stores = this.apdat_.port_.GetMaterialStores();
 			}
 			else {
-				v1 = this.apdat_.port_.GetCommodityStores();
+				stores = this.apdat_.port_.GetCommodityStores();
 			}
 
-			v0[yi][xi] = this.apdat_.AdjustLinkedMapChip(this.apdat_.MapChipVectorToArray(v1), xi, yi, nodeMap);
-			return v0[yi][xi];
+			cache[yi][xi] = this.apdat_.AdjustLinkedMapChip(this.apdat_.MapChipVectorToArray(stores), xi, yi, nodeMap);
+			return cache[yi][xi];
 		}
 
 		public void Serialize(OutputStream os) {
@@ -871,32 +867,32 @@ namespace game {
 			kairo.unity.util.StreamUtil.WriteInt(os, this.entryPointY_);
 			kairo.unity.util.StreamUtil.WriteInt(os, this.GetHeightNum());
 			kairo.unity.util.StreamUtil.WriteInt(os, this.GetWidthNum());
-			for(int v1 = 0; v1 < this.chips_.Length; v1 = v1 + 1) {
-				for(int v2 = 0; v2 < this.chips_[v1].Length; v2 = v2 + 1) {
-					this.chips_[v1][v2].Serialize(os);
+			for(int y = 0; y < this.chips_.Length; y = y + 1) {
+				for(int x = 0; x < this.chips_[y].Length; x = x + 1) {
+					this.chips_[y][x].Serialize(os);
 				}
 			}
 
 			kairo.unity.util.StreamUtil.WriteInt(os, this.waitShips_.Length);
-			for(int v1_1 = 0; v1_1 < this.waitShips_.Length; v1_1++) {
+			for(int i = 0; i < this.waitShips_.Length; i++) {
 				// A value of -1 marks an empty wait slot.
-				if(this.waitShips_[v1_1] == null) {
+				if(this.waitShips_[i] == null) {
 					kairo.unity.util.StreamUtil.WriteInt(os, -1);
 				}
 				else {
-					kairo.unity.util.StreamUtil.WriteInt(os, this.apdat_.ships_.IndexOf(this.waitShips_[v1_1]));
+					kairo.unity.util.StreamUtil.WriteInt(os, this.apdat_.ships_.IndexOf(this.waitShips_[i]));
 				}
 			}
 
 			kairo.unity.util.StreamUtil.WriteInt(os, this.terminals_.Size());
-			for(int v1_2 = 0; v1_2 < this.terminals_.Size(); v1_2 = v1_2 + 1) {
-				Terminal v2_1 = (Terminal)this.terminals_.ElementAt(v1_2);
-				v2_1.Serialize(os);
+			for(int i = 0; i < this.terminals_.Size(); i = i + 1) {
+				Terminal terminal = (Terminal)this.terminals_.ElementAt(i);
+				terminal.Serialize(os);
 			}
 
 			kairo.unity.util.StreamUtil.WriteInt(os, this.workers_.Size());
-			for(int v1_3 = 0; v1_3 < this.workers_.Size(); v1_3 = v1_3 + 1) {
-				((Worker)this.workers_.ElementAt(v1_3)).Serialize(os);
+			for(int i = 0; i < this.workers_.Size(); i = i + 1) {
+				((Worker)this.workers_.ElementAt(i)).Serialize(os);
 			}
 		}
 
@@ -905,51 +901,51 @@ namespace game {
 		/// into apdat_.ships_, so ships have to be loaded first. DeserializeFinal runs after every
 		/// chip exists, and Setup then rebuilds the indexes and caches from the loaded chips.
 		/// </summary>
-		public void Deserialize(java.io.InputStream stream) {
+		public void Deserialize(InputStream stream) {
 			this.entryPointX_ = kairo.unity.util.StreamUtil.ReadInt(stream);
 			this.entryPointY_ = kairo.unity.util.StreamUtil.ReadInt(stream);
-			int v1 = kairo.unity.util.StreamUtil.ReadInt(stream);
-			int v2 = kairo.unity.util.StreamUtil.ReadInt(stream);
+			int height = kairo.unity.util.StreamUtil.ReadInt(stream);
+			int width = kairo.unity.util.StreamUtil.ReadInt(stream);
 			this.chips_ = JTool.MakeArray<MapChip[][]>(new int[] {
-				v1,
-				v2
+				height,
+				width
 			});
-			for(int v3 = 0; v3 < this.chips_.Length; v3 = v3 + 1) {
-				for(int v4 = 0; v4 < this.chips_[v3].Length; v4 = v4 + 1) {
-					this.chips_[v3][v4] = new MapChip(v4, v3);
-					this.chips_[v3][v4].Deserialize(stream);
+			for(int y = 0; y < this.chips_.Length; y = y + 1) {
+				for(int x = 0; x < this.chips_[y].Length; x = x + 1) {
+					this.chips_[y][x] = new MapChip(x, y);
+					this.chips_[y][x].Deserialize(stream);
 				}
 			}
 
 			this.waitShips_ = new Ship[kairo.unity.util.StreamUtil.ReadInt(stream)];
-			for(int v3_1 = 0; v3_1 < this.waitShips_.Length; v3_1++) {
-				int v4_1 = kairo.unity.util.StreamUtil.ReadInt(stream);
-				if(v4_1 == -1) {
+			for(int i = 0; i < this.waitShips_.Length; i++) {
+				int shipIndex = kairo.unity.util.StreamUtil.ReadInt(stream);
+				if(shipIndex == -1) {
 					continue;
 				}
 
-				this.waitShips_[v3_1] = (Ship)this.apdat_.ships_.ElementAt(v4_1);
+				this.waitShips_[i] = (Ship)this.apdat_.ships_.ElementAt(shipIndex);
 			}
 
 			this.terminals_.RemoveAllElements();
-			int v3_2 = kairo.unity.util.StreamUtil.ReadInt(stream);
-			for(int v4_2 = 0; v4_2 < v3_2; v4_2 = v4_2 + 1) {
-				Terminal v5 = new Terminal();
-				v5.Deserialize(stream);
-				this.terminals_.AddElement(v5);
+			int count = kairo.unity.util.StreamUtil.ReadInt(stream);
+			for(int i = 0; i < count; i = i + 1) {
+				Terminal terminal = new Terminal();
+				terminal.Deserialize(stream);
+				this.terminals_.AddElement(terminal);
 			}
 
 			this.workers_.RemoveAllElements();
-			v3_2 = kairo.unity.util.StreamUtil.ReadInt(stream);
-			for(int v4_3 = 0; v4_3 < v3_2; v4_3 = v4_3 + 1) {
-				Worker v5_1 = new Worker();
-				v5_1.Deserialize(stream);
-				this.workers_.AddElement(v5_1);
+			count = kairo.unity.util.StreamUtil.ReadInt(stream);
+			for(int i = 0; i < count; i = i + 1) {
+				Worker worker = new Worker();
+				worker.Deserialize(stream);
+				this.workers_.AddElement(worker);
 			}
 
 			for(int i = 0; i < this.chips_.Length; ++i) {
-				for(int v2_1 = 0; v2_1 < this.chips_[i].Length; v2_1++) {
-					this.chips_[i][v2_1].DeserializeFinal();
+				for(int x = 0; x < this.chips_[i].Length; x++) {
+					this.chips_[i][x].DeserializeFinal();
 				}
 			}
 
@@ -958,10 +954,10 @@ namespace game {
 
 		public bool CheckBuildFoodChip() {
 			for(int i = 0; i < this.chips_.Length; ++i) {
-				for(int v1 = 0; v1 < this.chips_[i].Length; v1++) {
-					MapChip v2 = this.chips_[i][v1];
-					ChipModel v3 = v2.GetModel();
-					if(v3.id_ == 39 && !v2.freeUpkeep_) {
+				for(int x = 0; x < this.chips_[i].Length; x++) {
+					MapChip chip = this.chips_[i][x];
+					ChipModel model = chip.GetModel();
+					if(model.id_ == 39 && !chip.freeUpkeep_) {
 						return true;
 					}
 				}
@@ -988,7 +984,7 @@ namespace game {
 			}
 
 			public void Init() {
-				this.cost_ = 0x7FFFFFFF;
+				this.cost_ = int.MaxValue;
 				this.from_ = null;
 				this.fix_ = false;
 			}
