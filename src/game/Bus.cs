@@ -50,7 +50,7 @@ namespace game
 		public void Update()
 		{
 			frame_++;
-			if (frame_ >= System.Int32.MaxValue)
+			if (frame_ >= int.MaxValue)
 			{
 				frame_ = 0;
 			}
@@ -59,7 +59,7 @@ namespace game
 			while (script_.Size() > 0)
 			{
 				int[] scr = (int[])script_.FirstElement();
-				if (scr[SCR_MOVE] == SCR_MOVE)
+				if (scr[0] == SCR_MOVE)
 				{
 					// A speed of -1 means teleport: snap to the target and go straight on to the
 					// next command.
@@ -121,7 +121,7 @@ namespace game
 					}
 					break;
 				}
-				else if (scr[SCR_MOVE] == SCR_STATE)
+				else if (scr[0] == SCR_STATE)
 				{
 					ChangeState(scr[1]);
 					if (script_.Size() > 0)
@@ -158,7 +158,7 @@ namespace game
 			{
 				// The bus may leave only when no walker is still heading for it and the ship holds
 				// no passenger list.
-				bool b1 = true;
+				bool canLeave = true;
 				if (ship_ == null)
 				{
 					for (int i = 0; i < apdat_.humans_.Size(); i++)
@@ -173,7 +173,7 @@ namespace game
 						// their own is taken as still walking to the bus.
 						if (sc[0] == 3 && wh.ship_ == null)
 						{
-							b1 = false;
+							canLeave = false;
 						}
 					}
 				}
@@ -181,18 +181,18 @@ namespace game
 				{
 					if (ship_.passengers_ != null)
 					{
-						b1 = false;
+						canLeave = false;
 					}
 					for (int i = 0; i < apdat_.humans_.Size(); i++)
 					{
 						Human wh = (Human)apdat_.humans_.ElementAt(i);
 						if (wh.ship_ == ship_)
 						{
-							b1 = false;
+							canLeave = false;
 						}
 					}
 				}
-				if (b1)
+				if (canLeave)
 				{
 					ClearScript();
 					MapChip to = apdat_.port_.GetChip(31);
@@ -243,7 +243,7 @@ namespace game
 					h.x_ = x_;
 					h.y_ = y_;
 					h.dir_ = 1;
-					h.AddScriptCommandState(1);
+					h.AddScriptCommandState(Human.STATE_MOVE);
 					for (int j = 0; j < wa.Length; j++)
 					{
 						h.AddScriptCommandMove(wa[j][0], wa[j][1], 2);
@@ -275,7 +275,7 @@ namespace game
 					h.x_ = ship_.x_ - 10;
 					h.y_ = ship_.y_ - 5;
 					h.dir_ = 3;
-					h.AddScriptCommandState(1);
+					h.AddScriptCommandState(Human.STATE_MOVE);
 					for (int j = 0; j < wa.Length; j++)
 					{
 						h.AddScriptCommandMove(wa[j][0], wa[j][1], 2);
@@ -314,7 +314,7 @@ namespace game
 			ClearScript();
 			MapChip fr = apdat_.port_.GetChip(30);
 			MapChip b = apdat_.port_.GetChip(23);
-			bool b2 = MoveStart(fr.xi_, fr.yi_, b.xi_ - 2, b.yi_, 6, true);
+			MoveStart(fr.xi_, fr.yi_, b.xi_ - 2, b.yi_, 6, true);
 			if (exit)
 				AddScriptCommandState(Bus.STATE_GET_OFF);
 			else
@@ -370,14 +370,14 @@ namespace game
 			dir_ = StreamUtil.ReadInt(stream);
 			frame_ = StreamUtil.ReadInt(stream);
 			leaveWait_ = StreamUtil.ReadInt(stream);
-			int c = StreamUtil.ReadInt(stream);
-			if (c == -1)
+			int shipIndex = StreamUtil.ReadInt(stream);
+			if (shipIndex == -1)
 			{
 				ship_ = null;
 			}
 			else
 			{
-				ship_ = (Ship)apdat_.ships_.ElementAt(c);
+				ship_ = (Ship)apdat_.ships_.ElementAt(shipIndex);
 			}
 			state_ = StreamUtil.ReadInt(stream);
 			passengers_ = apdat_.DeserializeHumans(stream);

@@ -89,15 +89,15 @@ namespace game {
 	        // 煙あったら
 	        int funnelNum = GetModel().GetFunnelNum();
 	        for(int fi=0; fi<funnelNum; fi++) {
-	            int fleetFrame = GetSmokeFrame(fi);
+	            int smokeFrame = GetSmokeFrame(fi);
 	            // -1 marks an idle funnel; running frames advance and return to -1 once they reach
 	            // the smoke animation's last frame.
-	            if(fleetFrame!=-1) {
-	                fleetFrame++;
-	                if(fleetFrame>=apdat_.frmGame_.resPort_.seb[8].GetMaxFrame()) {
-	                    fleetFrame = -1;
+	            if(smokeFrame!=-1) {
+	                smokeFrame++;
+	                if(smokeFrame>=apdat_.frmGame_.resPort_.seb[8].GetMaxFrame()) {
+	                    smokeFrame = -1;
 	                }
-	                SetSmokeFrame(fi, fleetFrame);
+	                SetSmokeFrame(fi, smokeFrame);
 	            }
 	        }
 	    }
@@ -218,10 +218,10 @@ namespace game {
 	        Vector workers = apdat_.port_.workers_;
 	        for(int i = 0; i < workers.Size(); i++) {
 	            Worker w = (Worker) workers.ElementAt(i);
-	            if((object) exclude == (object) w) {
+	            if(exclude == w) {
 	                continue;
 	            }
-	            if(w.state_ == 4 && (object) w.pickChip_ == (object) this) {
+	            if(w.state_ == Worker.STATE_PICK_CHIP && w.pickChip_ == this) {
 	                for(int k = 0; k < w.pickItems_.Length; k++) {
 	                    if(w.pickItems_[k][0] == itemId) {
 	                        n -= w.pickItems_[k][1];
@@ -241,12 +241,12 @@ namespace game {
 	        Vector workers = apdat_.port_.workers_;
 	        for(int i = 0; i < workers.Size(); i++) {
 	            Worker w = (Worker) workers.ElementAt(i);
-	            if((object) exclude == (object) w) {
+	            if(exclude == w) {
 	                continue;
 	            }
-	            if((w.state_ == 5 && (object) w.putChip_ == (object) this)
-	                || (w.state_ == 4 && (object) w.workshop_ == (object) this)) {
-	                int[][] items = (w.state_ == 5) ? w.putItems_ : w.pickItems_;
+	            if((w.state_ == Worker.STATE_PUT_CHIP && w.putChip_ == this)
+	                || (w.state_ == Worker.STATE_PICK_CHIP && w.workshop_ == this)) {
+	                int[][] items = (w.state_ == Worker.STATE_PUT_CHIP) ? w.putItems_ : w.pickItems_;
 	                for(int k = 0; k < items.Length; k++) {
 	                    n -= items[k][1];
 	                }
