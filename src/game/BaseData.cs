@@ -10,7 +10,7 @@ namespace game {
 		/// True if any bit of the mask is set in flag_.
 		/// </summary>
 		public bool Check(int bit) {
-			return (!((this.flag_ & bit) == 0));
+			return (flag_ & bit) != 0;
 		}
 	}
 }

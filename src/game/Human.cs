@@ -482,18 +482,18 @@ namespace game
 
 				else if(script[0] == SCR_UNIQUE_WAIT)
 				{
-					// The name is inverted: exists becomes true when no other present human shares
+					// unique stays true when no other present human shares
 					// this resourceId_. Only then does this one become present.
-					bool exists = true;
+					bool unique = true;
 					for(int i=0; i<apdat_.humans_.Size(); i++)
 					{
 						Human h = (Human)(apdat_.humans_.ElementAt(i));
 						if(h.exist_ && h.resourceId_ == resourceId_)
 						{
-							exists = false;
+							unique = false;
 						}
 					}
-					if(exists)
+					if(unique)
 					{
 						exist_ = true;
 						script_.RemoveElementAt(0);
@@ -534,16 +534,16 @@ namespace game
 					frame_ = 0;
 					if(!shop_.GetModel().IsShop()) shopWait_ = 0;
 					
-					bool bla = true;
+					bool waitTicks = true;
 					// The wait does not tick while the shop worker is in state 4 or 5.
-					if(shop_.worker_ != null && (shop_.worker_.state_ == 4 || shop_.worker_.state_ == 5))
+					if(shop_.worker_ != null && (shop_.worker_.state_ == Worker.STATE_PICK_CHIP || shop_.worker_.state_ == Worker.STATE_PUT_CHIP))
 					{
-						bla = false;
+						waitTicks = false;
 					}
 
-					if(bla) shopWait_--;
+					if(waitTicks) shopWait_--;
 					// At 5 ticks left the shop shows a bubble, but only when it has none already.
-					if(bla && shopWait_ == 5 && shop_.fukidashiTime_ == 0)
+					if(waitTicks && shopWait_ == 5 && shop_.fukidashiTime_ == 0)
 					{
 						shop_.fukidashiNo_ = 2;
 						shop_.fukidashiTime_ = 10;
@@ -551,7 +551,7 @@ namespace game
 
 
 					// 買えない場合
-					if(bla && shopWait_ == 0)
+					if(waitTicks && shopWait_ == 0)
 					{
 						fukidashiNo_ = 7;
 						fukidashiTime_ = 20;

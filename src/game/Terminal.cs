@@ -109,7 +109,7 @@ public class Terminal
 	{
 		for (int i = 0; i < ships_.Size(); i++){
 			Ship sp = (Ship)ships_.ElementAt(i);
-			if (sp.state_ == 4) return sp;	//ターミナル停泊中
+			if (sp.state_ == Ship.STATE_TERMINAL_MOOR) return sp;	//ターミナル停泊中
 		}
 		return null;
 	}
@@ -118,7 +118,7 @@ public class Terminal
 	{
 		for (int i = 0; i < ships_.Size(); i++){
 			Ship sp = (Ship)ships_.ElementAt(i);
-			if (sp.state_ == 3) return sp;	//ターミナル停泊準備
+			if (sp.state_ == Ship.STATE_TERMINAL_MOOR_READY) return sp;	//ターミナル停泊準備
 		}
 		return null;
 	}
@@ -126,7 +126,7 @@ public class Terminal
 	public int GetDestructCost()
 	{
 		AppData apdat = AppData.GetInstance();
-		return (int)apdat.terminals_[id_].destructCost_;
+		return apdat.terminals_[id_].destructCost_;
 	}
 	
 	public void Serialize(OutputStream os)
