@@ -362,18 +362,18 @@ namespace game {
 						continue;
 					}
 					int rot = cmd[1] - angle_;
-					int tmp2 = rot;
-					int t = 1;
-					if(tmp2 < 0) {
-						tmp2 = -tmp2;
-						t = -1;
+					int absRot = rot;
+					int step = 1;
+					if(absRot < 0) {
+						absRot = -absRot;
+						step = -1;
 					}
 					
-					if(tmp2 < 4) {
-						angle_ += t;
+					if(absRot < 4) {
+						angle_ += step;
 					}
 					else {
-						angle_ += -t;
+						angle_ += -step;
 					}
 					
 					if(angle_ < 0) {
