@@ -1,5 +1,10 @@
 using main;
-using kairo.unity.util; using java.lang; using game; using java.io; using java.util; namespace game {
+using kairo.unity.util;
+using java.lang;
+using game;
+using java.io;
+using java.util;
+namespace game {
 	public class Country {
 		private static AppData apdat_;
 		
@@ -37,7 +42,7 @@ using kairo.unity.util; using java.lang; using game; using java.io; using java.u
 		public int[] enterpriseLevel_; // 企業レベル　0:地方　1:中堅 2:大企業
 		
 		public int electricStock_;
-		public int removalNam_;
+		public int removalNum_;
 		
 		public int friendship_; // 親密度　
 		public int friendshipPeriod_; // 親密度 イベント用
@@ -122,7 +127,7 @@ using kairo.unity.util; using java.lang; using game; using java.io; using java.u
 			if(ship == null) {//最初
 				ship = apdat_.shipModels_[shipModelId].Clone();
 				ship.homeCountry_ = id_;
-				ship.ChangeState(7);
+				ship.ChangeState(Ship.STATE_HOME);
 				apdat_.ships_.AddElement(ship);
 			}
 			else {//乗り換え
@@ -181,8 +186,8 @@ using kairo.unity.util; using java.lang; using game; using java.io; using java.u
 			if(!isOpenedRoute_) {
 				return;
 			}
-			main.AppData.ERR_OBJ_FUNC = name_ + ":update";
-			main.AppData.ERR_OBJ_LINE = 0;
+			AppData.ERR_OBJ_FUNC = name_ + ":update";
+			AppData.ERR_OBJ_LINE = 0;
 			if (id_ != 0) {
 				// The counter starts at 0 on a new country, so the first departure try runs on the
 				// first update. After that it runs once every 61 updates.
@@ -192,19 +197,19 @@ using kairo.unity.util; using java.lang; using game; using java.io; using java.u
 					departureShipWait_ = DEPARTURE_SHIP_INTERVAL;
 				}
 			}
-			main.AppData.ERR_OBJ_LINE = 1;
+			AppData.ERR_OBJ_LINE = 1;
 			// Everything below runs at most once per change of the day value in ints[3].
 			if(oldDay_ == apdat_.save_.ints[3]) {//日付が変わっていないので
 				return;
 			}
 			oldDay_ = apdat_.save_.ints[3];
-			main.AppData.ERR_OBJ_LINE = 2;
+			AppData.ERR_OBJ_LINE = 2;
 		}
 		
 		public void DepartureShip() {//各国ごとの行き先を設定
 			int num = 0;
 			for (int i = 0; i < shipSlot_.Length; i++) {
-				if(shipSlot_[i] != null && shipSlot_[i].state_ == 7) {
+				if(shipSlot_[i] != null && shipSlot_[i].state_ == Ship.STATE_HOME) {
 					num++;
 				}
 			}
@@ -223,15 +228,15 @@ using kairo.unity.util; using java.lang; using game; using java.io; using java.u
 			}
 
 			// 船の種類の数とそれぞれの船の数を数える
-			Ship[] ships = new Ship[11];
-			int[] shipNum = new int[11];//船の種類の最大
+			Ship[] ships = new Ship[Ship.TYPE_END];
+			int[] shipNum = new int[Ship.TYPE_END];//船の種類の最大
 			for (int i = 0; i < shipSlot_.Length; i++) {
 				Ship ship = shipSlot_[i];
 				if(ship == null) {
 					continue;
 				}
 				shipNum[ship.type_]++;
-				if(ship.state_ == 7) {
+				if(ship.state_ == Ship.STATE_HOME) {
 					ships[ship.type_] = ship;
 				}
 			}
@@ -277,7 +282,7 @@ using kairo.unity.util; using java.lang; using game; using java.io; using java.u
 							departOn = ships[2];
 					}
 				}
-				if(purchases != null && departOn != (Ship)null) {
+				if(purchases != null && departOn != null) {
 					for (int i = 0; i < purchases.Size() - 1; i++) {
 						for (int j = purchases.Size() - 1; j > i; j--) {
 							int ii = ((int[])purchases.ElementAt(j))[0];
@@ -305,7 +310,7 @@ using kairo.unity.util; using java.lang; using game; using java.io; using java.u
 					departOn.progressMile_ = apdat_.countries_[id_].mile_;
 					departOn.isGoUserPort_ = true;
 					departOn.InitMapOffsetPosition();
-					departOn.ChangeState(0);
+					departOn.ChangeState(Ship.STATE_SAILING);
 					return;
 				}
 			}
@@ -318,13 +323,13 @@ using kairo.unity.util; using java.lang; using game; using java.io; using java.u
 			if(departOnOther == null) {
 				departOnOther = ships[5];
 			}
-			if(departOnOther != (Ship)null && userShipOpen) {
-				departOnOther.tourMode_ = 3;
+			if(departOnOther != null && userShipOpen) {
+				departOnOther.tourMode_ = Ship.TOURMODE_LEAVE_START;
 				departOnOther.progressMile_ = apdat_.countries_[id_].mile_;
 				departOnOther.isGoUserPort_ = true;
 				departOnOther.customersNum_ = 0;
 				departOnOther.InitMapOffsetPosition();
-				departOnOther.ChangeState(0);
+				departOnOther.ChangeState(Ship.STATE_SAILING);
 			}
 		}
 		
@@ -353,7 +358,7 @@ using kairo.unity.util; using java.lang; using game; using java.io; using java.u
 				if(num <= 0)
 					num = 1;
 				Item item = apdat_.items_[i];
-				if(BitUtil.Check(item.flag_, 1)) {//食べ物の場合
+				if(BitUtil.Check(item.flag_, Item.FLAG_FOOD)) {//食べ物の場合
 					manpower_ += item.manpower_ * num;
 					drunk_ += item.drunk_ * num;
 					sweets_ += item.sweets_ * num;
@@ -514,7 +519,7 @@ using kairo.unity.util; using java.lang; using game; using java.io; using java.u
 					continue;
 				}
 				//その国に船がまだいて輸入品を連続輸出できないとき、
-				if(shipSlot_[i].state_ == 0 && shipSlot_[i].isGoUserPort_ && mile_ - shipSlot_[i].progressMile_ < 200) {
+				if(shipSlot_[i].state_ == Ship.STATE_SAILING && shipSlot_[i].isGoUserPort_ && mile_ - shipSlot_[i].progressMile_ < 200) {
 					return false;
 				}
 			}
@@ -532,7 +537,7 @@ using kairo.unity.util; using java.lang; using game; using java.io; using java.u
 				if(!enemy.exist_ || enemy.point_ != id_) {
 					continue;
 				}
-				if(!attackOnly || enemy.state_ == 1) {
+				if(!attackOnly || enemy.state_ == Enemy.STATE_ATTACK) {
 					num++;
 				}
 			}
@@ -548,7 +553,7 @@ using kairo.unity.util; using java.lang; using game; using java.io; using java.u
 			for (int i = 0; i < stocksSlow_.Length; i++) {
 				// Only slow stocks of non-food items add to mood values. Food adds to the base
 				// fields when it is consumed.
-				if(stocksSlow_[i] > 0 && !BitUtil.Check(apdat_.items_[i].flag_, 1))
+				if(stocksSlow_[i] > 0 && !BitUtil.Check(apdat_.items_[i].flag_, Item.FLAG_FOOD))
 					p += stocksSlow_[i] * apdat_.items_[i].manpower_;
 			}
 			// Drunk reduces manpower by up to half. At drunk 100, a value of 80 becomes 40.
@@ -559,7 +564,7 @@ using kairo.unity.util; using java.lang; using game; using java.io; using java.u
 		public int GetDrunk() {//その国の深酒の数値
 			int p = drunk_;
 			for (int i = 0; i < stocksSlow_.Length; i++) {
-				if(stocksSlow_[i] > 0 && !BitUtil.Check(apdat_.items_[i].flag_, 1))
+				if(stocksSlow_[i] > 0 && !BitUtil.Check(apdat_.items_[i].flag_, Item.FLAG_FOOD))
 					p += stocksSlow_[i] * apdat_.items_[i].drunk_;
 			}
 			return AppData.Clamp(p, 0, 100);
@@ -568,7 +573,7 @@ using kairo.unity.util; using java.lang; using game; using java.io; using java.u
 		public int GetSweets() {//その国の甘味の数値
 			int p = sweets_;
 			for (int i = 0; i < stocksSlow_.Length; i++) {
-				if(stocksSlow_[i] > 0 && !BitUtil.Check(apdat_.items_[i].flag_, 1))
+				if(stocksSlow_[i] > 0 && !BitUtil.Check(apdat_.items_[i].flag_, Item.FLAG_FOOD))
 					p += stocksSlow_[i] * apdat_.items_[i].sweets_;
 			}
 			return AppData.Clamp(p, 0, 100);
@@ -577,7 +582,7 @@ using kairo.unity.util; using java.lang; using game; using java.io; using java.u
 		public int GetOutdoor() {//その国の野外活動の数値
 			int p = outdoor_;
 			for (int i = 0; i < stocksSlow_.Length; i++) {
-				if(stocksSlow_[i] > 0 && !BitUtil.Check(apdat_.items_[i].flag_, 1))
+				if(stocksSlow_[i] > 0 && !BitUtil.Check(apdat_.items_[i].flag_, Item.FLAG_FOOD))
 					p += stocksSlow_[i] * apdat_.items_[i].outdoor_;
 			}
 			return AppData.Clamp(p, 0, 100);
@@ -586,7 +591,7 @@ using kairo.unity.util; using java.lang; using game; using java.io; using java.u
 		public int GetFat() {//その国の肥満の数値
 			int p = fat_;
 			for (int i = 0; i < stocksSlow_.Length; i++) {
-				if(stocksSlow_[i] > 0 && !BitUtil.Check(apdat_.items_[i].flag_, 1))
+				if(stocksSlow_[i] > 0 && !BitUtil.Check(apdat_.items_[i].flag_, Item.FLAG_FOOD))
 					p += stocksSlow_[i] * apdat_.items_[i].fat_;
 			}
 			// High outdoor activity reduces fat by up to half. At outdoor 100, a value of 60 becomes
@@ -613,19 +618,19 @@ using kairo.unity.util; using java.lang; using game; using java.io; using java.u
 
 		#region Serialize
 		public void Serialize(OutputStream os) {
-            StreamUtil.WriteInt(os, (int)(population_));
+            StreamUtil.WriteInt(os, population_);
 			apdat_.SerializeStock(os, stocks_);
 			apdat_.SerializeStock(os, oldStocks_);
 			apdat_.SerializeStock(os, stocksSlow_);
-			StreamUtil.WriteInt(os, (int)(isOpenedRoute_ ? 1 : 0));
-			StreamUtil.WriteInt(os, (int)(oldDay_));
-			StreamUtil.WriteInt(os, (int)(purchaseNums_.Length));
+			StreamUtil.WriteInt(os, isOpenedRoute_ ? 1 : 0);
+			StreamUtil.WriteInt(os, oldDay_);
+			StreamUtil.WriteInt(os, purchaseNums_.Length);
 			for (int i = 0; i < purchaseNums_.Length; i++) {
-				StreamUtil.WriteInt(os, (int)(purchaseNums_[i]));
+				StreamUtil.WriteInt(os, purchaseNums_[i]);
 			}
-			StreamUtil.WriteInt(os, (int)(purchaseMax_.Length));
+			StreamUtil.WriteInt(os, purchaseMax_.Length);
 			for (int i = 0; i < purchaseMax_.Length; i++) {
-				StreamUtil.WriteInt(os, (int)(purchaseMax_[i]));
+				StreamUtil.WriteInt(os, purchaseMax_[i]);
 			}
 			apdat_.SerializeGraph(os, demandGraph_);
 			apdat_.SerializeGraph(os, productGraph_);
@@ -633,33 +638,33 @@ using kairo.unity.util; using java.lang; using game; using java.io; using java.u
 			// same order before Deserialize runs, with -1 meaning an empty slot.
 			for (int i = 0; i < shipSlot_.Length; i++) {
 				if(shipSlot_[i] == null)
-					StreamUtil.WriteInt(os, (int)(-1));
+					StreamUtil.WriteInt(os, -1);
 				else
-					StreamUtil.WriteInt(os, (int)(apdat_.ships_.IndexOf(shipSlot_[i])));
+					StreamUtil.WriteInt(os, apdat_.ships_.IndexOf(shipSlot_[i]));
 			}
 			for (int i = 0; i < enterpriseLevel_.Length; i++) {
-				StreamUtil.WriteInt(os, (int)(enterpriseLevel_[i]));
+				StreamUtil.WriteInt(os, enterpriseLevel_[i]);
 			}
-			StreamUtil.WriteInt(os, (int)(consumeTermWeek_.Size()));
+			StreamUtil.WriteInt(os, consumeTermWeek_.Size());
 			for (int i = 0; i < consumeTermWeek_.Size(); i++) {
 				short[] data = (short[])consumeTermWeek_.ElementAt(i);
 				StreamUtil.WriteByte(os, (sbyte)(data[0]));
-				StreamUtil.WriteShort(os, (short)(data[1]));
+				StreamUtil.WriteShort(os, data[1]);
 				StreamUtil.WriteByte(os, (sbyte)(data[2]));
 			}
-			StreamUtil.WriteInt(os, (int)(manpower_));
-			StreamUtil.WriteInt(os, (int)(drunk_));
-			StreamUtil.WriteInt(os, (int)(sweets_));
-			StreamUtil.WriteInt(os, (int)(outdoor_));
-			StreamUtil.WriteInt(os, (int)(fat_));
-			StreamUtil.WriteInt(os, (int)(sick_));
-			StreamUtil.WriteInt(os, (int)(wounded_));
-			StreamUtil.WriteInt(os, (int)(exportId_));
-			StreamUtil.WriteInt(os, (int)(exportNum_));
-			StreamUtil.WriteInt(os, (int)(departureShipWait_));
-			StreamUtil.WriteInt(os, (int)(removalNam_));
-			StreamUtil.WriteInt(os, (int)(friendship_));
-			StreamUtil.WriteInt(os, (int)(friendshipPeriod_));
+			StreamUtil.WriteInt(os, manpower_);
+			StreamUtil.WriteInt(os, drunk_);
+			StreamUtil.WriteInt(os, sweets_);
+			StreamUtil.WriteInt(os, outdoor_);
+			StreamUtil.WriteInt(os, fat_);
+			StreamUtil.WriteInt(os, sick_);
+			StreamUtil.WriteInt(os, wounded_);
+			StreamUtil.WriteInt(os, exportId_);
+			StreamUtil.WriteInt(os, exportNum_);
+			StreamUtil.WriteInt(os, departureShipWait_);
+			StreamUtil.WriteInt(os, removalNum_);
+			StreamUtil.WriteInt(os, friendship_);
+			StreamUtil.WriteInt(os, friendshipPeriod_);
 		}
 
 		/// <summary>
@@ -667,53 +672,53 @@ using kairo.unity.util; using java.lang; using game; using java.io; using java.u
 		/// allocated, for example by Load, because they are filled in place.
 		/// </summary>
 		public void Deserialize(InputStream stream) {
-		    population_ = (int)(StreamUtil.ReadInt(stream));
+		    population_ = StreamUtil.ReadInt(stream);
             apdat_.DeserializeStock(stream, stocks_);
 			apdat_.DeserializeStock(stream, oldStocks_);
 			apdat_.DeserializeStock(stream, stocksSlow_);
-			isOpenedRoute_ = (int)(StreamUtil.ReadInt(stream)) == 1;
-			oldDay_ = (int)(StreamUtil.ReadInt(stream));
-			purchaseNums_ = new int[(int)(StreamUtil.ReadInt(stream))];
+			isOpenedRoute_ = StreamUtil.ReadInt(stream) == 1;
+			oldDay_ = StreamUtil.ReadInt(stream);
+			purchaseNums_ = new int[StreamUtil.ReadInt(stream)];
 			for (int i = 0; i < purchaseNums_.Length; i++) {
-				purchaseNums_[i] = (int)(StreamUtil.ReadInt(stream));
+				purchaseNums_[i] = StreamUtil.ReadInt(stream);
 			}
-			purchaseMax_ = new int[(int)(StreamUtil.ReadInt(stream))];
+			purchaseMax_ = new int[StreamUtil.ReadInt(stream)];
 			for (int i = 0; i < purchaseMax_.Length; i++) {
-				purchaseMax_[i] = (int)(StreamUtil.ReadInt(stream));
+				purchaseMax_[i] = StreamUtil.ReadInt(stream);
 			}
 			demandGraph_ = apdat_.DeserializeGraph(stream);
 			productGraph_ = apdat_.DeserializeGraph(stream);
 			// The slot count is not saved, so it comes from the id set in Init and must match the
 			// count used when saving.
 			for (int i = 0; i < shipSlot_.Length; i++) {
-				int index = (int)(StreamUtil.ReadInt(stream));
+				int index = StreamUtil.ReadInt(stream);
 				if(index == -1)
 					shipSlot_[i] = null;
 				else
 					shipSlot_[i] = (Ship)apdat_.ships_.ElementAt(index);
 			}
 			for (int i = 0; i < enterpriseLevel_.Length; i++) {
-				enterpriseLevel_[i] = (int)(StreamUtil.ReadInt(stream));
+				enterpriseLevel_[i] = StreamUtil.ReadInt(stream);
 			}
 			consumeTermWeek_.RemoveAllElements();
-			int num = (int)(StreamUtil.ReadInt(stream));
+			int num = StreamUtil.ReadInt(stream);
 			for (int i = 0; i < num; i++) {
-				short[] data = new short[]{(short)(StreamUtil.ReadByte(stream)), (short)(StreamUtil.ReadShort(stream)), (short)(StreamUtil.ReadByte(stream))};
+				short[] data = new short[]{StreamUtil.ReadByte(stream), StreamUtil.ReadShort(stream), StreamUtil.ReadByte(stream)};
 				consumeTermWeek_.AddElement(data);
 			}
-			manpower_ = (int)(StreamUtil.ReadInt(stream));
-			drunk_ = (int)(StreamUtil.ReadInt(stream));
-			sweets_ = (int)(StreamUtil.ReadInt(stream));
-			outdoor_ = (int)(StreamUtil.ReadInt(stream));
-			fat_ = (int)(StreamUtil.ReadInt(stream));
-			sick_ = (int)(StreamUtil.ReadInt(stream));
-			wounded_ = (int)(StreamUtil.ReadInt(stream));
-			exportId_ = (int)(StreamUtil.ReadInt(stream));
-			exportNum_ = (int)(StreamUtil.ReadInt(stream));
-			departureShipWait_ = (int)(StreamUtil.ReadInt(stream));
-            removalNam_ = (int)(StreamUtil.ReadInt(stream));
-			friendship_ = (int)(StreamUtil.ReadInt(stream));
-			friendshipPeriod_ = (int)(StreamUtil.ReadInt(stream));
+			manpower_ = StreamUtil.ReadInt(stream);
+			drunk_ = StreamUtil.ReadInt(stream);
+			sweets_ = StreamUtil.ReadInt(stream);
+			outdoor_ = StreamUtil.ReadInt(stream);
+			fat_ = StreamUtil.ReadInt(stream);
+			sick_ = StreamUtil.ReadInt(stream);
+			wounded_ = StreamUtil.ReadInt(stream);
+			exportId_ = StreamUtil.ReadInt(stream);
+			exportNum_ = StreamUtil.ReadInt(stream);
+			departureShipWait_ = StreamUtil.ReadInt(stream);
+            removalNum_ = StreamUtil.ReadInt(stream);
+			friendship_ = StreamUtil.ReadInt(stream);
+			friendshipPeriod_ = StreamUtil.ReadInt(stream);
 		}
 		#endregion
 	}
