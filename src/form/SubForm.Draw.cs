@@ -23,7 +23,7 @@ namespace form {
 			Font font = g.GetFont((Font)null);
 
 			apdat_.offscreenCamX_ = int.MaxValue;
-			if (type_ == 1 || type_ == 17 || type_ == TYPE_NO_MYMENU) {
+			if (type_ == TYPE_DIALOG || type_ == TYPE_SAVE || type_ == TYPE_NO_MYMENU) {
 				// メッセージ
 				int offsetY = (GameForm.VIEW_H - 240) / 2;
 				if (formMan_.GetFormIndex(apdat_.frmTitle_) != -1) {
@@ -60,7 +60,7 @@ namespace form {
 					}
 				}
 				AppData.ERR_FORM_LINE = 3;
-			} else if (type_ == 2) {
+			} else if (type_ == TYPE_MAIN_MENU) {
 				int maxFrame = 3;
 				frame_ = maxFrame;
 
@@ -248,7 +248,7 @@ namespace form {
 				if (apdat_.frmGame_.state_ != 2 || apdat_.GetSelectMapObject() == null) {
 					int offsetY = view_.GetGameHeight() - 240;
 
-					if (!(formMan_.GetTopForm() is SubForm) || ((SubForm)formMan_.GetTopForm()).type_ != 6) {
+					if (!(formMan_.GetTopForm() is SubForm) || ((SubForm)formMan_.GetTopForm()).type_ != TYPE_BUILD_SELECT) {
 						int o = 0;
 
 						if (!MyFormBase.Jp()) {
@@ -316,19 +316,19 @@ namespace form {
 				}
 				surface.GameView.AddTouch(4, 22, TouchOption.Create(2));
 				AppData.ERR_FORM_LINE = 18;
-			} else if (type_ == 3) {
+			} else if (type_ == TYPE_SYSTEM_MENU) {
 				DrawMenu(g, 1);
 				surface.GameView.AddTouch(4, 22, TouchOption.Create(2));
-			} else if (type_ == 4) {
+			} else if (type_ == TYPE_MAP_MENU) {
 				DrawMenu(g, 1);
 				surface.GameView.AddTouch(4, 22, TouchOption.Create(2));
-			} else if (type_ == 5) {
+			} else if (type_ == TYPE_SHIP_MENU) {
 				DrawMenu(g, 1);
 				surface.GameView.AddTouch(4, 22, TouchOption.Create(2));
 			} else if (type_ == TYPE_SAVE_MENU) {
 				DrawMenu(g, 1);
 				surface.GameView.AddTouch(4, 22, TouchOption.Create(2));
-			} else if (type_ == 6) {
+			} else if (type_ == TYPE_BUILD_SELECT) {
 				// 建設メニュー
 				AppData.ERR_FORM_LINE = 19;
 				int maxFrame = 3;
@@ -470,7 +470,7 @@ namespace form {
 				surface.GameView.AddTouch(g, 6, MainMenuRect.X, MainMenuRect.Y, MainMenuRect.Width, MainMenuRect.Height, 0, TouchOption.Create(2).Keys(0x2000000));
 				g.PopOrigin();
 				AppData.ERR_FORM_LINE = 24;
-			} else if (type_ == 0) {
+			} else if (type_ == TYPE_TALK) {
 				// 会話
 				AppData.ERR_FORM_LINE = 25;
 				int offsetY = (GameForm.VIEW_H - 240) / 2;
@@ -490,7 +490,7 @@ namespace form {
 				}
 				surface.GameView.AddTouch(2);
 				AppData.ERR_FORM_LINE = 26;
-			} else if (type_ == 7) {
+			} else if (type_ == TYPE_BUY_MATERIAL) {
 				// 輸入
 				AppData.ERR_FORM_LINE = 27;
 				int offsetY = (GameForm.VIEW_H - 240) / 2;
@@ -529,7 +529,7 @@ namespace form {
 				AppData.DrawTextLayout(g, LT("进口"), 90, rowY - 1, 60, 14, Graphics.GetColorOfRGB(255, 255, 255), 12, 34);
 				surface.GameView.AddTouch(g, 3, 100, rowY + 3, 40, 5, 0x020000 | selectImport);
 				AppData.ERR_FORM_LINE = 28;
-			} else if (type_ == 8) {
+			} else if (type_ == TYPE_SALE_MATERIAL) {
 				// 売却
 				AppData.ERR_FORM_LINE = 29;
 				int offsetY = (GameForm.VIEW_H - 240) / 2;
@@ -564,7 +564,7 @@ namespace form {
 				AppData.DrawTextLayout(g, LT("出售"), 90, rowY - 1, 60, 14, Graphics.GetColorOfRGB(255, 255, 255), 12, 34);
 				surface.GameView.AddTouch(g, 3, 100, rowY + 3, 40, 5, 0x020000 | selectSell);
 				AppData.ERR_FORM_LINE = 30;
-			} else if (type_ == 11) {
+			} else if (type_ == TYPE_BUY_SHIP) {
 				// 船の購入
 				AppData.ERR_FORM_LINE = 31;
 				int offsetY = (GameForm.VIEW_H - 240) / 2;
@@ -609,7 +609,7 @@ namespace form {
 				AppData.DrawTextLayout(g, LT("购入"), 80, y_ + 177 - 1 + offsetY, 80, 14, Graphics.GetColorOfRGB(255, 255, 255), 12, 34);
 				surface.GameView.AddTouch(g, 4, 70, y_ + 177 - 10 + offsetY, 100, 34, 20, TouchOption.Create(32));
 				AppData.ERR_FORM_LINE = 33;
-			} else if (type_ == 9) {
+			} else if (type_ == TYPE_EVENT) {
 				// イベント
 				if (!apdat_.IsTopForm(this)) {
 					return;
@@ -665,7 +665,7 @@ namespace form {
 				// 会話と同じく画面のタッチで次へ
 				surface.GameView.AddTouch(2);
 				AppData.ERR_FORM_LINE = 35;
-			} else if (type_ == 10) {
+			} else if (type_ == TYPE_SHIP_SELECT) {
 				// 船の選択
 				SHOW_SHIP_H = (view_.GetGameHeight() - 120) / 65;
 				AppData.ERR_FORM_LINE = 36;
@@ -690,7 +690,7 @@ namespace form {
 					listY = DrawShipInfo(g, listX, listY, listW, ship, i + 1) + 2;
 				}
 				AppData.ERR_FORM_LINE = 37;
-			} else if (type_ == 13) {
+			} else if (type_ == TYPE_STOCK_LIST) {
 				// 倉庫
 				AppData.ERR_FORM_LINE = 38;
 				int offsetY = (GameForm.VIEW_H - 240) / 2;
@@ -718,7 +718,7 @@ namespace form {
 					listY += 20;
 				}
 				AppData.ERR_FORM_LINE = 39;
-			} else if (type_ == 12) {
+			} else if (type_ == TYPE_UPKEEP_LIST) {
 				// 維持費の詳細
 				AppData.ERR_FORM_LINE = 40;
 				int offsetY = (GameForm.VIEW_H - 240) / 2;
@@ -777,7 +777,7 @@ namespace form {
 					listY += 13;
 				}
 				AppData.ERR_FORM_LINE = 42;
-			} else if (type_ == 14) {
+			} else if (type_ == TYPE_CONFIG) {
 				// 設定
 				int offsetY = (GameForm.VIEW_H - 240) / 2;
 				apdat_.DrawWindow(g, 194, 150, offsetY, LT("设定"));
@@ -851,7 +851,7 @@ namespace form {
 					g.DrawString(LT("设置"), 36, 175 + offsetY);
 				}
 				AppData.ERR_FORM_LINE = 43;
-			} else if (type_ == 15) {
+			} else if (type_ == TYPE_MANUAL) {
 				// 遊び方
 				int wide = 0;
 				if (!MyFormBase.Jp()) {
@@ -889,7 +889,7 @@ namespace form {
 					textLay_.Draw(g, text_x_ - wide / 2, text_y_ + offsetY);
 				}
 				AppData.ERR_FORM_LINE = 45;
-			} else if (type_ == 16) {
+			} else if (type_ == TYPE_BUILD_INFO) {
 				// 建物情報
 				AppData.ERR_FORM_LINE = 46;
 				game.ChipModel model = build_.GetModel();
@@ -1011,7 +1011,7 @@ namespace form {
 				}
 				AppData.ERR_FORM_LINE = 49;
 				textLay_.Draw(g, text_x_, text_y_ + offsetY);
-			} else if (type_ == 18) {
+			} else if (type_ == TYPE_NEWS) {
 				// 年表
 				int offsetY = (GameForm.VIEW_H - 240) / 2;
 				apdat_.DrawWindow(g, 180, 180, offsetY, LT("集装箱时代 <0>/<1>", (page_ + 1) + "\t" + pagesNum_));
@@ -1032,7 +1032,7 @@ namespace form {
 				int lineStep = textLay_.GetLineStep();
 				textLay_.Draw(g, text_x_, text_y_ + offsetY, page_ * lineStep * linesPerPage);
 				surface.GameView.AddTouch(2, TouchOption.Create(2));
-			} else if (type_ == 19) {
+			} else if (type_ == TYPE_MATERIAL) {
 				// 材料情報
 				AppData.ERR_FORM_LINE = 50;
 				game.Item material = apdat_.items_[materialList_[selectMaterial_]];
@@ -1127,9 +1127,9 @@ namespace form {
 				if (country.isOpenedRoute_) {
 					DrawGraph(g, 48, 150 + top, 144, 20, country.productGraph_, material.id_, ratio, 200, Graphics.GetColorOfRGB(0, 0, 0), Graphics.GetColorOfRGB(255, 0, 0), true);
 				}
-			} else if (type_ == 20) {
+			} else if (type_ == TYPE_WAIT) {
 				// 描画なし
-			} else if (type_ == 21) {
+			} else if (type_ == TYPE_CLEARPOINT) {
 				// クリア得点
 				int offsetY = (GameForm.VIEW_H - 240) / 2;
 				apdat_.DrawWindow(g, 228, 166, 11 + offsetY, LT("通关分数"));

@@ -40,7 +40,7 @@ namespace form
 			base.SetSoftLabel( AppData.softLabels_[softLine[0]], AppData.softLabels_[softLine[1]], null, null );
 			AppData.ERR_FORM_LINE = 1;
 			
-			if ( type_ == 6 )
+			if ( type_ == TYPE_BUILD_SELECT )
 			{
 				AppData.ERR_FORM_LINE = 2;
 				buildList_ = new int[ 2 ][][];
@@ -92,7 +92,7 @@ namespace form
 				
 				AppData.ERR_FORM_LINE = 3;
 			}
-			else if ( type_ == 2 )
+			else if ( type_ == TYPE_MAIN_MENU )
 			{
 				menus_ = null;
 				menuIn_ = false;
@@ -291,7 +291,7 @@ namespace form
 					inMaterial_ = false;
 				}
 			}
-			else if ( type_ == 3 )
+			else if ( type_ == TYPE_SYSTEM_MENU )
 			{
 				AddMenu( 4, 1 );
 				AddMenu( 5, 1 );
@@ -299,7 +299,7 @@ namespace form
 				AddMenu( 7, 1 );
 				AddMenu( 8, 1 );
 			}
-			else if ( type_ == 4 )
+			else if ( type_ == TYPE_MAP_MENU )
 			{
 				AppData.ERR_FORM_LINE = 13;
 				int[] info = apdat_.GetSelectMapObject();
@@ -362,7 +362,7 @@ namespace form
 				}
 				AppData.ERR_FORM_LINE = 14;
 			}
-			else if ( type_ == 5 )
+			else if ( type_ == TYPE_SHIP_MENU )
 			{
 				AppData.ERR_FORM_LINE = 15;
 				if ( ship_.IsPassengerShip() )
@@ -390,7 +390,7 @@ namespace form
 				}
 				AppData.ERR_FORM_LINE = 16;
 			}
-			else if ( type_ == 11 )
+			else if ( type_ == TYPE_BUY_SHIP )
 			{
 				AppData.ERR_FORM_LINE = 17;
 				pagesNum_ = sellShips_.Length;
@@ -407,14 +407,14 @@ namespace form
 				textLay_.Flush();
 				AppData.ERR_FORM_LINE = 18;
 			}
-			else if ( type_ == 9 )
+			else if ( type_ == TYPE_EVENT )
 			{
 				AppData.ERR_FORM_LINE = 19;
 				resEvents_ = new ResourceManager[ 2 ];
 				SetEvent( 0 );
 				AppData.ERR_FORM_LINE = 20;
 			}
-			else if ( type_ == 13 )
+			else if ( type_ == TYPE_STOCK_LIST )
 			{
 				AppData.ERR_FORM_LINE = 21;
 				Vector stores = apdat_.port_.GetStores();
@@ -468,7 +468,7 @@ namespace form
 				stockNum_ = apdat_.IntegerVectorToIntAry( v2 );
 				AppData.ERR_FORM_LINE = 23;
 			}
-			else if ( type_ == 12 )
+			else if ( type_ == TYPE_UPKEEP_LIST )
 			{
 				AppData.ERR_FORM_LINE = 24;
 				upkeepList_ = new int[ 2 ][];
@@ -532,7 +532,7 @@ namespace form
 				upkeepList_[ 0 ] = apdat_.IntegerVectorToIntAry( v );
 				AppData.ERR_FORM_LINE = 25;
 			}
-			else if ( type_ == 15 )
+			else if ( type_ == TYPE_MANUAL )
 			{
 				textLay_ = new TextLayout();
 				if ( MyFormBase.Jp() )
@@ -550,7 +550,7 @@ namespace form
 				textLay_.SetText( apdat_.manualTexts_[ page_ ] );
 				textLay_.Flush();
 			}
-			else if ( type_ == 16 )
+			else if ( type_ == TYPE_BUILD_INFO )
 			{
 				textLay_ = new TextLayout();
 				textLay_SetPos( 40, 148 );
@@ -595,13 +595,13 @@ namespace form
 					nolinkedStore_[ i ] = (string)( v.ElementAt( i ) );
 				}
 			}
-			else if ( type_ == 17 )
+			else if ( type_ == TYPE_SAVE )
 			{
 				InitDialog(MyFormBase.LT( "保存中" ), string.Empty );
 			}
-			else if ( type_ == 18 || type_ == 19 )
+			else if ( type_ == TYPE_NEWS || type_ == TYPE_MATERIAL )
 			{ }
-			else if ( type_ == 21 )
+			else if ( type_ == TYPE_CLEARPOINT )
 			{
 				AppData.ERR_FORM_LINE = 26;
 				
@@ -732,7 +732,7 @@ namespace form
 				textLay_.Flush();
 				AppData.ERR_FORM_LINE = 35;
 			}
-			else if ( type_ == 7 )
+			else if ( type_ == TYPE_BUY_MATERIAL )
 			{
 				AppData.ERR_FORM_LINE = 36;
 				importMaterialMax_ = new int[ 5 ];
@@ -761,7 +761,7 @@ namespace form
 				}
 				AppData.ERR_FORM_LINE = 37;
 			}
-			else if ( type_ == 8 )
+			else if ( type_ == TYPE_SALE_MATERIAL )
 			{
 				// The amount is limited by current stock, with a minimum cap of 1, so an empty
 				// stock still allows 1.

@@ -34,7 +34,7 @@ namespace form
 			// ERR_FORM_LINE is set to a different marker as each branch progresses, so the last
 			// value shows how far the frame got.
 			AppData.ERR_FORM_LINE = 0;
-			if (type_ == 1 || type_ == TYPE_NO_MYMENU)
+			if (type_ == TYPE_DIALOG || type_ == TYPE_NO_MYMENU)
 			{
 				textLay_.Frame();
 				if (canvas_.CheckKeyRepeat(262144))
@@ -67,7 +67,7 @@ namespace form
 				}
 				AppData.ERR_FORM_LINE = 1;
 			}
-			else if (type_ == 2)
+			else if (type_ == TYPE_MAIN_MENU)
 			{
 				if (menuIn_)
 				{
@@ -128,7 +128,7 @@ namespace form
 						{
 							int itemId = materialList_[menuInSelect_];
 							Country country = apdat_.countries_[apdat_.materialCountry_[itemId]];
-							SubForm subForm = new SubForm(19, 0, 10);
+							SubForm subForm = new SubForm(TYPE_MATERIAL, 0, 10);
 							// This lists only found materials with ids 0 to 4. selectMaterial_ is
 							// set to the chosen item's position in that list, so the material
 							// screen opens on it.
@@ -175,7 +175,7 @@ namespace form
 						{
 							// The build picker is pushed before event 6 runs, so the event shows
 							// on top of the picker.
-							SubForm subForm = new SubForm(6, 0, 0);
+							SubForm subForm = new SubForm(TYPE_BUILD_SELECT, 0, 0);
 							subForm.untilActiveHide_ = true;
 							formMan_.Push(subForm);
 							if (!apdat_.CheckAlreadyEvent(6))
@@ -205,17 +205,17 @@ namespace form
 						}
 						else if (menuId == 3)
 						{
-							formMan_.Push(new SubForm(3, x_ + 54, y_ + 19 * select_ + 1));
+							formMan_.Push(new SubForm(TYPE_SYSTEM_MENU, x_ + 54, y_ + 19 * select_ + 1));
 						}
 					}
 					else if (apdat_.IsPushSoftLabel(7))
 					{
-						return formMan_.Push(new SubForm(17));
+						return formMan_.Push(new SubForm(TYPE_SAVE));
 					}
 					AppData.ERR_FORM_LINE = 5;
 				}
 			}
-			else if (type_ == 3)
+			else if (type_ == TYPE_SYSTEM_MENU)
 			{
 				AppData.ERR_FORM_LINE = 6;
 				if (dialog_ != null)
@@ -240,17 +240,17 @@ namespace form
 					if (menuId == 4)
 					{
 						RemoveAllMenuForms();
-						return formMan_.Push(new SubForm(17));
+						return formMan_.Push(new SubForm(TYPE_SAVE));
 					}
 					else if (menuId == 5)
 					{
 						RemoveAllMenuForms();
-						return formMan_.Push(new SubForm(14));
+						return formMan_.Push(new SubForm(TYPE_CONFIG));
 					}
 					else if (menuId == 6)
 					{
 						RemoveAllMenuForms();
-						return formMan_.Push(new SubForm(15));
+						return formMan_.Push(new SubForm(TYPE_MANUAL));
 					}
 					else if (menuId == 7)
 					{
@@ -264,7 +264,7 @@ namespace form
 					}
 				}
 			}
-			else if (type_ == 4)
+			else if (type_ == TYPE_MAP_MENU)
 			{
 				AppData.ERR_FORM_LINE = 7;
 				if (dialog_ != null)
@@ -314,7 +314,7 @@ namespace form
 								itemId = i;
 							}
 						}
-						SubForm subForm = new SubForm(19, 0, 10);
+						SubForm subForm = new SubForm(TYPE_MATERIAL, 0, 10);
 						subForm.materialList_ = new int[]
 						{
 							itemId
@@ -354,7 +354,7 @@ namespace form
 						}
 						else
 						{
-							dialog_ = new SubForm(10, 0, 0);
+							dialog_ = new SubForm(TYPE_SHIP_SELECT, 0, 0);
 							dialog_.shipList_ = apdat_.IntegerVectorToIntAry(shipList);
 							formMan_.Push(dialog_);
 						}
@@ -397,7 +397,7 @@ namespace form
 						}
 						else
 						{
-							dialog_ = new SubForm(10, 0, 0);
+							dialog_ = new SubForm(TYPE_SHIP_SELECT, 0, 0);
 							dialog_.shipList_ = apdat_.IntegerVectorToIntAry(shipList);
 							return formMan_.Push(dialog_);
 						}
@@ -411,7 +411,7 @@ namespace form
 				}
 				AppData.ERR_FORM_LINE = 9;
 			}
-			else if (type_ == 5)
+			else if (type_ == TYPE_SHIP_MENU)
 			{
 				AppData.ERR_FORM_LINE = 10;
 				int[] pushedMenu = FrameMenu();
@@ -512,7 +512,7 @@ namespace form
 					}
 				}
 			}
-			else if (type_ == 6)
+			else if (type_ == TYPE_BUILD_SELECT)
 			{
 				if (showNum_ <= 0)
 				{
@@ -652,7 +652,7 @@ namespace form
 					return Pop();
 				}
 			}
-			else if (type_ == 0)
+			else if (type_ == TYPE_TALK)
 			{
 				textLay_.Frame();
 				apdat_.resCom_.seb[8].Frame();
@@ -682,7 +682,7 @@ namespace form
 					}
 				}
 			}
-			else if (type_ == 11)
+			else if (type_ == TYPE_BUY_SHIP)
 			{
 				frame_ = (frame_ + 1) % 20;
 				AppData.ERR_FORM_LINE = 14;
@@ -739,7 +739,7 @@ namespace form
 					textLay_.Flush();
 				}
 			}
-			else if (type_ == 7)
+			else if (type_ == TYPE_BUY_MATERIAL)
 			{
 				frame_ = (frame_ + 1) % 20;
 				AppData.ERR_FORM_LINE = 15;
@@ -795,7 +795,7 @@ namespace form
 				}
 				AppData.ERR_FORM_LINE = 17;
 			}
-			else if (type_ == 8)
+			else if (type_ == TYPE_SALE_MATERIAL)
 			{
 				frame_ = (frame_ + 1) % 20;
 				AppData.ERR_FORM_LINE = 18;
@@ -843,7 +843,7 @@ namespace form
 				}
 				AppData.ERR_FORM_LINE = 20;
 			}
-			else if (type_ == 9)
+			else if (type_ == TYPE_EVENT)
 			{
 				apdat_.resCom_.seb[8].Frame();
 				AppData.ERR_FORM_LINE = 21;
@@ -874,7 +874,7 @@ namespace form
 				}
 				AppData.ERR_FORM_LINE = 22;
 			}
-			else if (type_ == 10)
+			else if (type_ == TYPE_SHIP_SELECT)
 			{
 				apdat_.resCom_.seb[1].Frame();
 				AppData.ERR_FORM_LINE = 23;
@@ -913,7 +913,7 @@ namespace form
 				}
 				AppData.ERR_FORM_LINE = 24;
 			}
-			else if (type_ == 13)
+			else if (type_ == TYPE_STOCK_LIST)
 			{
 				apdat_.resCom_.seb[1].Frame();
 				int[] values = stockList_;
@@ -944,7 +944,7 @@ namespace form
 					return formMan_.Pop();
 				}
 			}
-			else if (type_ == 12)
+			else if (type_ == TYPE_UPKEEP_LIST)
 			{
 				apdat_.resCom_.seb[1].Frame();
 				int[] upkeepExpenses = upkeepList_[upkeepCategory_];
@@ -981,7 +981,7 @@ namespace form
 					return formMan_.Pop();
 				}
 			}
-			else if (type_ == 14)
+			else if (type_ == TYPE_CONFIG)
 			{
 				frame_ = (frame_ + 1) % 20;
 				int selectMax = 4;
@@ -1070,7 +1070,7 @@ namespace form
 					return formMan_.Pop();
 				}
 			}
-			else if (type_ == 15)
+			else if (type_ == TYPE_MANUAL)
 			{
 				frame_ = (frame_ + 1) % 20;
 				frame2_ = (frame2_ + 1) % int.MaxValue;
@@ -1094,7 +1094,7 @@ namespace form
 					return formMan_.Pop();
 				}
 			}
-			else if (type_ == 16)
+			else if (type_ == TYPE_BUILD_INFO)
 			{
 				frame_ = (frame_ + 1) % 20;
 				ChipModel buildModel = build_.GetModel();
@@ -1102,13 +1102,13 @@ namespace form
 				{
 					if (buildModel.IsCommodityStore() || buildModel.IsGarbageBox())
 					{
-						SubForm subForm = new SubForm(13);
+						SubForm subForm = new SubForm(TYPE_STOCK_LIST);
 						subForm.stocks_ = build_.GetStocks();
 						return formMan_.Push(subForm);
 					}
 					else if (buildModel.IsMaterialStore())
 					{
-						SubForm subForm = new SubForm(13);
+						SubForm subForm = new SubForm(TYPE_STOCK_LIST);
 						subForm.stocks_ = new int[5];
 						for (int i = 0; i < 5; i++)
 						{
@@ -1122,7 +1122,7 @@ namespace form
 					return formMan_.Pop();
 				}
 			}
-			else if (type_ == 17)
+			else if (type_ == TYPE_SAVE)
 			{
 				// The save runs in three steps over separate frames. The first frame only moves to
 				// state 1, the second saves and shows the outcome, and the third waits for a key.
@@ -1154,7 +1154,7 @@ namespace form
 					}
 				}
 			}
-			else if (type_ == 18)
+			else if (type_ == TYPE_NEWS)
 			{
 				frame_ = (frame_ + 1) % 20;
 				int lastPage = page_;
@@ -1180,7 +1180,7 @@ namespace form
 					return formMan_.Pop();
 				}
 			}
-			else if (type_ == 19)
+			else if (type_ == TYPE_MATERIAL)
 			{
 				frame_ = (frame_ + 1) % 20;
 				AppData.ERR_FORM_LINE = 25;
@@ -1241,7 +1241,7 @@ namespace form
 						{
 							return formMan_.Push(MakeDialog(LT("只能进口9999个")));
 						}
-						SubForm subForm = new SubForm(7, 0, 54);
+						SubForm subForm = new SubForm(TYPE_BUY_MATERIAL, 0, 54);
 						subForm.item_ = item;
 						subForm.country_ = country;
 						return formMan_.Push(subForm);
@@ -1255,7 +1255,7 @@ namespace form
 						{
 							return formMan_.Push(MakeDialog(LT("没有可出售的库存")));
 						}
-						SubForm subForm = new SubForm(8, 0, 54);
+						SubForm subForm = new SubForm(TYPE_SALE_MATERIAL, 0, 54);
 						subForm.item_ = apdat_.items_[materialList_[selectMaterial_]];
 						subForm.country_ = apdat_.countries_[apdat_.materialCountry_[subForm.item_.id_]];
 						return formMan_.Push(subForm);
@@ -1297,7 +1297,7 @@ namespace form
 				}
 				AppData.ERR_FORM_LINE = 26;
 			}
-			else if (type_ == 20)
+			else if (type_ == TYPE_WAIT)
 			{
 				// This form counts value1_ down once per frame and closes itself at zero.
 				value1_--;
@@ -1306,7 +1306,7 @@ namespace form
 					return formMan_.Pop();
 				}
 			}
-			else if (type_ == 21)
+			else if (type_ == TYPE_CLEARPOINT)
 			{
 				// Each score line counts up by POINT_ADD per frame until it reaches its final
 				// value. Confirm skips straight to the final value and the next line.
@@ -1645,7 +1645,7 @@ namespace form
 						}
 						else
 						{
-							dialog_ = new SubForm(11);
+							dialog_ = new SubForm(TYPE_BUY_SHIP);
 							dialog_.sellShips_ = apdat_.IntegerVectorToIntAry(residents);
 							return formMan_.Push(dialog_);
 						}
@@ -1668,7 +1668,7 @@ namespace form
 				{
 					if (select_ == 0)
 					{
-						return formMan_.Push(new SubForm(12));
+						return formMan_.Push(new SubForm(TYPE_UPKEEP_LIST));
 					}
 				}
 				else if (apdat_.IsPushSoftLabel(3))
@@ -1814,7 +1814,7 @@ namespace form
 					int dialogValue = dialog_.value1_;
 					bool autoTour = dialog_.autoTour_;
 					dialog_ = null;
-					if (dialogType == 1)
+					if (dialogType == TYPE_DIALOG)
 					{
 						// Scrapping takes two dialogs. value1_ 0 marks the yes/no question, and
 						// value1_ 100 the notice, which triggers the removal.
