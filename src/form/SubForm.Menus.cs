@@ -1,4 +1,3 @@
-using System;
 using game;
 using java.lang;
 using java.util;
@@ -14,8 +13,8 @@ namespace form
 {
     public partial class SubForm : MyFormBase
     {
-        private static readonly Int32[][] softLabels_ = new[] {
-            new Int32[2],   // 0:NONE
+        private static readonly int[][] softLabels_ = new[] {
+            new int[2],   // 0:NONE
             new[] { 0, 3 },
             new[] { 7, 3 }, // 2:メニュー
             new[] { 0, 3 },
@@ -35,10 +34,10 @@ namespace form
             new[] { 0, 3 },
             new[] { 0, 3 },
             new[] { 0, 3 },
-            new Int32[2], // 20
-            new Int32[2], // 21
-            new Int32[2], // 22
-            new Int32[2], // 23
+            new int[2], // 20
+            new int[2], // 21
+            new int[2], // 22
+            new int[2], // 23
             new[] { 0, 3 },
             new[] { 0, 3 },
             new[] { 0, 3 }, // 26
@@ -55,7 +54,7 @@ namespace form
         };
 
         // 本メニュー
-        private readonly static String[] MENU_STR = new[] {
+        private readonly static string[] MENU_STR = new[] {
             "建筑", "船舶", "国内",
             "系统",
             "保存",
@@ -79,25 +78,25 @@ namespace form
         };
 
         // 得点加算
-        private readonly static Int32[] POINT_ADD = new[] { 100, 500, 20, 200, 10000, 400, 100, 10000 };
+        private readonly static int[] POINT_ADD = new[] { 100, 500, 20, 200, 10000, 400, 100, 10000 };
         // 得点乗算
-        private readonly static Int32[] POINT_MUL = new[] { 1, 10000, 100, 10, 1, 500, 1000, 1 };
+        private readonly static int[] POINT_MUL = new[] { 1, 10000, 100, 10, 1, 500, 1000, 1 };
         // 得点文字列
-        private readonly static String[] POINT_STR = new[] { "最终资金  <0>Ｇ", "贸易国    <0>国", "消灭次数  <0>回", "来客      <0>人", "小计 <0>P", "商品      <0>种", "研究      <0>次", "合计 <0>P ！！" };
+        private readonly static string[] POINT_STR = new[] { "最终资金  <0>Ｇ", "贸易国    <0>国", "消灭次数  <0>回", "来客      <0>人", "小计 <0>P", "商品      <0>种", "研究      <0>次", "合计 <0>P ！！" };
 
-        private readonly static Int32[] POINT_PAGE = { 5, 8 };
-        private readonly static Int32[] POINT_LINES = { 2, 1, 1, 2, 1, 1, 1, 1 };
+        private readonly static int[] POINT_PAGE = { 5, 8 };
+        private readonly static int[] POINT_LINES = { 2, 1, 1, 2, 1, 1, 1, 1 };
 
-        private readonly static Int32[] CSORTSOFT = { 21, 22, 20 };
+        private readonly static int[] CSORTSOFT = { 21, 22, 20 };
 
-        public void ChangeCommoditySlot(Int32 slot, Int32 item)
+        public void ChangeCommoditySlot(int slot, int item)
         {
-            Int32[] slotData = apdat_.commoditySlot_[slot];
+            int[] slotData = apdat_.commoditySlot_[slot];
 
             if (slotData[0] == item) // 変化なし
                 return;
 
-            Int32 itemNow = apdat_.commoditySlot_[slot][0];
+            int itemNow = apdat_.commoditySlot_[slot][0];
             this.RemoveItem(itemNow);
 
             slotData[0] = item;
@@ -113,15 +112,15 @@ namespace form
                 slotData[2] = wait;
             }
 
-            for (Int32 i = 0; i < 3; i++)
+            for (int i = 0; i < 3; i++)
             {
-                Int32 index = 25 + i * 2;
+                int index = 25 + i * 2;
                 if (apdat_.save_.ints[index] == itemNow || apdat_.save_.ints[index + 1] == itemNow)
                     apdat_.save_.ints[index] = -1;
             }
 
             // 店員にも変更を伝える
-            for (Int32 i = 0; i < apdat_.port_.workers_.Size(); i++)
+            for (int i = 0; i < apdat_.port_.workers_.Size(); i++)
             {
                 var w = (Worker)apdat_.port_.workers_.ElementAt(i);
 
@@ -129,7 +128,7 @@ namespace form
             }
         }
 
-        public void RemoveItem(Int32 itemId)
+        public void RemoveItem(int itemId)
         {
             if (itemId == -1)
                 return;
@@ -167,7 +166,7 @@ namespace form
             }
         }
 
-        public Int32 BuyItem(Country country, Int32 itemId, Int32 num)
+        public int BuyItem(Country country, int itemId, int num)
         {
             country.purchaseNums_[itemId] += num;
             country.purchaseMax_[itemId] = country.purchaseNums_[itemId];
@@ -176,12 +175,12 @@ namespace form
             return 0;
         }
 
-        private void AddMenu(Int32 menuId, Int32 state)
+        private void AddMenu(int menuId, int state)
         {
             if (menus_ == null)
-                menus_ = new Int32[0][];
+                menus_ = new int[0][];
 
-            Int32[][] newMenus = new Int32[menus_.Length + 1][];
+            int[][] newMenus = new int[menus_.Length + 1][];
             if (menus_.Length > 0)
                 JSystem.Arraycopy(menus_, 0, newMenus, 0, menus_.Length);
 
@@ -189,14 +188,14 @@ namespace form
             menus_ = newMenus;
         }
 
-        private void DrawMenu(Graphics g, Int32 type)
+        private void DrawMenu(Graphics g, int type)
         {
-            Int32 MAXFRAME = 3;
-            Int32 itemH = 29;
-            Int32 start = 10;
-            Int32 h = itemH * menus_.Length + 3;
-            Int32[] wMax = { 56, 75 };
-            Int32 w = wMax[type];
+            int MAXFRAME = 3;
+            int itemH = 29;
+            int start = 10;
+            int h = itemH * menus_.Length + 3;
+            int[] wMax = { 56, 75 };
+            int w = wMax[type];
             if (x_ + w > GameForm.VIEW_W)
                 x_ = GameForm.VIEW_W - w;
             if (this.type_ == TYPE_SAVE_MENU)
@@ -212,7 +211,7 @@ namespace form
             }
 
             // マップモードをみせる
-            Boolean show_map_mode = false;
+            bool show_map_mode = false;
             if (type == 0)
             {
                 if (this.menus_[this.select_][0] == 9 || this.menus_[this.select_][0] == 14)
@@ -251,10 +250,10 @@ namespace form
                 MainMenuRect = new Rect(this.x_, this.y_, w, h);
             }
 
-            for (Int32 i = 0; i < menus_.Length; i++)
+            for (int i = 0; i < menus_.Length; i++)
             {
-                Int32[] menu = menus_[i];
-                Int32 c = 1000 * frame_ / MAXFRAME;
+                int[] menu = menus_[i];
+                int c = 1000 * frame_ / MAXFRAME;
                 apdat_.DrawSeb(g, x_ + 1, y_ + 1 + itemH * i, apdat_.resCom_.seb[49], apdat_.resCom_.img, type, c, c);
 
                 if (i == select_)
@@ -262,12 +261,12 @@ namespace form
                     apdat_.DrawSeb(g, x_ + 1 + 2, y_ + 1 + itemH * i + 2, apdat_.resCom_.seb[2], apdat_.resCom_.img, 0, c, c, w - 6, itemH - 2);
                 }
 
-                Int32 strCol = Graphics.GetColorOfRGB(255, 255, 255);
-                Int32 x2 = x_ + 1 + 23 - 18 + 6;
+                int strCol = Graphics.GetColorOfRGB(255, 255, 255);
+                int x2 = x_ + 1 + 23 - 18 + 6;
                 if (type == 0)
                     x2 += 10;
-                Int32 y2 = y_ + start + itemH * i;
-                Int32 w2 = 0;
+                int y2 = y_ + start + itemH * i;
+                int w2 = 0;
 
                 if (type == 0)
                 {
@@ -291,7 +290,7 @@ namespace form
 
                 if (type == 0)
                 {
-                    Int32 nAddFrame = -1;
+                    int nAddFrame = -1;
                     if (menu[0] == 0) // 建設
                     {
                         nAddFrame = 0;
@@ -343,20 +342,20 @@ namespace form
                     }
 
                     // タッチ機能の追加
-                    Int32 index = (2 << 16) | i;
+                    int index = (2 << 16) | i;
                     surface.GameView.AddTouch(g, 8, x_, y_ + itemH * i, w, itemH, index);
                 }
                 else
                 {
                     // タッチ機能の追加
-                    Int32 index = (2 << 16) | i;
+                    int index = (2 << 16) | i;
                     surface.GameView.AddTouch(g, 9, x_, y_ + itemH * i, w, itemH, index);
                 }
 
                 // 新着アイコン
-                Boolean new_ = false;
-                Int32 j = 0;
-                Int32 menuId = menu[0];
+                bool new_ = false;
+                int j = 0;
+                int menuId = menu[0];
 
                 if (menuId == 0)
                 {
@@ -411,14 +410,14 @@ namespace form
             }
         }
 
-        public Boolean IsMenu()
+        public bool IsMenu()
         {
             return type_ == TYPE_MAIN_MENU || type_ == TYPE_SYSTEM_MENU || type_ == TYPE_PORT_MENU || type_ == TYPE_SAVE_MENU || type_ == TYPE_MAP_MENU || type_ == TYPE_SHIP_MENU || type_ == TYPE_NO_MYMENU;
         }
 
-        private Int32[] FrameMenu()
+        private int[] FrameMenu()
         {
-            Int32 MAXFRAME = 3;
+            int MAXFRAME = 3;
 
             frame_++;
             if (frame_ > MAXFRAME)
@@ -472,12 +471,12 @@ namespace form
             return null;
         }
 
-        private void SetEvent(Int32 index)
+        private void SetEvent(int index)
         {
-            Int32 id = eventIds_[index];
+            int id = eventIds_[index];
             if (resEvents_[id] == null)
             {
-                for (Int32 i = 0; i < resEvents_.Length; i++)
+                for (int i = 0; i < resEvents_.Length; i++)
                 {
                     if (resEvents_[i] != null)
                     {
@@ -490,7 +489,7 @@ namespace form
                 resEvents_[id].Load(RecordStore.ReadRecord(1, 24 + id), 3);
                 frame_ = 0;
 
-                for (Int32 i = 0; i < eventAnim_.Length; i++)
+                for (int i = 0; i < eventAnim_.Length; i++)
                 {
                     eventAnim_[i] = 0;
                 }
@@ -502,12 +501,12 @@ namespace form
             }
         }
 
-        private Boolean HideNewIcon(Int32 type)
+        private bool HideNewIcon(int type)
         {
             switch (type)
             {
                 case TYPE_RESEARCH_SELECT:
-                    for (Int32 i = 0; i < apdat_.items_.Length; i++)
+                    for (int i = 0; i < apdat_.items_.Length; i++)
                     {
                         Item it = apdat_.items_[i];
 
@@ -516,7 +515,7 @@ namespace form
                     }
                     break;
                 case TYPE_SHIP_SLOT:
-                    for (Int32 i = 0; i < apdat_.shipModels_.Length; i++)
+                    for (int i = 0; i < apdat_.shipModels_.Length; i++)
                     {
                         Ship sh = apdat_.shipModels_[i];
                         sh.ChangeStateFind(Ship.STATE_FINDED);
@@ -527,7 +526,7 @@ namespace form
             return true;
         }
 
-        private Int32 DrawShipInfo(Graphics g, Int32 x, Int32 y, Int32 w, Ship ship, Int32 index)
+        private int DrawShipInfo(Graphics g, int x, int y, int w, Ship ship, int index)
         {
             if (ship == null)
             {
@@ -545,7 +544,7 @@ namespace form
             {
                 ResourceManager res = apdat_.frmGame_.resShips_[apdat_.GetPortShipResId(ship.type_)];
 
-                Int32[][] addPos = {
+                int[][] addPos = {
                     new[] { 40, 56 },
                     new[] { 40, 56 },
                     new[] { 40, 56 },
@@ -615,7 +614,7 @@ namespace form
                         // 強さ
                         AppData.DrawTextLayout(g, LT("强度"), x + 10 + 12, y, 48, 12, Graphics.GetColorOfRGB(0x3C, 0x64, 0xc8), 12, 32);
 
-                        for (Int32 i = 0; i < ship.strength_; i++)
+                        for (int i = 0; i < ship.strength_; i++)
                         {
                             apdat_.resCom_.seb[41].Draw(g, x + 10 + 40 + 12 + i * 14, y - 2, apdat_.resCom_.img, -1);
                         }
@@ -637,9 +636,9 @@ namespace form
             return y;
         }
 
-        public String GetShipState(Ship ship)
+        public string GetShipState(Ship ship)
         {
-            String str = LT("工作中");
+            string str = LT("工作中");
             if (ship.IsIdle())
             {
                 str = LT("待机中");
@@ -690,7 +689,7 @@ namespace form
             Vector v = new Vector();
             v.AddElement(new JInteger(-1));
 
-            for (Int32 i = 0; i < apdat_.items_.Length; ++i)
+            for (int i = 0; i < apdat_.items_.Length; ++i)
             {
                 Item it = apdat_.items_[i];
                 if (apdat_.findItems_[i] == false)
@@ -698,8 +697,8 @@ namespace form
                 if (it.type_ != 2)
                     continue;
 
-                Boolean comm = true;
-                for (Int32 j = 0; j < apdat_.save_.ints[13] && comm; j++)
+                bool comm = true;
+                for (int j = 0; j < apdat_.save_.ints[13] && comm; j++)
                 {
                     if (j != commoditySlot_ && apdat_.commoditySlot_[j][0] == i)
                         comm = false;
@@ -710,12 +709,12 @@ namespace form
 
             commodityList_ = apdat_.IntegerVectorToIntAry(v);
 
-            for (Int32 i = 1; i < commodityList_.Length - 1; i++)
+            for (int i = 1; i < commodityList_.Length - 1; i++)
             {
-                for (Int32 j = commodityList_.Length - 1; j > i; j--)
+                for (int j = commodityList_.Length - 1; j > i; j--)
                 {
-                    Int32 before = commodityList_[j - 1];
-                    Int32 after = commodityList_[j];
+                    int before = commodityList_[j - 1];
+                    int after = commodityList_[j];
 
                     if (commoditySort_ == 0 && planPlantNowDemand_[apdat_.ConvItemIdToDemandId(after)] <= planPlantNowDemand_[apdat_.ConvItemIdToDemandId(before)])
                         continue;
@@ -726,7 +725,7 @@ namespace form
                     if (commoditySort_ == 2 && apdat_.items_[after].price_ <= apdat_.items_[before].price_)
                         continue;
 
-                    Int32 aftertemp = commodityList_[j];
+                    int aftertemp = commodityList_[j];
                     commodityList_[j] = commodityList_[j - 1];
                     commodityList_[j - 1] = aftertemp;
                 }
@@ -736,7 +735,7 @@ namespace form
             this.select_ = 1;
         }
 
-        public Int32 GetEnterprise(Int32 slot)
+        public int GetEnterprise(int slot)
         {
             Ship ship = country_.shipSlot_[slot];
             if (ship == null)
@@ -748,14 +747,14 @@ namespace form
                 return 4 + country_.enterpriseLevel_[slot];
         }
 
-        public void DrawTerminal(Graphics g, TerminalData terminal, Int32 x, Int32 y)
+        public void DrawTerminal(Graphics g, TerminalData terminal, int x, int y)
         {
             MapChip[][] chips = apdat_.terminalChips_[terminal.id_];
 
             // 端子の描画
-            for (Int32 h2 = 0; h2 < chips.Length; h2++)
+            for (int h2 = 0; h2 < chips.Length; h2++)
             {
-                for (Int32 l2 = 0; l2 < chips[h2].Length; l2++)
+                for (int l2 = 0; l2 < chips[h2].Length; l2++)
                 {
                     MapChip chip = chips[h2][l2];
                     ChipModel mod = chip.GetModel();
@@ -767,7 +766,7 @@ namespace form
             }
         }
 
-        public void DrawInputValue(Graphics g, Int32 right, Int32 top, Int32 value, Boolean inputMode, Boolean active, Int32 color)
+        public void DrawInputValue(Graphics g, int right, int top, int value, bool inputMode, bool active, int color)
         {
             g.SetColor(Graphics.GetColorOfRGB(200, 200, 255));
             if (active)
@@ -790,7 +789,7 @@ namespace form
             DrawStringR(g, JString.ValueOf(value), right, top);
         }
 
-        public void DrawInputValue(Graphics g, Int32 right, Int32 top, Int32 value, Boolean inputMode, Boolean active, Int32 color, Int32 fig)
+        public void DrawInputValue(Graphics g, int right, int top, int value, bool inputMode, bool active, int color, int fig)
         {
             g.SetColor(Graphics.GetColorOfRGB(200, 200, 255));
             if (active)
@@ -815,10 +814,10 @@ namespace form
         /// <summary>
         /// 売り場の影響も考慮した輸送数。
         /// </summary>
-        public Int32 GetTransportMaterialNum(Int32 materialId)
+        public int GetTransportMaterialNum(int materialId)
         {
             Country material_country = apdat_.countries_[apdat_.materialCountry_[materialId]];
-            Int32 total = material_country.purchaseNums_[materialId];
+            int total = material_country.purchaseNums_[materialId];
 
             for (int i = 0; i < this.apdat_.ships_.Size(); i++)
             {
@@ -838,13 +837,13 @@ namespace form
             return total;
         }
 
-        private void textLay_SetPos(Int32 x, Int32 y)
+        private void textLay_SetPos(int x, int y)
         {
             text_x_ = x;
             text_y_ = y;
         }
 
-        public void SetType(Int32 type)
+        public void SetType(int type)
         {
             switch (type)
             {
@@ -856,7 +855,7 @@ namespace form
             }
         }
 
-        public override Int32 GetTouchValue(Int32 type, Int32 index)
+        public override int GetTouchValue(int type, int index)
         {
             type &= 0xFFFF << 16;
 
@@ -877,7 +876,7 @@ namespace form
             return base.GetTouchValue(type, index);
         }
 
-        public override void SetTouchValue(Int32 type, Int32 value)
+        public override void SetTouchValue(int type, int value)
         {
             type &= 0xFFFF << 16;
 
@@ -897,7 +896,7 @@ namespace form
                         else if (this.type_ == TYPE_TRADE)
                         {
                             select_ = value;
-                            Int32 ena = this.GetEnterprise(select_);
+                            int ena = this.GetEnterprise(select_);
 
                             textLay_.SetText(this.apdat_.enterprise_[ena].explain_);
                             textLay_.Flush();
@@ -918,7 +917,7 @@ namespace form
                 case (12 << 16):
                     this.menuInSelect_ = value;
                     this.menuIn_ = true;
-                    Int32[] softLine = softLabels_[type_];
+                    int[] softLine = softLabels_[type_];
                     base.SetSoftLabel(main.AppData.softLabels_[23], main.AppData.softLabels_[softLine[1]], null, null);
                     break;
                 case (13 << 16):
@@ -931,7 +930,7 @@ namespace form
             }
         }
 
-        public override Boolean OnTouchEvent(TouchEvent e)
+        public override bool OnTouchEvent(TouchEvent e)
         {
             TouchComponent com = e.component;
 
@@ -942,8 +941,8 @@ namespace form
 
             if (type_ == TYPE_BUILD_SELECT)
             {
-                Boolean ret = true;
-                Int32 add = 0;
+                bool ret = true;
+                int add = 0;
                 switch (com.id)
                 {
                     case 3:
@@ -994,7 +993,7 @@ namespace form
         }
 
         // カメラ操作系
-        public void OnTouchCamera(Int32 type, Int32 v, TouchEvent e)
+        public void OnTouchCamera(int type, int v, TouchEvent e)
         {
             switch (type)
             {
@@ -1010,11 +1009,11 @@ namespace form
             }
         }
 
-        public Boolean RemoveAllMenuForms()
+        public bool RemoveAllMenuForms()
         {
             FormManager fm = FormManager.GetInstance();
-            Int32 end = fm.GetFormsNum();
-            for (Int32 i = end - 1; i >= 0; --i)
+            int end = fm.GetFormsNum();
+            for (int i = end - 1; i >= 0; --i)
             {
                 FormBase fb = fm.GetForm(i);
                 if ((fb is SubForm) == false)
