@@ -73,7 +73,7 @@ namespace form {
 				int graphH = 15;
 
 				AppData.ERR_FORM_LINE = 4;
-				if (menus_[select_][0] == 9 || menus_[select_][0] == 14) {
+				if (menus_[select_][0] == MENU_PLANT || menus_[select_][0] == MENU_MATERIAL) {
 					// ウインドウ枠
 					g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
 					g.DrawRect(winX, winY, winW * frame_ / maxFrame, winH * frame_ / maxFrame);
@@ -87,7 +87,7 @@ namespace form {
 					g.FillRect(winX + 2, winY + 2, winW - 4, winH - 4);
 				}
 				AppData.ERR_FORM_LINE = 5;
-				if (menus_[select_][0] == 9) {
+				if (menus_[select_][0] == MENU_PLANT) {
 					// 商品スロット
 					AppData.ERR_FORM_LINE = 6;
 					int top = 35;
@@ -157,7 +157,7 @@ namespace form {
 						}
 					}
 					AppData.ERR_FORM_LINE = 9;
-				} else if (menus_[select_][0] == 14) {
+				} else if (menus_[select_][0] == MENU_MATERIAL) {
 					// 材料リスト
 					int top = 35;
 					int rowY = top + 15;
@@ -1611,7 +1611,7 @@ namespace form {
 				// 研究中の項目を表示
 				int researchMenu = -1;
 				for (int i = 0; i < menus_.Length; i++) {
-					if (menus_[i][0] == 10) {
+					if (menus_[i][0] == MENU_RESEARCH) {
 						researchMenu = i;
 					}
 				}

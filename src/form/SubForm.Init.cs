@@ -99,17 +99,17 @@ namespace form
 				menuInSelect_ = 0;
 				
 				AppData.ERR_FORM_LINE = 4;
-				AddMenu( 9, 1 );
+				AddMenu( MENU_PLANT, MENUSTATE_ENABLE );
 				if ( apdat_.IsOpenedImportMenu() )
 				{
-					AddMenu( 14, 1 );
+					AddMenu( MENU_MATERIAL, MENUSTATE_ENABLE );
 				}
 				if ( apdat_.frmGame_.state_ != 2 )
 				{
-					AddMenu( 0, 1 );
+					AddMenu( MENU_BUILD, MENUSTATE_ENABLE );
 				}
-				AddMenu( 21, 1 );
-				AddMenu( 3, 1 );
+				AddMenu( 21, MENUSTATE_ENABLE );
+				AddMenu( MENU_SYSTEM, MENUSTATE_ENABLE );
 
 				// The number of entries depends on which menus are open and on the game state, so
 				// an earlier select_ may no longer be valid.
@@ -293,11 +293,11 @@ namespace form
 			}
 			else if ( type_ == TYPE_SYSTEM_MENU )
 			{
-				AddMenu( 4, 1 );
-				AddMenu( 5, 1 );
-				AddMenu( 6, 1 );
-				AddMenu( 7, 1 );
-				AddMenu( 8, 1 );
+				AddMenu( MENU_SAVE, MENUSTATE_ENABLE );
+				AddMenu( MENU_CONFIG, MENUSTATE_ENABLE );
+				AddMenu( MENU_TUTORIAL, MENUSTATE_ENABLE );
+				AddMenu( MENU_RANKING, MENUSTATE_ENABLE );
+				AddMenu( MENU_EXIT, MENUSTATE_ENABLE );
 			}
 			else if ( type_ == TYPE_MAP_MENU )
 			{
@@ -324,16 +324,16 @@ namespace form
 						{
 							hascarrier = false;
 						}
-						AddMenu( 17, 1 );
+						AddMenu( MENU_IMPORT, MENUSTATE_ENABLE );
 						if ( hascarrier )
 						{
-							AddMenu( 11, 1 );
+							AddMenu( MENU_TOUR, MENUSTATE_ENABLE );
 						}
 						else
 						{
-							AddMenu( 11, 0 );
+							AddMenu( MENU_TOUR, MENUSTATE_DISABLE );
 						}
-						AddMenu( 16, 1 );
+						AddMenu( MENU_TRADE, MENUSTATE_ENABLE );
 					}
 				}
 				else if ( info[ 0 ] == 1 )
@@ -353,11 +353,11 @@ namespace form
 					}
 					if ( hassea )
 					{
-						AddMenu( 12, 1 );
+						AddMenu( MENU_BATTLE, MENUSTATE_ENABLE );
 					}
 					else
 					{
-						AddMenu( 12, 0 );
+						AddMenu( MENU_BATTLE, MENUSTATE_DISABLE );
 					}
 				}
 				AppData.ERR_FORM_LINE = 14;
@@ -372,21 +372,21 @@ namespace form
 						// Touring needs chip 26, the passenger centre, on the port map.
 						if ( ship_.IsIdle() && apdat_.port_.IsExistChip( 26 ) )
 						{
-							AddMenu( 11, 1 );
+							AddMenu( MENU_TOUR, MENUSTATE_ENABLE );
 						}
 						else
 						{
-							AddMenu( 11, 0 );
+							AddMenu( MENU_TOUR, MENUSTATE_DISABLE );
 						}
 					}
 				}
 				if ( ! ship_.reservedDestory_ )
 				{
-					AddMenu( 13, 1 );
+					AddMenu( MENU_DESTROY, MENUSTATE_ENABLE );
 				}
 				else
 				{
-					AddMenu( 13, 0 );
+					AddMenu( MENU_DESTROY, MENUSTATE_DISABLE );
 				}
 				AppData.ERR_FORM_LINE = 16;
 			}
@@ -818,9 +818,9 @@ namespace form
 			}
 			else if ( type_ == TYPE_SAVE_MENU )
 			{
-				AddMenu( 18, 1 );
-				AddMenu( 19, 1 );
-				AddMenu( 20, 1 );
+				AddMenu( MENU_CONTINUE, MENUSTATE_ENABLE );
+				AddMenu( MENU_NEWGAME, MENUSTATE_ENABLE );
+				AddMenu( MENU_DELETE, MENUSTATE_ENABLE );
 			}
 			else if ( type_ == TYPE_PORT_MENU )
 			{
@@ -828,18 +828,18 @@ namespace form
 				{
 					if ( apdat_.port_.IsExistChip( 29 ) )
 					{
-						AddMenu( 10, 1 );
+						AddMenu( MENU_RESEARCH, MENUSTATE_ENABLE );
 					}
 					else
 					{
-						AddMenu( 10, 0 );
+						AddMenu( MENU_RESEARCH, MENUSTATE_DISABLE );
 					}
 				}
 				if ( apdat_.IsOpenedShipMenu() )
 				{
-					AddMenu( 1, 1 );
+					AddMenu( MENU_SHIP, MENUSTATE_ENABLE );
 				}
-				AddMenu( 15, 1 );
+				AddMenu( 15, MENUSTATE_ENABLE );
 			}
 			else if ( type_ == TYPE_AUTO_IMPORT )
 			{ }

@@ -214,7 +214,7 @@ namespace form
             bool show_map_mode = false;
             if (type == 0)
             {
-                if (this.menus_[this.select_][0] == 9 || this.menus_[this.select_][0] == 14)
+                if (this.menus_[this.select_][0] == MENU_PLANT || this.menus_[this.select_][0] == MENU_MATERIAL)
                 {
                     if (this.menuIn_)
                     {
@@ -277,7 +277,7 @@ namespace form
                     w2 = w;
                 }
 
-                if (menu[1] == 0)
+                if (menu[1] == MENUSTATE_DISABLE)
                 {
                     strCol = Graphics.GetColorOfRGB(200, 200, 200);
                 }
@@ -291,37 +291,37 @@ namespace form
                 if (type == 0)
                 {
                     int nAddFrame = -1;
-                    if (menu[0] == 0) // 建設
+                    if (menu[0] == MENU_BUILD) // 建設
                     {
                         nAddFrame = 0;
                     }
 
-                    if (menu[0] == 9) // 生産
+                    if (menu[0] == MENU_PLANT) // 生産
                     {
                         nAddFrame = 1;
                     }
 
-                    if (menu[0] == 10) // 研究
+                    if (menu[0] == MENU_RESEARCH) // 研究
                     {
                         nAddFrame = 2;
                     }
 
-                    if (menu[0] == 1) // 船舶
+                    if (menu[0] == MENU_SHIP) // 船舶
                     {
                         nAddFrame = 4;
                     }
 
-                    if (menu[0] == 2) // 国内
+                    if (menu[0] == MENU_COUNTRY) // 国内
                     {
                         nAddFrame = 5;
                     }
 
-                    if (menu[0] == 11) // 観光
+                    if (menu[0] == MENU_TOUR) // 観光
                     {
                         nAddFrame = 3;
                     }
 
-                    if (menu[0] == 14) // 材料
+                    if (menu[0] == MENU_MATERIAL) // 材料
                     {
                         nAddFrame = 8;
                     }
@@ -331,7 +331,7 @@ namespace form
                         nAddFrame = 6;
                     }
 
-                    if (menu[0] == 3) // システム
+                    if (menu[0] == MENU_SYSTEM) // システム
                     {
                         nAddFrame = 7;
                     }
@@ -357,7 +357,7 @@ namespace form
                 int j = 0;
                 int menuId = menu[0];
 
-                if (menuId == 0)
+                if (menuId == MENU_BUILD)
                 {
                     // 新規のモデル or 端子
                     for (j = 0; j < this.apdat_.chipModels_.Length && !new_; j++)
@@ -372,7 +372,7 @@ namespace form
                     }
                 }
 
-                if (menuId == 21 || menuId == 10)
+                if (menuId == 21 || menuId == MENU_RESEARCH)
                 {
                     // 新規のアイテム
                     for (j = 0; j < this.apdat_.items_.Length && !new_; j++)
@@ -382,7 +382,7 @@ namespace form
                     }
                 }
 
-                if (menuId == 21 || menuId == 1)
+                if (menuId == 21 || menuId == MENU_SHIP)
                 {
                     // 新規の船
                     for (j = 0; j < this.apdat_.shipModels_.Length && !new_; new_ = this.apdat_.shipModels_[j].new_, j++) { }

@@ -72,7 +72,7 @@ namespace form
 				if (menuIn_)
 				{
 					AppData.ERR_FORM_LINE = 2;
-					if (menus_[select_][0] == 9)
+					if (menus_[select_][0] == MENU_PLANT)
 					{
 						// Clamping this value against itself leaves it unchanged, so the number of
 						// slots is taken directly from ints[13].
@@ -113,7 +113,7 @@ namespace form
 							menuPlantFlg_ = false;
 						}
 					}
-					else if (menus_[select_][0] == 14)
+					else if (menus_[select_][0] == MENU_MATERIAL)
 					{
 						int numMaterial = materialList_.Length;
 						if (canvas_.CheckKeyRepeat(131072))
@@ -171,7 +171,7 @@ namespace form
 					{
 						int menuId = pushedMenu[0];
 						int menuNo = pushedMenu[1];
-						if (menuId == 0)
+						if (menuId == MENU_BUILD)
 						{
 							// The build picker is pushed before event 6 runs, so the event shows
 							// on top of the picker.
@@ -187,7 +187,7 @@ namespace form
 						{
 							formMan_.Push(new SubForm(TYPE_PORT_MENU, x_ + 54, y_ + 29 * select_));
 						}
-						else if (menuId == 9)
+						else if (menuId == MENU_PLANT)
 						{
 							menuIn_ = true;
 							menuInSelect_ = 0;
@@ -196,14 +196,14 @@ namespace form
 							// that list. It is restored when the list is left.
 							SetSoftLabel(AppData.softLabels_[23], AppData.softLabels_[softLabels[1]], null, null);
 						}
-						else if (menuId == 14)
+						else if (menuId == MENU_MATERIAL)
 						{
 							menuIn_ = true;
 							menuInSelect_ = 0;
 							int[] softLabels = softLabels_[type_];
 							SetSoftLabel(AppData.softLabels_[0], AppData.softLabels_[softLabels[1]], null, null);
 						}
-						else if (menuId == 3)
+						else if (menuId == MENU_SYSTEM)
 						{
 							formMan_.Push(new SubForm(TYPE_SYSTEM_MENU, x_ + 54, y_ + 19 * select_ + 1));
 						}
@@ -237,27 +237,27 @@ namespace form
 				{
 					int menuId = pushedMenu[0];
 					int menuNo = pushedMenu[1];
-					if (menuId == 4)
+					if (menuId == MENU_SAVE)
 					{
 						RemoveAllMenuForms();
 						return formMan_.Push(new SubForm(TYPE_SAVE));
 					}
-					else if (menuId == 5)
+					else if (menuId == MENU_CONFIG)
 					{
 						RemoveAllMenuForms();
 						return formMan_.Push(new SubForm(TYPE_CONFIG));
 					}
-					else if (menuId == 6)
+					else if (menuId == MENU_TUTORIAL)
 					{
 						RemoveAllMenuForms();
 						return formMan_.Push(new SubForm(TYPE_MANUAL));
 					}
-					else if (menuId == 7)
+					else if (menuId == MENU_RANKING)
 					{
 						RemoveAllMenuForms();
 						return formMan_.Push(new RankForm());
 					}
-					else if (menuId == 8)
+					else if (menuId == MENU_EXIT)
 					{
 						dialog_ = MakeDialog(LT("结束游戏"), LT("是\t否"), 1);
 						return formMan_.Push(dialog_);
@@ -302,7 +302,7 @@ namespace form
 				{
 					int menuId = pushedMenu[0];
 					int menuNo = pushedMenu[1];
-					if (menuId == 17)
+					if (menuId == MENU_IMPORT)
 					{
 						int itemId = -1;
 						// If several entries equal 100, the last one wins. itemId stays -1 when
@@ -321,7 +321,7 @@ namespace form
 						};
 						return formMan_.Push(subForm);
 					}
-					else if (menuId == 12)
+					else if (menuId == MENU_BATTLE)
 					{
 						Vector shipList = new Vector();
 						// Empty slots are counted only so the message can add a hint about buying
@@ -366,7 +366,7 @@ namespace form
 						}
 						return false;
 					}
-					else if (menuId == 11)
+					else if (menuId == MENU_TOUR)
 					{
 						Vector shipList = new Vector();
 						int numEmptySlot = 0;
@@ -402,7 +402,7 @@ namespace form
 							return formMan_.Push(dialog_);
 						}
 					}
-					else if (menuId == 16)
+					else if (menuId == MENU_TRADE)
 					{
 						SubForm subForm = new SubForm(TYPE_TRADE, 0, 0);
 						subForm.country_ = country_;
@@ -419,7 +419,7 @@ namespace form
 				{
 					int menuId = pushedMenu[0];
 					int menuNo = pushedMenu[1];
-					if (menuId == 13)
+					if (menuId == MENU_DESTROY)
 					{
 						if (ship_.reservedDestory_)
 						{
@@ -453,7 +453,7 @@ namespace form
 							return formMan_.Push(MakeDialog(LT("放弃了<0>", ship_.name_)));
 						}
 					}
-					else if (menuId == 11)
+					else if (menuId == MENU_TOUR)
 					{
 						if (!apdat_.port_.IsExistChip(26))
 						{
@@ -493,18 +493,18 @@ namespace form
 				{
 					int menuId = pushedMenu[0];
 					int menuNo = pushedMenu[1];
-					if (menuId == 18)
+					if (menuId == MENU_CONTINUE)
 					{
 						result_ = 0;
 						return formMan_.Pop();
 					}
-					else if (menuId == 19)
+					else if (menuId == MENU_NEWGAME)
 					{
 						result_ = 1;
 						dialog_ = MakeDialog(LT("覆盖当前存档"), LT("是\t否"), 1);
 						return formMan_.Push(dialog_);
 					}
-					else if (menuId == 20)
+					else if (menuId == MENU_DELETE)
 					{
 						result_ = 2;
 						dialog_ = MakeDialog(LT("删除当前存档"), LT("是\t否"), 1);
@@ -2033,12 +2033,12 @@ namespace form
 						RemoveAllMenuForms();
 						return formMan_.Push(new SubForm(TYPE_PORT_INFO));
 					}
-					else if (menuId == 1)
+					else if (menuId == MENU_SHIP)
 					{
 						RemoveAllMenuForms();
 						return formMan_.Push(new SubForm(TYPE_SHIP_SLOT, 0, -7));
 					}
-					else if (menuId == 10)
+					else if (menuId == MENU_RESEARCH)
 					{
 						// If research is already running (ints[5] not -1), its progress is shown
 						// instead of the list.
