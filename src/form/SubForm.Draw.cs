@@ -185,12 +185,12 @@ namespace form {
 							g.FillRect(102, rowY + 1, 125, 14);
 						}
 						AppData.DrawTextLayout(g, apdat_.items_[materialId].name_, 105, rowY + 2, 40, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, 32);
-						string text = LT("<0>个", (long)apdat_.GetStock(materialId));
+						string text = LT("<0>个", apdat_.GetStock(materialId));
 						g.DrawString(text, 166 - font.StringWidth(text), rowY + 2);
 						g.SetColor(Graphics.GetColorOfRGB(64, 64, 255));
 						text = "-----";
 						if (country.isOpenedRoute_) {
-							text = LT("<0>Ｇ", (long)country.GetBuyPrice(materialId));
+							text = LT("<0>Ｇ", country.GetBuyPrice(materialId));
 						}
 						g.DrawString(text, 198 - font.StringWidth(text), rowY + 2);
 						text = "----";
@@ -500,7 +500,7 @@ namespace form {
 				apdat_.DrawBox(g, 50, y_ + 90 + offsetY, 190, y_ + 148 + offsetY);
 				int rowY = y_ + 97 + offsetY;
 				AppData.DrawTextLayout(g, LT("进口数"), 55, rowY, 48, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, 32);
-				string maxText = LT("/<0>", (long)importMaterialMax_[item_.id_]);
+				string maxText = LT("/<0>", importMaterialMax_[item_.id_]);
 				AppData.DrawTextLayout(g, maxText, 136, rowY, 36, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, 36);
 				AppData.DrawTextLayout(g, LT("个"), 173, rowY, 12, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, 32);
 				surface.GameView.AddTouch(g, 4, 50, rowY - 5, 160, 25, 0x020000 | selectNum);
@@ -539,7 +539,7 @@ namespace form {
 				apdat_.DrawBox(g, 50, y_ + 90 + offsetY, 190, y_ + 148 + offsetY);
 				int rowY = y_ + 97 + offsetY;
 				AppData.DrawTextLayout(g, LT("出售数"), 55, rowY, 48, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, 32);
-				string maxText = LT("/<0>", (long)apdat_.GetStock(item_.id_));
+				string maxText = LT("/<0>", apdat_.GetStock(item_.id_));
 				AppData.DrawTextLayout(g, maxText, 142, rowY, 30, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, 36);
 				AppData.DrawTextLayout(g, LT("个"), 173, rowY, 12, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, 32);
 				surface.GameView.AddTouch(g, 4, 50, rowY - 5, 160, 25, 0x020000 | selectNum);
@@ -710,7 +710,7 @@ namespace form {
 						game.Item item = apdat_.items_[itemId];
 						apdat_.DrawIcon(g, listX + 10, listY, item.icon_);
 						AppData.DrawTextLayout(g, apdat_.items_[itemId].name_, listX + 35, listY + 3, 96, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, 32);
-						DrawStringR(g, LT("<0>个", (long)nums[i]), listX + listW - 10, listY + 3);
+						DrawStringR(g, LT("<0>个", nums[i]), listX + listW - 10, listY + 3);
 					}
 					if (select_ == i && i < items.Length) {
 						apdat_.resCom_.seb[1].Draw(g, listX + 3, listY + 9, apdat_.resCom_.img, -1);
@@ -940,7 +940,7 @@ namespace form {
 					if (model.IsPlant() || model.IsLaboratory()) {
 						buildFrame_ = (buildFrame_ + 100) % (res.seb[model.sebId_ % 100].GetMaxFrame() * 100);
 					}
-					if ((object)workerSeb != null) {
+					if (workerSeb != null) {
 						workerSeb.DrawFrame(g, 59, 129 + offsetY, workerRes.img, workerFrame_, -1);
 						workerFrame_ = (workerFrame_ + 1) % workerSeb.GetMaxFrame();
 					}
@@ -1057,11 +1057,11 @@ namespace form {
 				AppData.DrawTextLayout(g, LT("价格"), 45, 78 + top, 32, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, 32);
 				int price = country.GetBuyPrice(material.id_);
 				g.SetColor(Graphics.GetColorOfRGB(0, 0, 0));
-				text = LT("<0>", (long)price);
+				text = LT("<0>", price);
 				g.DrawString(text, 108 - font.StringWidth(text), 78 + top);
 				AppData.DrawTextLayout(g, LT("库存"), 45, 95 + top, 32, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, 32);
 				g.SetColor(Graphics.GetColorOfRGB(0, 0, 0));
-				text = LT("<0>个", (long)apdat_.GetStock(material.id_));
+				text = LT("<0>个", apdat_.GetStock(material.id_));
 				g.DrawString(text, 108 - font.StringWidth(text), 95 + top);
 				if (select_ == selectImport) {
 					g.SetColor(Graphics.GetColorOfRGB(200, 200, 255));
@@ -1074,7 +1074,7 @@ namespace form {
 				AppData.DrawTextLayout(g, LT("进口"), 60, 192 + top, 50, 12, importColor, 12, 34);
 				AppData.DrawTextLayout(g, LT("搬运"), 45, 112 + top, 32, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, 32);
 				g.SetColor(Graphics.GetColorOfRGB(0, 0, 0));
-				text = LT("<0>个", (long)GetTransportMaterialNum(material.id_));
+				text = LT("<0>个", GetTransportMaterialNum(material.id_));
 				g.DrawString(text, 108 - font.StringWidth(text), 112 + top);
 				if (select_ == selectSell) {
 					g.SetColor(Graphics.GetColorOfRGB(200, 200, 255));
@@ -1213,7 +1213,7 @@ namespace form {
 						g.SetColor(Graphics.GetColorOfRGB(0, 0, 0));
 						AppData.DrawTextLayout(g, item.name_, 27, listY, 86, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, 32);
 						g.SetColor(Graphics.GetColorOfRGB(0, 0, 0));
-						DrawStringR(g, LT("<0>Ｇ", (long)item.price_), 140, listY);
+						DrawStringR(g, LT("<0>Ｇ", item.price_), 140, listY);
 						int demand = planPlantNowDemand_[apdat_.ConvItemIdToDemandId(item.id_)];
 						int demandColor = Graphics.GetColorOfRGB(0, 0, 255);
 						if (demand < 100) {
@@ -1387,7 +1387,7 @@ namespace form {
 				AppData.DrawTextLayout(g, LT("<0>/<1>个", materialTotal + "\t" + materialStockMax), boxX + boxW - 5 - 60, rowY, 60, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, 36);
 				rowY += 18;
 				AppData.DrawTextLayout(g, LT("来客"), boxX + 5, rowY, 36, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, 32);
-				AppData.DrawTextLayout(g, LT("<0>人", (long)apdat_.save_.ints[11]), boxX + boxW - boxW / 2 - 5 - 60, rowY, 60, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, 36);
+				AppData.DrawTextLayout(g, LT("<0>人", apdat_.save_.ints[11]), boxX + boxW - boxW / 2 - 5 - 60, rowY, 60, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, 36);
 				AppData.DrawTextLayout(g, LT("生产"), boxX + boxW - boxW / 2 + 3, rowY, 36, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, 32);
 				int productCount = 0;
 				for (int i = 0; i < apdat_.items_.Length; i++) {
@@ -1395,7 +1395,7 @@ namespace form {
 						productCount++;
 					}
 				}
-				AppData.DrawTextLayout(g, LT("<0>", (long)productCount), boxX + boxW - 5 - 60, rowY, 60, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, 36);
+				AppData.DrawTextLayout(g, LT("<0>", productCount), boxX + boxW - 5 - 60, rowY, 60, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, 36);
 			} else if (type_ == TYPE_TRADE) {
 				// 交易情報
 				int offsetY = (GameForm.VIEW_H - 240) / 2;
@@ -1450,12 +1450,12 @@ namespace form {
 				game.Ship ship = country_.shipSlot_[select_];
 				g.SetColor(Graphics.GetColorOfRGB(0, 0, 0));
 				if (ship == null) {
-					AppData.DrawTextLayout(g, LT("<0>P可以开展合作事业", (long)apdat_.enterprise_[1].friendship_), boxX, rowY + 72, boxW, 12, Graphics.GetColorOfRGB(255, 255, 255), 12, 34);
+					AppData.DrawTextLayout(g, LT("<0>P可以开展合作事业", apdat_.enterprise_[1].friendship_), boxX, rowY + 72, boxW, 12, Graphics.GetColorOfRGB(255, 255, 255), 12, 34);
 				} else if (country_.enterpriseLevel_[select_] >= 2) {
 					AppData.DrawTextLayout(g, LT("不能再升级了"), boxX, rowY + 72, boxW, 11, Graphics.GetColorOfRGB(255, 255, 255), 11, 34);
 				} else {
 					int nextFriendship = apdat_.enterprise_[enterprise + 1].friendship_;
-					AppData.DrawTextLayout(g, LT("<0>", (long)nextFriendship), boxX, rowY + 72, boxW, 12, Graphics.GetColorOfRGB(255, 255, 255), 12, 34);
+					AppData.DrawTextLayout(g, LT("<0>", nextFriendship), boxX, rowY + 72, boxW, 12, Graphics.GetColorOfRGB(255, 255, 255), 12, 34);
 				}
 			} else if (type_ == TYPE_ENTERPRISE) {
 				// 新事業
@@ -1520,7 +1520,7 @@ namespace form {
 				AppData.DrawTextLayout(g, LT("维持费"), 45, 72 + top, 48, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, 32);
 				int upkeep = ship.upkeep_;
 				g.SetColor(Graphics.GetColorOfRGB(0, 0, 0));
-				text = LT("<0>", (long)upkeep);
+				text = LT("<0>", upkeep);
 				g.DrawString(text, 120 - font.StringWidth(text), 72 + top);
 				apdat_.resCom_.seb[43].DrawFrame(g, 139, 72 + top - 1, apdat_.resCom_.img, ship.GetCategory(), -1);
 				AppData.DrawTextLayout(g, ship.GetCategoryName(), 157, 72 + top, 41, 12, Graphics.GetColorOfRGB(255, 128, 0), 12, 32);
@@ -1749,7 +1749,7 @@ namespace form {
 				int offsetY = (GameForm.VIEW_H - 240) / 2;
 				apdat_.DrawWindow(g, 192, 132, offsetY, LT("消息"));
 				apdat_.DrawBox(g, 32, 81 + offsetY, 207, 158 + offsetY);
-				if ((object)textLay_ != null) {
+				if (textLay_ != null) {
 					textLay_.Draw(g, text_x_, text_y_ + offsetY);
 				}
 			}

@@ -741,7 +741,7 @@ namespace form
 					// Per material, the maximum is what the money buys, capped so that transport
 					// plus the order stays within 9999, and never below 1. All five slots use the
 					// current item's price and transport count.
-					importMaterialMax_[ i ] = (int)AppData.ClampMin( AppData.ClampMax( apdat_.save_.lngs[ 0 ] / country_.GetBuyPrice( item_.id_ ), (long)( 9999 - GetTransportMaterialNum( item_.id_ ) ) ), 1L );
+					importMaterialMax_[ i ] = (int)AppData.ClampMin( AppData.ClampMax( apdat_.save_.lngs[ 0 ] / country_.GetBuyPrice( item_.id_ ), 9999 - GetTransportMaterialNum( item_.id_ ) ), 1L );
 				}
 				// The last entered amount, clamped to the new maximum.
 				value1_ = AppData.ClampMax( apdat_.save_.ints[ 15 + item_.id_ ], importMaterialMax_[ item_.id_ ] );
@@ -792,7 +792,7 @@ namespace form
 					}
 					// Reference comparison finds the position of the current ship, so the list
 					// opens on its page.
-					if ( (object)ship == (object)this.ship_ )
+					if ( ship == this.ship_ )
 					{
 						page_ = v.Size();
 					}
