@@ -26,7 +26,7 @@ namespace form
 			untilActiveHide_ = false;
 			// A sound effect queued in se_ plays on the next frame and is then cleared, so each
 			// request sounds only once.
-			if (se_ != (-1))
+			if (se_ != -1)
 			{
 				apdat_.PlaySe(se_);
 			}
@@ -106,7 +106,7 @@ namespace form
 							int[] commoditySlot = apdat_.commoditySlot_[menuInSelect_];
 							// Only an occupied slot (commodity not -1) toggles. Its second entry
 							// flips between 0 and 1, and the plant flag is consumed either way.
-							if (commoditySlot[0] != (-1))
+							if (commoditySlot[0] != -1)
 							{
 								commoditySlot[1] = (commoditySlot[1] + 1) % 2;
 							}
@@ -605,7 +605,7 @@ namespace form
 						int[] build = buildList_[buildCategory_][select_];
 						// A kind of -1 is the demolish entry. Kind 0 takes its price from
 						// chipModels_, and any other kind from terminals_.
-						if (build[0] == (-1))
+						if (build[0] == -1)
 						{
 							if (apdat_.frmGame_.DestructMode())
 							{
@@ -656,7 +656,7 @@ namespace form
 			{
 				textLay_.Frame();
 				apdat_.resCom_.seb[8].Frame();
-				if (humanResId_ == (-1))
+				if (humanResId_ == -1)
 				{
 					apdat_.resCom_.seb[6].Frame();
 				}
@@ -1405,7 +1405,7 @@ namespace form
 						{
 							return formMan_.Pop();
 						}
-						else if (commodity != (-1))
+						else if (commodity != -1)
 						{
 							// A discard dialog appears only if the old commodity still has stock.
 							// An empty slot, or one with no stock, is changed directly.
@@ -2042,7 +2042,7 @@ namespace form
 					{
 						// If research is already running (ints[5] not -1), its progress is shown
 						// instead of the list.
-						if (apdat_.save_.ints[5] != (-1))
+						if (apdat_.save_.ints[5] != -1)
 						{
 							apdat_.ExecEvent(36, apdat_.items_[apdat_.save_.ints[5]].name_ + "\t" + apdat_.GetResearchRatio());
 						}
