@@ -141,12 +141,12 @@ namespace form
 				{
 					AppData.ERR_FORM_LINE = 6;
 					planPlantAvgDemand_ = new Vector();
-					int num = 0;
+					int openRoutes = 0;
 					for ( int i = 0;i < apdat_.countries_.Length;++i )
 					{
 						if (apdat_.countries_[i].isOpenedRoute_)
 						{
-							num = num + 1;
+							openRoutes = openRoutes + 1;
 						}
 					}
 					// Row count comes from country 0's demand graph, so every country's graph is
@@ -164,8 +164,8 @@ namespace form
 								}
 							}
 							// Averages only over countries with an open route. If none are open,
-							// num is 0 and the division throws.
-							demands[j] = demands[j] / num;
+							// openRoutes is 0 and the division throws.
+							demands[j] = demands[j] / openRoutes;
 						}
 						planPlantAvgDemand_.AddElement(demands);
 					}
@@ -173,12 +173,12 @@ namespace form
 				
 				AppData.ERR_FORM_LINE = 7;
 				planPlantNowDemand_ = new int[apdat_.demandList_.Length];
-				int num1 = 0;
+				int openRouteNum = 0;
 				for ( int i = 0;i < apdat_.countries_.Length;++i )
 				{
 					if (apdat_.countries_[i].isOpenedRoute_)
 					{
-						num1 = num1 + 1;
+						openRouteNum = openRouteNum + 1;
 					}
 				}
 				for ( int j = 0; j < planPlantNowDemand_.Length; ++j )
@@ -192,7 +192,7 @@ namespace form
 					}
 					// Same average for the current demand ratio: two open routes with ratios 30
 					// and 50 give 40.
-					planPlantNowDemand_[j] /= num1;
+					planPlantNowDemand_[j] /= openRouteNum;
 				}
 				{
 					AppData.ERR_FORM_LINE = 8;
@@ -435,16 +435,16 @@ namespace form
 						{
 							continue;
 						}
-						int num = 0;
+						int total = 0;
 						for ( int j = 0; j < stores.Size(); j = j + 1 )
 						{
 							MapChip mapChip = (MapChip)( stores.ElementAt( j ) );
-							num += mapChip.GetStocks()[ i ];
+							total += mapChip.GetStocks()[ i ];
 						}
-						if ( num > 0 )
+						if ( total > 0 )
 						{
 							v.AddElement( new JInteger( i ) );
-							v2.AddElement( new JInteger( num ) );
+							v2.AddElement( new JInteger( total ) );
 						}
 					}
 				}
@@ -709,8 +709,8 @@ namespace form
 				textLay_.SetSize( 156, 48 );
 				textLay_.SetLineSpace( 4 );
 				textLay_.SetColor( Graphics.GetColorOfRGB( 0, 0, 0 ) );
-				int num = GetEnterprise(select_);
-				textLay_.SetText( apdat_.enterprise_[ num ].explain_ );
+				int enterprise = GetEnterprise(select_);
+				textLay_.SetText( apdat_.enterprise_[ enterprise ].explain_ );
 				textLay_.Flush();
 				// Event 28 fires only the first time this screen opens.
 				if ( ! apdat_.CheckAlreadyEvent( 28 ) )

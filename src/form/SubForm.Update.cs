@@ -341,12 +341,12 @@ namespace form
 						}
 						if (shipList.Size() == 0)
 						{
-							string s2 = LT("没有待机中的战斗舰");
+							string message = LT("没有待机中的战斗舰");
 							if (numEmptySlot > 0)
 							{
-								s2 += LT("\n船要在菜单的船舶中购买");
+								message += LT("\n船要在菜单的船舶中购买");
 							}
-							formMan_.Push(MakeDialog(s2));
+							formMan_.Push(MakeDialog(message));
 						}
 						else if (!apdat_.port_.IsExistChip(14))
 						{
@@ -384,12 +384,12 @@ namespace form
 						}
 						if (shipList.Size() == 0)
 						{
-							string s2 = LT("没有待机中的旅客船");
+							string message = LT("没有待机中的旅客船");
 							if (numEmptySlot > 0)
 							{
-								s2 += LT("\n船要在菜单的船舶中购买");
+								message += LT("\n船要在菜单的船舶中购买");
 							}
-							return formMan_.Push(MakeDialog(s2));
+							return formMan_.Push(MakeDialog(message));
 						}
 						else if (!apdat_.port_.IsExistChip(26))
 						{
