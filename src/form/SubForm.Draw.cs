@@ -3,6 +3,7 @@ using kairo.unity.surface;
 using kairo.unity.util;
 using java.lang;
 
+using game;
 using main;
 
 namespace form {
@@ -178,7 +179,7 @@ namespace form {
 					AppData.ERR_FORM_LINE = 11;
 					for (int i = 0; i < materialList_.Length; i++) {
 						int materialId = materialList_[i];
-						game.Country country = apdat_.countries_[apdat_.materialCountry_[materialId]];
+						Country country = apdat_.countries_[apdat_.materialCountry_[materialId]];
 						apdat_.DrawIcon(g, 80, rowY, materialId);
 						if (menuInSelect_ == i && menuIn_) {
 							g.SetColor(Graphics.GetColorOfRGB(166, 216, 237));
@@ -213,11 +214,11 @@ namespace form {
 					}
 					AppData.ERR_FORM_LINE = 12;
 					int selectedMaterial = materialList_[menuInSelect_];
-					game.Country selectedCountry = apdat_.countries_[apdat_.materialCountry_[selectedMaterial]];
+					Country selectedCountry = apdat_.countries_[apdat_.materialCountry_[selectedMaterial]];
 					// 配送待ちの数
 					int waiting = selectedCountry.purchaseNums_[selectedMaterial];
 					for (int s = 0; s < apdat_.ships_.Size(); s++) {
-						game.Ship ship = (game.Ship)apdat_.ships_.ElementAt(s);
+						Ship ship = (Ship)apdat_.ships_.ElementAt(s);
 						if (ship.homeCountry_ == selectedCountry.id_) {
 							waiting += ship.stocks_[selectedMaterial];
 						}
@@ -297,7 +298,7 @@ namespace form {
 						for (int ma = 0; ma < 5; ma++) {
 							int materialNum = 0;
 
-							game.Country matCountry = apdat_.countries_[apdat_.materialCountry_[ma]];
+							Country matCountry = apdat_.countries_[apdat_.materialCountry_[ma]];
 
 							materialNum += matCountry.purchaseNums_[ma];
 
@@ -407,7 +408,7 @@ namespace form {
 							// 撤去
 							apdat_.frmGame_.resPort_.seb[1].Draw(g, 80 + 82 * col, 49 + 55 * row + 44 - 2 - 22, apdat_.frmGame_.resPort_.img, -1);
 						} else if (build[0] == 0) {
-							game.ChipModel model = apdat_.chipModels_[build[1]];
+							ChipModel model = apdat_.chipModels_[build[1]];
 							apdat_.frmGame_.resChip_.seb[model.sebId_].DrawFrame(g, 80 + 82 * col, 49 + 55 * row + 44 - 2 - 22, apdat_.frmGame_.resChip_.img, model.frame_, model.backLayer_);
 							if (apdat_.chipModels_[model.id_].new_) {
 								apdat_.resCom_.DrawSeb(g, 80 + 82 * col - 10, 49 + 55 * row + 3, 50);
@@ -575,7 +576,7 @@ namespace form {
 				int boxW = 179;
 				int rowY = y_ + 85 + offsetY;
 				apdat_.DrawBox(g, boxX, rowY, boxX + boxW, y_ + 80 + 90 + offsetY);
-				game.Ship ship = apdat_.shipModels_[sellShips_[page_]];
+				Ship ship = apdat_.shipModels_[sellShips_[page_]];
 				apdat_.resCom_.seb[43].DrawFrame(g, 30, rowY - 16, apdat_.resCom_.img, ship.GetCategory(), -1);
 				apdat_.resCom_.seb[43].DrawFrame(g, 190, rowY - 16, apdat_.resCom_.img, ship.GetCategory(), -1);
 				g.SetColor(Graphics.GetColorOfRGB(255, 255, 255));
@@ -686,7 +687,7 @@ namespace form {
 						continue;
 					}
 					surface.GameView.AddTouch(g, 3, listX + 12, listY, listW - listX, listH / 2 - 12, 0x020000 | i);
-					game.Ship ship = apdat_.countries_[0].shipSlot_[shipList_[i]];
+					Ship ship = apdat_.countries_[0].shipSlot_[shipList_[i]];
 					listY = DrawShipInfo(g, listX, listY, listW, ship, i + 1) + 2;
 				}
 				AppData.ERR_FORM_LINE = 37;
@@ -707,7 +708,7 @@ namespace form {
 				for (int i = scrollValue_; i < scrollValue_ + 3; i++) {
 					if (i < items.Length) {
 						int itemId = items[i];
-						game.Item item = apdat_.items_[itemId];
+						Item item = apdat_.items_[itemId];
 						apdat_.DrawIcon(g, listX + 10, listY, item.icon_);
 						AppData.DrawTextLayout(g, apdat_.items_[itemId].name_, listX + 35, listY + 3, 96, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, 32);
 						DrawStringR(g, LT("<0>个", nums[i]), listX + listW - 10, listY + 3);
@@ -768,7 +769,7 @@ namespace form {
 							upkeep = apdat_.terminals_[id - 1000].upkeep_;
 						}
 					} else {
-						game.Ship ship = (game.Ship)apdat_.ships_.ElementAt(id);
+						Ship ship = (Ship)apdat_.ships_.ElementAt(id);
 						name = ship.name_;
 						upkeep = ship.upkeep_;
 					}
@@ -892,8 +893,8 @@ namespace form {
 			} else if (type_ == TYPE_BUILD_INFO) {
 				// 建物情報
 				AppData.ERR_FORM_LINE = 46;
-				game.ChipModel model = build_.GetModel();
-				game.Terminal terminal = apdat_.port_.GetTerminalFromMapChip(build_);
+				ChipModel model = build_.GetModel();
+				Terminal terminal = apdat_.port_.GetTerminalFromMapChip(build_);
 				int upkeep = build_.GetUpkeep();
 				if (terminal != null) {
 					upkeep = apdat_.terminals_[terminal.id_].upkeep_;
@@ -931,7 +932,7 @@ namespace form {
 					ResourceManager workerRes = apdat_.frmGame_.resWorker_;
 					Seb workerSeb = null;
 					if (model.IsProductiveArea()) {
-						workerSeb = workerRes.seb[game.Worker.GetProductSeb(model.id_)];
+						workerSeb = workerRes.seb[Worker.GetProductSeb(model.id_)];
 						buildFrame_ = (buildFrame_ + 5) % (res.seb[model.sebId_ % 100].GetMaxFrame() * 100);
 					}
 					if (model.IsShop()) {
@@ -1035,8 +1036,8 @@ namespace form {
 			} else if (type_ == TYPE_MATERIAL) {
 				// 材料情報
 				AppData.ERR_FORM_LINE = 50;
-				game.Item material = apdat_.items_[materialList_[selectMaterial_]];
-				game.Country country = apdat_.countries_[apdat_.materialCountry_[material.id_]];
+				Item material = apdat_.items_[materialList_[selectMaterial_]];
+				Country country = apdat_.countries_[apdat_.materialCountry_[material.id_]];
 				int configIndex = material.id_ * 3;
 				int selectAuto = 0;
 				int selectImport = 1;
@@ -1209,7 +1210,7 @@ namespace form {
 					if (itemId == -1) {
 						AppData.DrawTextLayout(g, LT("[解除商品的交易]"), 27, listY, 180, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, 32);
 					} else {
-						game.Item item = apdat_.items_[itemId];
+						Item item = apdat_.items_[itemId];
 						g.SetColor(Graphics.GetColorOfRGB(0, 0, 0));
 						AppData.DrawTextLayout(g, item.name_, 27, listY, 86, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, 32);
 						g.SetColor(Graphics.GetColorOfRGB(0, 0, 0));
@@ -1258,7 +1259,7 @@ namespace form {
 				AppData.DrawTextLayout(g, LT("友好点数"), listX + listW - 72, listY - 14, 72, 12, Graphics.GetColorOfRGB(200, 220, 255), 12, 36);
 				listY += 7;
 				for (int i = 0; i < tourList_.Length; i++) {
-					game.Country country = apdat_.countries_[tourList_[i]];
+					Country country = apdat_.countries_[tourList_[i]];
 					apdat_.resCom_.seb[20].DrawFrame(g, listX + 10, listY, apdat_.resCom_.img, country.id_, -1);
 					if (country.id_ >= 1 && country.id_ <= 5) {
 						AppData.DrawTextLayout(g, LT(apdat_.countries_[country.id_].name_), listX + 24, listY + 1, 60, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, 32);
@@ -1290,7 +1291,7 @@ namespace form {
 						continue;
 					}
 					int itemId = researchList_[i];
-					game.Item item = apdat_.items_[itemId];
+					Item item = apdat_.items_[itemId];
 					apdat_.DrawIcon(g, 40, listY - 3, item.icon_);
 					AppData.DrawTextLayout(g, item.name_, 65, listY, 88, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, 32);
 					if (item.researchFunds_ > 0 && apdat_.save_.lngs[0] < item.researchFunds_) {
@@ -1314,7 +1315,7 @@ namespace form {
 				}
 				g.SetColor(Graphics.GetColorOfRGB(128, 128, 128));
 				g.DrawLine(listX + 3, bottom - 48, listX + listW - 3, bottom - 48, 1);
-				game.Item selected = apdat_.items_[researchList_[select_]];
+				Item selected = apdat_.items_[researchList_[select_]];
 				if (selected.type_ == 2) {
 					AppData.DrawTextLayout(g, LT("商品价格"), listX + 10, bottom - 15, 60, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, 32);
 					g.SetColor(Graphics.GetColorOfRGB(0, 0, 0));
@@ -1335,7 +1336,7 @@ namespace form {
 			} else if (type_ == TYPE_SHIP_SLOT) {
 				// 所有船舶
 				SHOW_SHIP_H = (view_.GetGameHeight() - 120) / 65;
-				game.Ship[] ships = apdat_.countries_[0].shipSlot_;
+				Ship[] ships = apdat_.countries_[0].shipSlot_;
 				int offsetY = (GameForm.VIEW_H - 240) / 2;
 				apdat_.DrawWindow(g, 200, 170 + (SHOW_SHIP_H - 2) * 65, y_ + offsetY, LT("持有船舶"));
 				int listY = y_ + 68 + 6 - 16 + offsetY - (SHOW_SHIP_H - 2) * 65 / 2;
@@ -1447,7 +1448,7 @@ namespace form {
 				AppData.DrawTextLayout(g, LT("事业内容"), boxX + 10, rowY, 60, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, 32);
 				AppData.DrawTextLayout(g, LT(apdat_.enterprise_[enterprise].name_), boxX + 75, rowY, boxW - boxX - 50, 12, Graphics.GetColorOfRGB(255, 128, 0), 12, 34);
 				textLay_.Draw(g, text_x_, text_y_ + offsetY);
-				game.Ship ship = country_.shipSlot_[select_];
+				Ship ship = country_.shipSlot_[select_];
 				g.SetColor(Graphics.GetColorOfRGB(0, 0, 0));
 				if (ship == null) {
 					AppData.DrawTextLayout(g, LT("<0>P可以开展合作事业", apdat_.enterprise_[1].friendship_), boxX, rowY + 72, boxW, 12, Graphics.GetColorOfRGB(255, 255, 255), 12, 34);
@@ -1498,7 +1499,7 @@ namespace form {
 				int selectTour = 1;
 				int selectAttack = 1;
 				int selectDiscard = 2;
-				game.Ship ship = apdat_.countries_[0].shipSlot_[shipList_[page_]];
+				Ship ship = apdat_.countries_[0].shipSlot_[shipList_[page_]];
 				if (ship.IsPassengerShip()) {
 					selectAttack = -1;
 				} else {
@@ -1722,7 +1723,7 @@ namespace form {
 				} else {
 					nameColor = Graphics.GetColorOfRGB(128, 128, 128);
 				}
-				game.Country country = apdat_.countries_[autoCountry_];
+				Country country = apdat_.countries_[autoCountry_];
 				if (!autoTour_) {
 					g.PushRenderMode(1, 128, 128);
 				}
