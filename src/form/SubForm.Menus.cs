@@ -918,7 +918,7 @@ namespace form
                     this.menuInSelect_ = value;
                     this.menuIn_ = true;
                     int[] softLine = softLabels_[type_];
-                    base.SetSoftLabel(main.AppData.softLabels_[23], main.AppData.softLabels_[softLine[1]], null, null);
+                    base.SetSoftLabel(AppData.softLabels_[23], AppData.softLabels_[softLine[1]], null, null);
                     break;
                 case (13 << 16):
                     this.menuInSelect_ = value;

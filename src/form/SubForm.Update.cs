@@ -858,7 +858,7 @@ namespace form
 							// showing it.
 							SetEvent(page_);
 						}
-						catch (System.Exception e)
+						catch (Exception e)
 						{
 							if (kairo.common.cfg.Config.PRINT)
 							{
@@ -1058,7 +1058,7 @@ namespace form
 						apdat_.offscreenCamX_ = int.MaxValue;
 						apdat_.SaveSystem();
 					}
-					catch (System.Exception e)
+					catch (Exception e)
 					{
 						if (kairo.common.cfg.Config.PRINT)
 						{
@@ -1138,7 +1138,7 @@ namespace form
 						textLay_.SetText(LT("<po=c>游戏保存完毕"));
 						textLay_.Flush();
 					}
-					catch (System.Exception)
+					catch (Exception)
 					{
 						// A failed save is shown as text and is not rethrown.
 						textLay_.SetText(LT("<po=c>保存失败"));
