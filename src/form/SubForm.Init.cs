@@ -1,5 +1,3 @@
-using System;
-
 using game;
 using kairo.unity.ui;
 using kairo.unity.util;
