@@ -170,7 +170,7 @@ namespace form
 					if (pushedMenu != null)
 					{
 						int menuId = pushedMenu[0];
-						int menuNo = pushedMenu[1];
+						int menuState = pushedMenu[1];
 						if (menuId == MENU_BUILD)
 						{
 							// The build picker is pushed before event 6 runs, so the event shows
@@ -236,7 +236,7 @@ namespace form
 				if (pushedMenu != null)
 				{
 					int menuId = pushedMenu[0];
-					int menuNo = pushedMenu[1];
+					int menuState = pushedMenu[1];
 					if (menuId == MENU_SAVE)
 					{
 						RemoveAllMenuForms();
@@ -301,7 +301,7 @@ namespace form
 				if (pushedMenu != null)
 				{
 					int menuId = pushedMenu[0];
-					int menuNo = pushedMenu[1];
+					int menuState = pushedMenu[1];
 					if (menuId == MENU_IMPORT)
 					{
 						int itemId = -1;
@@ -418,7 +418,7 @@ namespace form
 				if (pushedMenu != null)
 				{
 					int menuId = pushedMenu[0];
-					int menuNo = pushedMenu[1];
+					int menuState = pushedMenu[1];
 					if (menuId == MENU_DESTROY)
 					{
 						if (ship_.reservedDestory_)
@@ -492,7 +492,7 @@ namespace form
 				if (pushedMenu != null)
 				{
 					int menuId = pushedMenu[0];
-					int menuNo = pushedMenu[1];
+					int menuState = pushedMenu[1];
 					if (menuId == MENU_CONTINUE)
 					{
 						result_ = 0;
@@ -2027,7 +2027,7 @@ namespace form
 				if (pushedMenu != null)
 				{
 					int menuId = pushedMenu[0];
-					int menuNo = pushedMenu[1];
+					int menuState = pushedMenu[1];
 					if (menuId == 15)
 					{
 						RemoveAllMenuForms();
