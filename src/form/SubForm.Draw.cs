@@ -703,9 +703,9 @@ namespace form {
 				int listW = 240 - listX * 2 + 1;
 				int listH = 70;
 				apdat_.DrawBox(g, listX, listY, listX + listW, listY + listH);
-				surface.GameView.AddTouch(g, 12, listX + listW + 2, listY + 1, 3, listH - 2, 0x040000, TouchOption.Create(new int[] { items.Length, 3, 0x020000 }));
+				surface.GameView.AddTouch(g, 12, listX + listW + 2, listY + 1, 3, listH - 2, 0x040000, TouchOption.Create(new int[] { items.Length, SHOW_STOCK_H, 0x020000 }));
 				listY += 8;
-				for (int i = scrollValue_; i < scrollValue_ + 3; i++) {
+				for (int i = scrollValue_; i < scrollValue_ + SHOW_STOCK_H; i++) {
 					if (i < items.Length) {
 						int itemId = items[i];
 						Item item = apdat_.items_[itemId];
@@ -731,7 +731,7 @@ namespace form {
 				int listW = 240 - listX * 2 + 1;
 				int listH = 100;
 				apdat_.DrawBox(g, listX, listY, listX + listW, listY + listH);
-				surface.GameView.AddTouch(g, 12, listX + listW + 2, listY + 1, 3, listH - 2, 0x040000, TouchOption.Create(new int[] { list.Length, 6 }));
+				surface.GameView.AddTouch(g, 12, listX + listW + 2, listY + 1, 3, listH - 2, 0x040000, TouchOption.Create(new int[] { list.Length, SHOW_UPKEEP_H }));
 				g.SetColor(Graphics.GetColorOfRGB(255, 255, 255));
 				g.DrawString(LT("合计"), listX + 10, listY + listH + 5);
 				DrawStringR(g, LT("<0>Ｇ", AppData.CommaSeparate(upkeepCost_[upkeepCategory_])), listX + listW - 10, listY + listH + 5);
@@ -753,14 +753,14 @@ namespace form {
 				AppData.ERR_FORM_LINE = 41;
 				listY += 15;
 				listY += 4;
-				for (int i = scrollValue_; i < scrollValue_ + 6; i++) {
+				for (int i = scrollValue_; i < scrollValue_ + SHOW_UPKEEP_H; i++) {
 					if (i >= list.Length) {
 						continue;
 					}
 					string name;
 					int upkeep;
 					int id = list[i];
-					if (upkeepCategory_ == 0) {
+					if (upkeepCategory_ == UPKEEP_FACILITY) {
 						if (id < 1000) {
 							name = apdat_.chipModels_[id].name_;
 							upkeep = apdat_.chipModels_[id].upkeep_;
@@ -1184,13 +1184,13 @@ namespace form {
 				int listW = 204;
 				int listH = 136;
 				apdat_.DrawBox(g, listX, listY, listX + listW, listY + listH);
-				surface.GameView.AddTouch(g, 12, listX + listW + 2, listY + 1, 3, listH - 2, 0x040000, TouchOption.Create(new int[] { commodityList_.Length, 5, 0x020000 }));
+				surface.GameView.AddTouch(g, 12, listX + listW + 2, listY + 1, 3, listH - 2, 0x040000, TouchOption.Create(new int[] { commodityList_.Length, SHOW_COMMODITY_H, 0x020000 }));
 				int bottom = listY + listH;
 				AppData.DrawTextLayout(g, LT("价格"), 110, listY - 14, 30, 12, Graphics.GetColorOfRGB(200, 220, 255), 12, 32);
 				AppData.DrawTextLayout(g, LT("人气"), 145, listY - 14, 30, 12, Graphics.GetColorOfRGB(200, 220, 255), 12, 32);
 				AppData.DrawTextLayout(g, LT("材料"), 183, listY - 14, 30, 12, Graphics.GetColorOfRGB(200, 220, 255), 12, 32);
 				listY += 7;
-				for (int i = scrollValue_; i < scrollValue_ + 5; i++) {
+				for (int i = scrollValue_; i < scrollValue_ + SHOW_COMMODITY_H; i++) {
 					if (select_ == i) {
 						apdat_.resCom_.seb[1].Draw(g, listX, listY + 6, apdat_.resCom_.img, -1);
 					}
@@ -1281,12 +1281,12 @@ namespace form {
 				int listW = 174;
 				int listH = 131;
 				apdat_.DrawBox(g, listX, listY, listX + listW, listY + listH);
-				surface.GameView.AddTouch(g, 12, listX + listW + 2, listY + 1, 3, listH - 2, 0x040000, TouchOption.Create(new int[] { researchList_.Length, 4, 0x020000 }));
+				surface.GameView.AddTouch(g, 12, listX + listW + 2, listY + 1, 3, listH - 2, 0x040000, TouchOption.Create(new int[] { researchList_.Length, SHOW_RESEARCH_H, 0x020000 }));
 				int bottom = listY + listH;
 				g.SetColor(Graphics.GetColorOfRGB(200, 220, 255));
 				DrawStringR(g, LT("研究费"), 195, listY - 14);
 				listY += 7;
-				for (int i = scrollValue_; i < scrollValue_ + 4; i++) {
+				for (int i = scrollValue_; i < scrollValue_ + SHOW_RESEARCH_H; i++) {
 					if (i >= researchList_.Length) {
 						continue;
 					}

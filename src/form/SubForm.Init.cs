@@ -83,7 +83,7 @@ namespace form
 						}
 					}
 				}
-				buildCategory_ = 0;
+				buildCategory_ = BCATEGORY_FACILITY;
 				// Two entries per scroll row: 5 entries give (5+1)/2-1 = 2, so three rows.
 				scrollMaximum_ = ( buildList_[ buildCategory_ ].Length + 1 ) / 2 - 1;
 				scrollValue_ = 0;
@@ -645,12 +645,12 @@ namespace form
 			else if ( type_ == TYPE_COMMODITY_SELECT )
 			{
 				AppData.ERR_FORM_LINE = 28;
-				commoditySort_ = 0;
+				commoditySort_ = CSORT_DEMAND;
 				UpdateCommodityList();
 				softLine = SubForm.softLabels_[type_];
 				// The left soft label shows the next sort mode, cycling through three: with
 				// commoditySort_ 0 it shows mode 1.
-				base.SetSoftLabel( AppData.softLabels_[CSORTSOFT[(commoditySort_+1)%3]], AppData.softLabels_[softLine[1]], null, null );
+				base.SetSoftLabel( AppData.softLabels_[CSORTSOFT[(commoditySort_+1)%CSORT_END]], AppData.softLabels_[softLine[1]], null, null );
 				AppData.ERR_FORM_LINE = 29;
 			}
 			else if ( type_ == TYPE_TOUR_SELECT )

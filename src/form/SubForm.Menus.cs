@@ -716,13 +716,13 @@ namespace form
                     int before = commodityList_[j - 1];
                     int after = commodityList_[j];
 
-                    if (commoditySort_ == 0 && planPlantNowDemand_[apdat_.ConvItemIdToDemandId(after)] <= planPlantNowDemand_[apdat_.ConvItemIdToDemandId(before)])
+                    if (commoditySort_ == CSORT_DEMAND && planPlantNowDemand_[apdat_.ConvItemIdToDemandId(after)] <= planPlantNowDemand_[apdat_.ConvItemIdToDemandId(before)])
                         continue;
 
-                    if (commoditySort_ == 1 && apdat_.items_[after].mainMaterial_ >= apdat_.items_[before].mainMaterial_)
+                    if (commoditySort_ == CSORT_MATERIAL && apdat_.items_[after].mainMaterial_ >= apdat_.items_[before].mainMaterial_)
                         continue;
 
-                    if (commoditySort_ == 2 && apdat_.items_[after].price_ <= apdat_.items_[before].price_)
+                    if (commoditySort_ == CSORT_PRICE && apdat_.items_[after].price_ <= apdat_.items_[before].price_)
                         continue;
 
                     int aftertemp = commodityList_[j];
@@ -975,7 +975,7 @@ namespace form
                 }
                 if (add != 0)
                 {
-                    buildCategory_ = (buildCategory_ + add + 2) % 2;
+                    buildCategory_ = (buildCategory_ + add + BCATEGORY_END) % BCATEGORY_END;
                     scrollMaximum_ = (buildList_[buildCategory_].Length + 1) / 2 - 1;
                     scrollValue_ = 0;
                     this.select_ = 0;

@@ -574,7 +574,7 @@ namespace form
 					if (changeCategory != 0)
 					{
 						// There are two categories, and the +2 keeps the wrap non-negative.
-						buildCategory_ = (buildCategory_ + changeCategory + 2) % 2;
+						buildCategory_ = (buildCategory_ + changeCategory + BCATEGORY_END) % BCATEGORY_END;
 						// The row count is the list length divided by two, rounded up. A list of 9
 						// gives 5 rows, so scrollMaximum_ is 4.
 						scrollMaximum_ = (buildList_[buildCategory_].Length + 1) / 2 - 1;
@@ -927,7 +927,7 @@ namespace form
 					{
 						select_ = (select_ - 1 + values.Length) % values.Length;
 					}
-					int showLines = 3;
+					int showLines = SHOW_STOCK_H;
 					// Three rows are visible. For example, select_ 5 with scroll 1 moves scroll to
 					// 3.
 					if (select_ >= scrollValue_ + showLines)
@@ -954,21 +954,21 @@ namespace form
 					{
 						// Up and down scroll the view only, within 0 to length - 6 for six visible
 						// rows.
-						scrollValue_ = AppData.Clamp(scrollValue_ - 1, 0, upkeepExpenses.Length - 6);
+						scrollValue_ = AppData.Clamp(scrollValue_ - 1, 0, upkeepExpenses.Length - SHOW_UPKEEP_H);
 					}
 					else if (canvas_.CheckKeyRepeat(524288))
 					{
-						scrollValue_ = AppData.Clamp(scrollValue_ + 1, 0, upkeepExpenses.Length - 6);
+						scrollValue_ = AppData.Clamp(scrollValue_ + 1, 0, upkeepExpenses.Length - SHOW_UPKEEP_H);
 					}
 				}
 				int lastCategory = upkeepCategory_;
 				if (canvas_.CheckKeyRepeat(262144))
 				{
-					upkeepCategory_ = (upkeepCategory_ + 1) % 2;
+					upkeepCategory_ = (upkeepCategory_ + 1) % UPKEEP_END;
 				}
 				if (canvas_.CheckKeyRepeat(65536))
 				{
-					upkeepCategory_ = (upkeepCategory_ - 1 + 2) % 2;
+					upkeepCategory_ = (upkeepCategory_ - 1 + UPKEEP_END) % UPKEEP_END;
 				}
 				// Changing category resets scroll and selection to the top.
 				if (upkeepCategory_ != lastCategory)
@@ -1427,15 +1427,15 @@ namespace form
 					{
 						// Sort cycles through three modes. The soft label shows the mode the next
 						// press will select.
-						commoditySort_ = (commoditySort_ + 1) % 3;
+						commoditySort_ = (commoditySort_ + 1) % CSORT_END;
 						UpdateCommodityList();
 						int[] softLabels = softLabels_[type_];
-						SetSoftLabel(AppData.softLabels_[CSORTSOFT[(commoditySort_ + 1) % 3]], AppData.softLabels_[softLabels[1]], null, null);
+						SetSoftLabel(AppData.softLabels_[CSORTSOFT[(commoditySort_ + 1) % CSORT_END]], AppData.softLabels_[softLabels[1]], null, null);
 					}
 				}
 				AppData.ERR_FORM_LINE = 29;
 				// Five rows are visible. For example, select_ 7 with scroll 2 moves scroll to 3.
-				if (select_ >= scrollValue_ + 5)
+				if (select_ >= scrollValue_ + SHOW_COMMODITY_H)
 				{
 					scrollValue_ = select_ - 4;
 				}
@@ -1562,7 +1562,7 @@ namespace form
 					textLay_.Flush();
 				}
 				// Four rows are visible. For example, select_ 6 with scroll 2 moves scroll to 3.
-				if (select_ >= scrollValue_ + 4)
+				if (select_ >= scrollValue_ + SHOW_RESEARCH_H)
 				{
 					scrollValue_ = select_ - 3;
 				}
