@@ -1151,7 +1151,7 @@ namespace form {
 						break;
 					}
 					int width = 114;
-					if (i == 0 || i == 3) {
+					if (i == POINT_MONEY || i == POINT_CUSTOMERS) {
 						width = 180;
 					}
 					AppData.DrawTextLayout(g, edItems_[i], 26, top + 76 + 6 + 16 * line, width, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, 32);

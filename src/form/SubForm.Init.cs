@@ -603,39 +603,39 @@ namespace form
 			{
 				AppData.ERR_FORM_LINE = 26;
 				
-				long[] points = new long[ 8 ];
-				edItems_ = new string[ 8 ];
-				edPoints_ = new long[ 8 ];
-				edEffectPoints_ = new long[ 8 ];
+				long[] points = new long[ POINT_END ];
+				edItems_ = new string[ POINT_END ];
+				edPoints_ = new long[ POINT_END ];
+				edEffectPoints_ = new long[ POINT_END ];
 				// Raw score parts. Index 4 and index 7 are subtotals filled in below, so their raw
 				// values are zero when multiplied.
-				points[ 0 ] = apdat_.save_.lngs[ 0 ];
+				points[ POINT_MONEY ] = apdat_.save_.lngs[ 0 ];
 				for ( int i = 1; i < apdat_.countries_.Length; i = i + 1 )
 				{
 					if ( apdat_.countries_[ i ].isOpenedRoute_ )
 					{
 						// Counts open routes, excluding country 0.
-						points[ 1 ] += 1;
+						points[ POINT_OPEN_COUNTRY ] += 1;
 					}
 				}
-				points[ 2 ] = apdat_.save_.ints[ 10 ];
-				points[ 3 ] = apdat_.save_.ints[ 11 ];
+				points[ POINT_DEFEAT_ENEMY ] = apdat_.save_.ints[ 10 ];
+				points[ POINT_CUSTOMERS ] = apdat_.save_.ints[ 11 ];
 				for ( int i = 0; i < apdat_.items_.Length; i = i + 1 )
 				{
 					if ( apdat_.findItems_[ i ] && apdat_.items_[ i ].type_ == 2 )
 					{
-						points[ 5 ] += 1;
+						points[ POINT_COMMODITYS ] += 1;
 					}
 				}
-				points[ 6 ] = apdat_.save_.ints[ 12 ];
+				points[ POINT_RESEARCH ] = apdat_.save_.ints[ 12 ];
 				for ( int i = 0; i < points.Length; i = i + 1 )
 				{
 					edPoints_[ i ] = points[ i ] * SubForm.POINT_MUL[ i ];
 				}
 				// Subtotal 4 sums parts 0 to 3, and the grand total 7 adds parts 5 and 6. The
 				// displayed number for these rows is the weighted sum itself.
-				points[ 4 ] = edPoints_[ 4 ] = edPoints_[ 0 ] + edPoints_[ 1 ] + edPoints_[ 2 ] + edPoints_[ 3 ];
-				points[ 7 ] = edPoints_[ 7 ] = edPoints_[ 4 ] + edPoints_[ 5 ] + edPoints_[ 6 ];
+				points[ POINT_TOTAL1 ] = edPoints_[ POINT_TOTAL1 ] = edPoints_[ POINT_MONEY ] + edPoints_[ POINT_OPEN_COUNTRY ] + edPoints_[ POINT_DEFEAT_ENEMY ] + edPoints_[ POINT_CUSTOMERS ];
+				points[ POINT_TOTAL2 ] = edPoints_[ POINT_TOTAL2 ] = edPoints_[ POINT_TOTAL1 ] + edPoints_[ POINT_COMMODITYS ] + edPoints_[ POINT_RESEARCH ];
 				for ( int i = 0; i < edPoints_.Length; i = i + 1 )
 				{
 					edItems_[ i ] = StringUtil.Replace( MyFormBase.LT( POINT_STR[ i ] ), "<0>", AppData.CommaSeparate( points[ i ] ) );

@@ -1329,9 +1329,9 @@ namespace form
 						int eventId = 2;
 						// Event 1 runs for a new high score, and the player's name is copied into
 						// the system save. Otherwise event 2 runs.
-						if (apdat_.GetHighScore() < edPoints_[7])
+						if (apdat_.GetHighScore() < edPoints_[POINT_TOTAL2])
 						{
-							apdat_.SetHighScore(edPoints_[7]);
+							apdat_.SetHighScore(edPoints_[POINT_TOTAL2]);
 							apdat_.sysSave_.strs[0] = apdat_.save_.strs[0];
 							eventId = 1;
 						}
@@ -1354,7 +1354,7 @@ namespace form
 						}
 						apdat_.SaveSystem();
 						formMan_.Pop();
-						apdat_.ExecEvent(eventId, apdat_.save_.strs[0] + "\t" + AppData.CommaSeparate(edPoints_[7]));
+						apdat_.ExecEvent(eventId, apdat_.save_.strs[0] + "\t" + AppData.CommaSeparate(edPoints_[POINT_TOTAL2]));
 					}
 				}
 			}
