@@ -1026,7 +1026,7 @@ namespace form {
 				apdat_.DrawBox(g, 37, 73 + offsetY, 203, 202 + offsetY);
 				apdat_.resCom_.seb[22].DrawFrame(g, 40, 70 + offsetY, apdat_.resCom_.img, 0, -1);
 				apdat_.resCom_.seb[22].DrawFrame(g, 175, 72 + offsetY, apdat_.resCom_.img, 1, -1);
-				int linesPerPage = 6;
+				int linesPerPage = NEWS_LINES;
 				if (Language.GetLanguageCode() == "th") {
 					linesPerPage = 7;
 				}

@@ -973,7 +973,7 @@ namespace form
             // per page that is used to split the text into pages.
             int wid = 146;
             int hei = 106;
-            int lin = 6;
+            int lin = NEWS_LINES;
             // Thai text gets two more pixels of height and seven lines per page instead of six, so
             // the page count also changes with the language code.
             if (Language.GetLanguageCode().Equals("th")) // タイ語対応
