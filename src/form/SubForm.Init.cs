@@ -394,7 +394,7 @@ namespace form
 				pagesNum_ = sellShips_.Length;
 				page_ = 0;
 				textLay_ = new TextLayout();
-				textLay_SetPos( 34, 90 );
+				SetTextPos( 34, 90 );
 				textLay_.SetSize( 171, 48 );
 				textLay_.SetLineSpace( 4 );
 				// With no ships for sale the text stays empty, but Flush still runs.
@@ -544,14 +544,14 @@ namespace form
 					textLay_.SetLineSpace( 8 );
 					textLay_.SetFontSize( 10 );
 				}
-				textLay_SetPos( 48, 70 );
+				SetTextPos( 48, 70 );
 				textLay_.SetText( apdat_.manualTexts_[ page_ ] );
 				textLay_.Flush();
 			}
 			else if ( type_ == TYPE_BUILD_INFO )
 			{
 				textLay_ = new TextLayout();
-				textLay_SetPos( 40, 148 );
+				SetTextPos( 40, 148 );
 				textLay_.SetSize( 160, 28 );
 				textLay_.SetColor( Graphics.GetColorOfRGB( 30, 30, 30 ) );
 				textLay_.SetLineSpace( 4 );
@@ -686,7 +686,7 @@ namespace form
 					textLay_.Dispose();
 				}
 				textLay_ = new TextLayout();
-				textLay_SetPos( 39, 150 );
+				SetTextPos( 39, 150 );
 				textLay_.SetSize( 159, 38 );
 				textLay_.SetLineSpace( 4 );
 				textLay_.SetColor( Graphics.GetColorOfRGB( 0, 0, 0 ) );
@@ -703,7 +703,7 @@ namespace form
 			{
 				AppData.ERR_FORM_LINE = 32;
 				textLay_ = new TextLayout();
-				textLay_SetPos( 42, 145 + y_ );
+				SetTextPos( 42, 145 + y_ );
 				textLay_.SetSize( 156, 48 );
 				textLay_.SetLineSpace( 4 );
 				textLay_.SetColor( Graphics.GetColorOfRGB( 0, 0, 0 ) );
@@ -722,7 +722,7 @@ namespace form
 				AppData.ERR_FORM_LINE = 34;
 				
 				textLay_ = new TextLayout();
-				textLay_SetPos( 42, 100 + y_ );
+				SetTextPos( 42, 100 + y_ );
 				textLay_.SetSize( 156, 48 );
 				textLay_.SetLineSpace( 4 );
 				textLay_.SetColor( Graphics.GetColorOfRGB( 0, 0, 0 ) );

@@ -837,7 +837,7 @@ namespace form
             return total;
         }
 
-        private void textLay_SetPos(int x, int y)
+        private void SetTextPos(int x, int y)
         {
             text_x_ = x;
             text_y_ = y;

@@ -1555,7 +1555,7 @@ namespace form
 						textLay_.Dispose();
 					}
 					textLay_ = new TextLayout();
-					textLay_SetPos(39, 150);
+					SetTextPos(39, 150);
 					textLay_.SetSize(159, 38);
 					textLay_.SetColor(Graphics.GetColorOfRGB(0, 0, 0));
 					textLay_.SetText(apdat_.items_[researchList_[select_]].explain_);

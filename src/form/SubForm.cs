@@ -693,7 +693,7 @@ namespace form
 			select_ = 0;
 
 			textLay_ = new TextLayout();
-			textLay_SetPos(33, 105);
+			SetTextPos(33, 105);
 
 			// 行をまたがないのでサイズを絞る
 			textLay_.SetSize(173f, 38f);
@@ -818,7 +818,7 @@ namespace form
             form.textIdx_ = 0;
 
             form.textLay_ = new TextLayout();
-            form.textLay_SetPos(31, 90);
+            form.SetTextPos(31, 90);
 
             // 夜語り用に行をまたがないでサイズを絞る
             form.textLay_.SetSize(182f, 60f);
@@ -872,7 +872,7 @@ namespace form
             form.textLay_ = new TextLayout();
 
             // The text sits in the talk box as in the message-id version.
-            form.textLay_SetPos(31, 90);
+            form.SetTextPos(31, 90);
             form.textLay_.SetSize(182f, 60f);
             form.textLay_.SetSpeed(3000); // 高速スクロール
             form.textLay_.SetColor(Graphics.GetColorOfRGB(37, 35, 54));
@@ -982,7 +982,7 @@ namespace form
                 lin = 7; // １行増やす
             }
 
-            form.textLay_SetPos(47, 85);
+            form.SetTextPos(47, 85);
             form.textLay_.SetSize(wid, hei);
             form.textLay_.SetColor(Graphics.GetColorOfRGB(0, 0, 60));
             form.textLay_.SetLineSpace(6);
