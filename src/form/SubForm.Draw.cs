@@ -3,6 +3,7 @@ using kairo.unity.surface;
 using kairo.unity.util;
 using java.lang;
 
+using game;
 using main;
 
 namespace form {
@@ -23,7 +24,7 @@ namespace form {
 			Font font = g.GetFont((Font)null);
 
 			apdat_.offscreenCamX_ = int.MaxValue;
-			if (type_ == 1 || type_ == 17 || type_ == TYPE_NO_MYMENU) {
+			if (type_ == TYPE_DIALOG || type_ == TYPE_SAVE || type_ == TYPE_NO_MYMENU) {
 				// メッセージ
 				int offsetY = (GameForm.VIEW_H - 240) / 2;
 				if (formMan_.GetFormIndex(apdat_.frmTitle_) != -1) {
@@ -60,7 +61,7 @@ namespace form {
 					}
 				}
 				AppData.ERR_FORM_LINE = 3;
-			} else if (type_ == 2) {
+			} else if (type_ == TYPE_MAIN_MENU) {
 				int maxFrame = 3;
 				frame_ = maxFrame;
 
@@ -73,7 +74,7 @@ namespace form {
 				int graphH = 15;
 
 				AppData.ERR_FORM_LINE = 4;
-				if (menus_[select_][0] == 9 || menus_[select_][0] == 14) {
+				if (menus_[select_][0] == MENU_PLANT || menus_[select_][0] == MENU_MATERIAL) {
 					// ウインドウ枠
 					g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
 					g.DrawRect(winX, winY, winW * frame_ / maxFrame, winH * frame_ / maxFrame);
@@ -87,7 +88,7 @@ namespace form {
 					g.FillRect(winX + 2, winY + 2, winW - 4, winH - 4);
 				}
 				AppData.ERR_FORM_LINE = 5;
-				if (menus_[select_][0] == 9) {
+				if (menus_[select_][0] == MENU_PLANT) {
 					// 商品スロット
 					AppData.ERR_FORM_LINE = 6;
 					int top = 35;
@@ -157,7 +158,7 @@ namespace form {
 						}
 					}
 					AppData.ERR_FORM_LINE = 9;
-				} else if (menus_[select_][0] == 14) {
+				} else if (menus_[select_][0] == MENU_MATERIAL) {
 					// 材料リスト
 					int top = 35;
 					int rowY = top + 15;
@@ -178,19 +179,19 @@ namespace form {
 					AppData.ERR_FORM_LINE = 11;
 					for (int i = 0; i < materialList_.Length; i++) {
 						int materialId = materialList_[i];
-						game.Country country = apdat_.countries_[apdat_.materialCountry_[materialId]];
+						Country country = apdat_.countries_[apdat_.materialCountry_[materialId]];
 						apdat_.DrawIcon(g, 80, rowY, materialId);
 						if (menuInSelect_ == i && menuIn_) {
 							g.SetColor(Graphics.GetColorOfRGB(166, 216, 237));
 							g.FillRect(102, rowY + 1, 125, 14);
 						}
 						AppData.DrawTextLayout(g, apdat_.items_[materialId].name_, 105, rowY + 2, 40, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, 32);
-						string text = LT("<0>个", (long)apdat_.GetStock(materialId));
+						string text = LT("<0>个", apdat_.GetStock(materialId));
 						g.DrawString(text, 166 - font.StringWidth(text), rowY + 2);
 						g.SetColor(Graphics.GetColorOfRGB(64, 64, 255));
 						text = "-----";
 						if (country.isOpenedRoute_) {
-							text = LT("<0>Ｇ", (long)country.GetBuyPrice(materialId));
+							text = LT("<0>Ｇ", country.GetBuyPrice(materialId));
 						}
 						g.DrawString(text, 198 - font.StringWidth(text), rowY + 2);
 						text = "----";
@@ -213,11 +214,11 @@ namespace form {
 					}
 					AppData.ERR_FORM_LINE = 12;
 					int selectedMaterial = materialList_[menuInSelect_];
-					game.Country selectedCountry = apdat_.countries_[apdat_.materialCountry_[selectedMaterial]];
+					Country selectedCountry = apdat_.countries_[apdat_.materialCountry_[selectedMaterial]];
 					// 配送待ちの数
 					int waiting = selectedCountry.purchaseNums_[selectedMaterial];
 					for (int s = 0; s < apdat_.ships_.Size(); s++) {
-						game.Ship ship = (game.Ship)apdat_.ships_.ElementAt(s);
+						Ship ship = (Ship)apdat_.ships_.ElementAt(s);
 						if (ship.homeCountry_ == selectedCountry.id_) {
 							waiting += ship.stocks_[selectedMaterial];
 						}
@@ -248,7 +249,7 @@ namespace form {
 				if (apdat_.frmGame_.state_ != 2 || apdat_.GetSelectMapObject() == null) {
 					int offsetY = view_.GetGameHeight() - 240;
 
-					if (!(formMan_.GetTopForm() is SubForm) || ((SubForm)formMan_.GetTopForm()).type_ != 6) {
+					if (!(formMan_.GetTopForm() is SubForm) || ((SubForm)formMan_.GetTopForm()).type_ != TYPE_BUILD_SELECT) {
 						int o = 0;
 
 						if (!MyFormBase.Jp()) {
@@ -297,7 +298,7 @@ namespace form {
 						for (int ma = 0; ma < 5; ma++) {
 							int materialNum = 0;
 
-							game.Country matCountry = apdat_.countries_[apdat_.materialCountry_[ma]];
+							Country matCountry = apdat_.countries_[apdat_.materialCountry_[ma]];
 
 							materialNum += matCountry.purchaseNums_[ma];
 
@@ -316,19 +317,19 @@ namespace form {
 				}
 				surface.GameView.AddTouch(4, 22, TouchOption.Create(2));
 				AppData.ERR_FORM_LINE = 18;
-			} else if (type_ == 3) {
+			} else if (type_ == TYPE_SYSTEM_MENU) {
 				DrawMenu(g, 1);
 				surface.GameView.AddTouch(4, 22, TouchOption.Create(2));
-			} else if (type_ == 4) {
+			} else if (type_ == TYPE_MAP_MENU) {
 				DrawMenu(g, 1);
 				surface.GameView.AddTouch(4, 22, TouchOption.Create(2));
-			} else if (type_ == 5) {
+			} else if (type_ == TYPE_SHIP_MENU) {
 				DrawMenu(g, 1);
 				surface.GameView.AddTouch(4, 22, TouchOption.Create(2));
 			} else if (type_ == TYPE_SAVE_MENU) {
 				DrawMenu(g, 1);
 				surface.GameView.AddTouch(4, 22, TouchOption.Create(2));
-			} else if (type_ == 6) {
+			} else if (type_ == TYPE_BUILD_SELECT) {
 				// 建設メニュー
 				AppData.ERR_FORM_LINE = 19;
 				int maxFrame = 3;
@@ -407,7 +408,7 @@ namespace form {
 							// 撤去
 							apdat_.frmGame_.resPort_.seb[1].Draw(g, 80 + 82 * col, 49 + 55 * row + 44 - 2 - 22, apdat_.frmGame_.resPort_.img, -1);
 						} else if (build[0] == 0) {
-							game.ChipModel model = apdat_.chipModels_[build[1]];
+							ChipModel model = apdat_.chipModels_[build[1]];
 							apdat_.frmGame_.resChip_.seb[model.sebId_].DrawFrame(g, 80 + 82 * col, 49 + 55 * row + 44 - 2 - 22, apdat_.frmGame_.resChip_.img, model.frame_, model.backLayer_);
 							if (apdat_.chipModels_[model.id_].new_) {
 								apdat_.resCom_.DrawSeb(g, 80 + 82 * col - 10, 49 + 55 * row + 3, 50);
@@ -470,7 +471,7 @@ namespace form {
 				surface.GameView.AddTouch(g, 6, MainMenuRect.X, MainMenuRect.Y, MainMenuRect.Width, MainMenuRect.Height, 0, TouchOption.Create(2).Keys(0x2000000));
 				g.PopOrigin();
 				AppData.ERR_FORM_LINE = 24;
-			} else if (type_ == 0) {
+			} else if (type_ == TYPE_TALK) {
 				// 会話
 				AppData.ERR_FORM_LINE = 25;
 				int offsetY = (GameForm.VIEW_H - 240) / 2;
@@ -490,7 +491,7 @@ namespace form {
 				}
 				surface.GameView.AddTouch(2);
 				AppData.ERR_FORM_LINE = 26;
-			} else if (type_ == 7) {
+			} else if (type_ == TYPE_BUY_MATERIAL) {
 				// 輸入
 				AppData.ERR_FORM_LINE = 27;
 				int offsetY = (GameForm.VIEW_H - 240) / 2;
@@ -500,7 +501,7 @@ namespace form {
 				apdat_.DrawBox(g, 50, y_ + 90 + offsetY, 190, y_ + 148 + offsetY);
 				int rowY = y_ + 97 + offsetY;
 				AppData.DrawTextLayout(g, LT("进口数"), 55, rowY, 48, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, 32);
-				string maxText = LT("/<0>", (long)importMaterialMax_[item_.id_]);
+				string maxText = LT("/<0>", importMaterialMax_[item_.id_]);
 				AppData.DrawTextLayout(g, maxText, 136, rowY, 36, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, 36);
 				AppData.DrawTextLayout(g, LT("个"), 173, rowY, 12, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, 32);
 				surface.GameView.AddTouch(g, 4, 50, rowY - 5, 160, 25, 0x020000 | selectNum);
@@ -529,7 +530,7 @@ namespace form {
 				AppData.DrawTextLayout(g, LT("进口"), 90, rowY - 1, 60, 14, Graphics.GetColorOfRGB(255, 255, 255), 12, 34);
 				surface.GameView.AddTouch(g, 3, 100, rowY + 3, 40, 5, 0x020000 | selectImport);
 				AppData.ERR_FORM_LINE = 28;
-			} else if (type_ == 8) {
+			} else if (type_ == TYPE_SALE_MATERIAL) {
 				// 売却
 				AppData.ERR_FORM_LINE = 29;
 				int offsetY = (GameForm.VIEW_H - 240) / 2;
@@ -539,7 +540,7 @@ namespace form {
 				apdat_.DrawBox(g, 50, y_ + 90 + offsetY, 190, y_ + 148 + offsetY);
 				int rowY = y_ + 97 + offsetY;
 				AppData.DrawTextLayout(g, LT("出售数"), 55, rowY, 48, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, 32);
-				string maxText = LT("/<0>", (long)apdat_.GetStock(item_.id_));
+				string maxText = LT("/<0>", apdat_.GetStock(item_.id_));
 				AppData.DrawTextLayout(g, maxText, 142, rowY, 30, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, 36);
 				AppData.DrawTextLayout(g, LT("个"), 173, rowY, 12, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, 32);
 				surface.GameView.AddTouch(g, 4, 50, rowY - 5, 160, 25, 0x020000 | selectNum);
@@ -564,7 +565,7 @@ namespace form {
 				AppData.DrawTextLayout(g, LT("出售"), 90, rowY - 1, 60, 14, Graphics.GetColorOfRGB(255, 255, 255), 12, 34);
 				surface.GameView.AddTouch(g, 3, 100, rowY + 3, 40, 5, 0x020000 | selectSell);
 				AppData.ERR_FORM_LINE = 30;
-			} else if (type_ == 11) {
+			} else if (type_ == TYPE_BUY_SHIP) {
 				// 船の購入
 				AppData.ERR_FORM_LINE = 31;
 				int offsetY = (GameForm.VIEW_H - 240) / 2;
@@ -575,7 +576,7 @@ namespace form {
 				int boxW = 179;
 				int rowY = y_ + 85 + offsetY;
 				apdat_.DrawBox(g, boxX, rowY, boxX + boxW, y_ + 80 + 90 + offsetY);
-				game.Ship ship = apdat_.shipModels_[sellShips_[page_]];
+				Ship ship = apdat_.shipModels_[sellShips_[page_]];
 				apdat_.resCom_.seb[43].DrawFrame(g, 30, rowY - 16, apdat_.resCom_.img, ship.GetCategory(), -1);
 				apdat_.resCom_.seb[43].DrawFrame(g, 190, rowY - 16, apdat_.resCom_.img, ship.GetCategory(), -1);
 				g.SetColor(Graphics.GetColorOfRGB(255, 255, 255));
@@ -609,7 +610,7 @@ namespace form {
 				AppData.DrawTextLayout(g, LT("购入"), 80, y_ + 177 - 1 + offsetY, 80, 14, Graphics.GetColorOfRGB(255, 255, 255), 12, 34);
 				surface.GameView.AddTouch(g, 4, 70, y_ + 177 - 10 + offsetY, 100, 34, 20, TouchOption.Create(32));
 				AppData.ERR_FORM_LINE = 33;
-			} else if (type_ == 9) {
+			} else if (type_ == TYPE_EVENT) {
 				// イベント
 				if (!apdat_.IsTopForm(this)) {
 					return;
@@ -665,7 +666,7 @@ namespace form {
 				// 会話と同じく画面のタッチで次へ
 				surface.GameView.AddTouch(2);
 				AppData.ERR_FORM_LINE = 35;
-			} else if (type_ == 10) {
+			} else if (type_ == TYPE_SHIP_SELECT) {
 				// 船の選択
 				SHOW_SHIP_H = (view_.GetGameHeight() - 120) / 65;
 				AppData.ERR_FORM_LINE = 36;
@@ -686,11 +687,11 @@ namespace form {
 						continue;
 					}
 					surface.GameView.AddTouch(g, 3, listX + 12, listY, listW - listX, listH / 2 - 12, 0x020000 | i);
-					game.Ship ship = apdat_.countries_[0].shipSlot_[shipList_[i]];
+					Ship ship = apdat_.countries_[0].shipSlot_[shipList_[i]];
 					listY = DrawShipInfo(g, listX, listY, listW, ship, i + 1) + 2;
 				}
 				AppData.ERR_FORM_LINE = 37;
-			} else if (type_ == 13) {
+			} else if (type_ == TYPE_STOCK_LIST) {
 				// 倉庫
 				AppData.ERR_FORM_LINE = 38;
 				int offsetY = (GameForm.VIEW_H - 240) / 2;
@@ -702,15 +703,15 @@ namespace form {
 				int listW = 240 - listX * 2 + 1;
 				int listH = 70;
 				apdat_.DrawBox(g, listX, listY, listX + listW, listY + listH);
-				surface.GameView.AddTouch(g, 12, listX + listW + 2, listY + 1, 3, listH - 2, 0x040000, TouchOption.Create(new int[] { items.Length, 3, 0x020000 }));
+				surface.GameView.AddTouch(g, 12, listX + listW + 2, listY + 1, 3, listH - 2, 0x040000, TouchOption.Create(new int[] { items.Length, SHOW_STOCK_H, 0x020000 }));
 				listY += 8;
-				for (int i = scrollValue_; i < scrollValue_ + 3; i++) {
+				for (int i = scrollValue_; i < scrollValue_ + SHOW_STOCK_H; i++) {
 					if (i < items.Length) {
 						int itemId = items[i];
-						game.Item item = apdat_.items_[itemId];
+						Item item = apdat_.items_[itemId];
 						apdat_.DrawIcon(g, listX + 10, listY, item.icon_);
 						AppData.DrawTextLayout(g, apdat_.items_[itemId].name_, listX + 35, listY + 3, 96, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, 32);
-						DrawStringR(g, LT("<0>个", (long)nums[i]), listX + listW - 10, listY + 3);
+						DrawStringR(g, LT("<0>个", nums[i]), listX + listW - 10, listY + 3);
 					}
 					if (select_ == i && i < items.Length) {
 						apdat_.resCom_.seb[1].Draw(g, listX + 3, listY + 9, apdat_.resCom_.img, -1);
@@ -718,7 +719,7 @@ namespace form {
 					listY += 20;
 				}
 				AppData.ERR_FORM_LINE = 39;
-			} else if (type_ == 12) {
+			} else if (type_ == TYPE_UPKEEP_LIST) {
 				// 維持費の詳細
 				AppData.ERR_FORM_LINE = 40;
 				int offsetY = (GameForm.VIEW_H - 240) / 2;
@@ -730,7 +731,7 @@ namespace form {
 				int listW = 240 - listX * 2 + 1;
 				int listH = 100;
 				apdat_.DrawBox(g, listX, listY, listX + listW, listY + listH);
-				surface.GameView.AddTouch(g, 12, listX + listW + 2, listY + 1, 3, listH - 2, 0x040000, TouchOption.Create(new int[] { list.Length, 6 }));
+				surface.GameView.AddTouch(g, 12, listX + listW + 2, listY + 1, 3, listH - 2, 0x040000, TouchOption.Create(new int[] { list.Length, SHOW_UPKEEP_H }));
 				g.SetColor(Graphics.GetColorOfRGB(255, 255, 255));
 				g.DrawString(LT("合计"), listX + 10, listY + listH + 5);
 				DrawStringR(g, LT("<0>Ｇ", AppData.CommaSeparate(upkeepCost_[upkeepCategory_])), listX + listW - 10, listY + listH + 5);
@@ -752,14 +753,14 @@ namespace form {
 				AppData.ERR_FORM_LINE = 41;
 				listY += 15;
 				listY += 4;
-				for (int i = scrollValue_; i < scrollValue_ + 6; i++) {
+				for (int i = scrollValue_; i < scrollValue_ + SHOW_UPKEEP_H; i++) {
 					if (i >= list.Length) {
 						continue;
 					}
 					string name;
 					int upkeep;
 					int id = list[i];
-					if (upkeepCategory_ == 0) {
+					if (upkeepCategory_ == UPKEEP_FACILITY) {
 						if (id < 1000) {
 							name = apdat_.chipModels_[id].name_;
 							upkeep = apdat_.chipModels_[id].upkeep_;
@@ -768,7 +769,7 @@ namespace form {
 							upkeep = apdat_.terminals_[id - 1000].upkeep_;
 						}
 					} else {
-						game.Ship ship = (game.Ship)apdat_.ships_.ElementAt(id);
+						Ship ship = (Ship)apdat_.ships_.ElementAt(id);
 						name = ship.name_;
 						upkeep = ship.upkeep_;
 					}
@@ -777,7 +778,7 @@ namespace form {
 					listY += 13;
 				}
 				AppData.ERR_FORM_LINE = 42;
-			} else if (type_ == 14) {
+			} else if (type_ == TYPE_CONFIG) {
 				// 設定
 				int offsetY = (GameForm.VIEW_H - 240) / 2;
 				apdat_.DrawWindow(g, 194, 150, offsetY, LT("设定"));
@@ -851,7 +852,7 @@ namespace form {
 					g.DrawString(LT("设置"), 36, 175 + offsetY);
 				}
 				AppData.ERR_FORM_LINE = 43;
-			} else if (type_ == 15) {
+			} else if (type_ == TYPE_MANUAL) {
 				// 遊び方
 				int wide = 0;
 				if (!MyFormBase.Jp()) {
@@ -889,11 +890,11 @@ namespace form {
 					textLay_.Draw(g, text_x_ - wide / 2, text_y_ + offsetY);
 				}
 				AppData.ERR_FORM_LINE = 45;
-			} else if (type_ == 16) {
+			} else if (type_ == TYPE_BUILD_INFO) {
 				// 建物情報
 				AppData.ERR_FORM_LINE = 46;
-				game.ChipModel model = build_.GetModel();
-				game.Terminal terminal = apdat_.port_.GetTerminalFromMapChip(build_);
+				ChipModel model = build_.GetModel();
+				Terminal terminal = apdat_.port_.GetTerminalFromMapChip(build_);
 				int upkeep = build_.GetUpkeep();
 				if (terminal != null) {
 					upkeep = apdat_.terminals_[terminal.id_].upkeep_;
@@ -931,7 +932,7 @@ namespace form {
 					ResourceManager workerRes = apdat_.frmGame_.resWorker_;
 					Seb workerSeb = null;
 					if (model.IsProductiveArea()) {
-						workerSeb = workerRes.seb[game.Worker.GetProductSeb(model.id_)];
+						workerSeb = workerRes.seb[Worker.GetProductSeb(model.id_)];
 						buildFrame_ = (buildFrame_ + 5) % (res.seb[model.sebId_ % 100].GetMaxFrame() * 100);
 					}
 					if (model.IsShop()) {
@@ -940,7 +941,7 @@ namespace form {
 					if (model.IsPlant() || model.IsLaboratory()) {
 						buildFrame_ = (buildFrame_ + 100) % (res.seb[model.sebId_ % 100].GetMaxFrame() * 100);
 					}
-					if ((object)workerSeb != null) {
+					if (workerSeb != null) {
 						workerSeb.DrawFrame(g, 59, 129 + offsetY, workerRes.img, workerFrame_, -1);
 						workerFrame_ = (workerFrame_ + 1) % workerSeb.GetMaxFrame();
 					}
@@ -1011,7 +1012,7 @@ namespace form {
 				}
 				AppData.ERR_FORM_LINE = 49;
 				textLay_.Draw(g, text_x_, text_y_ + offsetY);
-			} else if (type_ == 18) {
+			} else if (type_ == TYPE_NEWS) {
 				// 年表
 				int offsetY = (GameForm.VIEW_H - 240) / 2;
 				apdat_.DrawWindow(g, 180, 180, offsetY, LT("集装箱时代 <0>/<1>", (page_ + 1) + "\t" + pagesNum_));
@@ -1025,18 +1026,18 @@ namespace form {
 				apdat_.DrawBox(g, 37, 73 + offsetY, 203, 202 + offsetY);
 				apdat_.resCom_.seb[22].DrawFrame(g, 40, 70 + offsetY, apdat_.resCom_.img, 0, -1);
 				apdat_.resCom_.seb[22].DrawFrame(g, 175, 72 + offsetY, apdat_.resCom_.img, 1, -1);
-				int linesPerPage = 6;
+				int linesPerPage = NEWS_LINES;
 				if (Language.GetLanguageCode() == "th") {
 					linesPerPage = 7;
 				}
 				int lineStep = textLay_.GetLineStep();
 				textLay_.Draw(g, text_x_, text_y_ + offsetY, page_ * lineStep * linesPerPage);
 				surface.GameView.AddTouch(2, TouchOption.Create(2));
-			} else if (type_ == 19) {
+			} else if (type_ == TYPE_MATERIAL) {
 				// 材料情報
 				AppData.ERR_FORM_LINE = 50;
-				game.Item material = apdat_.items_[materialList_[selectMaterial_]];
-				game.Country country = apdat_.countries_[apdat_.materialCountry_[material.id_]];
+				Item material = apdat_.items_[materialList_[selectMaterial_]];
+				Country country = apdat_.countries_[apdat_.materialCountry_[material.id_]];
 				int configIndex = material.id_ * 3;
 				int selectAuto = 0;
 				int selectImport = 1;
@@ -1057,11 +1058,11 @@ namespace form {
 				AppData.DrawTextLayout(g, LT("价格"), 45, 78 + top, 32, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, 32);
 				int price = country.GetBuyPrice(material.id_);
 				g.SetColor(Graphics.GetColorOfRGB(0, 0, 0));
-				text = LT("<0>", (long)price);
+				text = LT("<0>", price);
 				g.DrawString(text, 108 - font.StringWidth(text), 78 + top);
 				AppData.DrawTextLayout(g, LT("库存"), 45, 95 + top, 32, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, 32);
 				g.SetColor(Graphics.GetColorOfRGB(0, 0, 0));
-				text = LT("<0>个", (long)apdat_.GetStock(material.id_));
+				text = LT("<0>个", apdat_.GetStock(material.id_));
 				g.DrawString(text, 108 - font.StringWidth(text), 95 + top);
 				if (select_ == selectImport) {
 					g.SetColor(Graphics.GetColorOfRGB(200, 200, 255));
@@ -1074,7 +1075,7 @@ namespace form {
 				AppData.DrawTextLayout(g, LT("进口"), 60, 192 + top, 50, 12, importColor, 12, 34);
 				AppData.DrawTextLayout(g, LT("搬运"), 45, 112 + top, 32, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, 32);
 				g.SetColor(Graphics.GetColorOfRGB(0, 0, 0));
-				text = LT("<0>个", (long)GetTransportMaterialNum(material.id_));
+				text = LT("<0>个", GetTransportMaterialNum(material.id_));
 				g.DrawString(text, 108 - font.StringWidth(text), 112 + top);
 				if (select_ == selectSell) {
 					g.SetColor(Graphics.GetColorOfRGB(200, 200, 255));
@@ -1127,9 +1128,9 @@ namespace form {
 				if (country.isOpenedRoute_) {
 					DrawGraph(g, 48, 150 + top, 144, 20, country.productGraph_, material.id_, ratio, 200, Graphics.GetColorOfRGB(0, 0, 0), Graphics.GetColorOfRGB(255, 0, 0), true);
 				}
-			} else if (type_ == 20) {
+			} else if (type_ == TYPE_WAIT) {
 				// 描画なし
-			} else if (type_ == 21) {
+			} else if (type_ == TYPE_CLEARPOINT) {
 				// クリア得点
 				int offsetY = (GameForm.VIEW_H - 240) / 2;
 				apdat_.DrawWindow(g, 228, 166, 11 + offsetY, LT("通关分数"));
@@ -1150,7 +1151,7 @@ namespace form {
 						break;
 					}
 					int width = 114;
-					if (i == 0 || i == 3) {
+					if (i == POINT_MONEY || i == POINT_CUSTOMERS) {
 						width = 180;
 					}
 					AppData.DrawTextLayout(g, edItems_[i], 26, top + 76 + 6 + 16 * line, width, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, 32);
@@ -1183,13 +1184,13 @@ namespace form {
 				int listW = 204;
 				int listH = 136;
 				apdat_.DrawBox(g, listX, listY, listX + listW, listY + listH);
-				surface.GameView.AddTouch(g, 12, listX + listW + 2, listY + 1, 3, listH - 2, 0x040000, TouchOption.Create(new int[] { commodityList_.Length, 5, 0x020000 }));
+				surface.GameView.AddTouch(g, 12, listX + listW + 2, listY + 1, 3, listH - 2, 0x040000, TouchOption.Create(new int[] { commodityList_.Length, SHOW_COMMODITY_H, 0x020000 }));
 				int bottom = listY + listH;
 				AppData.DrawTextLayout(g, LT("价格"), 110, listY - 14, 30, 12, Graphics.GetColorOfRGB(200, 220, 255), 12, 32);
 				AppData.DrawTextLayout(g, LT("人气"), 145, listY - 14, 30, 12, Graphics.GetColorOfRGB(200, 220, 255), 12, 32);
 				AppData.DrawTextLayout(g, LT("材料"), 183, listY - 14, 30, 12, Graphics.GetColorOfRGB(200, 220, 255), 12, 32);
 				listY += 7;
-				for (int i = scrollValue_; i < scrollValue_ + 5; i++) {
+				for (int i = scrollValue_; i < scrollValue_ + SHOW_COMMODITY_H; i++) {
 					if (select_ == i) {
 						apdat_.resCom_.seb[1].Draw(g, listX, listY + 6, apdat_.resCom_.img, -1);
 					}
@@ -1209,11 +1210,11 @@ namespace form {
 					if (itemId == -1) {
 						AppData.DrawTextLayout(g, LT("[解除商品的交易]"), 27, listY, 180, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, 32);
 					} else {
-						game.Item item = apdat_.items_[itemId];
+						Item item = apdat_.items_[itemId];
 						g.SetColor(Graphics.GetColorOfRGB(0, 0, 0));
 						AppData.DrawTextLayout(g, item.name_, 27, listY, 86, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, 32);
 						g.SetColor(Graphics.GetColorOfRGB(0, 0, 0));
-						DrawStringR(g, LT("<0>Ｇ", (long)item.price_), 140, listY);
+						DrawStringR(g, LT("<0>Ｇ", item.price_), 140, listY);
 						int demand = planPlantNowDemand_[apdat_.ConvItemIdToDemandId(item.id_)];
 						int demandColor = Graphics.GetColorOfRGB(0, 0, 255);
 						if (demand < 100) {
@@ -1258,7 +1259,7 @@ namespace form {
 				AppData.DrawTextLayout(g, LT("友好点数"), listX + listW - 72, listY - 14, 72, 12, Graphics.GetColorOfRGB(200, 220, 255), 12, 36);
 				listY += 7;
 				for (int i = 0; i < tourList_.Length; i++) {
-					game.Country country = apdat_.countries_[tourList_[i]];
+					Country country = apdat_.countries_[tourList_[i]];
 					apdat_.resCom_.seb[20].DrawFrame(g, listX + 10, listY, apdat_.resCom_.img, country.id_, -1);
 					if (country.id_ >= 1 && country.id_ <= 5) {
 						AppData.DrawTextLayout(g, LT(apdat_.countries_[country.id_].name_), listX + 24, listY + 1, 60, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, 32);
@@ -1280,17 +1281,17 @@ namespace form {
 				int listW = 174;
 				int listH = 131;
 				apdat_.DrawBox(g, listX, listY, listX + listW, listY + listH);
-				surface.GameView.AddTouch(g, 12, listX + listW + 2, listY + 1, 3, listH - 2, 0x040000, TouchOption.Create(new int[] { researchList_.Length, 4, 0x020000 }));
+				surface.GameView.AddTouch(g, 12, listX + listW + 2, listY + 1, 3, listH - 2, 0x040000, TouchOption.Create(new int[] { researchList_.Length, SHOW_RESEARCH_H, 0x020000 }));
 				int bottom = listY + listH;
 				g.SetColor(Graphics.GetColorOfRGB(200, 220, 255));
 				DrawStringR(g, LT("研究费"), 195, listY - 14);
 				listY += 7;
-				for (int i = scrollValue_; i < scrollValue_ + 4; i++) {
+				for (int i = scrollValue_; i < scrollValue_ + SHOW_RESEARCH_H; i++) {
 					if (i >= researchList_.Length) {
 						continue;
 					}
 					int itemId = researchList_[i];
-					game.Item item = apdat_.items_[itemId];
+					Item item = apdat_.items_[itemId];
 					apdat_.DrawIcon(g, 40, listY - 3, item.icon_);
 					AppData.DrawTextLayout(g, item.name_, 65, listY, 88, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, 32);
 					if (item.researchFunds_ > 0 && apdat_.save_.lngs[0] < item.researchFunds_) {
@@ -1314,7 +1315,7 @@ namespace form {
 				}
 				g.SetColor(Graphics.GetColorOfRGB(128, 128, 128));
 				g.DrawLine(listX + 3, bottom - 48, listX + listW - 3, bottom - 48, 1);
-				game.Item selected = apdat_.items_[researchList_[select_]];
+				Item selected = apdat_.items_[researchList_[select_]];
 				if (selected.type_ == 2) {
 					AppData.DrawTextLayout(g, LT("商品价格"), listX + 10, bottom - 15, 60, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, 32);
 					g.SetColor(Graphics.GetColorOfRGB(0, 0, 0));
@@ -1335,7 +1336,7 @@ namespace form {
 			} else if (type_ == TYPE_SHIP_SLOT) {
 				// 所有船舶
 				SHOW_SHIP_H = (view_.GetGameHeight() - 120) / 65;
-				game.Ship[] ships = apdat_.countries_[0].shipSlot_;
+				Ship[] ships = apdat_.countries_[0].shipSlot_;
 				int offsetY = (GameForm.VIEW_H - 240) / 2;
 				apdat_.DrawWindow(g, 200, 170 + (SHOW_SHIP_H - 2) * 65, y_ + offsetY, LT("持有船舶"));
 				int listY = y_ + 68 + 6 - 16 + offsetY - (SHOW_SHIP_H - 2) * 65 / 2;
@@ -1387,7 +1388,7 @@ namespace form {
 				AppData.DrawTextLayout(g, LT("<0>/<1>个", materialTotal + "\t" + materialStockMax), boxX + boxW - 5 - 60, rowY, 60, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, 36);
 				rowY += 18;
 				AppData.DrawTextLayout(g, LT("来客"), boxX + 5, rowY, 36, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, 32);
-				AppData.DrawTextLayout(g, LT("<0>人", (long)apdat_.save_.ints[11]), boxX + boxW - boxW / 2 - 5 - 60, rowY, 60, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, 36);
+				AppData.DrawTextLayout(g, LT("<0>人", apdat_.save_.ints[11]), boxX + boxW - boxW / 2 - 5 - 60, rowY, 60, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, 36);
 				AppData.DrawTextLayout(g, LT("生产"), boxX + boxW - boxW / 2 + 3, rowY, 36, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, 32);
 				int productCount = 0;
 				for (int i = 0; i < apdat_.items_.Length; i++) {
@@ -1395,7 +1396,7 @@ namespace form {
 						productCount++;
 					}
 				}
-				AppData.DrawTextLayout(g, LT("<0>", (long)productCount), boxX + boxW - 5 - 60, rowY, 60, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, 36);
+				AppData.DrawTextLayout(g, LT("<0>", productCount), boxX + boxW - 5 - 60, rowY, 60, 12, Graphics.GetColorOfRGB(0, 0, 0), 12, 36);
 			} else if (type_ == TYPE_TRADE) {
 				// 交易情報
 				int offsetY = (GameForm.VIEW_H - 240) / 2;
@@ -1447,15 +1448,15 @@ namespace form {
 				AppData.DrawTextLayout(g, LT("事业内容"), boxX + 10, rowY, 60, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, 32);
 				AppData.DrawTextLayout(g, LT(apdat_.enterprise_[enterprise].name_), boxX + 75, rowY, boxW - boxX - 50, 12, Graphics.GetColorOfRGB(255, 128, 0), 12, 34);
 				textLay_.Draw(g, text_x_, text_y_ + offsetY);
-				game.Ship ship = country_.shipSlot_[select_];
+				Ship ship = country_.shipSlot_[select_];
 				g.SetColor(Graphics.GetColorOfRGB(0, 0, 0));
 				if (ship == null) {
-					AppData.DrawTextLayout(g, LT("<0>P可以开展合作事业", (long)apdat_.enterprise_[1].friendship_), boxX, rowY + 72, boxW, 12, Graphics.GetColorOfRGB(255, 255, 255), 12, 34);
+					AppData.DrawTextLayout(g, LT("<0>P可以开展合作事业", apdat_.enterprise_[1].friendship_), boxX, rowY + 72, boxW, 12, Graphics.GetColorOfRGB(255, 255, 255), 12, 34);
 				} else if (country_.enterpriseLevel_[select_] >= 2) {
 					AppData.DrawTextLayout(g, LT("不能再升级了"), boxX, rowY + 72, boxW, 11, Graphics.GetColorOfRGB(255, 255, 255), 11, 34);
 				} else {
 					int nextFriendship = apdat_.enterprise_[enterprise + 1].friendship_;
-					AppData.DrawTextLayout(g, LT("<0>", (long)nextFriendship), boxX, rowY + 72, boxW, 12, Graphics.GetColorOfRGB(255, 255, 255), 12, 34);
+					AppData.DrawTextLayout(g, LT("<0>", nextFriendship), boxX, rowY + 72, boxW, 12, Graphics.GetColorOfRGB(255, 255, 255), 12, 34);
 				}
 			} else if (type_ == TYPE_ENTERPRISE) {
 				// 新事業
@@ -1498,7 +1499,7 @@ namespace form {
 				int selectTour = 1;
 				int selectAttack = 1;
 				int selectDiscard = 2;
-				game.Ship ship = apdat_.countries_[0].shipSlot_[shipList_[page_]];
+				Ship ship = apdat_.countries_[0].shipSlot_[shipList_[page_]];
 				if (ship.IsPassengerShip()) {
 					selectAttack = -1;
 				} else {
@@ -1520,7 +1521,7 @@ namespace form {
 				AppData.DrawTextLayout(g, LT("维持费"), 45, 72 + top, 48, 12, Graphics.GetColorOfRGB(60, 100, 200), 12, 32);
 				int upkeep = ship.upkeep_;
 				g.SetColor(Graphics.GetColorOfRGB(0, 0, 0));
-				text = LT("<0>", (long)upkeep);
+				text = LT("<0>", upkeep);
 				g.DrawString(text, 120 - font.StringWidth(text), 72 + top);
 				apdat_.resCom_.seb[43].DrawFrame(g, 139, 72 + top - 1, apdat_.resCom_.img, ship.GetCategory(), -1);
 				AppData.DrawTextLayout(g, ship.GetCategoryName(), 157, 72 + top, 41, 12, Graphics.GetColorOfRGB(255, 128, 0), 12, 32);
@@ -1611,7 +1612,7 @@ namespace form {
 				// 研究中の項目を表示
 				int researchMenu = -1;
 				for (int i = 0; i < menus_.Length; i++) {
-					if (menus_[i][0] == 10) {
+					if (menus_[i][0] == MENU_RESEARCH) {
 						researchMenu = i;
 					}
 				}
@@ -1722,7 +1723,7 @@ namespace form {
 				} else {
 					nameColor = Graphics.GetColorOfRGB(128, 128, 128);
 				}
-				game.Country country = apdat_.countries_[autoCountry_];
+				Country country = apdat_.countries_[autoCountry_];
 				if (!autoTour_) {
 					g.PushRenderMode(1, 128, 128);
 				}
@@ -1749,7 +1750,7 @@ namespace form {
 				int offsetY = (GameForm.VIEW_H - 240) / 2;
 				apdat_.DrawWindow(g, 192, 132, offsetY, LT("消息"));
 				apdat_.DrawBox(g, 32, 81 + offsetY, 207, 158 + offsetY);
-				if ((object)textLay_ != null) {
+				if (textLay_ != null) {
 					textLay_.Draw(g, text_x_, text_y_ + offsetY);
 				}
 			}

@@ -1,5 +1,3 @@
-using System;
-
 using game;
 using kairo.unity.ui;
 using kairo.unity.util;
@@ -40,7 +38,7 @@ namespace form
 			base.SetSoftLabel( AppData.softLabels_[softLine[0]], AppData.softLabels_[softLine[1]], null, null );
 			AppData.ERR_FORM_LINE = 1;
 			
-			if ( type_ == 6 )
+			if ( type_ == TYPE_BUILD_SELECT )
 			{
 				AppData.ERR_FORM_LINE = 2;
 				buildList_ = new int[ 2 ][][];
@@ -85,31 +83,31 @@ namespace form
 						}
 					}
 				}
-				buildCategory_ = 0;
+				buildCategory_ = BCATEGORY_FACILITY;
 				// Two entries per scroll row: 5 entries give (5+1)/2-1 = 2, so three rows.
 				scrollMaximum_ = ( buildList_[ buildCategory_ ].Length + 1 ) / 2 - 1;
 				scrollValue_ = 0;
 				
 				AppData.ERR_FORM_LINE = 3;
 			}
-			else if ( type_ == 2 )
+			else if ( type_ == TYPE_MAIN_MENU )
 			{
 				menus_ = null;
 				menuIn_ = false;
 				menuInSelect_ = 0;
 				
 				AppData.ERR_FORM_LINE = 4;
-				AddMenu( 9, 1 );
+				AddMenu( MENU_PLANT, MENUSTATE_ENABLE );
 				if ( apdat_.IsOpenedImportMenu() )
 				{
-					AddMenu( 14, 1 );
+					AddMenu( MENU_MATERIAL, MENUSTATE_ENABLE );
 				}
 				if ( apdat_.frmGame_.state_ != 2 )
 				{
-					AddMenu( 0, 1 );
+					AddMenu( MENU_BUILD, MENUSTATE_ENABLE );
 				}
-				AddMenu( 21, 1 );
-				AddMenu( 3, 1 );
+				AddMenu( 21, MENUSTATE_ENABLE );
+				AddMenu( MENU_SYSTEM, MENUSTATE_ENABLE );
 
 				// The number of entries depends on which menus are open and on the game state, so
 				// an earlier select_ may no longer be valid.
@@ -141,12 +139,12 @@ namespace form
 				{
 					AppData.ERR_FORM_LINE = 6;
 					planPlantAvgDemand_ = new Vector();
-					int num = 0;
+					int openRoutes = 0;
 					for ( int i = 0;i < apdat_.countries_.Length;++i )
 					{
 						if (apdat_.countries_[i].isOpenedRoute_)
 						{
-							num = num + 1;
+							openRoutes = openRoutes + 1;
 						}
 					}
 					// Row count comes from country 0's demand graph, so every country's graph is
@@ -164,8 +162,8 @@ namespace form
 								}
 							}
 							// Averages only over countries with an open route. If none are open,
-							// num is 0 and the division throws.
-							demands[j] = demands[j] / num;
+							// openRoutes is 0 and the division throws.
+							demands[j] = demands[j] / openRoutes;
 						}
 						planPlantAvgDemand_.AddElement(demands);
 					}
@@ -173,12 +171,12 @@ namespace form
 				
 				AppData.ERR_FORM_LINE = 7;
 				planPlantNowDemand_ = new int[apdat_.demandList_.Length];
-				int num1 = 0;
+				int openRouteNum = 0;
 				for ( int i = 0;i < apdat_.countries_.Length;++i )
 				{
 					if (apdat_.countries_[i].isOpenedRoute_)
 					{
-						num1 = num1 + 1;
+						openRouteNum = openRouteNum + 1;
 					}
 				}
 				for ( int j = 0; j < planPlantNowDemand_.Length; ++j )
@@ -192,7 +190,7 @@ namespace form
 					}
 					// Same average for the current demand ratio: two open routes with ratios 30
 					// and 50 give 40.
-					planPlantNowDemand_[j] /= num1;
+					planPlantNowDemand_[j] /= openRouteNum;
 				}
 				{
 					AppData.ERR_FORM_LINE = 8;
@@ -291,15 +289,15 @@ namespace form
 					inMaterial_ = false;
 				}
 			}
-			else if ( type_ == 3 )
+			else if ( type_ == TYPE_SYSTEM_MENU )
 			{
-				AddMenu( 4, 1 );
-				AddMenu( 5, 1 );
-				AddMenu( 6, 1 );
-				AddMenu( 7, 1 );
-				AddMenu( 8, 1 );
+				AddMenu( MENU_SAVE, MENUSTATE_ENABLE );
+				AddMenu( MENU_CONFIG, MENUSTATE_ENABLE );
+				AddMenu( MENU_TUTORIAL, MENUSTATE_ENABLE );
+				AddMenu( MENU_RANKING, MENUSTATE_ENABLE );
+				AddMenu( MENU_EXIT, MENUSTATE_ENABLE );
 			}
-			else if ( type_ == 4 )
+			else if ( type_ == TYPE_MAP_MENU )
 			{
 				AppData.ERR_FORM_LINE = 13;
 				int[] info = apdat_.GetSelectMapObject();
@@ -324,16 +322,16 @@ namespace form
 						{
 							hascarrier = false;
 						}
-						AddMenu( 17, 1 );
+						AddMenu( MENU_IMPORT, MENUSTATE_ENABLE );
 						if ( hascarrier )
 						{
-							AddMenu( 11, 1 );
+							AddMenu( MENU_TOUR, MENUSTATE_ENABLE );
 						}
 						else
 						{
-							AddMenu( 11, 0 );
+							AddMenu( MENU_TOUR, MENUSTATE_DISABLE );
 						}
-						AddMenu( 16, 1 );
+						AddMenu( MENU_TRADE, MENUSTATE_ENABLE );
 					}
 				}
 				else if ( info[ 0 ] == 1 )
@@ -353,16 +351,16 @@ namespace form
 					}
 					if ( hassea )
 					{
-						AddMenu( 12, 1 );
+						AddMenu( MENU_BATTLE, MENUSTATE_ENABLE );
 					}
 					else
 					{
-						AddMenu( 12, 0 );
+						AddMenu( MENU_BATTLE, MENUSTATE_DISABLE );
 					}
 				}
 				AppData.ERR_FORM_LINE = 14;
 			}
-			else if ( type_ == 5 )
+			else if ( type_ == TYPE_SHIP_MENU )
 			{
 				AppData.ERR_FORM_LINE = 15;
 				if ( ship_.IsPassengerShip() )
@@ -372,31 +370,31 @@ namespace form
 						// Touring needs chip 26, the passenger centre, on the port map.
 						if ( ship_.IsIdle() && apdat_.port_.IsExistChip( 26 ) )
 						{
-							AddMenu( 11, 1 );
+							AddMenu( MENU_TOUR, MENUSTATE_ENABLE );
 						}
 						else
 						{
-							AddMenu( 11, 0 );
+							AddMenu( MENU_TOUR, MENUSTATE_DISABLE );
 						}
 					}
 				}
 				if ( ! ship_.reservedDestory_ )
 				{
-					AddMenu( 13, 1 );
+					AddMenu( MENU_DESTROY, MENUSTATE_ENABLE );
 				}
 				else
 				{
-					AddMenu( 13, 0 );
+					AddMenu( MENU_DESTROY, MENUSTATE_DISABLE );
 				}
 				AppData.ERR_FORM_LINE = 16;
 			}
-			else if ( type_ == 11 )
+			else if ( type_ == TYPE_BUY_SHIP )
 			{
 				AppData.ERR_FORM_LINE = 17;
 				pagesNum_ = sellShips_.Length;
 				page_ = 0;
 				textLay_ = new TextLayout();
-				textLay_SetPos( 34, 90 );
+				SetTextPos( 34, 90 );
 				textLay_.SetSize( 171, 48 );
 				textLay_.SetLineSpace( 4 );
 				// With no ships for sale the text stays empty, but Flush still runs.
@@ -407,14 +405,14 @@ namespace form
 				textLay_.Flush();
 				AppData.ERR_FORM_LINE = 18;
 			}
-			else if ( type_ == 9 )
+			else if ( type_ == TYPE_EVENT )
 			{
 				AppData.ERR_FORM_LINE = 19;
 				resEvents_ = new ResourceManager[ 2 ];
 				SetEvent( 0 );
 				AppData.ERR_FORM_LINE = 20;
 			}
-			else if ( type_ == 13 )
+			else if ( type_ == TYPE_STOCK_LIST )
 			{
 				AppData.ERR_FORM_LINE = 21;
 				Vector stores = apdat_.port_.GetStores();
@@ -435,16 +433,16 @@ namespace form
 						{
 							continue;
 						}
-						int num = 0;
+						int total = 0;
 						for ( int j = 0; j < stores.Size(); j = j + 1 )
 						{
 							MapChip mapChip = (MapChip)( stores.ElementAt( j ) );
-							num += mapChip.GetStocks()[ i ];
+							total += mapChip.GetStocks()[ i ];
 						}
-						if ( num > 0 )
+						if ( total > 0 )
 						{
 							v.AddElement( new JInteger( i ) );
-							v2.AddElement( new JInteger( num ) );
+							v2.AddElement( new JInteger( total ) );
 						}
 					}
 				}
@@ -468,7 +466,7 @@ namespace form
 				stockNum_ = apdat_.IntegerVectorToIntAry( v2 );
 				AppData.ERR_FORM_LINE = 23;
 			}
-			else if ( type_ == 12 )
+			else if ( type_ == TYPE_UPKEEP_LIST )
 			{
 				AppData.ERR_FORM_LINE = 24;
 				upkeepList_ = new int[ 2 ][];
@@ -532,7 +530,7 @@ namespace form
 				upkeepList_[ 0 ] = apdat_.IntegerVectorToIntAry( v );
 				AppData.ERR_FORM_LINE = 25;
 			}
-			else if ( type_ == 15 )
+			else if ( type_ == TYPE_MANUAL )
 			{
 				textLay_ = new TextLayout();
 				if ( MyFormBase.Jp() )
@@ -546,14 +544,14 @@ namespace form
 					textLay_.SetLineSpace( 8 );
 					textLay_.SetFontSize( 10 );
 				}
-				textLay_SetPos( 48, 70 );
+				SetTextPos( 48, 70 );
 				textLay_.SetText( apdat_.manualTexts_[ page_ ] );
 				textLay_.Flush();
 			}
-			else if ( type_ == 16 )
+			else if ( type_ == TYPE_BUILD_INFO )
 			{
 				textLay_ = new TextLayout();
-				textLay_SetPos( 40, 148 );
+				SetTextPos( 40, 148 );
 				textLay_.SetSize( 160, 28 );
 				textLay_.SetColor( Graphics.GetColorOfRGB( 30, 30, 30 ) );
 				textLay_.SetLineSpace( 4 );
@@ -595,49 +593,49 @@ namespace form
 					nolinkedStore_[ i ] = (string)( v.ElementAt( i ) );
 				}
 			}
-			else if ( type_ == 17 )
+			else if ( type_ == TYPE_SAVE )
 			{
 				InitDialog(MyFormBase.LT( "保存中" ), string.Empty );
 			}
-			else if ( type_ == 18 || type_ == 19 )
+			else if ( type_ == TYPE_NEWS || type_ == TYPE_MATERIAL )
 			{ }
-			else if ( type_ == 21 )
+			else if ( type_ == TYPE_CLEARPOINT )
 			{
 				AppData.ERR_FORM_LINE = 26;
 				
-				long[] points = new long[ 8 ];
-				edItems_ = new string[ 8 ];
-				edPoints_ = new long[ 8 ];
-				edEffectPoints_ = new long[ 8 ];
+				long[] points = new long[ POINT_END ];
+				edItems_ = new string[ POINT_END ];
+				edPoints_ = new long[ POINT_END ];
+				edEffectPoints_ = new long[ POINT_END ];
 				// Raw score parts. Index 4 and index 7 are subtotals filled in below, so their raw
 				// values are zero when multiplied.
-				points[ 0 ] = apdat_.save_.lngs[ 0 ];
+				points[ POINT_MONEY ] = apdat_.save_.lngs[ 0 ];
 				for ( int i = 1; i < apdat_.countries_.Length; i = i + 1 )
 				{
 					if ( apdat_.countries_[ i ].isOpenedRoute_ )
 					{
 						// Counts open routes, excluding country 0.
-						points[ 1 ] += 1;
+						points[ POINT_OPEN_COUNTRY ] += 1;
 					}
 				}
-				points[ 2 ] = apdat_.save_.ints[ 10 ];
-				points[ 3 ] = apdat_.save_.ints[ 11 ];
+				points[ POINT_DEFEAT_ENEMY ] = apdat_.save_.ints[ 10 ];
+				points[ POINT_CUSTOMERS ] = apdat_.save_.ints[ 11 ];
 				for ( int i = 0; i < apdat_.items_.Length; i = i + 1 )
 				{
 					if ( apdat_.findItems_[ i ] && apdat_.items_[ i ].type_ == 2 )
 					{
-						points[ 5 ] += 1;
+						points[ POINT_COMMODITYS ] += 1;
 					}
 				}
-				points[ 6 ] = apdat_.save_.ints[ 12 ];
+				points[ POINT_RESEARCH ] = apdat_.save_.ints[ 12 ];
 				for ( int i = 0; i < points.Length; i = i + 1 )
 				{
 					edPoints_[ i ] = points[ i ] * SubForm.POINT_MUL[ i ];
 				}
 				// Subtotal 4 sums parts 0 to 3, and the grand total 7 adds parts 5 and 6. The
 				// displayed number for these rows is the weighted sum itself.
-				points[ 4 ] = edPoints_[ 4 ] = edPoints_[ 0 ] + edPoints_[ 1 ] + edPoints_[ 2 ] + edPoints_[ 3 ];
-				points[ 7 ] = edPoints_[ 7 ] = edPoints_[ 4 ] + edPoints_[ 5 ] + edPoints_[ 6 ];
+				points[ POINT_TOTAL1 ] = edPoints_[ POINT_TOTAL1 ] = edPoints_[ POINT_MONEY ] + edPoints_[ POINT_OPEN_COUNTRY ] + edPoints_[ POINT_DEFEAT_ENEMY ] + edPoints_[ POINT_CUSTOMERS ];
+				points[ POINT_TOTAL2 ] = edPoints_[ POINT_TOTAL2 ] = edPoints_[ POINT_TOTAL1 ] + edPoints_[ POINT_COMMODITYS ] + edPoints_[ POINT_RESEARCH ];
 				for ( int i = 0; i < edPoints_.Length; i = i + 1 )
 				{
 					edItems_[ i ] = StringUtil.Replace( MyFormBase.LT( POINT_STR[ i ] ), "<0>", AppData.CommaSeparate( points[ i ] ) );
@@ -647,12 +645,12 @@ namespace form
 			else if ( type_ == TYPE_COMMODITY_SELECT )
 			{
 				AppData.ERR_FORM_LINE = 28;
-				commoditySort_ = 0;
+				commoditySort_ = CSORT_DEMAND;
 				UpdateCommodityList();
 				softLine = SubForm.softLabels_[type_];
 				// The left soft label shows the next sort mode, cycling through three: with
 				// commoditySort_ 0 it shows mode 1.
-				base.SetSoftLabel( AppData.softLabels_[CSORTSOFT[(commoditySort_+1)%3]], AppData.softLabels_[softLine[1]], null, null );
+				base.SetSoftLabel( AppData.softLabels_[CSORTSOFT[(commoditySort_+1)%CSORT_END]], AppData.softLabels_[softLine[1]], null, null );
 				AppData.ERR_FORM_LINE = 29;
 			}
 			else if ( type_ == TYPE_TOUR_SELECT )
@@ -688,7 +686,7 @@ namespace form
 					textLay_.Dispose();
 				}
 				textLay_ = new TextLayout();
-				textLay_SetPos( 39, 150 );
+				SetTextPos( 39, 150 );
 				textLay_.SetSize( 159, 38 );
 				textLay_.SetLineSpace( 4 );
 				textLay_.SetColor( Graphics.GetColorOfRGB( 0, 0, 0 ) );
@@ -705,12 +703,12 @@ namespace form
 			{
 				AppData.ERR_FORM_LINE = 32;
 				textLay_ = new TextLayout();
-				textLay_SetPos( 42, 145 + y_ );
+				SetTextPos( 42, 145 + y_ );
 				textLay_.SetSize( 156, 48 );
 				textLay_.SetLineSpace( 4 );
 				textLay_.SetColor( Graphics.GetColorOfRGB( 0, 0, 0 ) );
-				int num = GetEnterprise(select_);
-				textLay_.SetText( apdat_.enterprise_[ num ].explain_ );
+				int enterprise = GetEnterprise(select_);
+				textLay_.SetText( apdat_.enterprise_[ enterprise ].explain_ );
 				textLay_.Flush();
 				// Event 28 fires only the first time this screen opens.
 				if ( ! apdat_.CheckAlreadyEvent( 28 ) )
@@ -724,7 +722,7 @@ namespace form
 				AppData.ERR_FORM_LINE = 34;
 				
 				textLay_ = new TextLayout();
-				textLay_SetPos( 42, 100 + y_ );
+				SetTextPos( 42, 100 + y_ );
 				textLay_.SetSize( 156, 48 );
 				textLay_.SetLineSpace( 4 );
 				textLay_.SetColor( Graphics.GetColorOfRGB( 0, 0, 0 ) );
@@ -732,7 +730,7 @@ namespace form
 				textLay_.Flush();
 				AppData.ERR_FORM_LINE = 35;
 			}
-			else if ( type_ == 7 )
+			else if ( type_ == TYPE_BUY_MATERIAL )
 			{
 				AppData.ERR_FORM_LINE = 36;
 				importMaterialMax_ = new int[ 5 ];
@@ -741,7 +739,7 @@ namespace form
 					// Per material, the maximum is what the money buys, capped so that transport
 					// plus the order stays within 9999, and never below 1. All five slots use the
 					// current item's price and transport count.
-					importMaterialMax_[ i ] = (int)AppData.ClampMin( AppData.ClampMax( apdat_.save_.lngs[ 0 ] / country_.GetBuyPrice( item_.id_ ), (long)( 9999 - GetTransportMaterialNum( item_.id_ ) ) ), 1L );
+					importMaterialMax_[ i ] = (int)AppData.ClampMin( AppData.ClampMax( apdat_.save_.lngs[ 0 ] / country_.GetBuyPrice( item_.id_ ), 9999 - GetTransportMaterialNum( item_.id_ ) ), 1L );
 				}
 				// The last entered amount, clamped to the new maximum.
 				value1_ = AppData.ClampMax( apdat_.save_.ints[ 15 + item_.id_ ], importMaterialMax_[ item_.id_ ] );
@@ -761,7 +759,7 @@ namespace form
 				}
 				AppData.ERR_FORM_LINE = 37;
 			}
-			else if ( type_ == 8 )
+			else if ( type_ == TYPE_SALE_MATERIAL )
 			{
 				// The amount is limited by current stock, with a minimum cap of 1, so an empty
 				// stock still allows 1.
@@ -792,7 +790,7 @@ namespace form
 					}
 					// Reference comparison finds the position of the current ship, so the list
 					// opens on its page.
-					if ( (object)ship == (object)this.ship_ )
+					if ( ship == this.ship_ )
 					{
 						page_ = v.Size();
 					}
@@ -818,9 +816,9 @@ namespace form
 			}
 			else if ( type_ == TYPE_SAVE_MENU )
 			{
-				AddMenu( 18, 1 );
-				AddMenu( 19, 1 );
-				AddMenu( 20, 1 );
+				AddMenu( MENU_CONTINUE, MENUSTATE_ENABLE );
+				AddMenu( MENU_NEWGAME, MENUSTATE_ENABLE );
+				AddMenu( MENU_DELETE, MENUSTATE_ENABLE );
 			}
 			else if ( type_ == TYPE_PORT_MENU )
 			{
@@ -828,18 +826,18 @@ namespace form
 				{
 					if ( apdat_.port_.IsExistChip( 29 ) )
 					{
-						AddMenu( 10, 1 );
+						AddMenu( MENU_RESEARCH, MENUSTATE_ENABLE );
 					}
 					else
 					{
-						AddMenu( 10, 0 );
+						AddMenu( MENU_RESEARCH, MENUSTATE_DISABLE );
 					}
 				}
 				if ( apdat_.IsOpenedShipMenu() )
 				{
-					AddMenu( 1, 1 );
+					AddMenu( MENU_SHIP, MENUSTATE_ENABLE );
 				}
-				AddMenu( 15, 1 );
+				AddMenu( 15, MENUSTATE_ENABLE );
 			}
 			else if ( type_ == TYPE_AUTO_IMPORT )
 			{ }

@@ -26,7 +26,7 @@ namespace form
 			untilActiveHide_ = false;
 			// A sound effect queued in se_ plays on the next frame and is then cleared, so each
 			// request sounds only once.
-			if (se_ != (-1))
+			if (se_ != -1)
 			{
 				apdat_.PlaySe(se_);
 			}
@@ -34,7 +34,7 @@ namespace form
 			// ERR_FORM_LINE is set to a different marker as each branch progresses, so the last
 			// value shows how far the frame got.
 			AppData.ERR_FORM_LINE = 0;
-			if (type_ == 1 || type_ == TYPE_NO_MYMENU)
+			if (type_ == TYPE_DIALOG || type_ == TYPE_NO_MYMENU)
 			{
 				textLay_.Frame();
 				if (canvas_.CheckKeyRepeat(262144))
@@ -67,12 +67,12 @@ namespace form
 				}
 				AppData.ERR_FORM_LINE = 1;
 			}
-			else if (type_ == 2)
+			else if (type_ == TYPE_MAIN_MENU)
 			{
 				if (menuIn_)
 				{
 					AppData.ERR_FORM_LINE = 2;
-					if (menus_[select_][0] == 9)
+					if (menus_[select_][0] == MENU_PLANT)
 					{
 						// Clamping this value against itself leaves it unchanged, so the number of
 						// slots is taken directly from ints[13].
@@ -106,14 +106,14 @@ namespace form
 							int[] commoditySlot = apdat_.commoditySlot_[menuInSelect_];
 							// Only an occupied slot (commodity not -1) toggles. Its second entry
 							// flips between 0 and 1, and the plant flag is consumed either way.
-							if (commoditySlot[0] != (-1))
+							if (commoditySlot[0] != -1)
 							{
 								commoditySlot[1] = (commoditySlot[1] + 1) % 2;
 							}
 							menuPlantFlg_ = false;
 						}
 					}
-					else if (menus_[select_][0] == 14)
+					else if (menus_[select_][0] == MENU_MATERIAL)
 					{
 						int numMaterial = materialList_.Length;
 						if (canvas_.CheckKeyRepeat(131072))
@@ -128,7 +128,7 @@ namespace form
 						{
 							int itemId = materialList_[menuInSelect_];
 							Country country = apdat_.countries_[apdat_.materialCountry_[itemId]];
-							SubForm subForm = new SubForm(19, 0, 10);
+							SubForm subForm = new SubForm(TYPE_MATERIAL, 0, 10);
 							// This lists only found materials with ids 0 to 4. selectMaterial_ is
 							// set to the chosen item's position in that list, so the material
 							// screen opens on it.
@@ -170,12 +170,12 @@ namespace form
 					if (pushedMenu != null)
 					{
 						int menuId = pushedMenu[0];
-						int menuNo = pushedMenu[1];
-						if (menuId == 0)
+						int menuState = pushedMenu[1];
+						if (menuId == MENU_BUILD)
 						{
 							// The build picker is pushed before event 6 runs, so the event shows
 							// on top of the picker.
-							SubForm subForm = new SubForm(6, 0, 0);
+							SubForm subForm = new SubForm(TYPE_BUILD_SELECT, 0, 0);
 							subForm.untilActiveHide_ = true;
 							formMan_.Push(subForm);
 							if (!apdat_.CheckAlreadyEvent(6))
@@ -187,7 +187,7 @@ namespace form
 						{
 							formMan_.Push(new SubForm(TYPE_PORT_MENU, x_ + 54, y_ + 29 * select_));
 						}
-						else if (menuId == 9)
+						else if (menuId == MENU_PLANT)
 						{
 							menuIn_ = true;
 							menuInSelect_ = 0;
@@ -196,26 +196,26 @@ namespace form
 							// that list. It is restored when the list is left.
 							SetSoftLabel(AppData.softLabels_[23], AppData.softLabels_[softLabels[1]], null, null);
 						}
-						else if (menuId == 14)
+						else if (menuId == MENU_MATERIAL)
 						{
 							menuIn_ = true;
 							menuInSelect_ = 0;
 							int[] softLabels = softLabels_[type_];
 							SetSoftLabel(AppData.softLabels_[0], AppData.softLabels_[softLabels[1]], null, null);
 						}
-						else if (menuId == 3)
+						else if (menuId == MENU_SYSTEM)
 						{
-							formMan_.Push(new SubForm(3, x_ + 54, y_ + 19 * select_ + 1));
+							formMan_.Push(new SubForm(TYPE_SYSTEM_MENU, x_ + 54, y_ + 19 * select_ + 1));
 						}
 					}
 					else if (apdat_.IsPushSoftLabel(7))
 					{
-						return formMan_.Push(new SubForm(17));
+						return formMan_.Push(new SubForm(TYPE_SAVE));
 					}
 					AppData.ERR_FORM_LINE = 5;
 				}
 			}
-			else if (type_ == 3)
+			else if (type_ == TYPE_SYSTEM_MENU)
 			{
 				AppData.ERR_FORM_LINE = 6;
 				if (dialog_ != null)
@@ -236,35 +236,35 @@ namespace form
 				if (pushedMenu != null)
 				{
 					int menuId = pushedMenu[0];
-					int menuNo = pushedMenu[1];
-					if (menuId == 4)
+					int menuState = pushedMenu[1];
+					if (menuId == MENU_SAVE)
 					{
 						RemoveAllMenuForms();
-						return formMan_.Push(new SubForm(17));
+						return formMan_.Push(new SubForm(TYPE_SAVE));
 					}
-					else if (menuId == 5)
+					else if (menuId == MENU_CONFIG)
 					{
 						RemoveAllMenuForms();
-						return formMan_.Push(new SubForm(14));
+						return formMan_.Push(new SubForm(TYPE_CONFIG));
 					}
-					else if (menuId == 6)
+					else if (menuId == MENU_TUTORIAL)
 					{
 						RemoveAllMenuForms();
-						return formMan_.Push(new SubForm(15));
+						return formMan_.Push(new SubForm(TYPE_MANUAL));
 					}
-					else if (menuId == 7)
+					else if (menuId == MENU_RANKING)
 					{
 						RemoveAllMenuForms();
 						return formMan_.Push(new RankForm());
 					}
-					else if (menuId == 8)
+					else if (menuId == MENU_EXIT)
 					{
 						dialog_ = MakeDialog(LT("结束游戏"), LT("是\t否"), 1);
 						return formMan_.Push(dialog_);
 					}
 				}
 			}
-			else if (type_ == 4)
+			else if (type_ == TYPE_MAP_MENU)
 			{
 				AppData.ERR_FORM_LINE = 7;
 				if (dialog_ != null)
@@ -301,8 +301,8 @@ namespace form
 				if (pushedMenu != null)
 				{
 					int menuId = pushedMenu[0];
-					int menuNo = pushedMenu[1];
-					if (menuId == 17)
+					int menuState = pushedMenu[1];
+					if (menuId == MENU_IMPORT)
 					{
 						int itemId = -1;
 						// If several entries equal 100, the last one wins. itemId stays -1 when
@@ -314,14 +314,14 @@ namespace form
 								itemId = i;
 							}
 						}
-						SubForm subForm = new SubForm(19, 0, 10);
+						SubForm subForm = new SubForm(TYPE_MATERIAL, 0, 10);
 						subForm.materialList_ = new int[]
 						{
 							itemId
 						};
 						return formMan_.Push(subForm);
 					}
-					else if (menuId == 12)
+					else if (menuId == MENU_BATTLE)
 					{
 						Vector shipList = new Vector();
 						// Empty slots are counted only so the message can add a hint about buying
@@ -341,12 +341,12 @@ namespace form
 						}
 						if (shipList.Size() == 0)
 						{
-							string s2 = LT("没有待机中的战斗舰");
+							string message = LT("没有待机中的战斗舰");
 							if (numEmptySlot > 0)
 							{
-								s2 += LT("\n船要在菜单的船舶中购买");
+								message += LT("\n船要在菜单的船舶中购买");
 							}
-							formMan_.Push(MakeDialog(s2));
+							formMan_.Push(MakeDialog(message));
 						}
 						else if (!apdat_.port_.IsExistChip(14))
 						{
@@ -354,7 +354,7 @@ namespace form
 						}
 						else
 						{
-							dialog_ = new SubForm(10, 0, 0);
+							dialog_ = new SubForm(TYPE_SHIP_SELECT, 0, 0);
 							dialog_.shipList_ = apdat_.IntegerVectorToIntAry(shipList);
 							formMan_.Push(dialog_);
 						}
@@ -366,7 +366,7 @@ namespace form
 						}
 						return false;
 					}
-					else if (menuId == 11)
+					else if (menuId == MENU_TOUR)
 					{
 						Vector shipList = new Vector();
 						int numEmptySlot = 0;
@@ -384,12 +384,12 @@ namespace form
 						}
 						if (shipList.Size() == 0)
 						{
-							string s2 = LT("没有待机中的旅客船");
+							string message = LT("没有待机中的旅客船");
 							if (numEmptySlot > 0)
 							{
-								s2 += LT("\n船要在菜单的船舶中购买");
+								message += LT("\n船要在菜单的船舶中购买");
 							}
-							return formMan_.Push(MakeDialog(s2));
+							return formMan_.Push(MakeDialog(message));
 						}
 						else if (!apdat_.port_.IsExistChip(26))
 						{
@@ -397,12 +397,12 @@ namespace form
 						}
 						else
 						{
-							dialog_ = new SubForm(10, 0, 0);
+							dialog_ = new SubForm(TYPE_SHIP_SELECT, 0, 0);
 							dialog_.shipList_ = apdat_.IntegerVectorToIntAry(shipList);
 							return formMan_.Push(dialog_);
 						}
 					}
-					else if (menuId == 16)
+					else if (menuId == MENU_TRADE)
 					{
 						SubForm subForm = new SubForm(TYPE_TRADE, 0, 0);
 						subForm.country_ = country_;
@@ -411,15 +411,15 @@ namespace form
 				}
 				AppData.ERR_FORM_LINE = 9;
 			}
-			else if (type_ == 5)
+			else if (type_ == TYPE_SHIP_MENU)
 			{
 				AppData.ERR_FORM_LINE = 10;
 				int[] pushedMenu = FrameMenu();
 				if (pushedMenu != null)
 				{
 					int menuId = pushedMenu[0];
-					int menuNo = pushedMenu[1];
-					if (menuId == 13)
+					int menuState = pushedMenu[1];
+					if (menuId == MENU_DESTROY)
 					{
 						if (ship_.reservedDestory_)
 						{
@@ -453,7 +453,7 @@ namespace form
 							return formMan_.Push(MakeDialog(LT("放弃了<0>", ship_.name_)));
 						}
 					}
-					else if (menuId == 11)
+					else if (menuId == MENU_TOUR)
 					{
 						if (!apdat_.port_.IsExistChip(26))
 						{
@@ -492,19 +492,19 @@ namespace form
 				if (pushedMenu != null)
 				{
 					int menuId = pushedMenu[0];
-					int menuNo = pushedMenu[1];
-					if (menuId == 18)
+					int menuState = pushedMenu[1];
+					if (menuId == MENU_CONTINUE)
 					{
 						result_ = 0;
 						return formMan_.Pop();
 					}
-					else if (menuId == 19)
+					else if (menuId == MENU_NEWGAME)
 					{
 						result_ = 1;
 						dialog_ = MakeDialog(LT("覆盖当前存档"), LT("是\t否"), 1);
 						return formMan_.Push(dialog_);
 					}
-					else if (menuId == 20)
+					else if (menuId == MENU_DELETE)
 					{
 						result_ = 2;
 						dialog_ = MakeDialog(LT("删除当前存档"), LT("是\t否"), 1);
@@ -512,7 +512,7 @@ namespace form
 					}
 				}
 			}
-			else if (type_ == 6)
+			else if (type_ == TYPE_BUILD_SELECT)
 			{
 				if (showNum_ <= 0)
 				{
@@ -574,7 +574,7 @@ namespace form
 					if (changeCategory != 0)
 					{
 						// There are two categories, and the +2 keeps the wrap non-negative.
-						buildCategory_ = (buildCategory_ + changeCategory + 2) % 2;
+						buildCategory_ = (buildCategory_ + changeCategory + BCATEGORY_END) % BCATEGORY_END;
 						// The row count is the list length divided by two, rounded up. A list of 9
 						// gives 5 rows, so scrollMaximum_ is 4.
 						scrollMaximum_ = (buildList_[buildCategory_].Length + 1) / 2 - 1;
@@ -605,7 +605,7 @@ namespace form
 						int[] build = buildList_[buildCategory_][select_];
 						// A kind of -1 is the demolish entry. Kind 0 takes its price from
 						// chipModels_, and any other kind from terminals_.
-						if (build[0] == (-1))
+						if (build[0] == -1)
 						{
 							if (apdat_.frmGame_.DestructMode())
 							{
@@ -652,11 +652,11 @@ namespace form
 					return Pop();
 				}
 			}
-			else if (type_ == 0)
+			else if (type_ == TYPE_TALK)
 			{
 				textLay_.Frame();
 				apdat_.resCom_.seb[8].Frame();
-				if (humanResId_ == (-1))
+				if (humanResId_ == -1)
 				{
 					apdat_.resCom_.seb[6].Frame();
 				}
@@ -682,7 +682,7 @@ namespace form
 					}
 				}
 			}
-			else if (type_ == 11)
+			else if (type_ == TYPE_BUY_SHIP)
 			{
 				frame_ = (frame_ + 1) % 20;
 				AppData.ERR_FORM_LINE = 14;
@@ -739,7 +739,7 @@ namespace form
 					textLay_.Flush();
 				}
 			}
-			else if (type_ == 7)
+			else if (type_ == TYPE_BUY_MATERIAL)
 			{
 				frame_ = (frame_ + 1) % 20;
 				AppData.ERR_FORM_LINE = 15;
@@ -795,7 +795,7 @@ namespace form
 				}
 				AppData.ERR_FORM_LINE = 17;
 			}
-			else if (type_ == 8)
+			else if (type_ == TYPE_SALE_MATERIAL)
 			{
 				frame_ = (frame_ + 1) % 20;
 				AppData.ERR_FORM_LINE = 18;
@@ -843,7 +843,7 @@ namespace form
 				}
 				AppData.ERR_FORM_LINE = 20;
 			}
-			else if (type_ == 9)
+			else if (type_ == TYPE_EVENT)
 			{
 				apdat_.resCom_.seb[8].Frame();
 				AppData.ERR_FORM_LINE = 21;
@@ -858,7 +858,7 @@ namespace form
 							// showing it.
 							SetEvent(page_);
 						}
-						catch (System.Exception e)
+						catch (Exception e)
 						{
 							if (kairo.common.cfg.Config.PRINT)
 							{
@@ -874,7 +874,7 @@ namespace form
 				}
 				AppData.ERR_FORM_LINE = 22;
 			}
-			else if (type_ == 10)
+			else if (type_ == TYPE_SHIP_SELECT)
 			{
 				apdat_.resCom_.seb[1].Frame();
 				AppData.ERR_FORM_LINE = 23;
@@ -913,7 +913,7 @@ namespace form
 				}
 				AppData.ERR_FORM_LINE = 24;
 			}
-			else if (type_ == 13)
+			else if (type_ == TYPE_STOCK_LIST)
 			{
 				apdat_.resCom_.seb[1].Frame();
 				int[] values = stockList_;
@@ -927,7 +927,7 @@ namespace form
 					{
 						select_ = (select_ - 1 + values.Length) % values.Length;
 					}
-					int showLines = 3;
+					int showLines = SHOW_STOCK_H;
 					// Three rows are visible. For example, select_ 5 with scroll 1 moves scroll to
 					// 3.
 					if (select_ >= scrollValue_ + showLines)
@@ -944,7 +944,7 @@ namespace form
 					return formMan_.Pop();
 				}
 			}
-			else if (type_ == 12)
+			else if (type_ == TYPE_UPKEEP_LIST)
 			{
 				apdat_.resCom_.seb[1].Frame();
 				int[] upkeepExpenses = upkeepList_[upkeepCategory_];
@@ -954,21 +954,21 @@ namespace form
 					{
 						// Up and down scroll the view only, within 0 to length - 6 for six visible
 						// rows.
-						scrollValue_ = AppData.Clamp(scrollValue_ - 1, 0, upkeepExpenses.Length - 6);
+						scrollValue_ = AppData.Clamp(scrollValue_ - 1, 0, upkeepExpenses.Length - SHOW_UPKEEP_H);
 					}
 					else if (canvas_.CheckKeyRepeat(524288))
 					{
-						scrollValue_ = AppData.Clamp(scrollValue_ + 1, 0, upkeepExpenses.Length - 6);
+						scrollValue_ = AppData.Clamp(scrollValue_ + 1, 0, upkeepExpenses.Length - SHOW_UPKEEP_H);
 					}
 				}
 				int lastCategory = upkeepCategory_;
 				if (canvas_.CheckKeyRepeat(262144))
 				{
-					upkeepCategory_ = (upkeepCategory_ + 1) % 2;
+					upkeepCategory_ = (upkeepCategory_ + 1) % UPKEEP_END;
 				}
 				if (canvas_.CheckKeyRepeat(65536))
 				{
-					upkeepCategory_ = (upkeepCategory_ - 1 + 2) % 2;
+					upkeepCategory_ = (upkeepCategory_ - 1 + UPKEEP_END) % UPKEEP_END;
 				}
 				// Changing category resets scroll and selection to the top.
 				if (upkeepCategory_ != lastCategory)
@@ -981,7 +981,7 @@ namespace form
 					return formMan_.Pop();
 				}
 			}
-			else if (type_ == 14)
+			else if (type_ == TYPE_CONFIG)
 			{
 				frame_ = (frame_ + 1) % 20;
 				int selectMax = 4;
@@ -1058,7 +1058,7 @@ namespace form
 						apdat_.offscreenCamX_ = int.MaxValue;
 						apdat_.SaveSystem();
 					}
-					catch (System.Exception e)
+					catch (Exception e)
 					{
 						if (kairo.common.cfg.Config.PRINT)
 						{
@@ -1070,7 +1070,7 @@ namespace form
 					return formMan_.Pop();
 				}
 			}
-			else if (type_ == 15)
+			else if (type_ == TYPE_MANUAL)
 			{
 				frame_ = (frame_ + 1) % 20;
 				frame2_ = (frame2_ + 1) % int.MaxValue;
@@ -1094,7 +1094,7 @@ namespace form
 					return formMan_.Pop();
 				}
 			}
-			else if (type_ == 16)
+			else if (type_ == TYPE_BUILD_INFO)
 			{
 				frame_ = (frame_ + 1) % 20;
 				ChipModel buildModel = build_.GetModel();
@@ -1102,13 +1102,13 @@ namespace form
 				{
 					if (buildModel.IsCommodityStore() || buildModel.IsGarbageBox())
 					{
-						SubForm subForm = new SubForm(13);
+						SubForm subForm = new SubForm(TYPE_STOCK_LIST);
 						subForm.stocks_ = build_.GetStocks();
 						return formMan_.Push(subForm);
 					}
 					else if (buildModel.IsMaterialStore())
 					{
-						SubForm subForm = new SubForm(13);
+						SubForm subForm = new SubForm(TYPE_STOCK_LIST);
 						subForm.stocks_ = new int[5];
 						for (int i = 0; i < 5; i++)
 						{
@@ -1122,7 +1122,7 @@ namespace form
 					return formMan_.Pop();
 				}
 			}
-			else if (type_ == 17)
+			else if (type_ == TYPE_SAVE)
 			{
 				// The save runs in three steps over separate frames. The first frame only moves to
 				// state 1, the second saves and shows the outcome, and the third waits for a key.
@@ -1138,7 +1138,7 @@ namespace form
 						textLay_.SetText(LT("<po=c>游戏保存完毕"));
 						textLay_.Flush();
 					}
-					catch (System.Exception)
+					catch (Exception)
 					{
 						// A failed save is shown as text and is not rethrown.
 						textLay_.SetText(LT("<po=c>保存失败"));
@@ -1154,7 +1154,7 @@ namespace form
 					}
 				}
 			}
-			else if (type_ == 18)
+			else if (type_ == TYPE_NEWS)
 			{
 				frame_ = (frame_ + 1) % 20;
 				int lastPage = page_;
@@ -1180,7 +1180,7 @@ namespace form
 					return formMan_.Pop();
 				}
 			}
-			else if (type_ == 19)
+			else if (type_ == TYPE_MATERIAL)
 			{
 				frame_ = (frame_ + 1) % 20;
 				AppData.ERR_FORM_LINE = 25;
@@ -1241,7 +1241,7 @@ namespace form
 						{
 							return formMan_.Push(MakeDialog(LT("只能进口9999个")));
 						}
-						SubForm subForm = new SubForm(7, 0, 54);
+						SubForm subForm = new SubForm(TYPE_BUY_MATERIAL, 0, 54);
 						subForm.item_ = item;
 						subForm.country_ = country;
 						return formMan_.Push(subForm);
@@ -1255,7 +1255,7 @@ namespace form
 						{
 							return formMan_.Push(MakeDialog(LT("没有可出售的库存")));
 						}
-						SubForm subForm = new SubForm(8, 0, 54);
+						SubForm subForm = new SubForm(TYPE_SALE_MATERIAL, 0, 54);
 						subForm.item_ = apdat_.items_[materialList_[selectMaterial_]];
 						subForm.country_ = apdat_.countries_[apdat_.materialCountry_[subForm.item_.id_]];
 						return formMan_.Push(subForm);
@@ -1297,7 +1297,7 @@ namespace form
 				}
 				AppData.ERR_FORM_LINE = 26;
 			}
-			else if (type_ == 20)
+			else if (type_ == TYPE_WAIT)
 			{
 				// This form counts value1_ down once per frame and closes itself at zero.
 				value1_--;
@@ -1306,7 +1306,7 @@ namespace form
 					return formMan_.Pop();
 				}
 			}
-			else if (type_ == 21)
+			else if (type_ == TYPE_CLEARPOINT)
 			{
 				// Each score line counts up by POINT_ADD per frame until it reaches its final
 				// value. Confirm skips straight to the final value and the next line.
@@ -1329,9 +1329,9 @@ namespace form
 						int eventId = 2;
 						// Event 1 runs for a new high score, and the player's name is copied into
 						// the system save. Otherwise event 2 runs.
-						if (apdat_.GetHighScore() < edPoints_[7])
+						if (apdat_.GetHighScore() < edPoints_[POINT_TOTAL2])
 						{
-							apdat_.SetHighScore(edPoints_[7]);
+							apdat_.SetHighScore(edPoints_[POINT_TOTAL2]);
 							apdat_.sysSave_.strs[0] = apdat_.save_.strs[0];
 							eventId = 1;
 						}
@@ -1354,7 +1354,7 @@ namespace form
 						}
 						apdat_.SaveSystem();
 						formMan_.Pop();
-						apdat_.ExecEvent(eventId, apdat_.save_.strs[0] + "\t" + AppData.CommaSeparate(edPoints_[7]));
+						apdat_.ExecEvent(eventId, apdat_.save_.strs[0] + "\t" + AppData.CommaSeparate(edPoints_[POINT_TOTAL2]));
 					}
 				}
 			}
@@ -1405,7 +1405,7 @@ namespace form
 						{
 							return formMan_.Pop();
 						}
-						else if (commodity != (-1))
+						else if (commodity != -1)
 						{
 							// A discard dialog appears only if the old commodity still has stock.
 							// An empty slot, or one with no stock, is changed directly.
@@ -1427,15 +1427,15 @@ namespace form
 					{
 						// Sort cycles through three modes. The soft label shows the mode the next
 						// press will select.
-						commoditySort_ = (commoditySort_ + 1) % 3;
+						commoditySort_ = (commoditySort_ + 1) % CSORT_END;
 						UpdateCommodityList();
 						int[] softLabels = softLabels_[type_];
-						SetSoftLabel(AppData.softLabels_[CSORTSOFT[(commoditySort_ + 1) % 3]], AppData.softLabels_[softLabels[1]], null, null);
+						SetSoftLabel(AppData.softLabels_[CSORTSOFT[(commoditySort_ + 1) % CSORT_END]], AppData.softLabels_[softLabels[1]], null, null);
 					}
 				}
 				AppData.ERR_FORM_LINE = 29;
 				// Five rows are visible. For example, select_ 7 with scroll 2 moves scroll to 3.
-				if (select_ >= scrollValue_ + 5)
+				if (select_ >= scrollValue_ + SHOW_COMMODITY_H)
 				{
 					scrollValue_ = select_ - 4;
 				}
@@ -1555,14 +1555,14 @@ namespace form
 						textLay_.Dispose();
 					}
 					textLay_ = new TextLayout();
-					textLay_SetPos(39, 150);
+					SetTextPos(39, 150);
 					textLay_.SetSize(159, 38);
 					textLay_.SetColor(Graphics.GetColorOfRGB(0, 0, 0));
 					textLay_.SetText(apdat_.items_[researchList_[select_]].explain_);
 					textLay_.Flush();
 				}
 				// Four rows are visible. For example, select_ 6 with scroll 2 moves scroll to 3.
-				if (select_ >= scrollValue_ + 4)
+				if (select_ >= scrollValue_ + SHOW_RESEARCH_H)
 				{
 					scrollValue_ = select_ - 3;
 				}
@@ -1645,7 +1645,7 @@ namespace form
 						}
 						else
 						{
-							dialog_ = new SubForm(11);
+							dialog_ = new SubForm(TYPE_BUY_SHIP);
 							dialog_.sellShips_ = apdat_.IntegerVectorToIntAry(residents);
 							return formMan_.Push(dialog_);
 						}
@@ -1668,7 +1668,7 @@ namespace form
 				{
 					if (select_ == 0)
 					{
-						return formMan_.Push(new SubForm(12));
+						return formMan_.Push(new SubForm(TYPE_UPKEEP_LIST));
 					}
 				}
 				else if (apdat_.IsPushSoftLabel(3))
@@ -1814,7 +1814,7 @@ namespace form
 					int dialogValue = dialog_.value1_;
 					bool autoTour = dialog_.autoTour_;
 					dialog_ = null;
-					if (dialogType == 1)
+					if (dialogType == TYPE_DIALOG)
 					{
 						// Scrapping takes two dialogs. value1_ 0 marks the yes/no question, and
 						// value1_ 100 the notice, which triggers the removal.
@@ -2027,22 +2027,22 @@ namespace form
 				if (pushedMenu != null)
 				{
 					int menuId = pushedMenu[0];
-					int menuNo = pushedMenu[1];
+					int menuState = pushedMenu[1];
 					if (menuId == 15)
 					{
 						RemoveAllMenuForms();
 						return formMan_.Push(new SubForm(TYPE_PORT_INFO));
 					}
-					else if (menuId == 1)
+					else if (menuId == MENU_SHIP)
 					{
 						RemoveAllMenuForms();
 						return formMan_.Push(new SubForm(TYPE_SHIP_SLOT, 0, -7));
 					}
-					else if (menuId == 10)
+					else if (menuId == MENU_RESEARCH)
 					{
 						// If research is already running (ints[5] not -1), its progress is shown
 						// instead of the list.
-						if (apdat_.save_.ints[5] != (-1))
+						if (apdat_.save_.ints[5] != -1)
 						{
 							apdat_.ExecEvent(36, apdat_.items_[apdat_.save_.ints[5]].name_ + "\t" + apdat_.GetResearchRatio());
 						}
