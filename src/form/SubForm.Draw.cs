@@ -246,7 +246,7 @@ namespace form {
 				DrawMenu(g, 0);
 				AppData.ERR_FORM_LINE = 17;
 
-				if (apdat_.frmGame_.state_ != 2 || apdat_.GetSelectMapObject() == null) {
+				if (apdat_.frmGame_.state_ != GameForm.STATE_MAP || apdat_.GetSelectMapObject() == null) {
 					int offsetY = view_.GetGameHeight() - 240;
 
 					if (!(formMan_.GetTopForm() is SubForm) || ((SubForm)formMan_.GetTopForm()).type_ != TYPE_BUILD_SELECT) {

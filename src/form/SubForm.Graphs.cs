@@ -6,12 +6,12 @@ using main;
 namespace form
 {
 	//<summary>
-	//İvÉÝÈÆÇtH[
+	//Graphs, aligned strings, and the form's end and resume.
 	//</summary>
 	public partial class SubForm : MyFormBase
 	{
 	//<summary>
-	//OtÌÎO`æiG¿p
+	//Draws the graph's background: box, week lines and value lines.
 	//</summary>
 	private void DrawGraphBack(Graphics g, int x, int y, int w, int h)
 	{
@@ -19,7 +19,7 @@ namespace form
 	}
 
 	//<summary>
-	//OtÌÎO`æiG¿p
+	//Draws the graph's background: the box when bg, week lines and value lines.
 	//</summary>
 	private void DrawGraphBack(Graphics g, int x, int y, int w, int h, bool bg)
 	{
@@ -31,7 +31,7 @@ namespace form
 			apdat_.DrawBox(g, x - 4, y - 2, x + w + 4, y + h + 2 + 10);
 		}
 
-		//ªÌªñ
+		//Pixels per week and per value
 		int seed_hour = ((w - 1) /47);
 		// The value lines at 0, 100 and 200 use y + h - i*seed_min/100, so they land on the bottom
 		// edge, the middle and roughly the top.
@@ -88,7 +88,7 @@ namespace form
 				}
 			}
 		}
-		//Ê
+		//Value lines
 		{
 			int i = 0;
 			for(;i <= 200; i += 100)
@@ -114,7 +114,7 @@ namespace form
 	}
 
 	//<summary>
-	//OtÌÎO`æiGé¿p
+	//Draws the graph's background without the box, with coloured value lines.
 	//</summary>
 	private void DrawGraphBack2(Graphics g, int x, int y, int w, int h)
 	{
@@ -145,7 +145,7 @@ namespace form
 				}
 			}
 		}
-		//Ê
+		//Value lines
 		{
 			int i = 0;
 			for(;i <= 200; i += 100)
@@ -171,9 +171,9 @@ namespace form
 	}
 
 	//<summary>
-	//OtÌ`æi}bvpj
+	//Draws the graph of one item's values.
 	//</summary>
-	//<param name="max"> äâfÌÅål</param>
+	//<param name="max">the value at the top of the graph</param>
 	private void DrawGraph(Graphics g, int x, int y, int w, int h, Vector graph, int index, int thisValue, int max, int lineColor, int pointColor, bool drawPoint)
 	{
 		thisValue = AppData.Clamp(thisValue, 0, max);
@@ -181,7 +181,7 @@ namespace form
 		w++;
 		h++;
 
-		//ªÌªñ
+		//Pixels per week and per value
 		int seed_hour = ((w - 1) /47);
 		// Pixels per value scaled by 100, so a value equal to max reaches the top edge. max must
 		// be nonzero.
@@ -193,7 +193,7 @@ namespace form
 		// The clip is one pixel taller than the area so lines on the bottom edge still show. It is
 		// cleared at the end.
 		g.SetClip(x, y, w, h +1);
-		//gC
+		//Lines
 		g.SetColor(lineColor);
 		{
 			int i = 0;
@@ -210,19 +210,19 @@ namespace form
 
 				int pos_x2, pos_y2;
 				if(i == graph.Size() -1)
-				{//Åãª
+				{//to the current value
 					pos_x2 = pos_x1 +seed_hour *graph_min /100;
 					pos_y2 = y +h -thisValue *seed_min /100;
 				}
 				else
-				{//Å
+				{//to the next recorded value
 					pos_x2 = pos_x1 +seed_hour;
 					pos_y2 = y +h -((int[])graph.ElementAt(i +1))[index] *seed_min /100;
 				}
 				g.DrawLine(pos_x1, pos_y1, pos_x2, pos_y2, 1.0F);//DrawLine
 			}
 		}
-		//_Ì`æ
+		//Points
 		if (drawPoint)
 		{
 			g.SetColor(pointColor);
@@ -232,12 +232,12 @@ namespace form
 			{
 				int num, pos_x;
 				if(i == graph.Size())
-				{//Åãª
+				{//the current value
 					num = thisValue;
 					pos_x = (i -1) *seed_hour +seed_hour *graph_min /100;
 				}
 				else
-				{//Å
+				{//a recorded value
 					num = ((int[])graph.ElementAt(i))[index];
 					pos_x = i *seed_hour;
 				}
@@ -256,7 +256,7 @@ namespace form
 	}
 
 	//<summary>
-	//EÑ«è·êñ`æ
+	//Draws a string right-aligned.
 	//</summary>
 	private void DrawStringR(Graphics g, string str, int right, int top)
 	{
@@ -265,7 +265,7 @@ namespace form
 	}
 
 	//<summary>
-	//¶Éµ½vê`æ
+	//Draws a string centred.
 	//</summary>
 	private void DrawStringC(Graphics g, string str, int center, int top)
 	{
@@ -274,7 +274,7 @@ namespace form
 	}
 
 	//<summary>
-	//½
+	//Frees the event images and, for the enemy list away from the sea chart, the map's resources.
 	//</summary>
 	public override bool Finish()
 	{
@@ -297,7 +297,7 @@ namespace form
 			}
 			resEvents_ = null;
 		}
-		if(type_ == TYPE_ENEMY_SELECT && apdat_.frmGame_.state_ != 2)
+		if(type_ == TYPE_ENEMY_SELECT && apdat_.frmGame_.state_ != GameForm.STATE_MAP)
 		{
 			// Exceptions from Dispose are swallowed, so Finish still returns true. The references
 			// after the one that threw stay set.
@@ -327,7 +327,7 @@ namespace form
 		return true;
 	}
 	//<summary>
-	//ÄJÌR[obN
+	//Called when the form resumes.
 	//</summary>
 	public override bool Resume()
 	{

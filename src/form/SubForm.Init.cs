@@ -102,7 +102,7 @@ namespace form
 				{
 					AddMenu( MENU_MATERIAL, MENUSTATE_ENABLE );
 				}
-				if ( apdat_.frmGame_.state_ != 2 )
+				if ( apdat_.frmGame_.state_ != GameForm.STATE_MAP )
 				{
 					AddMenu( MENU_BUILD, MENUSTATE_ENABLE );
 				}
@@ -803,7 +803,7 @@ namespace form
 			{
 				AppData.ERR_FORM_LINE = 40;
 				// Battle resources are loaded from records 8, 12 and 13 only outside game state 2.
-				if ( apdat_.frmGame_.state_ != 2 )
+				if ( apdat_.frmGame_.state_ != GameForm.STATE_MAP )
 				{
 					apdat_.resMap_ = new ResourceManager( null, null, null, null, null, null, null );
 					apdat_.resMap_.Load( RecordStore.ReadRecord( 1, 8 ), 3 );

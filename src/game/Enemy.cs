@@ -1484,7 +1484,7 @@ public class Enemy
 
 		if (!apdat_.CheckAlreadyEvent(23))
 		{
-			if (apdat_.frmGame_.state_ != 2)
+			if (apdat_.frmGame_.state_ != form.GameForm.STATE_MAP)
 			{
 				apdat_.ExecEvent(23, null);
 			}
